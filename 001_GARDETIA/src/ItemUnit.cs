@@ -1,0 +1,1 @@
+using System; using System.Collections.Generic; using System.Linq; using System.Text; namespace ItemSearcher { public class ItemUnit { public int Id { get; set; } public string? Name { get; set; } public double Quantity { get; set; } public string? Barcode { get; set; } public double SellPrice { get; set; } public double BuyPrice { get; set; } } }

@@ -1,0 +1,26 @@
+namespace CydeLio
+{
+    partial class CydeLio
+    {
+        /// <summary> Required designer variable. </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary> Clean up any resources being used. </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            this.ServiceName = "Service1";
+        }
+        #endregion
+    }
+}
