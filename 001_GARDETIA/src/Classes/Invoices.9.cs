@@ -9,8 +9,7 @@ using MySql.Data.MySqlClient;
 
 namespace GARDETIA.Classes
 {
-    [Serializable]
-    public class Invoices : ICloneable
+    public partial class Invoices : ICloneable
     {
         public static double[] Month_Acc_Report(DataTable dt, string from, string to, string ItemIds)
         {

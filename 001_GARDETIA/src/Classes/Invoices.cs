@@ -10,7 +10,7 @@ using System.IO;
 namespace GARDETIA.Classes
 {
     [Serializable]
-    public class Invoices : ICloneable
+    public partial class Invoices : ICloneable
     {
         public Int64 InvoiceId { get; set; }
         public String InvoiceNote { get; set; }

@@ -16,19 +16,8 @@ namespace GARDETIA.Classes;
 /// <summary>
 /// Serializable, and cloned member by member, so it can be copied with no link to the source.
 /// </summary>
-[Serializable]
-
-public class Money : ICloneable
+public partial class Money : ICloneable
 {
-	#region Properties .....................................................
-
-	public Int64 MoneyId { get; set; }
-	public string MoneyType { get; set; }
-	public DateTime MoneyDate { get; set; }
-	public int CurrId { get; set; }
-	public double CurrVal { get; set; }
-
-	#endregion
 
 	#region Methods .........................................................
 

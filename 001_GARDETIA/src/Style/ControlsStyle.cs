@@ -1,6 +1,4 @@
-using GARDETIA.CustomMessageBox;
 using GARDETIA.Global;
-using GARDETIA.Sales;
 using System.ComponentModel;
 using System.IO;
 using System.Text.Json;
@@ -145,7 +143,13 @@ namespace GARDETIA.Style
             return Color.FromArgb(r, g, b);
         }
 
-        public static void PanelBackground(Control P, int Clr, int FontSize = 4)
+        public enum PanelStyle { Solid = 0, Style4 = 1 }
+        public enum BackColorVariant { V0, V1, V2, V3, V4, V5, V6, V7, V8, V9 }
+        public enum ImageVariant { V0, V1, V2, V3, V4, V5, V6, V7, V8, V9 }
+
+        public static void PanelBackground(Control P, BackColorVariant Clr, ImageVariant FontSize) => PanelBackground(P, (int)Clr, (int)FontSize);
+
+        public static void PanelBackground(Control P, int Clr = 0, int FontSize = 4)
         {
             P.BackColor = MyColors[Clr];
             P.ForeColor = Color.White;
@@ -576,6 +580,12 @@ namespace GARDETIA.Style
             }
         }
 
+        public static void setBoxesBounds(int top, int height, int space, int[] minWidth, int endMaxWidth, int endMinWidth, IEnumerable<double> parts, params Control[] controls)
+            => setBoxesBounds(top, height, space, minWidth, endMaxWidth, endMinWidth, parts?.ToArray(), controls);
+
+        public static void setBoxesBounds(int Top, int Height, int space, int[] dists, int top, int width, IList<double> lblSizes, params Control[] Boxes)
+            => setBoxesBounds(Top, Height, space, dists, top, width, lblSizes?.ToArray(), Boxes);
+
         public static void FillDgvFit(DataGridView dgv, params string[] ColumnsName)
         {
             try
@@ -602,6 +612,18 @@ namespace GARDETIA.Style
                 dgv.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
             }
             catch { }
+        }
+
+        public static void FormatDgv(DataGridView dgv, bool mainDgv = false, bool IsReport = false, bool Multiselect = false, bool addFilter = false, int DoubleDgv = 1)
+        {
+            FormatDgv(dgv, AllowEdit: !IsReport && mainDgv);
+            dgv.MultiSelect = Multiselect;
+        }
+
+        public static void FormatDgv(DataGridView dgv, bool addUpAndDownButton = false, bool readOnly = true, bool singleColumnSelect = false, bool addLeftAndRightButton = false, int totalRows = 0, RightToLeft rightToLeft = RightToLeft.Yes, bool hasCheckBox = false)
+        {
+            FormatDgv(dgv, AllowEdit: !readOnly, rtl: rightToLeft);
+            dgv.MultiSelect = !singleColumnSelect;
         }
 
         public static void FormatDgv(DataGridView dgv, bool AllowEdit = false, bool AllowAddRows = false, bool DisableStorting = false, bool SPSelcClr = false, int BackgroundColor = 1, bool KeepSelection = false, RightToLeft rtl = RightToLeft.Yes)
@@ -783,5 +805,18 @@ namespace GARDETIA.Style
                 catch { }
             };
         }
+    }
+
+    public static class ControlsStyleExtensions
+    {
+        public static void PanelBackground(this Control P, int Clr = 0, int FontSize = 4) => ControlsStyle.PanelBackground(P, Clr, FontSize);
+
+        public static void AutoFitColumnsWeighted(this DataGridView dgv) => ControlsStyle.AutoFitColumnsWeighted(dgv);
+
+        public static string DateTimePicker_LangProblem(this DateTimePicker D, String F) => ControlsStyle.DateTimePicker_LangProblem(D, F);
+    }
+
+    public class CustomButton : Button
+    {
     }
 }

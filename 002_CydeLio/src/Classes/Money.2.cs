@@ -10,16 +10,9 @@ using CydeLio.Global;
 
 namespace CydeLio.Classes
 {
-    [Serializable]
-    public class Money : ICloneable
+    public partial class Money : ICloneable
     {
         //عمليات صندوق :
-
-        public long MoneyId { set; get; }
-        public String MoneyType { set; get; }
-        public DateTime MoneyDate { set; get; }
-        public int CurrId { set; get; }//معرف العملة
-        public double CurrVal { set; get; }
 
         /// <summary>
         /// هل يوجد قبض للمقاس الحالي في الخلفية او بتابة رقم الطلبية مباشرة وليس من رقم المقاس
