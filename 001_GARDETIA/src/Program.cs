@@ -125,4 +125,16 @@ namespace GARDETIA
             }
         }
     }
+
+    /// <summary>
+    /// What the .NET 6+ project generator writes for the default Windows Forms settings.
+    /// </summary>
+    internal static class ApplicationConfiguration
+    {
+        public static void Initialize()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+        }
+    }
 }

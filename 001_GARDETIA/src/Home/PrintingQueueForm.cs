@@ -1,5 +1,4 @@
 using GARDETIA.Classes;
-using GARDETIA.CustomForms;
 using GARDETIA.Style;
 using System;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-using GARDETIA.Printing;
 using GARDETIA.Properties;
 using System;
 using System.Drawing;
@@ -20,7 +19,7 @@ namespace GARDETIA.Style
         public bool? UserClickedYes { get; set; } = null;  // true = Yes, false= No , null = Cancel
 
 
-        public static bool? Show(string title, string message, DialogType type, bool showCancelButton = true, RightToLeft rtl = RightToLeft.Yes, string OkString = "", string CancelString = "")
+        public static bool? Show(string title, string message, DialogType type = DialogType.Error, bool showCancelButton = true, RightToLeft rtl = RightToLeft.Yes, string OkString = "", string CancelString = "")
         {
             // The instance is kept in the static field so CloseDialog can close it from elsewhere;
             // a second Show replaces the reference.

@@ -25,7 +25,7 @@ namespace GARDETIA.Style
         {
             // The font file path is relative to the working directory. All 20 sizes, from 7 to 26
             // points, come from the first family in that file.
-            coconCollection.AddFontFile(@"SystemFiles\Fonts\m05.TTF");
+            coconCollection.AddFontFile("SystemFiles/Fonts/m05.TTF");
             for (int i = 0; i < coconFont.Length; i++)
             {
                 coconFont[i] = new Font(coconCollection.Families[0], 7 + i, FontStyle.Regular);

@@ -112,7 +112,7 @@ namespace GARDETIA.Style
                     // text, not the box's.
                     lbl_Messages.Text = defaultVal?.ToString();
                     txt_ItemStr.Enabled = true;
-                    _ = new Classes.A_Searcher(PP, PP.Parent, txt_ItemStr, lbl_Messages, lbl_Messages, txt_ItemStr, SearcherType);
+                    _ = new Classes.A_Searcher(PP, PP.Parent, txt_ItemStr, lbl_Messages, lbl_Messages, txt_ItemStr, SearcherType, 4, 4);
                 }
                 else
                 {
@@ -372,6 +372,23 @@ namespace GARDETIA.Style
 
         }
 
+        public static bool GetPanel(string Title,
+            string Message,
+            bool? showok,
+            bool showno,
+            bool basicsMode,
+            string OkString = "موافق",
+            string CancelString = "إلغاء",
+            bool ShowMessageTextATBox = false,
+            EventHandler TextBoxEventHandler = null,
+            EventHandler CloseEventHandler = null,
+            EventHandler AcceptEventHandler = null,
+            int TitleFontSize = 6,
+            int MessageFontSize = 7,
+            int width = 396,
+            bool showIcon = false)
+            => GetPanel(Title, Message, !basicsMode, showno, true, OkString, CancelString, ShowMessageTextATBox, TextBoxEventHandler, CloseEventHandler, AcceptEventHandler, TitleFontSize, MessageFontSize, width);
+
         /// <summary>
         /// This returns true for OK, false for Cancel, and null for any other result, such as the
         /// close picture's Abort.
@@ -463,6 +480,9 @@ namespace GARDETIA.Style
             }
             return "";
         }
+
+        public static string GetPanelEditText(string Title, bool Err, string editText)
+            => GetPanelEditText(Title, Err, SearcherType: "", defaultVal: editText);
 
         /// <summary>
         /// This is the same as GetPanelEditText, except that it returns null when the user does not
