@@ -20,3 +20,231 @@ CREATE TABLE IF NOT EXISTS invoicestatus (
   InvStatus VARCHAR(20) NOT NULL DEFAULT 'None',
   KEY (InvoiceId)
 ) DEFAULT CHARSET=utf8mb4;
+
+-- ---------------------------------------------------------------------------------------------
+-- Print service (CydeLio): the tables its print and upload path reads and writes.
+
+-- Invoice headers (Invoices.insert/update/retreiveInvoice).
+CREATE TABLE IF NOT EXISTS invoices (
+  InvoiceId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  InvoiceDate DATETIME,
+  InvoiceNote TEXT,
+  invoiceType VARCHAR(20),
+  theAccountId VARCHAR(30),
+  ManualId VARCHAR(100) DEFAULT '',
+  GetDate DATETIME,
+  MaintenanceId INT NOT NULL DEFAULT 0,
+  ResourceId INT NOT NULL DEFAULT 0,
+  totValue DOUBLE NOT NULL DEFAULT 0,
+  TaxId INT NOT NULL DEFAULT 0,
+  DiscountValue VARCHAR(100) DEFAULT '',
+  DiscountId INT NOT NULL DEFAULT 0,
+  theProjectId BIGINT NOT NULL DEFAULT 1,
+  ImagesCount INT NOT NULL DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+-- Invoice lines (InvoicesDet.insert/retreiveInvoiceDetList); DetId is numbered per invoice.
+CREATE TABLE IF NOT EXISTS invoicesdet (
+  theInvoiceId BIGINT NOT NULL,
+  DetId INT NOT NULL AUTO_INCREMENT,
+  Quantity DOUBLE NOT NULL DEFAULT 0,
+  `Status` VARCHAR(50) DEFAULT '',
+  Col1 DOUBLE NOT NULL DEFAULT 0,
+  Col2 DOUBLE NOT NULL DEFAULT 0,
+  Col3 DOUBLE NOT NULL DEFAULT 0,
+  Col4 DOUBLE NOT NULL DEFAULT 0,
+  Col5 VARCHAR(255) DEFAULT '',
+  Col6 VARCHAR(255) DEFAULT '',
+  SPCol7 VARCHAR(255) DEFAULT '',
+  SPCol8 VARCHAR(255) DEFAULT '',
+  SPCol9 VARCHAR(255) DEFAULT '',
+  Size VARCHAR(255) DEFAULT '',
+  Color VARCHAR(255) DEFAULT '',
+  tSize VARCHAR(255) DEFAULT '',
+  tQnts VARCHAR(255) DEFAULT '',
+  UnitId BIGINT DEFAULT 0,
+  Note1 VARCHAR(255) DEFAULT '',
+  Note2 VARCHAR(255) DEFAULT '',
+  InvCost VARCHAR(255) DEFAULT '',
+  Price DOUBLE NOT NULL DEFAULT 0,
+  StoreId INT NOT NULL DEFAULT 1,
+  theItemId VARCHAR(100),
+  Used DOUBLE NOT NULL DEFAULT 0,
+  PRIMARY KEY (theInvoiceId, DetId)
+) ENGINE=MyISAM DEFAULT CHARSET=utf8mb4;
+
+-- Profile lines of invoice items (InvoicesDetProfiles), numbered per (invoice, line).
+CREATE TABLE IF NOT EXISTS invoicesdetprofiles (
+  Id INT AUTO_INCREMENT,
+  SubItemId VARCHAR(30),
+  Quantity DOUBLE,
+  Price DOUBLE,
+  Height DOUBLE,
+  theInvoiceId BIGINT,
+  theItemId VARCHAR(30),
+  theDetId INT,
+  PRIMARY KEY (theInvoiceId, theDetId, Id)
+) ENGINE=MyISAM DEFAULT CHARSET=utf8mb4;
+
+-- Items (Items.retreiveItem).
+CREATE TABLE IF NOT EXISTS items (
+  ItemId VARCHAR(100) NOT NULL PRIMARY KEY,
+  Barcode VARCHAR(100) DEFAULT '',
+  ExpDays INT NOT NULL DEFAULT 0,
+  ItemCost DOUBLE DEFAULT 0,
+  ItemUnit VARCHAR(50) DEFAULT '',
+  ItemDefStore INT NOT NULL DEFAULT 1,
+  ItemParent VARCHAR(100) DEFAULT '',
+  ItemMax INT NOT NULL DEFAULT 0,
+  ItemMin1 INT NOT NULL DEFAULT 0,
+  ItemMin2 INT NOT NULL DEFAULT 0,
+  ItemNote TEXT,
+  ItemString VARCHAR(300),
+  ItemType VARCHAR(100) DEFAULT 'a_store',
+  ChRange INT NOT NULL DEFAULT 0,
+  prop1 VARCHAR(255) DEFAULT '',
+  prop2 VARCHAR(255) DEFAULT '',
+  prop3 VARCHAR(255) DEFAULT '',
+  prop4 VARCHAR(255) DEFAULT '',
+  prop5 VARCHAR(255) DEFAULT '',
+  prop6 VARCHAR(255) DEFAULT '',
+  prop7 VARCHAR(255) DEFAULT '',
+  prop8 VARCHAR(255) DEFAULT '',
+  prop9 VARCHAR(255) DEFAULT '',
+  isActive CHAR(1) NOT NULL DEFAULT 'Y'
+) DEFAULT CHARSET=utf8mb4;
+
+-- Units of an item (ItemUnitEquivalent; read by column position).
+CREATE TABLE IF NOT EXISTS itemunitequivalent (
+  id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  ItemUnit VARCHAR(50),
+  Quantity DOUBLE NOT NULL DEFAULT 1,
+  Barcode VARCHAR(100) DEFAULT '',
+  theItemId VARCHAR(100),
+  OrderNum INT NOT NULL DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+-- Accounts (Accounts.RetreiveAccountString/RetreiveAccountType; type 2 = parent account).
+CREATE TABLE IF NOT EXISTS accounts (
+  AccountId VARCHAR(30) NOT NULL PRIMARY KEY,
+  AccountString VARCHAR(300),
+  AccountType INT NOT NULL DEFAULT 1
+) DEFAULT CHARSET=utf8mb4;
+
+-- Stores and their accounts (Stores.retreiveStore; read by column position).
+CREATE TABLE IF NOT EXISTS stores (
+  StoreId BIGINT NOT NULL PRIMARY KEY,
+  StoreString VARCHAR(300),
+  DefAccount VARCHAR(30) DEFAULT '',
+  SDefAccount VARCHAR(30) DEFAULT '',
+  RBDefAccount VARCHAR(30) DEFAULT '',
+  RSDefAccount VARCHAR(30) DEFAULT '',
+  FDefAccount VARCHAR(30) DEFAULT '',
+  isActive CHAR(1) NOT NULL DEFAULT 'Y'
+) DEFAULT CHARSET=utf8mb4;
+
+-- Users (Users.retreiveUser).
+CREATE TABLE IF NOT EXISTS users (
+  UserId INT NOT NULL PRIMARY KEY,
+  theCategoryId BIGINT NOT NULL DEFAULT 1,
+  UserString VARCHAR(100),
+  UserPassword VARCHAR(100) DEFAULT '',
+  AUserPassword VARCHAR(100) DEFAULT '',
+  LastDate DATETIME NOT NULL DEFAULT '2000-01-01 00:00:00',
+  LastPlace VARCHAR(100) DEFAULT '',
+  UserPriv VARCHAR(100) DEFAULT '',
+  UserTen VARCHAR(100) DEFAULT '',
+  DefStore VARCHAR(30) DEFAULT '1',
+  DefProject VARCHAR(30) DEFAULT '1',
+  DefCurrency VARCHAR(30) DEFAULT '1',
+  DefResource VARCHAR(30) DEFAULT '',
+  DefMoneyBox VARCHAR(30) DEFAULT '',
+  DefCheckInBox VARCHAR(30) DEFAULT '',
+  DefCheckOutBox VARCHAR(30) DEFAULT '',
+  DefDiscountInBox VARCHAR(30) DEFAULT '',
+  DefDiscountOutBox VARCHAR(30) DEFAULT '',
+  DefBuyBox VARCHAR(30) DEFAULT '',
+  DefSellBox VARCHAR(30) DEFAULT '',
+  DefCapitalAcc VARCHAR(30) DEFAULT '',
+  DefMExchAcc VARCHAR(30) DEFAULT '',
+  MinPriceList VARCHAR(30) DEFAULT '',
+  BankAcc VARCHAR(30) DEFAULT '',
+  ItemsRoot VARCHAR(100) DEFAULT '',
+  isActive CHAR(1) NOT NULL DEFAULT 'Y'
+) DEFAULT CHARSET=utf8mb4;
+
+-- Words of the interface language (Words.fillLangTable).
+CREATE TABLE IF NOT EXISTS words (
+  WordId VARCHAR(100) NOT NULL,
+  LangId VARCHAR(10) NOT NULL,
+  WordString VARCHAR(300),
+  type VARCHAR(50) NOT NULL DEFAULT '',
+  KEY (WordId, LangId)
+) DEFAULT CHARSET=utf8mb4;
+
+-- Closing entries of invoices (InvoiceClosed; read by column position).
+CREATE TABLE IF NOT EXISTS invoiceclosed (
+  Id BIGINT AUTO_INCREMENT,
+  InvoiceType VARCHAR(10) DEFAULT '',
+  DateOfClosed DATETIME,
+  IsClosed BOOL,
+  theInvoiceId BIGINT DEFAULT 0,
+  PRIMARY KEY (Id)
+) ENGINE=MyISAM DEFAULT CHARSET=utf8mb4;
+
+-- Accounting entries the upload writes for each invoice (Money.Insert, MoneyDet.insert).
+CREATE TABLE IF NOT EXISTS money (
+  MoneyId BIGINT AUTO_INCREMENT,
+  MoneyType VARCHAR(20),
+  MoneyString VARCHAR(300),
+  MoneyDate DATETIME,
+  MoneyInsertDate DATETIME,
+  CurrId INT,
+  CurrVal DOUBLE,
+  MoneyUserId INT,
+  TypeCNTR INT,
+  MoneyNotes1 TEXT,
+  MoneyNotes2 TEXT,
+  MonayHand TEXT,
+  MoneyPrjId BIGINT,
+  FileId BIGINT,
+  isActive CHAR(1),
+  PRIMARY KEY (MoneyId)
+) ENGINE=MyISAM DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS moneydet (
+  MoneyId BIGINT,
+  DetId BIGINT AUTO_INCREMENT,
+  theAccountId VARCHAR(30),
+  MoneyDetString VARCHAR(300),
+  MoneyDetType VARCHAR(300) DEFAULT '',
+  MoneyPos DOUBLE,
+  MoneyNeg DOUBLE,
+  Checks BIGINT,
+  theInvoiceId BIGINT,
+  PRIMARY KEY (MoneyId, DetId)
+) ENGINE=MyISAM DEFAULT CHARSET=utf8mb4;
+
+-- Options the receipt printing reads (RunPrinting.PrintCasher). InvoiceID-Base is the running
+-- receipt number; Print-Decimal-Places holds the quantity|price|line-total formats.
+INSERT IGNORE INTO systemoptions (OptionId, OptionDesc, OptionVal) VALUES
+  ('HTTP-Port', 'Port of the files web server', '8080'),
+  ('Items-Unit-Equivalent', 'Items have unit equivalents (Y/N)', 'N'),
+  ('Touch-Orders-Zero-Number', 'Print 0 as the receipt number (Y/N)', 'N'),
+  ('Print-Decimal-Places', 'Receipt number formats: quantity|price|line total', '0.##|0.00|0.00'),
+  ('InvoiceID-Base', 'Last receipt number', '0'),
+  ('Print-Footer-Note', 'Receipt footer note (C|, R| or L| then the text)', ''),
+  ('Report-FontSize', 'Receipt font size in points', '9'),
+  ('CashPhoneNumber', 'Phone number printed on the receipt', ''),
+  ('Order-Show-AccName', 'Print the customer name: Y, then -id-id of accounts to hide', 'Y'),
+  ('Order-Show-UserNum', 'Print the user number (Y/N)', 'N');
+
+-- User 1, the user the print service works as.
+INSERT IGNORE INTO users (UserId, theCategoryId, UserString) VALUES (1, 1, 'admin');
+
+-- Invoice type names used in the accounting entry text.
+INSERT IGNORE INTO words (WordId, LangId, WordString, type) VALUES
+  ('Sell', 'ar', 'بيع', ''),
+  ('Buy', 'ar', 'شراء', ''),
+  ('ReturnSell', 'ar', 'مرتجع بيع', ''),
+  ('ReturnBuy', 'ar', 'مرتجع شراء', '');

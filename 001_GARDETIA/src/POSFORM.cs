@@ -3,12 +3,13 @@ using GARDETIA.Jalmetro2024.Global24;
 using GARDETIA.Jalmetro2024.Helper24;
 using GARDETIA.Jalmetro2024.Helper24.Helpers;
 using GARDETIA.Jalmetro2024.Scroller;
-using GARDETIA.Models;
 using GARDETIA.Style;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using static GARDETIA.Classes.POSButtons;
-using static GARDETIA.Jalmetro2024.Global24.GroupsNames;
+using Global24 = GARDETIA.Jalmetro2024.Global24;
+using Helper24 = GARDETIA.Jalmetro2024.Helper24;
+using Helpers = GARDETIA.Jalmetro2024.Helper24.Helpers;
 
 namespace GARDETIA
 {
@@ -296,7 +297,7 @@ namespace GARDETIA
                         isWarning = true;
                         await Helper24.Helpers.BarcodeSearcher.EditQuantity(this, new KeyEventArgs(Keys.Add));
 
-                        await Serializer.SerializeData(this);
+                        await Serializer.SerializeData(this, true);
 
                     }
                     else if (b.Action == Global.Enums.ButtonAction.SubtractQuantity)
@@ -304,7 +305,7 @@ namespace GARDETIA
                         isWarning = true;
                         await Helper24.Helpers.BarcodeSearcher.EditQuantity(this, new KeyEventArgs(Keys.Subtract));
 
-                        await Serializer.SerializeData(this);
+                        await Serializer.SerializeData(this, true);
 
                     }
                     else if (b.Action == Global.Enums.ButtonAction.NEW_TAB)
@@ -586,7 +587,7 @@ namespace GARDETIA
                 StaticVars.LogStage(this, "*****************", "**************************************");
                 StaticVars.LogStage(this, "Start ", "btn_Save_Click");
 
-                await Serializer.SerializeData(this);
+                await Serializer.SerializeData(this, true);
 
                 bool Saved = true;
                 if (this.formType == FormType.Invoice)
@@ -633,13 +634,13 @@ namespace GARDETIA
                     StaticVars.LogStage(this, "Start ", "General Func");
                     // Switches the form to Edit so the next save updates this record instead of
                     // adding a new one.
-                    Global24.StyleAndDefault.SetFormType(this, this.formType, this.opType, Global24.ProcessType.Edit, setSP: true);
+                    Global24.StyleAndDefault.SetFormType(this, this.formType, this.opType, Global24.ProcessType.Edit, LoadDef: true);
                     Global24.StyleAndDefault.SetTitle(this);
                     Global24.StyleAndDefault.ArrangeHeader(this);
                     StaticVars.LogStage(this, "End ", "General Func");
 
                     await DataItemControl.SetOrdersDets(this.ItemVScroll, this.order.OrderDetailList);
-                    await Serializer.SerializeData(this, doClear: false);
+                    await Serializer.SerializeData(this, FromStart: false);
 
                     Global24.Messages.Show(this, "تم الحفظ بنجاح");
 

@@ -2,6 +2,7 @@ using GARDETIA.Classes;
 using GARDETIA.Global;
 using GARDETIA.Jalmetro2024.Helper24.Helpers;
 using GARDETIA.Jalmetro2024.Global24;
+using Global24 = GARDETIA.Jalmetro2024.Global24;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -20,7 +21,7 @@ namespace GARDETIA
         /// </summary>
         public static async Task<string> CheckSerialQuantity(POSFORM form, string ItemId, string ItemString, string SerialStr, List<string> listItemSerial, string count)
         {
-            if (form.formType != FormType.Bill || string.IsNullOrWhiteSpace(SerialStr)) return "";
+            if (form.formType != FormType.Invoice || string.IsNullOrWhiteSpace(SerialStr)) return "";
             bool buy = form.opType == Jalmetro2024.Global24.OpType.Buy || form.opType == Jalmetro2024.Global24.OpType.ReturnSell;
             if (listItemSerial.FirstOrDefault(it => it == SerialStr) != null)
                 return "يوجد سيريال مكرر في الفاتورة لصنف (" + ItemString + ")";

@@ -74,7 +74,7 @@ namespace CydeLio
                 timer.Dispose();
             }
             MySQLClass.Localcmd.Dispose();
-            MySQLClass.LocalCon.Close();
+            MySQLClass.LocalCon?.Close();
             MySQLClass.LocalCon = null;
 
 

@@ -5,6 +5,7 @@ using MySql.Data.MySqlClient;
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
 using GARDETIA.Jalmetro2024;
+using Global24 = GARDETIA.Jalmetro2024.Global24;
 
 namespace GARDETIA.Classes
 {

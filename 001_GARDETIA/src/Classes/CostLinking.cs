@@ -6,6 +6,7 @@ using GARDETIA.Classes.Database;
 using GARDETIA.Global;
 using GARDETIA.Jalmetro2024;
 using MySql.Data.MySqlClient;
+using Global24 = GARDETIA.Jalmetro2024.Global24;
 
 namespace GARDETIA.Classes
 {

@@ -1,5 +1,4 @@
 using GARDETIA.Classes.Database;
-using GARDETIA.Classes.Global;
 using GARDETIA.Global;
 using MySql.Data.MySqlClient;
 using System;

@@ -43,7 +43,7 @@ public partial class Invoices : ICloneable
     // Drops the trailing comma. If the string is empty, the NOT IN filter is left out entirely,
     // because NOT IN () would be invalid SQL.
     if (!string.IsNullOrWhiteSpace(accountsString))
-      accountsString = accountsString[..^1];
+      accountsString = accountsString.Substring(0, accountsString.Length - 1);
     dr.Close();
 
     Classes.Database.MySQLClass.cmd3.CommandText = $" SELECT ac.accountstring,SUM(idet.col1) * -1,it.itemid,ac.accountid,i.invoiceid AS 'invoiceid13' " + Environment.NewLine +
@@ -93,11 +93,11 @@ public partial class Invoices : ICloneable
     // Returns null when the period has no invoice or money rows, so callers must check for null
     // before using the totals.
     if (!string.IsNullOrWhiteSpace(accIdString))
-      accIdString = accIdString[..^1];
+      accIdString = accIdString.Substring(0, accIdString.Length - 1);
     else return null;
 
     if (!string.IsNullOrWhiteSpace(invoe))
-      invoe = invoe[..^1];
+      invoe = invoe.Substring(0, invoe.Length - 1);
     else return null;
 
     // The adapter runs the same UNION query in cmd3 again, because the reader above was only used

@@ -321,7 +321,7 @@ namespace GARDETIA.Classes
 
         private static string AddIdListParameters(string prefix, string ids)
         {
-            string[] parts = (ids ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            string[] parts = (ids ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => s != "").ToArray();
             string[] names = new string[parts.Length];
             for (int i = 0; i < parts.Length; i++)
             {

@@ -6,8 +6,6 @@ using System.Dynamic;
 using System.Linq.Expressions;
 using System.Transactions;
 using SharpCompress.Compressors.Xz;
-using System.Reflection.PortableExecutable;
-using JALMETRO_Cal.Classes;
 using System.Security.Cryptography;
 using System.Linq;
 using System;

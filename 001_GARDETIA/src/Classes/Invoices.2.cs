@@ -1,8 +1,5 @@
 using GARDETIA.Classes.Database;
-using GARDETIA.Controls;
 using GARDETIA.Global;
-using GARDETIA.Methods;
-using GARDETIA.SubForms;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using System;

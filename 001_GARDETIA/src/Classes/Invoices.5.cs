@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Linq;
 using GARDETIA.Classes.Database;
-using GARDETIA.Classes.Files;
 using GARDETIA.Global;
 using MySql.Data.MySqlClient;
 using static System.Int64;

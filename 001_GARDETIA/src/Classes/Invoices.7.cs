@@ -5,7 +5,6 @@ using GARDETIA.Global;
 using MySql.Data.MySqlClient;
 using static GARDETIA.Global.HelperVars;
 using static GARDETIA.Global.Functions;
-using static GARDETIA.Classes.Settings;
 using System.Linq;
 using GARDETIA.Classes.Helper;
 using System.Threading.Tasks;
@@ -417,7 +416,7 @@ public partial class Invoices : ICloneable
             userid = UserParameter.CurrentUser.UserId;
 
         }
-        if (mode == Global.Enums.FormType._Save)
+        if (mode == Global.Enums.FormType._ADD)
         {
             if (invoiceType == "Sell" || invoiceType == "Machine" || invoiceType == "returnBuy")
             {
@@ -591,9 +590,8 @@ public partial class Invoices : ICloneable
                     invmoney.theInvoiceId = moneyFromInvoiceId.MoneyId.ToString();
                     invmoney.insert();
                 }
-                // The invoice is read again after the update. The result is not used further in
-                // this method.
-                var invoice = retreiveInvoice(this, InvoiceId, cmd1, "invoices", "invoicesdet");
+                // The invoice is read back into this object after the update.
+                retreiveInvoice(this, InvoiceId, cmd1, "invoices", "invoicesdet");
             }
         }
         return true;
@@ -615,7 +613,7 @@ public partial class Invoices : ICloneable
             userid = UserParameter.CurrentUser.UserId;
 
         }
-        if (mode == Global.Enums.FormType._Save)
+        if (mode == Global.Enums.FormType._ADD)
         {
             if (invoiceType == "Sell" || invoiceType == "Machine" || invoiceType == "returnBuy")
             {
@@ -870,7 +868,7 @@ public partial class Invoices : ICloneable
                             costsDet.insert(cmd1);
                         }
                     }
-                    var invoice = retreiveInvoice(this, InvoiceId, cmd1, "invoices", "invoicesdet");
+                    retreiveInvoice(this, InvoiceId, cmd1, "invoices", "invoicesdet");
                     if (GlobalVars.FIFO && Connect)
                     {
                         // After relinking, sales that are still pending are linked to this

@@ -168,7 +168,7 @@ namespace GARDETIA.Classes
         {
             cmd.Parameters.Clear();
             List<string> names = new();
-            foreach (string id in (ids ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            foreach (string id in (ids ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => s != "").ToArray())
             {
                 string name = "@id" + names.Count;
                 cmd.Parameters.AddWithValue(name, id);

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using MySql.Data.MySqlClient;
 using GARDETIA.Classes;
-using GARDETIA.Classes.Reports;
 using GARDETIA.Global;
-using static GARDETIA.Global.HelperVars.Enums;
 using System.Data;
 using GARDETIA.Classes.Database;
 

@@ -1,9 +1,4 @@
 using GARDETIA.Classes.Database;
-using GARDETIA.Classes.Managements;
-using GARDETIA.Class_new.Files;
-using GARDETIA.Controls.ImageViewer;
-using GARDETIA.Controls.INVENTORY;
-using GARDETIA.Controls.TouchSms;
 using GARDETIA.Global;
 using MySql.Data.MySqlClient;
 using System;
@@ -16,7 +11,6 @@ using System.Text.Json;
 using System.Windows.Forms;
 using DataTable = System.Data.DataTable;
 using MySqlDataAdapter = MySql.Data.MySqlClient.MySqlDataAdapter;
-using GARDETIA.Class_new;
 
 namespace GARDETIA.Classes
 {

@@ -492,7 +492,7 @@ namespace GARDETIA.Classes
             // Surrounding quotes and backticks are stripped so that a list given as 'a','b' binds
             // the bare ids. Empty entries are dropped before the quotes are stripped, so a bare ''
             // still yields one empty id.
-            string[] parts = ids.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            string[] parts = ids.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => s != "").ToArray();
             for (int i = 0; i < parts.Length; i++)
                 parts[i] = parts[i].Trim('\'', '"', '`').Trim();
             return parts;

@@ -8,7 +8,6 @@ using GARDETIA.Global;
 using static System.Windows.Forms.DataFormats;
 using GARDETIA.Classes;
 using MySql.Data.MySqlClient;
-using GARDETIA.Forms;
 using SharpCompress.Common;
 
 namespace GARDETIA.Classes;

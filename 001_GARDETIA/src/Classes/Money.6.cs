@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
-using GARDETIA.Global.Enums;
+using static GARDETIA.Global.Enums;
 using MySql.Data.MySqlClient;
 
 namespace GARDETIA.Classes
@@ -362,9 +362,9 @@ namespace GARDETIA.Classes
                         dt.Rows.Add("", "", "", "", "", "7");
                         // The shown balance leaves out this movement's own amount. For example,
                         // with totals of 500 and 300 and a MoneyIn amount of 50, it shows 150.
-                        if (MoneyTypeStr.Equals(MoneyType.MoneyIn.ToString()))
+                        if (MoneyTypeStr.Equals(Enums.MoneyType.MoneyIn.ToString()))
                             dt.Rows.Add(temp, Rss1, "0.0", rd.GetDouble(32).ToString("0.00"), TotalFormat(SumInOut[0] - SumInOut[1] - rd.GetDouble(32), "0.0"), "5", "", "", "", "", "", "", "", "", InvId2);
-                        else if (MoneyTypeStr.Equals(MoneyType.MoneyOut.ToString()))
+                        else if (MoneyTypeStr.Equals(Enums.MoneyType.MoneyOut.ToString()))
                             dt.Rows.Add(temp, Rss1, rd.GetDouble(31).ToString("0.00"), "0.0", TotalFormat(SumInOut[0] - SumInOut[1] + rd.GetDouble(31), "0.0"), "5", "", "", "", "", "", "", "", "", InvId2);
                     }
 
@@ -382,7 +382,7 @@ namespace GARDETIA.Classes
                     {
                         SumInOut[1] += crpric;
                     }
-                    if (MoneyTypeStr.Equals(MoneyType.MoneyOut.ToString()))
+                    if (MoneyTypeStr.Equals(Enums.MoneyType.MoneyOut.ToString()))
                     {
                         if (RsTemp.Equals(MoneyDetailType.ChecksP.ToString()))
                         {
@@ -393,7 +393,7 @@ namespace GARDETIA.Classes
                             temp = "مجيَّر";
                         }
                     }
-                    if (MoneyTypeStr.Equals(MoneyType.MoneyChckB.ToString()))
+                    if (MoneyTypeStr.Equals(Enums.MoneyType.MoneyChckB.ToString()))
                     {
                         temp2 = rd.GetValue<string>(1);
                         dt.Rows.Add("نقل شيك " + rd.GetValue<string>(46) + (!string.IsNullOrWhiteSpace(temp2) ? " (" + rd.GetValue<string>(1) + ")" : ""), rd.GetValue<string>(26), rd.GetValue<string>(27), rd.GetValue<string>(28), rd.GetValue<string>(29), "7", rd.GetValue<string>(30), crpric.ToString("0.00"), "", "", "", "", "", "", InvId2);
@@ -580,15 +580,15 @@ namespace GARDETIA.Classes
                         SumInOut[0] += drprice;
                         SumInOut[1] += crpric;
 
-                        if (MoneyTypeStr.Equals(MoneyType.ByHand.ToString()) || MoneyTypeStr.Equals(MoneyType.EmpSalary.ToString()))
+                        if (MoneyTypeStr.Equals(Enums.MoneyType.ByHand.ToString()) || MoneyTypeStr.Equals(Enums.MoneyType.EmpSalary.ToString()))
                         {
                             dt.Rows.Add(temp, Rss1, drprice.ToString("0.00"), crpric.ToString("0.00"), TotalFormat(SumInOut[0] - SumInOut[1], "0.0"), "2", "", "", "", "", "", "", "", "", InvId2);
                         }
-                        else if (MoneyTypeStr.Equals(MoneyType.MaintCar.ToString()))
+                        else if (MoneyTypeStr.Equals(Enums.MoneyType.MaintCar.ToString()))
                         {
                             dt.Rows.Add(temp, Rss1, drprice.ToString("0.00"), crpric.ToString("0.00"), TotalFormat(SumInOut[0] - SumInOut[1], "0.0"), "2", "s", "اسم السيارة : " + rd.GetValue<string>(38) + "  **  الحالة : " + rd.GetValue<string>(39), "", "", "", "", "", "", InvId2);
                         }
-                        else if (MoneyTypeStr.Equals(MoneyType.Maint.ToString()))
+                        else if (MoneyTypeStr.Equals(Enums.MoneyType.Maint.ToString()))
                         {
                             dt.Rows.Add(temp, Rss1, drprice.ToString("0.00"), crpric.ToString("0.00"), TotalFormat(SumInOut[0] - SumInOut[1], "0.0"), "2", "s", "اسم الصنف : " + rd.GetValue<string>(35) + "  **  السيريال : " + rd.GetValue<string>(36) + "  **  الحالة : " + rd.GetValue<string>(37), "", "", "", "", "", "", InvId2);
                         }

@@ -83,7 +83,7 @@ namespace GARDETIA.Classes
             bool AccountHas_ShoesItems = Functions.GetVal2("itemid", "items", "itemtype like '%Shoes%'") != "";
             bool Show_TheItemUnit = SystemOptions.GetVal("Items-Unit-Equivalent").Equals("Y");
             bool ShowItemEq = SystemOptions.GetVal("Account-Money-Below-Limited-Sell") == "Y";
-            bool showGeo = Styling.containsForm(nameof(NoteWeddingsAll)) || Styling.containsForm( nameof(NoteWeddingsAdd)) || Styling.containsForm(nameof(NoteWeddingsSearchBySuitId));
+            bool showGeo = Styling.containsForm("NoteWeddingsAll") || Styling.containsForm( "NoteWeddingsAdd") || Styling.containsForm("NoteWeddingsSearchBySuitId");
 
             long printserial = 0;
             // Starts at -1 so that no invoice counts as seen before the first row. The
@@ -482,7 +482,7 @@ namespace GARDETIA.Classes
                                     }
                                     else
                                     {
-                                        double.TryParse(hry.Split(HelperVars.SEP, StringSplitOptions.None)[1], out TypeUnit);
+                                        double.TryParse(hry.Split(new[] { HelperVars.SEP }, StringSplitOptions.None)[1], out TypeUnit);
                                     }
 
                                     WznEq = Math.Round(WznEq * TypeUnit, 2);
@@ -934,7 +934,7 @@ namespace GARDETIA.Classes
                                 }
                                 else
                                 {
-                                    double.TryParse(hry.Split(HelperVars.SEP, StringSplitOptions.None)[1], out TypeUnit);
+                                    double.TryParse(hry.Split(new[] { HelperVars.SEP }, StringSplitOptions.None)[1], out TypeUnit);
                                 }
 
                                 WznEq = Math.Round(WznEq * TypeUnit, 2);

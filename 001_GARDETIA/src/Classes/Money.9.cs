@@ -288,7 +288,7 @@ public partial class Money : ICloneable
     {
         // Empty and blank items are dropped. Each kept item is trimmed, then stripped of
         // surrounding quotes.
-        var items = list.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        var items = list.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => s != "").ToArray();
         var names = new string[items.Length];
         for (int i = 0; i < items.Length; i++)
         {

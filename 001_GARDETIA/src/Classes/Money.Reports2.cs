@@ -14,7 +14,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Globalization;
 
-using GARDETIA.a_Settings.AppSettings;
 
 
 #nullable disable

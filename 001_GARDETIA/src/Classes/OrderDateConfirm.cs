@@ -3,7 +3,7 @@ using GARDETIA.Classes.Database;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
-using static GARDETIA.Jalmetro2024.Global24;
+using GARDETIA.Jalmetro2024.Global24;
 
 namespace GARDETIA.Classes
 {

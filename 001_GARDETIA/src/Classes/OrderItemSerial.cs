@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using static GARDETIA.Global.HelperVars;
-using static GARDETIA.Jalmetro2024.Global24;
+using GARDETIA.Jalmetro2024.Global24;
 namespace GARDETIA.Classes
 {
 

@@ -1,3 +1,4 @@
+using GARDETIA.Classes.Database;
 namespace GARDETIA.Classes
 {
     [System.Serializable]

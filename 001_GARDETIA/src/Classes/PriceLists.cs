@@ -5,8 +5,6 @@ using MySql.Data.MySqlClient;
 using GARDETIA;
 using GARDETIA.Global;
 using GARDETIA.Classes.Database;
-using GARDETIA.Forms;
-using GARDETIA.Forms.FilterModel;
 using System.Data.Common;
 
 namespace GARDETIA.Classes

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using GARDETIA.Classes.Credential;
 using GARDETIA.Classes.Database;
 using System.Data;
 using MySqlX.XDevAPI;
@@ -16,6 +15,10 @@ namespace GARDETIA.Classes
     /// </summary>
     public class Privileges
     {
+        /// <summary>
+        /// The privilege value of a place no privilege row is joined to.
+        /// </summary>
+        public const int Priv_NoActionRequired = -1;
         public string PrivilegeId { get; set; }
         public Int64 theCategoryId { get; set; }
         public string PrivilegeDesc { get; set; }

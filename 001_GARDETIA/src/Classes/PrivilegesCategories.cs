@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using GARDETIA.Classes.Credential;
 using GARDETIA.Classes.Database;
 
 

@@ -2,7 +2,6 @@ using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using GARDETIA.Classes.Credential;
 using GARDETIA.Classes.Database;
 using System.Collections.Concurrent;
 using System.Data;

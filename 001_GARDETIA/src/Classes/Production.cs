@@ -8,7 +8,7 @@ using MySql.Data.MySqlClient;
 
 using GARDETIA.Global;
 using GARDETIA.Classes.Database;
-using GARDETIA.Global.Enums;
+using static GARDETIA.Global.Enums;
 
 namespace GARDETIA.Classes;
 /// <summary>
@@ -487,7 +487,7 @@ public class Production
         // Set Data Table
         DataTable Productions = new DataTable();
         // Set Query
-        MySQLClass.cmd1.CommandText = $"SELECT ProductionId AS '{Functions.getLangStr(nameof(Langs.ProductionId))}', ProductionString AS '{Functions.getLangStr(nameof(Langs.Statement))}', Date_FORMAT(ProductionDate, '%d-%m-%Y') AS '{Functions.getLangStr(nameof(Langs.Date))}' " +
+        MySQLClass.cmd1.CommandText = $"SELECT ProductionId AS '{Functions.getLangStr("ProductionId")}', ProductionString AS '{Functions.getLangStr("Statement")}', Date_FORMAT(ProductionDate, '%d-%m-%Y') AS '{Functions.getLangStr("Date")}' " +
                                                                     " FROM production  Where Date(ProductionDate) >= Date('" + startDate.ToString(HelperVars.DateOnlyFormat) + "') " +
                                                                     "  AND Date(ProductionDate) <= Date('" + endDate.ToString(HelperVars.DateOnlyFormat) + "') " +
                                                                     "AND IsActive = '" + send.ToString() + "' " +

@@ -1,4 +1,3 @@
-using GARDETIA.Classes.Countries;
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
 using MySql.Data.MySqlClient;

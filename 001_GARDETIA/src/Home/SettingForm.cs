@@ -38,7 +38,7 @@ namespace GARDETIA.Home
         private async void btn_PrintingService_Click(object sender, EventArgs e)
         {
             // A relative path resolves against the process's current directory.
-            img_Status.Image = Image.FromFile("SystemFiles\\Win8\\Dashboard\\loading.gif");
+            img_Status.Image = Image.FromFile("SystemFiles/Win8/Dashboard/loading.gif");
             DisableButtons(false);
             SafeInvoke(txt_Status, delegate
             {
@@ -129,7 +129,7 @@ namespace GARDETIA.Home
             // A null result counts as no.
             if (yes != null && yes == true)
             {
-                img_Status.Image = Image.FromFile("SystemFiles\\Win8\\Dashboard\\loading.gif");
+                img_Status.Image = Image.FromFile("SystemFiles/Win8/Dashboard/loading.gif");
                 DisableButtons(false);
                 int good = await Task.Run(() => { return printingService.UnInstallBackUpService(this); });
                 getServiceInfo(good);

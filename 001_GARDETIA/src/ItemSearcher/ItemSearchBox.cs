@@ -1,3 +1,4 @@
+using Timer = System.Windows.Forms.Timer;
 using MySql.Data.MySqlClient; using System; using System.Collections.Generic;
 using System.Drawing; using System.IO; using System.Linq; using System.Media;
 using System.Text.RegularExpressions; using System.Threading.Tasks; using System.Windows.Forms;

@@ -33,7 +33,7 @@ public class ItemsListPanel
 
                 // Splitting into at most two parts keeps any further colons in the value part,
                 // which then fails to parse and is skipped.
-                var parts = trimmed.Split(':', 2);
+                var parts = trimmed.Split(new[] { ':' }, 2);
                 var key = parts[0].Trim().ToUpper();
                 if (!int.TryParse(parts[1].Trim(), out int value)) continue;
 

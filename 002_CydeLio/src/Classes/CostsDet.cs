@@ -4,7 +4,6 @@ using MySql.Data.MySqlClient;
 using CydeLio.Classes.Database;
 using CydeLio.Global;
 using System.Data;
-using CydeLio.Dialogs;
 
 namespace CydeLio.Classes
 {

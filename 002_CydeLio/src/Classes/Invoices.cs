@@ -96,7 +96,7 @@ namespace CydeLio.Classes
             if (userid == 0)
                 userid = 1;
 
-            if (mode == Enums.ProcessType.Insert)
+            if (mode == Enums.ProcessType.Show)
             {
                 // Sell, Machine and returnBuy carry the linked item cost into the accounting
                 // entry. All other types take the second branch with zero cost.

@@ -6,7 +6,7 @@ using System.Data;
 using System.Linq;
 using CydeLio.Classes.Database;
 using CydeLio.Global;
-using CydeLio.Global.Enums;
+using static CydeLio.Global.Enums;
 
 #endregion
 

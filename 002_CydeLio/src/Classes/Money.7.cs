@@ -1,5 +1,4 @@
 using CydeLio.Classes.Database;
-using CydeLio.Data_Access;
 using System;
 using System.Data;
 using System.Data.SqlClient;
@@ -7,7 +6,6 @@ using Newtonsoft.Json;
 using CydeLio.Global;
 using static CydeLio.Global.HelperVars;
 using MySql.Data.MySqlClient;
-using MetroFramework;
 using System.Windows.Forms;
 using double2 = System.Double;
 

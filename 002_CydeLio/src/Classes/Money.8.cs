@@ -1,7 +1,5 @@
 using CydeLio.Classes.Database;
-using CydeLio.Cls;
 using CydeLio.Global;
-using CydeLio.UserRpt;
 using Microsoft.Reporting.WinForms;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
@@ -9,7 +7,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using static CydeLio.Global.Consts;
 
 namespace CydeLio.Classes
 {

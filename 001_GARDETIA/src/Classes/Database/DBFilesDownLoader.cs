@@ -106,7 +106,7 @@ namespace GARDETIA.Classes.Database
                     {
                         resp.EnsureSuccessStatusCode();
                         var total = resp.Content.Headers.ContentLength;
-                        using (var net = await resp.Content.ReadAsStreamAsync(token))
+                        using (var net = await resp.Content.ReadAsStreamAsync())
                         using (var fs = new FileStream(localPath, FileMode.Create, FileAccess.Write, FileShare.None, 1024 * 128, true))
                         {
                             var buf = new byte[1024 * 64];

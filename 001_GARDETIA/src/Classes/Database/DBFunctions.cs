@@ -43,7 +43,7 @@ namespace GARDETIA.Classes.Database
             finally
             {
                 if (Reader != null)
-                    await Reader.CloseAsync();
+                    Reader.Close();
                 await myConnection?.CloseAsync();
             }
 
@@ -79,7 +79,7 @@ namespace GARDETIA.Classes.Database
                 process.Start();
 
                 // Await the asynchronous wait
-                await process.WaitForExitAsync();
+                await Task.Run(() => process.WaitForExit());
 
                 return true;
             }

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Global24 = GARDETIA.Jalmetro2024.Global24;
 
 namespace GARDETIA.Classes.Helper
 {

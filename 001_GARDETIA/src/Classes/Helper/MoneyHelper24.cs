@@ -8,6 +8,7 @@ using GARDETIA.Global;
 using Control = System.Windows.Forms.Control;
 using GARDETIA.Style;
 using GARDETIA.Classes.Database;
+using Global24 = GARDETIA.Jalmetro2024.Global24;
 namespace GARDETIA.Classes.Helper
 {
     internal class MoneyHelper24

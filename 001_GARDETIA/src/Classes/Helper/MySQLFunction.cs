@@ -1,7 +1,6 @@
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
 using GARDETIA.Style;
-using GARDETIA.UserContols_Datagrid;
 using Microsoft.Win32;
 using Mysqlx.Cursor;
 using MySql.Data.MySqlClient;

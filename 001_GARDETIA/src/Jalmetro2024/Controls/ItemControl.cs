@@ -1,12 +1,7 @@
 using GARDETIA.Classes;
 using GARDETIA.Global;
-using GARDETIA.Helper;
 using GARDETIA.Jalmetro2024.Global;
 using GARDETIA.Jalmetro2024.Helper24;
-using GARDETIA.POS;
-using GARDETIA.PrintPreview;
-using GARDETIA.Resources;
-using GARDETIA.SalesPrograms;
 using GARDETIA.Style;
 using ItemSearcher;
 using System;
@@ -14,9 +9,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using static GARDETIA.Global.Functions;
-using static GARDETIA.Global.Invoices;
 using Control = System.Windows.Forms.Control;
-using Formatter = GARDETIA.Helper.Formatter;
 
 namespace GARDETIA.Jalmetro2024.Controls
 {
@@ -83,7 +76,7 @@ namespace GARDETIA.Jalmetro2024.Controls
         {
             txt_ItemString = new()
             {
-                ConnectionString = Database.MySQLClass.GetConnString(),
+                ConnectionString = GARDETIA.Classes.Database.MySQLClass.GetConnString(),
                 PriceListId = 1,
                 Left = 20,
                 Top = 26 * 2,

@@ -2,7 +2,7 @@ using ItemSearcher;
 using JALMETRO_Cal;
 using GARDETIA.Classes;
 using GARDETIA.Global;
-using GARDETIA.Global.Enums;
+using static GARDETIA.Global.Enums;
 using GARDETIA.Jalmetro2024.Controls.SubItemAlmFolder;
 using GARDETIA.Jalmetro2024.Controls.SubItemFolder;
 using GARDETIA.Jalmetro2024.Global;
@@ -127,7 +127,7 @@ namespace GARDETIA.Jalmetro2024.Controls
                 this.itemControl.LNumMenu.CreateMenu();
 
 
-            await Serializer.SerializeData(this.itemControl.form, isWarning: true);
+            await Serializer.SerializeData(this.itemControl.form, FromStart: true);
         }
         /// <summary>
         /// Runs when an item is picked. Only a loaded line fetches data; before Loaded is set, only
@@ -198,7 +198,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             else
                 this.itemControl.LNumMenu.CreateMenu();
 
-            await Serializer.SerializeData(this.itemControl.form, isWarning: true);
+            await Serializer.SerializeData(this.itemControl.form, FromStart: true);
         }
 
         private async void L_Price_Click(object sender, EventArgs e)
@@ -240,10 +240,10 @@ namespace GARDETIA.Jalmetro2024.Controls
             // InitTypes in the selection handler is expected to do.
             switch (this.itemControl.form.Ctx.ItemIdType[this.itemControl.item.ItemId].SubItem)
             {
-                case SubItem.Aluminium:
+                case GARDETIA.Global.Enums.SubItem.Aluminium:
                     SubItemAlmFunc.OpenPanelSubItemAlm(this.itemControl);
                     break;
-                case SubItem.Gathering:
+                case GARDETIA.Global.Enums.SubItem.Gathering:
                     SubItemFunc.OpenPanelSubItem(this.itemControl);
                     break;
             }
@@ -252,13 +252,13 @@ namespace GARDETIA.Jalmetro2024.Controls
         private async void Cmb_Color_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (!this.itemControl.Loaded ||
-                this.itemControl.form.opType == OpType.Show)
+                this.itemControl.form.ProcessType == ProcessType.Show)
                 return;
 
             // A colour change on an item that has both colour and serials drops all chosen serials
             // and resets the quantity to 0, since serials belong to one colour.
             if (
-                    this.itemControl.form.Ctx.ItemIdType[this.itemControl.item.ItemId].Color == GARDETIA.Global.Enums.Color.Color && this.itemControl.form.Ctx.ItemIdType[this.itemControl.item.ItemId].Serial != GARDETIA.Global.Enums.Serial.NoSerial
+                    this.itemControl.form.Ctx.ItemIdType[this.itemControl.item.ItemId].Color == GARDETIA.Global.Enums.Color.Color && this.itemControl.form.Ctx.ItemIdType[this.itemControl.item.ItemId].Serial != GARDETIA.Global.Enums.Serial.None
                 )
             {
 
@@ -273,7 +273,7 @@ namespace GARDETIA.Jalmetro2024.Controls
 
                 this.itemControl.txt_Serial.Text = "";
 
-                await Serializer.SerializeData(this.itemControl.form, isWarning: true);
+                await Serializer.SerializeData(this.itemControl.form, FromStart: true);
             }
         }
         private async void Cmb_Color_Click(object sender, EventArgs e)
@@ -417,7 +417,7 @@ namespace GARDETIA.Jalmetro2024.Controls
 
             await this.itemControl.CalcTot();
 
-            await Serializer.SerializeData(this.itemControl.form, isWarning: true);
+            await Serializer.SerializeData(this.itemControl.form, FromStart: true);
         }
 
         private async void txt_TotPrice_TextChanged(object sender, EventArgs e)
@@ -429,7 +429,7 @@ namespace GARDETIA.Jalmetro2024.Controls
 
             this.itemControl.form.UpdateTAmount(null, null);
 
-            await Serializer.SerializeData(this.itemControl.form, isWarning: true);
+            await Serializer.SerializeData(this.itemControl.form, FromStart: true);
         }
 
         private async void txt_TotWeight_TextChanged(object sender, EventArgs e)
@@ -440,7 +440,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             this.itemControl.form.isWarning = true;
 
             await OFunctions.isRoundAluminum(this.itemControl);
-            await Serializer.SerializeData(this.itemControl.form, isWarning: true);
+            await Serializer.SerializeData(this.itemControl.form, FromStart: true);
         }
 
         /// <summary>

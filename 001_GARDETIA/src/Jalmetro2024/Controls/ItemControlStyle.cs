@@ -101,7 +101,7 @@ namespace GARDETIA.Jalmetro2024.Controls
 
             #region Type Labels & TextBoxes
             // ------------------------ Shoe Type ------------------------
-            if (IT24.Size != Global.Enums.YesNo.No)
+            if (IT24.Size != GARDETIA.Global.Enums.Size.None)
             {
                 labels.Add(itemControl.L_ShoesType);
                 boxes.Add(itemControl.cmb_ShoesType);
@@ -113,7 +113,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Color ------------------------
-            if (IT24.Color != Global.Enums.YesNo.No)
+            if (IT24.Color != GARDETIA.Global.Enums.Color.None)
             {
                 itemControl.L_Color.Cursor = Cursors.Hand;
                 labels.Add(itemControl.L_Color);
@@ -126,7 +126,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Size ------------------------
-            if (IT24.Size != Global.Enums.YesNo.No)
+            if (IT24.Size != GARDETIA.Global.Enums.Size.None)
             {
                 labels.Add(itemControl.L_Size);
                 boxes.Add(itemControl.txt_Size);
@@ -138,7 +138,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Quantity ------------------------
-            if (IT24.SubItem == Global.Enums.SubItem.Aluminium)
+            if (IT24.SubItem == GARDETIA.Global.Enums.SubItem.Aluminium)
             {
                 labels.Add(itemControl.L_TotalWeight);
                 boxes.Add(itemControl.txt_TotWeight);
@@ -156,7 +156,7 @@ namespace GARDETIA.Jalmetro2024.Controls
                 itemControl.L_Price.Text = "السعر";
                 itemControl.txt_TotWeight.Visible = itemControl.L_TotalWeight.Visible = false;
                 itemControl.L_Number.Cursor = Cursors.Default;
-                if (IT24.SubItem == Global.Enums.SubItem.Gathering)
+                if (IT24.SubItem == GARDETIA.Global.Enums.SubItem.Gathering)
                 {
                     itemControl.P_OpenProfile.Visible = true;
                     itemControl.P_OpenProfile.Image = Image.FromFile("SystemFiles\\V-Imgs\\change.png");
@@ -168,7 +168,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
             // For aluminium items in the second GUI, quantity is not shown. Total weight, added
             // above, takes its place.
-            if (IT24.Quantity != Global.Enums.YesNo.No && (IT24.SubItem != Global.Enums.SubItem.Aluminium || !itemControl.SecondGUI))
+            if (IT24.Quantity != GARDETIA.Global.Enums.Digits.None && (IT24.SubItem != GARDETIA.Global.Enums.SubItem.Aluminium || !itemControl.SecondGUI))
             {
                 labels.Add(itemControl.L_Quantity);
                 boxes.Add(itemControl.txt_Quantity);
@@ -184,14 +184,14 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Serial ------------------------
-            if (IT24.Serial > Global.Enums.YesNo.No)
+            if (IT24.Serial > GARDETIA.Global.Enums.Serial.None)
             {
                 percent.Add(3);
                 boxes.Add(itemControl.txt_Serial);
                 labels.Add(itemControl.L_Serial);
                 // For serial items, quantity can't be edited in an invoice view. Other forms and
                 // non-serial items keep it editable.
-                itemControl.txt_Quantity.Enabled = itemControl.form.formType != FormType.InvoiceView;
+                itemControl.txt_Quantity.Enabled = itemControl.form.ProcessType != ProcessType.Show;
             }
             else
             {
@@ -200,12 +200,12 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Date ------------------------
-            if (IT24.IDate >= Global.Enums.YesNo.Yes)
+            if (IT24.IDate >= GARDETIA.Global.Enums.IDate.Date)
             {
                 ControlsStyle.DateTimePicker_LangProblem(itemControl.txt_Date, "Date");
                 // Outgoing operations and serial items use the free date picker. Other cases use
                 // the date combo box. Both share the one L_Date label.
-                if (itemControl.form.opType == OpType.Out || IT24.Serial >= Global.Enums.YesNo.Yes)
+                if (itemControl.form.opType == OpType.Buy || IT24.Serial >= GARDETIA.Global.Enums.Serial.Serial)
                 {
                     boxes.Add(itemControl.txt_Date);
                     percent.Add(2);
@@ -223,7 +223,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Bonus ------------------------
-            if (IT24.Bonus.ToString() == itemControl.form.opType.ToString() || IT24.Bonus == Global.Enums.Bonus.Both)
+            if (IT24.Bonus.ToString() == itemControl.form.opType.ToString() || IT24.Bonus == GARDETIA.Global.Enums.Bonus.Both)
             {
                 labels.Add(itemControl.L_Bonus);
                 boxes.Add(itemControl.txt_Bonus);
@@ -236,7 +236,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Price ------------------------
-            if (IT24.Price != Global.Enums.YesNo.No && (IT24.SubItem != Global.Enums.SubItem.Aluminium || !itemControl.SecondGUI))
+            if (IT24.Price != GARDETIA.Global.Enums.Digits.None && (IT24.SubItem != GARDETIA.Global.Enums.SubItem.Aluminium || !itemControl.SecondGUI))
             {
                 labels.Add(itemControl.L_Price);
                 boxes.Add(itemControl.txt_PriceVal);
@@ -250,7 +250,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Note1 ------------------------
-            if (IT24.Note >= Global.Enums.YesNo.Yes)
+            if (IT24.Note >= GARDETIA.Global.Enums.Notes.Note1)
             {
                 labels.Add(itemControl.L_Note1);
                 boxes.Add(itemControl.txt_Note1);
@@ -262,7 +262,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Note2 ------------------------
-            if (IT24.Note >= Global.Enums.YesNo.IndItem)
+            if (IT24.Note >= GARDETIA.Global.Enums.Notes.Note2)
             {
                 labels.Add(itemControl.L_Note2);
                 boxes.Add(itemControl.txt_Note2);
@@ -274,7 +274,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             }
 
             // ------------------------ Note3 ------------------------
-            if (IT24.Note >= Global.Enums.YesNo.String)
+            if (IT24.Note >= GARDETIA.Global.Enums.Notes.Note3)
             {
                 labels.Add(itemControl.L_Note3);
                 boxes.Add(itemControl.txt_Note3);
@@ -303,7 +303,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             // is the profile button for sub-items, the unit combo when units are enabled, and
             // otherwise the barcode box.
             int widthFreeSpace = 0;
-            if (IT24.SubItem != Global.Enums.SubItem.No)
+            if (IT24.SubItem != GARDETIA.Global.Enums.SubItem.None)
             {
                 widthFreeSpace = itemControl.P_OpenProfile.Left + 4;
             }

@@ -282,7 +282,7 @@ namespace GARDETIA.Jalmetro2024.Controls
                 catch { }
 
                 // A new coloured row without serials starts at quantity 0.
-                if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial == Enums.Serial.No)
+                if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial == Enums.Serial.None)
                     itemControl.txt_Quantity.Text = 0.ToString();
 
             }
@@ -324,7 +324,7 @@ namespace GARDETIA.Jalmetro2024.Controls
         }
         public static async Task LoadSerialItem(ItemControl itemControl)
         {
-            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial == Enums.Serial.No)
+            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial == Enums.Serial.None)
             {
                 itemControl.txt_Serial.Text = "";
                 itemControl.ItemSerialList = new List<ItemSerialNew>();
@@ -404,7 +404,7 @@ namespace GARDETIA.Jalmetro2024.Controls
         {
             // The date combo applies only to dated items without serials; dated serial items get
             // their date in LoadSerialItem.
-            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].IDate != Enums.IDate.Date || itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.No)
+            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].IDate != Enums.IDate.Date || itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.None)
             {
                 itemControl.cmb_Date.DataSource = null;
                 itemControl.txt_Serial.Text = "";

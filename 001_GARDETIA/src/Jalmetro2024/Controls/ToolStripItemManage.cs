@@ -48,7 +48,7 @@ namespace GARDETIA.Jalmetro2024.Controls
 
             // Delete Item
             itemContextMenuStrip.Items.Add(
-                child: GetItemMenu(
+                GetItemMenu(
                     GARDETIA.Global.Functions.getLangStr("Delete", ""),
                     !GARDETIA.Global.Vars.DisplayApp,
                     DeleteItem_Click));
@@ -294,7 +294,7 @@ namespace GARDETIA.Jalmetro2024.Controls
 
                     // Formatted to one decimal, and the Tag holds this text. A last price of 12.36
                     // shows and fills in as "12.4".
-                    var LastBuy = Classes.InvoicesDet.LastBuyPrice(itemControl.txt_ItemString.lbl_ItemId.Text, cmd: itemControl.form.DB24.cmd24).ToString("0.0");
+                    var LastBuy = Classes.InvoicesDet.LastBuyPrice(itemControl.txt_ItemString.lbl_ItemId.Text, cmd1: itemControl.form.DB24.cmd24).ToString("0.0");
 
                     itemCost = new ToolStripMenuItem();
                     itemCost.Text = "آخر سعر شراء (" + LastBuy + ")";

@@ -1,13 +1,8 @@
 using GARDETIA.Classes;
 using GARDETIA.Classes.Database;
-using GARDETIA.Classes.NotificationNamespace;
 using GARDETIA.Global;
 using GARDETIA.Jalmetro2024.Controls;
-using GARDETIA.Jalmetro2024.Forms;
 using GARDETIA.Jalmetro2024.Global24;
-using GARDETIA.Jalmetro2024.Helper;
-using GARDETIA.Jalmetro2024.Reports;
-using GARDETIA.Jalmetro2024.Resources;
 using GARDETIA.Services;
 using GARDETIA.Style;
 using MySql.Data.MySqlClient;
@@ -382,7 +377,7 @@ namespace GARDETIA.Jalmetro2024.Global
             }
 
             ItemsPrices itemsPrice = ItemsPrices.retreiveItemsPrice
-                                                        (Jalmetro2024.Global24.StaticVars.Acc.DefPrc, ItemId, ItemUnit, form.DB24.cmd24);
+                                                        (Convert.ToInt64(Jalmetro2024.Global24.StaticVars.Acc.DefPrc), ItemId, ItemUnit, form.DB24.cmd24);
             if (itemsPrice != null)
             {
                 // An equation has the form "(list id)*factor". The price comes from that list
@@ -432,7 +427,7 @@ namespace GARDETIA.Jalmetro2024.Global
             {
                 // Items marked NoQuantity are charged the price once, whatever quantity is
                 // entered.
-                if (form.Ctx.ItemIdType[ItemId].Quantity == GARDETIA.Global.Enums.Quantity.NoQuantity)
+                if (form.Ctx.ItemIdType[ItemId].Quantity == GARDETIA.Global.Enums.Digits.None)
                 {
                     Quantity = 1;
                 }

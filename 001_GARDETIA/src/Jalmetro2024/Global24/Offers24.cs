@@ -1,10 +1,8 @@
 using GARDETIA.Classes;
 using GARDETIA.Global;
 using System.Windows.Forms;
-using GARDETIA.Jalmetro2024.Global24.Models;
 using GARDETIA.Jalmetro2024.Scroller;
 using System.Text.Json;
-using JALMETRO.Helper.Printing.Models;
 using Newtonsoft.Json;
 
 

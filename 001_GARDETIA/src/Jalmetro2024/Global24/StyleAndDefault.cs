@@ -6,12 +6,9 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using GARDETIA.Classes;
 using GARDETIA.Classes.Database;
-using GARDETIA.Drawers;
 using GARDETIA.Global;
 using GARDETIA.Jalmetro2024.Helper24.Helpers;
 using GARDETIA.Style;
-using Accounts = GARDETIA.Jalmetro2024.Helper24.Helpers.Accounts;
-using Items = GARDETIA.Jalmetro2024.Helper24.Helpers.Items;
 
 namespace GARDETIA.Jalmetro2024.Global24
 {
@@ -278,51 +275,51 @@ namespace GARDETIA.Jalmetro2024.Global24
 
             // The account box moves focus to the first item row when done, so
             // ItemVScroll.MyControl must have at least one row before this call.
-            new A_Searcher(thoseControls: form.txt_AccountString.Parent, parentControl: form.PP,
-                txt_Search: form.txt_AccountString, lbl_ToFill: form.lbl_AccId,
-                lbl_valueSearch: form.lbl_AccId, nextControl: form.ItemVScroll.MyControl[0].txt_ItemString,
-                tableNameToSearch: "AccountChild", lblWid: 4, nameWid: 4, IdWid: 0, sectionSearch: false);
+            new A_Searcher(FirstParent: form.txt_AccountString.Parent, SecondParent: form.PP,
+                TT: form.txt_AccountString, I1: form.lbl_AccId,
+                I2: form.lbl_AccId, AfterEnter: form.ItemVScroll.MyControl[0].txt_ItemString,
+                SearcherType: "AccountChild", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_Curr1.Parent, parentControl: form.txt_Curr1.Parent.Parent,
-                txt_Search: form.txt_Curr1, lbl_ToFill: form.txt_Curr2, lbl_valueSearch: form.lbl_Curr1,
-                nextControl: form.txt_Date,
-                tableNameToSearch: "CurrVal", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_Curr1.Parent, SecondParent: form.txt_Curr1.Parent.Parent,
+                TT: form.txt_Curr1, I1: form.txt_Curr2, I2: form.lbl_Curr1,
+                AfterEnter: form.txt_Date,
+                SearcherType: "CurrVal", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_Project.Parent, parentControl: form.txt_Project.Parent.Parent,
-                txt_Search: form.txt_Project, lbl_ToFill: form.lbl_Project, lbl_valueSearch: form.lbl_Project,
-                nextControl: form.txt_Date, tableNameToSearch: "Project", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_Project.Parent, SecondParent: form.txt_Project.Parent.Parent,
+                TT: form.txt_Project, I1: form.lbl_Project, I2: form.lbl_Project,
+                AfterEnter: form.txt_Date, SearcherType: "Project", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_StoreAcc.Parent, parentControl: form.txt_StoreAcc.Parent.Parent,
-                txt_Search: form.txt_StoreAcc, lbl_ToFill: form.lbl_StoreAccId, lbl_valueSearch: form.lbl_StoreAccId,
-                nextControl: form.txt_StoreAcc, tableNameToSearch: "AccountChild", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_StoreAcc.Parent, SecondParent: form.txt_StoreAcc.Parent.Parent,
+                TT: form.txt_StoreAcc, I1: form.lbl_StoreAccId, I2: form.lbl_StoreAccId,
+                AfterEnter: form.txt_StoreAcc, SearcherType: "AccountChild", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_SellIncomeAcc.Parent, parentControl: form.txt_SellIncomeAcc.Parent.Parent,
-                txt_Search: form.txt_SellIncomeAcc, lbl_ToFill: form.lbl_SellIncomeAcc, lbl_valueSearch: form.lbl_SellIncomeAcc,
-                nextControl: form.txt_SellIncomeAcc, tableNameToSearch: "AccountChild", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_SellIncomeAcc.Parent, SecondParent: form.txt_SellIncomeAcc.Parent.Parent,
+                TT: form.txt_SellIncomeAcc, I1: form.lbl_SellIncomeAcc, I2: form.lbl_SellIncomeAcc,
+                AfterEnter: form.txt_SellIncomeAcc, SearcherType: "AccountChild", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_CostAcc.Parent, parentControl: form.txt_CostAcc.Parent.Parent,
-                txt_Search: form.txt_CostAcc, lbl_ToFill: form.lbl_CostBuyId, lbl_valueSearch: form.lbl_CostBuyId,
-                nextControl: form.txt_CostAcc, tableNameToSearch: "AccountChild", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_CostAcc.Parent, SecondParent: form.txt_CostAcc.Parent.Parent,
+                TT: form.txt_CostAcc, I1: form.lbl_CostBuyId, I2: form.lbl_CostBuyId,
+                AfterEnter: form.txt_CostAcc, SearcherType: "AccountChild", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_StoreStr.Parent, parentControl: form.txt_StoreStr.Parent.Parent,
-                txt_Search: form.txt_StoreStr, lbl_ToFill: form.lbl_StoreId, lbl_valueSearch: form.lbl_StoreId,
-                nextControl: form.txt_StoreStr, tableNameToSearch: "Store", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_StoreStr.Parent, SecondParent: form.txt_StoreStr.Parent.Parent,
+                TT: form.txt_StoreStr, I1: form.lbl_StoreId, I2: form.lbl_StoreId,
+                AfterEnter: form.txt_StoreStr, SearcherType: "Store", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_BuyAccount.Parent, parentControl: form.txt_BuyAccount.Parent.Parent,
-                txt_Search: form.txt_BuyAccount, lbl_ToFill: form.lbl_BuyAccId, lbl_valueSearch: form.lbl_BuyAccId,
-                nextControl: form.txt_BuyAccount, tableNameToSearch: "AccountChild", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_BuyAccount.Parent, SecondParent: form.txt_BuyAccount.Parent.Parent,
+                TT: form.txt_BuyAccount, I1: form.lbl_BuyAccId, I2: form.lbl_BuyAccId,
+                AfterEnter: form.txt_BuyAccount, SearcherType: "AccountChild", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_SellAcc.Parent, parentControl: form.txt_SellAcc.Parent.Parent,
-                txt_Search: form.txt_SellAcc, lbl_ToFill: form.lbl_SellAccId, lbl_valueSearch: form.lbl_SellAccId,
-                nextControl: form.txt_SellAcc, tableNameToSearch: "AccountChild", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_SellAcc.Parent, SecondParent: form.txt_SellAcc.Parent.Parent,
+                TT: form.txt_SellAcc, I1: form.lbl_SellAccId, I2: form.lbl_SellAccId,
+                AfterEnter: form.txt_SellAcc, SearcherType: "AccountChild", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_RSellAccount.Parent, parentControl: form.txt_RSellAccount.Parent.Parent,
-                txt_Search: form.txt_RSellAccount, lbl_ToFill: form.lbl_RSellAccId, lbl_valueSearch: form.lbl_RSellAccId,
-                nextControl: form.txt_RSellAccount, tableNameToSearch: "AccountChild", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_RSellAccount.Parent, SecondParent: form.txt_RSellAccount.Parent.Parent,
+                TT: form.txt_RSellAccount, I1: form.lbl_RSellAccId, I2: form.lbl_RSellAccId,
+                AfterEnter: form.txt_RSellAccount, SearcherType: "AccountChild", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
 
-            new A_Searcher(thoseControls: form.txt_RBuyAcc.Parent, parentControl: form.txt_RBuyAcc.Parent.Parent,
-                txt_Search: form.txt_RBuyAcc, lbl_ToFill: form.lbl_RBuyAccId, lbl_valueSearch: form.lbl_RBuyAccId,
-                nextControl: form.txt_RBuyAcc, tableNameToSearch: "AccountChild", lblWid: 4, nameWid: 4, IdWid: 0);
+            new A_Searcher(FirstParent: form.txt_RBuyAcc.Parent, SecondParent: form.txt_RBuyAcc.Parent.Parent,
+                TT: form.txt_RBuyAcc, I1: form.lbl_RBuyAccId, I2: form.lbl_RBuyAccId,
+                AfterEnter: form.txt_RBuyAcc, SearcherType: "AccountChild", BigFontSize: 4, SmallFontSize: 4, ExLeft: 0);
         }
 
         /// <summary>

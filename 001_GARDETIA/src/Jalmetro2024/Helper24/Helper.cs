@@ -9,25 +9,17 @@ using System.Timers;
 using System.Windows.Forms;
 using GARDETIA.Classes;
 using GARDETIA.Classes.Database;
-using GARDETIA.Forms;
 using GARDETIA.Global;
-using GARDETIA.Jalmetro2024.Begins;
 using GARDETIA.Jalmetro2024.Controls.SubItemAlmFolder;
 using GARDETIA.Jalmetro2024.Global;
 using GARDETIA.Jalmetro2024.Global24;
 using GARDETIA.Jalmetro2024.Helper24.Helpers;
 using GARDETIA.Properties;
 using GARDETIA.Style;
-using GARDETIA.Handlers;
 
 using Newtonsoft.Json;
-using GARDETIA.Jalmetro2024.Reports;
 using static GARDETIA.Jalmetro2024.Global24.Messages;
-using GARDETIA.pelvario2024.Properties;
-using GARDETIA.Jalmetro2024.Reports.CrystalReports;
-using static GARDETIA.Classes.User;
 using static GARDETIA.Global.Functions;
-using GARDETIA.handling.handlers;
 
 namespace GARDETIA.Jalmetro2024.Helper24
 {
@@ -268,7 +260,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                     selected.Add("3");
                 }
                 
-                string res = ListCheckBox.Show(itemNames, itemId, false, false, Functions.getLangStr("OrderByS"), false, false, false, selected, btnFocus: form.btn_Print);
+                string res = ListCheckBox.Show(itemNames, itemId, false, false, Functions.getLangStr("OrderByS"), false, false, false, selected, AboveControl: form.btn_Print);
                 // Nothing was chosen, so no order is created.
                 if (res == null || res == "") { return; }
                 Ready = res.Contains("0");

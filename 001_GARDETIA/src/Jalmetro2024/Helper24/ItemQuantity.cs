@@ -118,7 +118,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
 
             string Color = "";
 
-            if (itemControl.form.Ctx.ItemIdType[itemControl.txt_ItemString.lbl_ItemId.Text].Color == Global.Enums.Color.Color)
+            if (itemControl.form.Ctx.ItemIdType[itemControl.txt_ItemString.lbl_ItemId.Text].Color == GARDETIA.Global.Enums.Color.Color)
             {
                 Color = itemControl.cmb_Color.SelectedValue == null ? "" : itemControl.cmb_Color.SelectedValue.ToString();
 
@@ -133,7 +133,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
 
             string Size = "";
 
-            if (itemControl.form.Ctx.ItemIdType[itemControl.txt_ItemString.lbl_ItemId.Text].Size == Global.Enums.Size.Size)
+            if (itemControl.form.Ctx.ItemIdType[itemControl.txt_ItemString.lbl_ItemId.Text].Size == GARDETIA.Global.Enums.Size.Size)
             {
                 Size = itemControl.txt_Size.Text;
 

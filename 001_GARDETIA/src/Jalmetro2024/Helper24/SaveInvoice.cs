@@ -1,14 +1,10 @@
 using GARDETIA.Classes;
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
-using GARDETIA.Global.Enums;
+using static GARDETIA.Global.Enums;
 using GARDETIA.Jalmetro2024.Global24;
 using GARDETIA.Jalmetro2024.Helper24.Helpers;
 using GARDETIA.Jalmetro2024.Scroller;
-using GARDETIA.Sales;
-using GARDETIA.Sales.NForms;
-using GARDETIA.Sales.NForms.P_Config;
-using GARDETIA.SanfordInvoices;
 using GARDETIA.Style;
 using System;
 using System.Collections.Generic;
@@ -16,8 +12,6 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using static GARDETIA.Sales.NForms.SerialBulkAdd;
-using static GARDETIA.Sales.NForms.serialForm;
 
 namespace GARDETIA.Jalmetro2024.Helper24
 {
@@ -38,7 +32,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
         {
             // An insert must start with no InvoiceId. A non-zero id means this form already
             // inserted once, and inserting again would duplicate the invoice.
-            if (form.ProcessType == ProcessType.Insert && form.invoice != null && form.invoice.InvoiceId != 0)
+            if (form.ProcessType == ProcessType.Add && form.invoice != null && form.invoice.InvoiceId != 0)
             {
                 BeautifulDialog.Show("خطأ في الحفظ", "أغلق الشاشة وأعد المحاولة مرة أخرى");
                 form.isError = false;
@@ -101,7 +95,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                 form.invoice.update(form.DB24.cmd24);
                 StaticVars.LogStage(form, "End ", "form.invoice.update");
             }
-            else if (form.ProcessType == ProcessType.Insert)
+            else if (form.ProcessType == ProcessType.Add)
             {
                 StaticVars.LogStage(form, "Start ", "form.invoice.insert");
                 form.invoice.insert(form.DB24.cmd24);
@@ -148,7 +142,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
             form.money.CurrId = (int)form.Crr.CurrId;
             // On insert, the existing MoneyUserId is passed through so the entry keeps its
             // creator. On edit, 0 is passed, which selects the current user.
-            if (!await MoneyHelper.PutMoneyData(form, form.ProcessType == ProcessType.Insert ? form.money.MoneyUserId : 0))
+            if (!await MoneyHelper.PutMoneyData(form, form.ProcessType == ProcessType.Add ? form.money.MoneyUserId : 0))
             {
                 Messages.ShowError(form, "مشكلة في الحساب المالي للفاتورة", false);
                 return false;
@@ -189,7 +183,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
             int StoreId = int.Parse(form.lbl_StoreId.Text);
             form.invoice.invoiceType = form.opType.ToString();
             form.invoice.theAccountId = form.lbl_AccId.Text;
-            if (form.ProcessType == ProcessType.Insert)
+            if (form.ProcessType == ProcessType.Add)
             {
                 // GetDate is stamped only on insert, so an edit keeps the original creation time.
                 form.invoice.GetDate = System.DateTime.Now;
@@ -238,7 +232,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
         {
             try
             {
-                if (form.ProcessType == ProcessType.Insert)
+                if (form.ProcessType == ProcessType.Add)
                 {
                     form.invoice.PermenantDelete(form.invoice.InvoiceId.ToString(), "invoices", "invoicesdet", form.DB24.cmd24);
                     form.invoice.InvoiceId = 0;
@@ -270,7 +264,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                 {
                     // This branch tests opType, not ProcessType. It covers the Insert operation
                     // type on both new and edited invoices.
-                    if (form.opType == OpType.Insert)
+                    if (form.opType == OpType.Buy)
                     {
 
                         var CSerial = Functions.CopyObject(it);
@@ -280,7 +274,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                         CSerial.InvType = form.invoice.invoiceType;
                         // The L fields are the previous invoice link. They are reset here because
                         // this branch does not record such a link.
-                        CSerial.LDetId = CSerial.LInvId = 0;
+                        CSerial.LInvId = CSerial.LDetId = 0;
                         if (CSerial.SerialId == 0)
                         {
                             await CSerial.Insert(form.DB24.cmd24);
@@ -447,7 +441,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                      // Again keyed on opType: the Insert type adds received quantity to the stored
                      // batch, for example 10 stored plus 5 gives 15. Other types add to the used
                      // quantity instead.
-                     if (form.opType == OpType.Insert)
+                     if (form.opType == OpType.Buy)
                      {
                          if (itemDate != null)
                          {
@@ -544,9 +538,9 @@ namespace GARDETIA.Jalmetro2024.Helper24
 
                 // The Insert and ReturnSell types debit the account side. Sell, Machine and
                 // ReturnBuy take the mirrored branch below.
-                if (form.opType == OpType.Insert || form.opType == OpType.ReturnSell)
+                if (form.opType == OpType.Buy || form.opType == OpType.ReturnSell)
                 {
-                    if (form.opType == OpType.Insert)
+                    if (form.opType == OpType.Buy)
                         money.MoneyType = MoneyType.Invoice_B.ToString();
                     if (form.opType == OpType.ReturnSell)
                         money.MoneyType = MoneyType.Invoice_RS.ToString();
@@ -555,7 +549,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
 
                     money.MoneyDetailList.Add(mdets2);
 
-                    if (Database.GlobalVars.STN)
+                    if (GARDETIA.Classes.Database.GlobalVars.STN)
                     {
                         if (form.lbl_CostBuyId.Text == "")
                             mdets1.theAccountId = UserParameter.CurrentUser.DefBuyBox;
@@ -581,13 +575,13 @@ namespace GARDETIA.Jalmetro2024.Helper24
                                 // line with that account.
                                 MoneyDet mdetsMAcc = (MoneyDet)mdets1.Clone();
                                 mdetsMAcc.DetId = 0;
-                                if (form.opType == OpType.Insert && form.lbl_AccId.Text == UserParameter.CurrentUser.DefCapitalAcc)
+                                if (form.opType == OpType.Buy && form.lbl_AccId.Text == UserParameter.CurrentUser.DefCapitalAcc)
                                 {
                                     mdetsMAcc.theAccountId = (mditem.FDefAccount);
                                 }
                                 else
                                 {
-                                    mdetsMAcc.theAccountId = (form.opType == OpType.Insert ? mditem.BDefAccount : mditem.RSDefAccount);
+                                    mdetsMAcc.theAccountId = (form.opType == OpType.Buy ? mditem.BDefAccount : mditem.RSDefAccount);
                                 }
                                 // The detail type gets a running suffix, so the first split line
                                 // becomes "21", the second "22", and so on.
@@ -606,7 +600,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                             }
                         }
                     }
-                    else if (Database.GlobalVars.FIFO24 && !StaticVars.MStores)
+                    else if (GARDETIA.Classes.Database.GlobalVars.FIFO24 && !StaticVars.MStores)
                     {
                         mdets1.theAccountId = form.lbl_StoreAccId.Text;
                         mdets1.MoneyDetType = "2";//يظبط نوع الحركة المالية الخاصه بسعر التكلفة
@@ -649,7 +643,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                     if (mdetsDisc != null)
                         mdetsDisc.MoneyPos = Math.Round(discountValue, 2, MidpointRounding.AwayFromZero) * ( form.Crr.CurrVal);
 
-                    if (Database.GlobalVars.FIFO24 && !StaticVars.MStores)
+                    if (GARDETIA.Classes.Database.GlobalVars.FIFO24 && !StaticVars.MStores)
                     {
                         mdets2.theAccountId = form.lbl_StoreAccId.Text;
                         mdets2.MoneyDetType = "2";//يظبط نوع الحركة المالية الخاصه بسعر التكلفة
@@ -673,7 +667,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                     money.MoneyDetailList.Add(mdets3);
 
 
-                    if (Database.GlobalVars.STN)
+                    if (GARDETIA.Classes.Database.GlobalVars.STN)
                     {
                         string ItemString = "";
                         int accCount = 0;
@@ -707,7 +701,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                         mdets4.theAccountId = UserParameter.CurrentUser.DefBuyBox;
                     else
                         mdets4.theAccountId = form.lbl_CostBuyId.Text;
-                    if (Database.GlobalVars.FIFO24)
+                    if (GARDETIA.Classes.Database.GlobalVars.FIFO24)
                     {
                         mdets4.MoneyPos = (totCost * ( form.Crr.CurrVal));
                         mdets4.MoneyDetType = "4";
@@ -731,7 +725,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
             {
                 StaticVars.ErrorLogOption = true;
                 StaticVars.LogStage(form, "End ", $"PutMoneyData {Environment.NewLine}{ex.Message}{Environment.NewLine}{ex.StackTrace}");
-                if (form.ProcessType == ProcessType.Insert)
+                if (form.ProcessType == ProcessType.Add)
                     return false;
                 else
                     return true;

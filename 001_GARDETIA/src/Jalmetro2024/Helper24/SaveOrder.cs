@@ -1,12 +1,10 @@
 using GARDETIA;
 using GARDETIA.Classes;
 using GARDETIA.Global;
-using GARDETIA.Global.Sql;
 using GARDETIA.Jalmetro2024.Global24;
 using GARDETIA.Jalmetro2024.Helper24.Helpers;
 using GARDETIA.Jalmetro2024.Scroller;
 using GARDETIA.Style;
-using GARDETIA.Templates;
 using MySql.Data.MySqlClient;
 using System.Data;
 
@@ -49,7 +47,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                 form.order.update(form.DB24.cmd24);
                 StaticVars.LogStage(form, "End ", "order.update");
             }
-            else if (form.ProcessType == ProcessType.New)
+            else if (form.ProcessType == ProcessType.Add)
             {
                 StaticVars.LogStage(form, "Start ", "order.insert");
                 form.order.insert("orders", false, form.DB24.cmd24);

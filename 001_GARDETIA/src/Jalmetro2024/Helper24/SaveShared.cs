@@ -1,5 +1,4 @@
 using GARDETIA.Classes;
-using GARDETIA.Global.Sql;
 using GARDETIA.Global;
 using GARDETIA.Jalmetro2024.Global24;
 using GARDETIA.Jalmetro2024.Helper24;
@@ -7,7 +6,7 @@ using GARDETIA.Jalmetro2024.Helper24.Helpers;
 using GARDETIA.Style;
 using MySql.Data.MySqlClient;
 using System.Data;
-using GARDETIA.Global.Enums;
+using static GARDETIA.Global.Enums;
 
 namespace GARDETIA.Jalmetro2024.Helper24
 {
@@ -58,7 +57,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
         {
             // Either way the order lines are built from the invoice or the order before the price
             // loop reads them.
-            if (form.formType != FormType.Order)
+            if (form.formType != Global24.FormType.Order)
             {
                 Orders.orderFromInvoice(form.invoice, true);
             }
@@ -105,13 +104,13 @@ namespace GARDETIA.Jalmetro2024.Helper24
                 // gives 60.
                 Price = Price * uniteq.Quantity;
             }
-            ItemsPrices itemPrice = ItemsPrices.retreiveItemsPrice(StaticVars.Acc.DefPrc, ItemId, UnitLevel, cmd);
+            ItemsPrices itemPrice = ItemsPrices.retreiveItemsPrice(Convert.ToInt64(StaticVars.Acc.DefPrc), ItemId, UnitLevel, cmd);
             bool insert = false;
             if (itemPrice == null)
             {
                 insert = true;
                 itemPrice = new ItemsPrices();
-                itemPrice.PriceListId = StaticVars.Acc.DefPrc;
+                itemPrice.PriceListId = Convert.ToInt64(StaticVars.Acc.DefPrc);
                 itemPrice.ItemId = ItemId;
                 itemPrice.itemunit = UnitLevel;
             }

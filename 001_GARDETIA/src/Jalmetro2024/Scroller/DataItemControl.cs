@@ -32,7 +32,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
 					// Unless the form is already an invoice, the sale serials are rebuilt from the
 					// order serials. Each order serial is checked against the stock that is
 					// currently available.
-					if (form.opType != OperationType.oitInvoice) //Convert to Invoice Check for Available Qty
+					if (form.formType != FormType.Invoice) //Convert to Invoice Check for Available Qty
 					{
 						// The stored list is cleared in place, so the old sale serials of this row
 						// are dropped before the rebuild.
@@ -323,26 +323,26 @@ namespace GARDETIA.Jalmetro2024.Scroller
             itemControl.ItemSerialList.Clear();
             // Each serial list is always cleared first. It is refilled only for items that use
             // serials and only when the snapshot has that key.
-            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.noSerial && Dic.ContainsKey("Serials"))
+            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.None && Dic.ContainsKey("Serials"))
             {
                 var Serials = (List<ItemSerialNew>)Dic["Serials"];
                 itemControl.ItemSerialList = Serials.CopyObject();
             }
             itemControl.RemovedItemSerialList.Clear();
-            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.noSerial && Dic.ContainsKey("SerialsRemoved"))
+            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.None && Dic.ContainsKey("SerialsRemoved"))
             {
                 var Serials = (List<ItemSerialNew>)Dic["SerialsRemoved"];
                 itemControl.RemovedItemSerialList = Serials.CopyObject();
             }
 
             itemControl.OrderItemSerialList.Clear();
-            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.noSerial && Dic.ContainsKey("OSerials"))
+            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.None && Dic.ContainsKey("OSerials"))
             {
                 var Serials = (List<OrderItemSerial>)Dic["OSerials"];
                 itemControl.OrderItemSerialList = Serials.CopyObject();
             }
             itemControl.OrderRemovedItemSerialList.Clear();
-            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.noSerial && Dic.ContainsKey("OSerialsRemoved"))
+            if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].Serial != Enums.Serial.None && Dic.ContainsKey("OSerialsRemoved"))
             {
                 var Serials = (List<OrderItemSerial>)Dic["OSerialsRemoved"];
                 itemControl.OrderRemovedItemSerialList = Serials.CopyObject();
@@ -491,7 +491,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
 				}
 				// When an existing invoice is edited, serials are reloaded from the database and
 				// the removed list starts empty.
-				if (scroller.form.formType == FormType.Sales && scroller.form.ProcessType == ProcessType.Edit && data.ContainsKey("Serials"))
+				if (scroller.form.formType == FormType.Invoice && scroller.form.ProcessType == ProcessType.Edit && data.ContainsKey("Serials"))
 				{
 					data["Serials"] = ItemSerialNew.GetListSerialInvDetItemId(detail.theOrderId, detail.DetId.ToString(), detail.theItemId, scroller.form.DB24.cmd24);
 					data["SerialsRemoved"] = new List<ItemSerialNew>();

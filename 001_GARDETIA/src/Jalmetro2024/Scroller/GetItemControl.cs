@@ -350,7 +350,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
                     {
                         // Each serial is checked against the serials already collected for this
                         // same line, so duplicates within a line are found before they are added.
-                        string msg = await Helper24.Helpers.SerialFunctions.CheckSerialQuantity(scroller.form, odet.theItemId, dic[scroller.MyControl[0].txt_ItemString.Name].ToString(), item.SerialString.Trim(), DicItemSerialList.ContainsKey(listorder.Count + 1) ? DicItemSerialList[listorder.Count + 1].Select(it => it.SerialString).ToList() : new List<string>(), (listorder.Count + 1).ToString());
+                        string msg = await GARDETIA.SerialFunctions.CheckSerialQuantity(scroller.form, odet.theItemId, dic[scroller.MyControl[0].txt_ItemString.Name].ToString(), item.SerialString.Trim(), DicItemSerialList.ContainsKey(listorder.Count + 1) ? DicItemSerialList[listorder.Count + 1].Select(it => it.SerialString).ToList() : new List<string>(), (listorder.Count + 1).ToString());
 
                         if (!string.IsNullOrWhiteSpace(msg))
                         {

@@ -94,7 +94,7 @@ namespace GARDETIA.Jalmetro2024.Controls.SubItemAlmFolder
                 {
                     // Only the text before the first SEP is shown. If the barcode is missing, B1
                     // keeps its previous text.
-                    this.B1.Text = subitem.Barcode.Split(Global.HelperVars.SEP, StringSplitOptions.None)[0] ;
+                    this.B1.Text = subitem.Barcode.Split(new[] { GARDETIA.Global.HelperVars.SEP }, StringSplitOptions.None)[0] ;
                 }
                 catch { }
 
@@ -348,7 +348,7 @@ namespace GARDETIA.Jalmetro2024.Controls.SubItemAlmFolder
             if (subitem == null || subitem.Id == "")
                 return;
             Uri myUri;
-            if (Uri.TryCreate($"http://{Classes.Database.GlobalVars.filesHost}:{Global.Vars.HTTPPORT}/Profil{Global.Vars.DirPrefix}/{subitem.Id}.png", UriKind.Absolute, out myUri))
+            if (Uri.TryCreate($"http://{Classes.Database.GlobalVars.filesHost}:{GARDETIA.Global.Vars.HTTPPORT}/Profil{GARDETIA.Global.Vars.DirPrefix}/{subitem.Id}.png", UriKind.Absolute, out myUri))
             {
                 WebRequest request = WebRequest.Create(myUri);
 

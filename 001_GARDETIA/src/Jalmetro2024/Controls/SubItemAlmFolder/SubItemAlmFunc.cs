@@ -1,15 +1,10 @@
 using GARDETIA.Jalmetro2024.Global24;
-using GARDETIA.Jalmetro2024.Items;
-using GARDETIA.Jalmetro2024.Items.ItemFolder;
 using GARDETIA.Classes;
 using GARDETIA.Global;
 using GARDETIA.Style;
 using MySql.Data.MySqlClient;
-using static GARDETIA.Global.Enums;
 using static GARDETIA.Global.Functions;
 using static GARDETIA.Global.HelperVars;
-using static GARDETIA.Global.DefaultValues;
-using GARDETIA.Jalmetro2024.Function;
 
 namespace GARDETIA.Jalmetro2024.Controls.SubItemAlmFolder;
 
@@ -44,7 +39,7 @@ public class SubItemAlmFunc
                 } else {
                     // The digits after the first character give a one-based barcode field, so "B2"
                     // reads tmp[1]; a field past the end is skipped.
-                    var index = int.Parse(choice[1..])-1;
+                    var index = int.Parse(choice.Substring(1))-1;
                     if (index < tmp.Length)
                     temp.Add(choice, tmp[index++]);
                 }

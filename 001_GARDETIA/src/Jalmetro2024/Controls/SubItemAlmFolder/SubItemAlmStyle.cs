@@ -17,7 +17,7 @@ public class SubItemAlmStyle
         this.SubItemControl = item;
         // The searcher is wired to the row's text box, id label and B1 button.
         item.SubItemSearcher = new A_Searcher(item.PP, item.PP.Parent, item.txt_SubItemStr,
-            item.lbl_SubItemId, item.B1, item.lbl_SubItemId, item.txt_SubItemStr, FormType.SubItem1.ToString(), 4, 4);
+            item.lbl_SubItemId, item.B1, item.lbl_SubItemId, item.txt_SubItemStr, "SubItem1", 4, 4);
         
     }
 
@@ -59,7 +59,7 @@ public class SubItemAlmStyle
             }
             else
             {
-                var tmp = SubItemControl.subitem == null ? [] : SubItemControl.subitem.Barcode.Split(SEP);
+                var tmp = SubItemControl.subitem == null ? [] : SubItemControl.subitem.Barcode.Split(HelperVars.SEP);
                 foreach (var choice in SubItemControl.itemControl.form.ItemVScroll.choices) {
                     // One bound is added for each choice, even when making a label fails, so the
                     // two lists stay the same length.

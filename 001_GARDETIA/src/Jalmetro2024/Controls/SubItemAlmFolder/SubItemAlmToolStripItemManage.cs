@@ -1,15 +1,12 @@
 using GARDETIA.Classes;
 using GARDETIA.Global;
-using GARDETIA.Jalmetro2024.Items;
 using GARDETIA.Style;
 using MySql.Data.MySqlClient;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using static GARDETIA.Global.Functions;
-using static GARDETIA.Jalmetro2024.Global24.StaticFunc;
 using static GARDETIA.Global.HelperVars;
-using GARDETIA.Jalmetro2024.Function;
 using GARDETIA.Jalmetro2024.Global24;
 
 namespace GARDETIA.Jalmetro2024.Controls.SubItemAlmFolder

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using static GARDETIA.Jalmetro2024.Controls.AdvDataGridViewFolder.ColoredRowCell;
 using GARDETIA.Classes;
 using GARDETIA.Jalmetro2024.Global24;
 

@@ -1,9 +1,5 @@
 using GARDETIA.Classes;
 using GARDETIA.Jalmetro2024.Global24;
-using GARDETIA.Jalmetro2024.OrdersFolder;
-using GARDETIA.Jalmetro2024.Reports.ReportForms;
-using GARDETIA.Sale.OrderFolder;
-using GARDETIA.Sale.Tawzif;
 using Microsoft.Win32;
 using GARDETIA.Style;
 using System;
@@ -20,51 +16,32 @@ namespace GARDETIA.Jalmetro2024.Controls.SubItemFolder
     {
         public static async Task GetItems(ItemControl itemControl)
         {
-            var items24 = await itemControl.DB24.TawzItemFilt("ItItId", null);
-
-            var found = items24.Find(it =>
-            Conv.ToLong(it.theItem.ItemId) == Conv.ToLong(((Control)itemControl.odet.txt_ItemStr).Tag));
-            if (found != null)
+            // The related items of a gathering item are its item pairs.
+            var found = ItemsPairs.AllItemsPairs(itemControl.txt_ItemString.lbl_ItemId.Text);
+            if (found.Count > 0)
             {
-                var odetSubItemNew = await found.GetRelatedItems();
+                var odetSubItemNew = found.Select(it => new OrdersDet { theItemId = it.theItemId }).ToList();
                 // Every related item is loaded with quantity 1, whatever quantity was stored for
                 // it.
-                odetSubItemNew.odets.ForEach(odet => { odet.Quantity = 1; });
+                odetSubItemNew.ForEach(odet => { odet.Quantity = 1; });
 
-                await LoadSubItems(itemControl, odetSubItemNew.odets);
+                await LoadSubItems(itemControl, odetSubItemNew);
             }
         }
         public static async Task LoadSubItems(ItemControl itemControl,List<OrdersDet> odetSubItemNew)
         {
             foreach (var subOdet in odetSubItemNew)
             {
-                var ms = new MemoryStream();
-                var SubItemControl1 = await SubItemControl.Create(ms, itemControl,true);
-                SubItemControl1.lbl_ItemId.Text = ((Control)itemControl.odet.txt_ItemStr).Tag.ToString();
-                SubItemControl1.lbl_ItemSubId.Text = subOdet.theItemId;
-                SubItemControl1.lbl_ColorCode.Text = subOdet.Color;
-                SubItemControl1.lbl_ColorStr.Text = subOdet.Color;
-                SubItemControl1.lbl_SizesStr.Text = subOdet.Size;
-                SubItemControl1.lbl_Price.Text = "0";
-                SubItemControl1.lbl_OrderId.Text = Conv.ToLong(itemControl.DB24.OrderId).ToString();
-                SubItemControl1.lbl_OrderDetailId.Text = itemControl.odet.OrderDetailId.ToString();
-                SubItemControl1.txt_ItemStr.Text = subOdet.theItem.ItemName;
-                SubItemControl1.Barcode.Text = subOdet.theItem.BarCode24;
-                SubItemControl1.ItemDetailFlg = subOdet.theItem.ItemDetailFlg;
-                // Without a database connection, or with no image path, the image is taken from
-                // the stored bytes instead of the path.
-                SubItemControl1.ImagePath =
-                    !DB24.ConnectionAvailable24() || string.IsNullOrWhiteSpace(subOdet.ImagePath)
-                        ? Conv.ToString(subOdet.ImageByte)
-                        : subOdet.ImagePath;
+                var SubItemControl1 = new SubItemControl(itemControl.odetSubItem.Count, itemControl.PP, subOdet, itemControl, itemControl.txt_ItemString.lbl_ItemId.Text);
 
                 // إضافة عنصر الى الغلاف
-
-                itemControl.flowLayoutPanel1.Controls.Add(SubItemControl1.PP);
+                SubItemControl1.PP.Top = itemControl.L_Number.Bottom + 5 + itemControl.odetSubItem.Count * SubItemControl1.PP.Height;
+                SubItemControl1.PP.Width = itemControl.PP.Width;
+                itemControl.PP.Controls.Add(SubItemControl1.PP);
                 // The row is added and refreshed before its stock color is worked out, so
                 // ColorSubItem acts on a panel that is already displayed.
                 SubItemControl1.PP.Refresh();
-                subOdet.Add24(false. SL());
+                itemControl.odetSubItem.Add(subOdet);
                 await SubItemFunc.ColorSubItem(SubItemControl1);
             }
         }
@@ -73,48 +50,40 @@ namespace GARDETIA.Jalmetro2024.Controls.SubItemFolder
         }
         public static async void OpenPanelSubItem(ItemControl itemControl)
         {
-            // Opening and closing are debounced. The call is ignored if less than Time_Set_UserId
-            // ticks have passed since the last toggle, or less than TimeMUC + 300 ticks since the
-            // time stored in the money panel's Tag. Only a toggle that passes both checks updates
-            // the stored tick.
-            if (System.Environment.TickCount - Conv.ToDouble(((Control)itemControl.form.principleView.lbl_UserId).Tag) < StaticVars.Time_Set_UserId)
+            // Opening and closing are debounced: the call is ignored if less than 300 ticks have
+            // passed since the last toggle, whose tick is kept in the row's Tag.
+            if (System.Environment.TickCount - Conv.ToDouble(itemControl.Tag) < 300)
             {
                 return;
             }
-            if (System.Environment.TickCount - Conv.ToDouble(((Control)itemControl.form.principleView.pnl_Money24).Tag) < Conv.ToInt(StaticVars.TimeMUC) + 300)
-            {
-                return;
-            }
-            ((Control)itemControl.form.principleView.lbl_UserId).Tag = System.Environment.TickCount.ToString();
+            itemControl.Tag = System.Environment.TickCount.ToString();
 
             // A height under 300 is read as collapsed. Expanding loads the sub-items again, while
             // collapsing returns focus to the quantity box.
             if (itemControl.Height < 300)
             {
-                itemControl.ShowWithSubItems();
+                itemControl.Height = 300;
 
                 await GetItems(itemControl);
             }
             else
             {
-                itemControl.ShowWithoutSubItems();
-                itemControl.odet.txt_Quantity.Focus();
+                itemControl.Height = itemControl.PP.Top + itemControl.L_Number.Bottom + 10;
+                itemControl.txt_Quantity.Focus();
             }
         }
         public static async Task SetHeaderImage(ItemControl itemControl)
         {
             await Task.Delay(100);
-            if (string.IsNullOrWhiteSpace(itemControl.ImagePath))
-                itemControl.odet.pbx_Image.Image = GARDETIA.Properties.Resources.GroupOfItems;
-            else
-                itemControl.odet.pbx_Image.Image = await itemControl.ImageByte.Base64ToImage24();
+            itemControl.P_OpenProfile.Image = GARDETIA.Properties.Resources.GroupOfItems;
         }
         public static async Task UpdateViewTotalWeight(ItemControl itemControl)
         {
             await Task.Delay(500);
-            ((Control)itemControl.odet.lbl_TotalWeight).Text = string.Format("{0:#,##0.0000}", itemControl.odet.TotalWeight).Replace(",", "");
-            itemControl.odet.lbl_TotalWeight.Visible = itemControl.odet.TotalWeight > 0;
-            itemControl.odet.lbl_KGLable.Visible = itemControl.odet.TotalWeight > 0;
+            double TotalWeight = itemControl.odetSubItem.Sum(it => Math.Abs(it.Quantity) * SubItem.retreiveWeight(it.theItemId, itemControl.form.DB24.cmd24));
+            itemControl.txt_TotWeight.Text = string.Format("{0:#,##0.0000}", TotalWeight).Replace(",", "");
+            itemControl.txt_TotWeight.Visible = TotalWeight > 0;
+            itemControl.L_TotalWeight.Visible = TotalWeight > 0;
         }
 		public static async Task<bool> ColorSubItem(SubItemControl subItem)
 		{
@@ -145,26 +114,26 @@ namespace GARDETIA.Jalmetro2024.Controls.SubItemFolder
 				var WithParent = OrderStatus.CountInDB(subItem.itemControl.form.DB24.cmd24) > 0 ;
 
 				// كمية في الطلب قيد التنفيذ
-				double OrderQuantityP = OrdersDet.GetOrderQuantity24(ItemId: subItem.lbl_ItemId.Text
+				double OrderQuantityP = OrdersDet.GetOrderQuantity24(theItemId: subItem.lbl_ItemId.Text
 					, StoreId: subItem.itemControl.form.formType == FormType.Order ? "" : subItem.itemControl.form.lbl_StoreId.Text
-					, ColorString: ColorString
-					, SizeString: SizeString
-					, InvoiceId: ""
+					, ColorStr: ColorString
+					, SizeStr: SizeString
+					, UnitId: ""
 					, OrderId: subItem.itemControl.form.formType == FormType.Order && subItem.itemControl.form.order != null ? subItem.itemControl.form.order.OrderId.ToString() : ""
-					, WithParent: WithParent
-					, isP: true
-					, cmd: subItem.itemControl.form.DB24.cmd24);
+					, EnableOrderStatus: WithParent
+					, Reserved: true
+					, cmd1: subItem.itemControl.form.DB24.cmd24);
 
 				// كمية في الطلب الجاهز
-				double OrderQuantityI = OrdersDet.GetOrderQuantity24(ItemId: subItem.lbl_ItemId.Text
+				double OrderQuantityI = OrdersDet.GetOrderQuantity24(theItemId: subItem.lbl_ItemId.Text
 					, StoreId: subItem.itemControl.form.formType == FormType.Order ? "" : subItem.itemControl.form.lbl_StoreId.Text
-					, ColorString: ColorString
-					, SizeString: SizeString
-					, InvoiceId: ""
+					, ColorStr: ColorString
+					, SizeStr: SizeString
+					, UnitId: ""
 					, OrderId: subItem.itemControl.form.formType == FormType.Order && subItem.itemControl.form.order != null ? subItem.itemControl.form.order.OrderId.ToString() : ""
-					, WithParent: WithParent
-					, isP: false
-					, cmd: subItem.itemControl.form.DB24.cmd24);
+					, EnableOrderStatus: WithParent
+					, Reserved: false
+					, cmd1: subItem.itemControl.form.DB24.cmd24);
 
 				double Free;
 				double free_invoice;

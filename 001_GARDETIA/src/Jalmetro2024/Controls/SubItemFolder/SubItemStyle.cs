@@ -1,5 +1,4 @@
 using GARDETIA.Classes;
-using GARDETIA.Jalmetro2024.OrdersFolder;
 using GARDETIA.Style;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -65,11 +65,11 @@ namespace GARDETIA.Jalmetro2024.Helper24.Cost
                 ControlsStyle.PanelBackground(PP, 0, 4);
             }
             new A_Searcher(PP, this.P2, txt_AccountString1, lbl_accid1, lbl_accid1, txt_AccountString1, "AccountChild",
-                tablestyle: 4, Size: 4);
+                BigFontSize: 4, SmallFontSize: 4);
             new A_Searcher(PP, this.P2, txt_AccountString2, lbl_accid2, lbl_accid2, txt_AccountString2, "AccountChild",
-                tablestyle: 4, Size: 4);
+                BigFontSize: 4, SmallFontSize: 4);
             new A_Searcher(PP, this.P2, txt_CurrStr, txt_CurrVal, lbl_CurrId, txt_CurrVal, "CurrVal",
-                tablestyle: 4, Size: 4);
+                BigFontSize: 4, SmallFontSize: 4);
         }
 
         private void LoadCost24()
@@ -214,9 +214,9 @@ namespace GARDETIA.Jalmetro2024.Helper24.Cost
                 cost24.Delete(null);
                 if (cost24.money != null && cost24.money.MoneyId != 0) {
                     // Sales forms use the money tables; other form types use the "24" tables.
-                    var tableName = form.formType == POSFORM.FormType.Sales ? "money" : "money24";
-                    var tableName2 = form.formType == POSFORM.FormType.Sales ? "moneydet" : "moneydet24";
-                    var tableName3 = form.formType == POSFORM.FormType.Sales ? "checksdet" : "checksdet24";
+                    var tableName = form.formType == Jalmetro2024.Global24.FormType.Invoice ? "money" : "money24";
+                    var tableName2 = form.formType == Jalmetro2024.Global24.FormType.Invoice ? "moneydet" : "moneydet24";
+                    var tableName3 = form.formType == Jalmetro2024.Global24.FormType.Invoice ? "checksdet" : "checksdet24";
                     cost24.money.PermenantDeleteMoney(tableName, tableName2, tableName3, form.DB24.cmd24);
                     // Clearing MoneyId means a second delete skips the permanent delete.
                     cost24.money.MoneyId = 0;

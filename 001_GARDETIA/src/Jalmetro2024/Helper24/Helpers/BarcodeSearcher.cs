@@ -146,7 +146,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                     }
                     else
                     {
-                        Unit = Global.Functions.getLangStr("Segment", "");
+                        Unit = GARDETIA.Global.Functions.getLangStr("Segment", "");
                     }
                 }
 
@@ -164,8 +164,8 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                     form.Ctx.ItemIdType[ItemId] = itemsTypes;
                 }
 
-                if (form.Ctx.ItemIdType[ItemId].Size == Global.Enums.Size.Size ||
-                    form.Ctx.ItemIdType[ItemId].Color == Global.Enums.Color.Color)
+                if (form.Ctx.ItemIdType[ItemId].Size == GARDETIA.Global.Enums.Size.Size ||
+                    form.Ctx.ItemIdType[ItemId].Color == GARDETIA.Global.Enums.Color.Color)
                 {
                     if (StaticVars.ShoesMap)
                     {
@@ -176,8 +176,8 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                             ItemColor = itemsMap.Color.ToString();
                         }
                     }
-                    else if (form.Ctx.ItemIdType[ItemId].Size == Global.Enums.Size.Size &&
-                             form.Ctx.ItemIdType[ItemId].Color == Global.Enums.Color.Color)
+                    else if (form.Ctx.ItemIdType[ItemId].Size == GARDETIA.Global.Enums.Size.Size &&
+                             form.Ctx.ItemIdType[ItemId].Color == GARDETIA.Global.Enums.Color.Color)
                     {
                         // Size and colour sit in the last Spec_Shoes_Barcode_digit characters of
                         // the scanned text. The first two of these are the size and the rest is

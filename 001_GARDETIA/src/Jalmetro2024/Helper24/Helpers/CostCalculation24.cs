@@ -1,6 +1,5 @@
 using GARDETIA.Classes;
 using GARDETIA.Global;
-using GARDETIA.Jalmetro2024.DataPage;
 using GARDETIA.Jalmetro2024.Global24;
 using GARDETIA.Style;
 
@@ -27,7 +26,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                 return true;
             }
 
-            StaticVars.LogStage(form, "Start ");
+            StaticVars.LogStage(form, "Start ", "ApplyChangetoPriceAfterCost");
 
             // Both totals are computed once from the prices before any cost is added. Later costs
             // are spread by the original values, not by prices already raised by earlier costs.
@@ -49,7 +48,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                     // Only the first money detail line counts as the cost amount.
                     double CostVal = c.money.MoneyDetailList.Count > 0 ? c.money.MoneyDetailList[0].MoneyPos : 0;
 
-                    if ((c.CostType == Global.Enums.CostType.Quantity) && (CostVal != 0))
+                    if ((c.CostType == GARDETIA.Global.Enums.CostType.Quantity) && (CostVal != 0))
                     {
                         if (it.Quantity != 0)
                         {
@@ -65,7 +64,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                             it.Price += QuntintyPortion * CostVal / it.Quantity;
                         }
                     }
-                    else if ((c.CostType == Global.Enums.CostType.Val) && (CostVal != 0) &&
+                    else if ((c.CostType == GARDETIA.Global.Enums.CostType.Total) && (CostVal != 0) &&
                              (ItemTotalVal != 0) && it.Quantity != 0)
                     {
                         if (it.InvCost == "0")
@@ -87,7 +86,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                 }
             }
 
-            StaticVars.LogStage(form, "End ");
+            StaticVars.LogStage(form, "End ", "ApplyChangetoPriceAfterCost");
             return true;
         }
 
@@ -112,7 +111,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
 
             try
             {
-                StaticVars.LogStage(form, "Start ");
+                StaticVars.LogStage(form, "Start ", "UpdateItemCost24");
                 List<string> ItemIds = new List<string>();
                 List<double> ItemCosts = new List<double>();
 
@@ -177,7 +176,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
             }
             finally
             {
-                StaticVars.LogStage(form, "End ");
+                StaticVars.LogStage(form, "End ", "UpdateItemCost24");
             }
 
             return true;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using JALMETRO.Helper.Helpers;
 using GARDETIA.Classes;
 using GARDETIA.Global;
 using GARDETIA.Jalmetro2024.Global24;

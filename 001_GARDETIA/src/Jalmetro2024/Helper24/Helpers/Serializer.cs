@@ -14,7 +14,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
             try
             {
                 var serializedObject = JsonConvert.SerializeObject(myDictionary, Settings);
-                await File.WriteAllTextAsync(filename, serializedObject);
+                await Task.Run(() => File.WriteAllText(filename, serializedObject));
             }
             catch (Exception e)
             {
@@ -39,7 +39,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
 
         public static async Task ExportAsk(POSFORM form)
         {
-            if (form.ProcessType == Global24.ProcessType.New || form.order == null)
+            if (form.ProcessType == Global24.ProcessType.Add || form.order == null)
             {
                 Global24.Messages.Show(form, "الرجاء تأكيد الحفظ", warningMessage: true, WithoutMute: true);
                 return; // جديد
@@ -131,10 +131,10 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                     invioff = "Start";
                 else
                 {
-                    if (form.formType == POSFORM.FormType.POS ? form.invoice.InvoiceId == 0 : form.order.OrderId == 0)
+                    if (form.formType == FormType.Invoice ? form.invoice.InvoiceId == 0 : form.order.OrderId == 0)
                         invioff = "Closed";
                     else
-                        invioff = form.formType == POSFORM.FormType.POS ? form.invoice.InvoiceId.ToString() : form.order.OrderId.ToString();
+                        invioff = form.formType == FormType.Invoice ? form.invoice.InvoiceId.ToString() : form.order.OrderId.ToString();
                 }
 
                 if (FromStart)
@@ -223,7 +223,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                             try
                             {
                                 mainform.ShowForm(PagesName.POS);
-                                await Global.Helper.ImportData(mainform.posForm, filepath);
+                                await Helper24.Helper.ImportData(mainform.posForm, filepath);
                             }
                             catch
                             { }

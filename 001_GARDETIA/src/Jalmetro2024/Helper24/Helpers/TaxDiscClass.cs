@@ -13,7 +13,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
         {
             try
             {
-                if (form.formType != POSFORM.FormType.POS)
+                if (form.formType != FormType.Invoice)
                     return;
 
                 await LoadTaxesDataSource(form);
@@ -35,7 +35,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
         {
             try
             {
-                if (form.formType != POSFORM.FormType.POS)
+                if (form.formType != FormType.Invoice)
                     return;
 
 
@@ -77,7 +77,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
 
         static async Task LoadTaxAndDiscountFromInvoice(POSFORM form)
         {
-            if (form.formType != POSFORM.FormType.POS)
+            if (form.formType != FormType.Invoice)
                 return;
 
             form.txt_TaxValue.Text = form.txt_TaxValue.Text == "" ? "0.0" : form.txt_TaxValue.Text;
@@ -199,16 +199,91 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                 form.txt_DiscValue.ReadOnly = false;
         }
 
+        /// <summary>
+        /// Keeps form.taxValue and form.discountValue in step with the shown total: the discount is
+        /// taken from the total, the tax is added to what remains.
+        /// </summary>
         public static async Task CalculateTaxDiscount(POSFORM form)
         {
+            if (form.formType != FormType.Invoice)
+                return;
+            try
+            {
+                double total = double.Parse("0" + form.txt_TAmount.Text);
+                TaxAndDiscount(form, total, out form.taxValue, out form.discountValue);
+            }
+            catch
+            {
+                form.taxValue = form.discountValue = 0;
+            }
         }
 
+        /// <summary>
+        /// Applies the chosen tax and discount to the invoice being saved, the reverse of
+        /// LoadTaxAndDiscountFromInvoice: the discount (a value, or "n%" of the lines' total) comes
+        /// off totValue, the tax (a value, or "n%" of what remains) goes on it, and a tax or
+        /// discount of type ItemCostExclusive is folded into the line prices. False when a value
+        /// cannot be read.
+        /// </summary>
         public static bool AddToInvoiceDet(POSFORM form, out double taxValue, out double discountValue)
         {
             taxValue = 0;
             discountValue = 0;
+            if (form.formType != FormType.Invoice)
+                return true;
+            try
+            {
+                double linesTotal = form.invoice.totValue;
+                TaxAndDiscount(form, linesTotal, out taxValue, out discountValue);
 
-            return true;
+                double afterDiscount = linesTotal - discountValue;
+                form.invoice.totValue = afterDiscount + taxValue;
+
+                Discounts _discount = (Discounts)form.cmb_DiscType.SelectedValue;
+                if (_discount != null && _discount.DiscountId > 0 && _discount.DiscountType == Discounts.Type.ItemCostExclusive && linesTotal > 0)
+                {
+                    double Ratio = afterDiscount / linesTotal;
+                    foreach (var invitem in form.invoice.InvoiceDetailList)
+                        invitem.Price *= Ratio;
+                }
+
+                Taxes _taxes = (Taxes)form.cmb_TaxType.SelectedValue;
+                if (form.invoice.TaxId > 0 && _taxes != null && _taxes.TaxType == Taxes.Type.ItemCostExclusive && afterDiscount > 0)
+                {
+                    double Ratio = (afterDiscount + taxValue) / afterDiscount;
+                    foreach (var invitem in form.invoice.InvoiceDetailList)
+                        invitem.Price *= Ratio;
+                }
+                return true;
+            }
+            catch
+            {
+                taxValue = discountValue = 0;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Discount of the total, then tax of the total less the discount; none chosen gives 0.
+        /// </summary>
+        static void TaxAndDiscount(POSFORM form, double total, out double taxValue, out double discountValue)
+        {
+            Discounts _discount = (Discounts)form.cmb_DiscType.SelectedValue;
+            Taxes _taxes = (Taxes)form.cmb_TaxType.SelectedValue;
+
+            discountValue = _discount != null && _discount.DiscountId > 0 ? ValueOrPercent(form.txt_DiscValue.Text, total) : 0;
+            taxValue = _taxes != null && _taxes.TaxId > 0 ? ValueOrPercent(form.txt_TaxValue.Text, total - discountValue) : 0;
+        }
+
+        /// <summary>
+        /// "12.5" is 12.5; "10%" is 10 percent of the base; empty is 0.
+        /// </summary>
+        static double ValueOrPercent(string text, double baseValue)
+        {
+            text = (text ?? "").Trim();
+            if (text == "") return 0;
+            if (double.TryParse(text, out double value)) return value;
+            return baseValue * double.Parse(text.Replace("%", "").Trim()) / 100;
         }
     }
 }

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests reach the program's internal classes (current user, options, queries).
+[assembly: InternalsVisibleTo("GARDETIA.Tests")]

@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using CydeLio.Classes;
+using CydeLio.Classes.Database;
+using CydeLio.Global;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The print service as mono-service runs it: OnStart creates RunPrinting, whose 3-second
+    /// timer prints the queued invoice on Printer1 and sends it to the server database
+    /// (127.0.0.2); OnStop stops it.
+    /// </summary>
+    [Collection("db")]
+    public class ServiceTests
+    {
+        class Service : global::CydeLio.CydeLio
+        {
+            public void Start() => OnStart(new string[0]);
+            public void Stop() => OnStop();
+        }
+
+        static readonly string Log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "service11.log");
+
+        public ServiceTests()
+        {
+            foreach (var host in new[] { "127.0.0.1", "127.0.0.2" })
+                DbFixture.Sql("INSERT IGNORE INTO accounts VALUES ('100','Cash customer',1),('200','Sales box',1),('300','Store',1);" +
+                    "INSERT IGNORE INTO stores VALUES (1,'Main store','300','200','200','200','300','Y');" +
+                    "INSERT IGNORE INTO items (ItemId, ItemString) VALUES ('11','Apple juice'),('12','Bread');", host);
+        }
+
+        /// <summary>Inserts a Sell invoice with its lines (item, quantity, price) and a None/None status; returns its id.</summary>
+        static long QueueInvoice(params (string item, double qty, double price)[] lines)
+        {
+            string values = string.Join(",", lines.Select((l, i) => $"(@i,{i + 1},{l.qty},{l.price},1,'{l.item}')"));
+            return long.Parse(DbFixture.Sql(
+                "INSERT INTO invoices (InvoiceDate, InvoiceNote, invoiceType, theAccountId, GetDate, totValue) VALUES (NOW(), '', 'Sell', '100', NOW(), " +
+                lines.Sum(l => l.qty * l.price) + "); SET @i = LAST_INSERT_ID();" +
+                "INSERT INTO invoicesdet (theInvoiceId, DetId, Quantity, Price, StoreId, theItemId) VALUES " + values + ";" +
+                "INSERT INTO invoicestatus (InvoiceId, PrintStatus, InvStatus) VALUES (@i,'None','None'); SELECT @i;"));
+        }
+
+        static bool WaitFor(Func<bool> condition, int seconds = 20)
+        {
+            for (int i = 0; i < seconds * 4; i++)
+            {
+                if (condition()) return true;
+                Thread.Sleep(250);
+            }
+            return condition();
+        }
+
+        [Fact]
+        public void QueuedInvoiceIsPrintedAndSentToTheServer()
+        {
+            string pdfDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            DateTime started = DateTime.Now.AddSeconds(-1);
+            long id = QueueInvoice(("11", 2, 4.5), ("12", 3, 1.5));
+            var service = new Service();
+            service.Start();
+            try
+            {
+                Assert.True(WaitFor(() => DbFixture.Sql($"SELECT CONCAT(PrintStatus,'/',InvStatus) FROM invoicestatus WHERE InvoiceId = {id}") == "Printed/Sended"),
+                    File.Exists(Log) ? File.ReadAllText(Log) : "no log");
+            }
+            finally
+            {
+                service.Stop();
+            }
+            Assert.Equal("Sell 13.5 2", DbFixture.Sql("SELECT CONCAT(i.invoiceType,' ',i.totValue,' ',COUNT(*)) FROM invoices AS i JOIN invoicesdet AS d ON d.theInvoiceId = i.InvoiceId " +
+                "WHERE i.theAccountId = '100' AND i.totValue = 13.5 GROUP BY i.InvoiceId", "127.0.0.2"));
+            Assert.True(WaitFor(() => Directory.Exists(pdfDir) && new DirectoryInfo(pdfDir).GetFiles("*.pdf").Any(f => f.LastWriteTime >= started)),
+                "no new PDF from Printer1 in " + pdfDir);
+        }
+
+        [Fact]
+        public void MissingItemIsLoggedAndTheServiceGoesOnTicking()
+        {
+            long id = QueueInvoice(("no-such-item", 1, 5));
+            var service = new Service();
+            service.Start();
+            try
+            {
+                int Failures() => File.Exists(Log) ? File.ReadAllText(Log).Split(new[] { "Failed to print Invoice" }, StringSplitOptions.None).Length - 1 : 0;
+                int before = Failures();
+                Assert.True(WaitFor(() => Failures() >= before + 2), "the failing tick was not logged twice");
+                Assert.Equal("None/None", DbFixture.Sql($"SELECT CONCAT(PrintStatus,'/',InvStatus) FROM invoicestatus WHERE InvoiceId = {id}"));
+            }
+            finally
+            {
+                service.Stop();
+                DbFixture.Sql($"DELETE FROM invoicestatus WHERE InvoiceId = {id}");
+            }
+        }
+
+        [Fact]
+        public void ServiceStopsWhenTheDatabaseWasNeverReached()
+        {
+            MySQLClass.Localcmd = null;
+            MySQLClass.LocalCon = null;
+            string stopLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "service22.log");
+            File.Delete(stopLog);
+            var service = new Service();
+            service.Start();
+            service.Stop();
+            Assert.False(File.Exists(stopLog));
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task QueueHoldsUnprintedOrUnsentInvoicesOldestFirst()
+        {
+            DbFixture.Sql("DELETE FROM invoicestatus; INSERT INTO invoicestatus (InvoiceId, PrintStatus, InvStatus) VALUES " +
+                "(903,'Printed','None'),(901,'Printed','Sended'),(902,'None','Sended'),(904,'None','None');");
+            try
+            {
+                Assert.True(Functions.ReadConfigFiles());
+                Assert.True(await MySQLClass.ReconnectIfClosed());
+                var queue = await InvoiceStatus.AllInvoiceNotPrintedNotSended(MySQLClass.Localcmd);
+                Assert.Equal(new long[] { 902, 903, 904 }, queue.Select(s => s.InvoiceId).ToArray());
+                Assert.Equal(Enums.PrintingStatus.Printed, queue[1].PrintStatus);
+                Assert.Equal(Enums.InvoiceStatus.None, queue[1].InvStatus);
+            }
+            finally
+            {
+                DbFixture.Sql("DELETE FROM invoicestatus WHERE InvoiceId > 900;");
+            }
+        }
+    }
+}

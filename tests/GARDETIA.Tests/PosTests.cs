@@ -1,0 +1,154 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using GARDETIA;
+using GARDETIA.Classes;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Job 2, selling at the POS (POSFORM as a new sell invoice), and the tax and discount rules
+    /// its save rests on.
+    /// </summary>
+    [Collection("db")]
+    public class PosTests
+    {
+        static PosTests()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            GARDETIA.Style.ControlsStyle.InitialControlStyle();
+        }
+
+        static void Pump(Func<bool> until, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!until() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+        }
+
+        static T Run<T>(Task<T> task)
+        {
+            Pump(() => task.IsCompleted, 60);
+            return task.Result;
+        }
+
+        static void Run(Task task) => Pump(() => task.IsCompleted, 60);
+
+        static int Count(string table, string where = "1=1") => int.Parse(DbFixture.Sql($"SELECT COUNT(*) FROM {table} WHERE {where};"));
+
+        /// <summary>
+        /// An item with a unit, a barcode and a sell price of 5, a customer, a 10% tax and a
+        /// discount of 3.
+        /// </summary>
+        static void ShopData()
+        {
+            DbFixture.Sql(
+                "INSERT INTO items (ItemId, ItemString, Barcode, ItemType) VALUES ('501', 'Green Tea 100g', '', 'a_store');" +
+                "INSERT INTO itemunitequivalent (Id, ItemUnit, Quantity, Barcode, theItemId, OrderNum) VALUES (71, 'Piece', 1, '6281000000017', '501', 1);" +
+                "INSERT INTO itemsprices (PriceListId, ItemId, SellPrice, BuyPrice, itemunit, Equation) VALUES (1, '501', 5, 3, 'Piece', '');" +
+                "INSERT INTO itemsprices (PriceListId, ItemId, SellPrice, BuyPrice, itemunit, Equation) VALUES (1, '501', 5, 3, '', '');" +
+                "INSERT INTO accounts (AccountId, AccountString, ParentId, AccountType, DefPrc, IsActive) VALUES ('1201', 'Customer Sami', '12', 'C', '1', 'Y');" +
+                "INSERT INTO taxes (TaxId, TaxString, TaxType, TaxDesc, TaxValue, AccountId, isActive) VALUES (1, 'VAT', 'accTaxesExclusive', '', '10%', '2101', 'Y');" +
+                "INSERT INTO discounts (DiscountId, DiscountString, DiscountType, DiscountDesc, DiscountValue, BuyAccountId, SellAccountId, isActive) VALUES (1, 'Cash', 'accDiscountsExclusive', '', '3', '4101', '4102', 'Y');");
+        }
+
+        [Fact]
+        public void A_new_sale_is_saved_then_edited()
+        {
+            DbFixture.Reload();
+            ShopData();
+            using var main = new MainForm();
+            main.Show();
+            Pump(() => main.posForm != null && main.posForm.ItemVScroll != null && !main.posForm.PLoading.Visible);
+            var pos = main.posForm;
+
+            // The item twice: the second pick adds to the same line.
+            Run(pos.ItemVScroll.FindInsert("501", "Piece"));
+            Run(pos.ItemVScroll.FindInsert("501", "Piece"));
+            Pump(() => pos.txt_TAmount.Text == "10.00");
+            Assert.Equal("10.00", pos.txt_TAmount.Text);
+
+            // Saving with no customer shows the message and writes nothing.
+            Assert.False(Run(pos.PerformSave()));
+            Assert.Equal(0, Count("invoices"));
+
+            pos.lbl_AccId.Text = "1201";
+            Assert.True(Run(pos.PerformSave()));
+            Assert.False(pos.isError);
+            long id = pos.invoice.InvoiceId;
+            Assert.NotEqual(0, id);
+            Assert.Equal(GARDETIA.Jalmetro2024.Global24.ProcessType.Edit, pos.ProcessType);
+            Assert.Equal(1, Count("invoices"));
+            Assert.Equal("-2", DbFixture.Sql($"SELECT ROUND(Quantity) FROM invoicesdet WHERE theInvoiceId = {id};"));
+            Assert.Equal(1, Count("money"));
+            Assert.True(Count("moneydet") > 0);
+            Assert.Equal(1, Count("invoicestatus", $"InvoiceId = {id}"));
+
+            // The price of the line changes; the second save updates the same invoice.
+            pos.ItemVScroll.MyControl[0].txt_PriceVal.Text = "7";
+            Pump(() => pos.txt_TAmount.Text == "14.00");
+            Assert.True(Run(pos.PerformSave()));
+            Assert.Equal(id, pos.invoice.InvoiceId);
+            Assert.Equal(1, Count("invoices"));
+            Assert.Equal(1, Count("invoicesdet"));
+            Assert.Equal(1, Count("money"));
+            Assert.Equal(1, Count("invoicestatus"));
+            Assert.Equal("14", DbFixture.Sql($"SELECT ROUND(totValue) FROM invoices WHERE InvoiceId = {id};"));
+
+            // Deleting the line empties the total.
+            Run(pos.ItemVScroll.ClearControl(0));
+            Pump(() => pos.txt_TAmount.Text == "0.00");
+            Assert.Equal("0.00", pos.txt_TAmount.Text);
+        }
+
+        [Fact]
+        public void Tax_and_discount_as_value_or_percent_come_off_and_go_back_on_the_invoice()
+        {
+            DbFixture.Reload();
+            ShopData();
+            using var main = new MainForm();
+            main.Show();
+            Pump(() => main.posForm != null && main.posForm.ItemVScroll != null && !main.posForm.PLoading.Visible);
+            var pos = main.posForm;
+
+            var tax = ((System.Collections.Generic.List<Taxes>)pos.cmb_TaxType.DataSource).First(t => t.TaxId == 1);
+            var disc = ((System.Collections.Generic.List<Discounts>)pos.cmb_DiscType.DataSource).First(d => d.DiscountId == 1);
+            pos.cmb_TaxType.SelectedItem = tax;
+            pos.cmb_DiscType.SelectedItem = disc;
+            pos.invoice.TaxId = 1;
+            pos.txt_TaxValue.Text = "10%";
+            pos.txt_DiscValue.Text = "3";
+            pos.invoice.totValue = 103;
+            pos.invoice.InvoiceDetailList.Add(new InvoicesDet { theItemId = "501", Quantity = -1, Price = 103 });
+
+            // Discount 3 of 103, then 10% tax of the 100 left.
+            Assert.True(GARDETIA.Jalmetro2024.Helper24.Helpers.TaxDiscClass.AddToInvoiceDet(pos, out double taxValue, out double discountValue));
+            Assert.Equal(3, discountValue, 6);
+            Assert.Equal(10, taxValue, 6);
+            Assert.Equal(110, pos.invoice.totValue, 6);
+            Assert.Equal(103, pos.invoice.InvoiceDetailList[0].Price, 6);
+
+            // Folded into the prices, a tax comes back out of them on load.
+            tax.TaxType = Taxes.Type.ItemCostExclusive;
+            disc.DiscountType = Discounts.Type.ItemCostExclusive;
+            pos.txt_DiscValue.Text = "10%";
+            pos.invoice.totValue = 200;
+            pos.invoice.InvoiceDetailList[0].Price = 200;
+            Assert.True(GARDETIA.Jalmetro2024.Helper24.Helpers.TaxDiscClass.AddToInvoiceDet(pos, out taxValue, out discountValue));
+            Assert.Equal(20, discountValue, 6);
+            Assert.Equal(18, taxValue, 6);
+            Assert.Equal(198, pos.invoice.totValue, 6);
+            Assert.Equal(198, pos.invoice.InvoiceDetailList[0].Price, 6);
+
+            // A percentage that is not a number stops the save.
+            pos.txt_TaxValue.Text = "x%";
+            Assert.False(GARDETIA.Jalmetro2024.Helper24.Helpers.TaxDiscClass.AddToInvoiceDet(pos, out _, out _));
+        }
+    }
+}
