@@ -248,3 +248,72 @@ INSERT IGNORE INTO words (WordId, LangId, WordString, type) VALUES
   ('Buy', 'ar', 'شراء', ''),
   ('ReturnSell', 'ar', 'مرتجع بيع', ''),
   ('ReturnBuy', 'ar', 'مرتجع شراء', '');
+
+-- POS sale (POSFORM): prices, tax and discount types, projects, currencies and item types the
+-- sale screen reads.
+CREATE TABLE IF NOT EXISTS itemsprices (
+  PriceListId BIGINT NOT NULL,
+  ItemId VARCHAR(50) NOT NULL,
+  SellPrice DOUBLE NOT NULL DEFAULT 0,
+  BuyPrice DOUBLE NOT NULL DEFAULT 0,
+  itemunit VARCHAR(50) NOT NULL DEFAULT '',
+  Equation VARCHAR(100) NOT NULL DEFAULT '',
+  PRIMARY KEY (PriceListId, ItemId, itemunit)
+) DEFAULT CHARSET=utf8mb4;
+
+-- TaxType / DiscountType: the enum's number; TaxValue / DiscountValue: a value or 'n%'.
+CREATE TABLE IF NOT EXISTS taxes (
+  TaxId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  TaxString VARCHAR(100) NOT NULL DEFAULT '',
+  TaxType INT NOT NULL DEFAULT 0,
+  TaxDesc VARCHAR(255) NOT NULL DEFAULT '',
+  TaxValue VARCHAR(20) NOT NULL DEFAULT '0',
+  AccountId VARCHAR(50) NOT NULL DEFAULT '',
+  isActive CHAR(1) NOT NULL DEFAULT 'Y'
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS discounts (
+  DiscountId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  DiscountString VARCHAR(100) NOT NULL DEFAULT '',
+  DiscountType INT NOT NULL DEFAULT 0,
+  DiscountDesc VARCHAR(255) NOT NULL DEFAULT '',
+  DiscountValue VARCHAR(20) NOT NULL DEFAULT '0',
+  BuyAccountId VARCHAR(50) NOT NULL DEFAULT '',
+  SellAccountId VARCHAR(50) NOT NULL DEFAULT '',
+  isActive CHAR(1) NOT NULL DEFAULT 'Y'
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS projects (
+  ProjectId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  ProjectString VARCHAR(255) NOT NULL DEFAULT '',
+  ProjectDescription VARCHAR(255) NOT NULL DEFAULT '',
+  ProjectAcc VARCHAR(50) NOT NULL DEFAULT '',
+  isActive CHAR(1) NOT NULL DEFAULT 'Y'
+) DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO projects (ProjectId, ProjectString) VALUES (1, 'Main');
+
+CREATE TABLE IF NOT EXISTS currency (
+  CurrId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  CurrString VARCHAR(50) NOT NULL DEFAULT '',
+  CurrVal DOUBLE NOT NULL DEFAULT 1
+) DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO currency (CurrId, CurrString, CurrVal) VALUES (1, 'Local', 1);
+
+-- Item types of the 2024 screens: the enum member names as text.
+CREATE TABLE IF NOT EXISTS itemstypes24 (
+  ItemTypeId VARCHAR(50) NOT NULL PRIMARY KEY,
+  ItemTypeString VARCHAR(100) NOT NULL DEFAULT '',
+  Quantity VARCHAR(10) NOT NULL DEFAULT 'D2',
+  Price VARCHAR(10) NOT NULL DEFAULT 'D2',
+  Color VARCHAR(10) NOT NULL DEFAULT 'None',
+  Size VARCHAR(10) NOT NULL DEFAULT 'None',
+  Note VARCHAR(10) NOT NULL DEFAULT 'None',
+  IDate VARCHAR(10) NOT NULL DEFAULT 'None',
+  Bonus VARCHAR(10) NOT NULL DEFAULT 'None',
+  Serial VARCHAR(10) NOT NULL DEFAULT 'None',
+  SubItem VARCHAR(10) NOT NULL DEFAULT 'None',
+  Dimention VARCHAR(10) NOT NULL DEFAULT 'None',
+  OrderNum INT NOT NULL DEFAULT 0,
+  isActive CHAR(1) NOT NULL DEFAULT 'Y'
+) DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO itemstypes24 (ItemTypeId, ItemTypeString) VALUES ('a_store', 'a_store');
