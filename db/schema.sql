@@ -128,7 +128,14 @@ CREATE TABLE IF NOT EXISTS itemunitequivalent (
 CREATE TABLE IF NOT EXISTS accounts (
   AccountId VARCHAR(30) NOT NULL PRIMARY KEY,
   AccountString VARCHAR(300),
-  AccountType INT NOT NULL DEFAULT 1
+  AccountType INT NOT NULL DEFAULT 1,
+  ParentId VARCHAR(30) NOT NULL DEFAULT '0',
+  DefPrc VARCHAR(30) NOT NULL DEFAULT '1',
+  IsActive CHAR(1) NOT NULL DEFAULT 'T',
+  SpecialId VARCHAR(100) NOT NULL DEFAULT '',
+  Tel1 VARCHAR(50) NOT NULL DEFAULT '',
+  EmployeeId VARCHAR(30) NOT NULL DEFAULT '',
+  KEY (ParentId)
 ) DEFAULT CHARSET=utf8mb4;
 
 -- Stores and their accounts (Stores.retreiveStore; read by column position).
@@ -317,3 +324,180 @@ CREATE TABLE IF NOT EXISTS itemstypes24 (
   isActive CHAR(1) NOT NULL DEFAULT 'Y'
 ) DEFAULT CHARSET=utf8mb4;
 INSERT IGNORE INTO itemstypes24 (ItemTypeId, ItemTypeString) VALUES ('a_store', 'a_store');
+
+-- ---------------------------------------------------------------------------------------------
+-- GARDETIA: the tables its data classes read and write on the POS, invoice and start-up paths.
+
+-- Kinds of account (AccountTypes.AllAccountType); 2 = parent account.
+CREATE TABLE IF NOT EXISTS accounttypes (
+  AccountTypeId INT NOT NULL PRIMARY KEY,
+  AccountTypeString VARCHAR(100) NOT NULL DEFAULT '',
+  Isemp CHAR(1) NOT NULL DEFAULT 'N'
+) DEFAULT CHARSET=utf8mb4;
+
+-- Last price of an item for an account (ItemsLastPrices).
+CREATE TABLE IF NOT EXISTS itemslastprices (
+  theAccountId VARCHAR(30) NOT NULL,
+  theItemId VARCHAR(100) NOT NULL,
+  Cost DOUBLE NOT NULL DEFAULT 0,
+  Field1 DOUBLE NOT NULL DEFAULT 0,
+  itemunit VARCHAR(50) NOT NULL DEFAULT '',
+  PRIMARY KEY (theAccountId, theItemId, itemunit)
+) DEFAULT CHARSET=utf8mb4;
+
+-- Dated batches of items (ItemDate): pieces in and out per item and date.
+CREATE TABLE IF NOT EXISTS itemdate (
+  ItemId VARCHAR(100) NOT NULL,
+  IDate DATE NOT NULL,
+  INum DOUBLE NOT NULL DEFAULT 0,
+  UsedINum DOUBLE NOT NULL DEFAULT 0,
+  PRIMARY KEY (ItemId, IDate)
+) DEFAULT CHARSET=utf8mb4;
+
+-- Serial numbers on invoice lines (ItemSerialNew); LInvId/LDetId/RefId point at the source row.
+CREATE TABLE IF NOT EXISTS itemserialnew (
+  SerialId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SerialString VARCHAR(300) NOT NULL DEFAULT '',
+  InvId BIGINT NOT NULL DEFAULT 0,
+  DetId INT NOT NULL DEFAULT 0,
+  ItemId VARCHAR(100) NOT NULL DEFAULT '',
+  Quantity DECIMAL(30,6) NOT NULL DEFAULT 0,
+  InvType VARCHAR(20) NOT NULL DEFAULT '',
+  EndDate DATE,
+  LInvId BIGINT NOT NULL DEFAULT 0,
+  LDetId INT NOT NULL DEFAULT 0,
+  RefId BIGINT NOT NULL DEFAULT 0,
+  KEY (InvId),
+  KEY (SerialString)
+) DEFAULT CHARSET=utf8mb4;
+
+-- Extra costs of making an item (ItemAccounts).
+CREATE TABLE IF NOT EXISTS itemaccounts (
+  Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  ItemId VARCHAR(100) NOT NULL DEFAULT '',
+  AccountId VARCHAR(30) NOT NULL DEFAULT '',
+  ItemPrice DOUBLE NOT NULL DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+-- Options of Android profiles (AndroidSystemOptions).
+CREATE TABLE IF NOT EXISTS androidsystemoptions (
+  OptionId VARCHAR(100) NOT NULL,
+  ProfileID VARCHAR(30) NOT NULL,
+  OptionVal TEXT,
+  PRIMARY KEY (OptionId, ProfileID)
+) DEFAULT CHARSET=utf8mb4;
+
+-- Cheques of money vouchers (Check; written and read by column position). MoneyId is the
+-- voucher's id * 10 + 1 or 2.
+CREATE TABLE IF NOT EXISTS checksdet (
+  CheckId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  MoneyId BIGINT NOT NULL DEFAULT 0,
+  Status VARCHAR(20) NOT NULL DEFAULT '',
+  CheckDate DATE,
+  CheckValue DOUBLE NOT NULL DEFAULT 0,
+  ChID VARCHAR(100) NOT NULL DEFAULT '',
+  BankId INT NOT NULL DEFAULT 0,
+  CheckString VARCHAR(300) NOT NULL DEFAULT '',
+  CheckNote TEXT,
+  CheckBack VARCHAR(300) NOT NULL DEFAULT '',
+  BranchBank VARCHAR(100) NOT NULL DEFAULT '',
+  Returned VARCHAR(10) NOT NULL DEFAULT '',
+  AccountOwnerNo VARCHAR(100) NOT NULL DEFAULT '',
+  RefId BIGINT NOT NULL DEFAULT 0,
+  KEY (MoneyId)
+) DEFAULT CHARSET=utf8mb4;
+
+-- Commission count of cheques per money voucher (Check.UpdateCommissionCounter).
+CREATE TABLE IF NOT EXISTS checkscommission (
+  CheckId BIGINT NOT NULL,
+  MoneyId BIGINT NOT NULL,
+  Counter INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (CheckId, MoneyId)
+) DEFAULT CHARSET=utf8mb4;
+
+-- Privileges of each user category (Privileges.fillPrivilegesTable).
+CREATE TABLE IF NOT EXISTS privileges (
+  PrivilegeId VARCHAR(100) NOT NULL,
+  theCategoryId BIGINT NOT NULL,
+  PrivilegeVal VARCHAR(10) NOT NULL DEFAULT 'F',
+  PrivilegeDesc VARCHAR(255) NOT NULL DEFAULT '',
+  PRIMARY KEY (PrivilegeId, theCategoryId)
+) DEFAULT CHARSET=utf8mb4;
+
+-- Options GARDETIA reads at start (StaticVars.InitializeVar) and on the POS path.
+INSERT IGNORE INTO systemoptions (OptionId, OptionDesc, OptionVal) VALUES
+  ('Item-Searcher-Width', 'Width of the item searcher, percent of the line', '25'),
+  ('Enable-Shipment-Order', 'Shipment orders (Y/N)', 'N'),
+  ('Invoice-Multiple-Stores', 'Several stores in one invoice (Y/N)', 'N'),
+  ('Invoice-Allow-InOut', 'In and out lines in one invoice (Y/N)', 'N'),
+  ('Order-Status-Date', 'Order status dates (Y/N)', 'N'),
+  ('Orders-Show-Stores', 'Show the stores box (Y/N)', 'N'),
+  ('Return-Item-Invoice-Allow', 'Return items without their invoice (Y/N)', 'Y'),
+  ('BARCODE-Not-Found-Alarm', 'Sound when a barcode is not found (Y/N)', 'N'),
+  ('Enable-Spec-Shoes-Barcode', 'Shoes barcodes: Y-digits or N', 'N'),
+  ('Account-Gold', 'Gold accounts (Y/N)', 'N'),
+  ('Invoice-Shoes-Map-Barcode', 'Shoes map barcodes (Y/N)', 'N'),
+  ('2024-Item-Cost', 'Item cost shown on the POS', ''),
+  ('isActive-Projects', 'Projects (Y/N)', 'N'),
+  ('2024-Zero-Quantity', 'Allow zero quantity lines (Y/N)', 'N'),
+  ('2024-Cost-Panel', 'Cost panel fields, separated by |', ''),
+  ('3rod-More-Than-One-Item', 'Offers on more than one item (Y/N)', 'N'),
+  ('Show-Offer-Price', 'Show the offer price (Y/N)', 'N'),
+  ('Decimal-Places', 'Decimal places of amounts', '2'),
+  ('Searcher-Speed-Threshold', 'Milliseconds between keys that mark a barcode scanner', '50'),
+  ('Aluminum-Round', 'Rounding of aluminium lengths, percent', '0'),
+  ('Print-Without-Save', 'Print an invoice without saving it (Y/N)', 'N'),
+  ('Commission-Sys', 'Cheque commissions (Y/N)', 'N'),
+  ('Accounts-Default-ID', 'Parent of accounts added from a searcher', '1'),
+  ('Items-Default-ID', 'Parent of items added from a searcher', '0'),
+  ('Android-GetData-InMonth', 'Months of data sent to Android', '1');
+
+-- The account types.
+INSERT IGNORE INTO accounttypes (AccountTypeId, AccountTypeString, Isemp) VALUES (1, 'حساب', 'N'), (2, 'حساب رئيسي', 'N');
+
+-- Privileges of user 1's category.
+INSERT IGNORE INTO privileges (PrivilegeId, theCategoryId, PrivilegeVal, PrivilegeDesc) VALUES
+  ('Closing-Invoices', 1, 'T', 'Close invoices (cost linking)'),
+  ('Invoice-Item-Cost', 1, 'T', 'See item costs on invoices'),
+  ('Sell-Price-Unlimited', 1, 'T', 'Sell below the minimum price'),
+  ('Edit-Item', 1, 'T', 'Edit items'),
+  ('Add-Account', 1, 'T', 'Add accounts from a searcher'),
+  ('Prices-SeeSell', 1, 'T', 'See sell prices'),
+  ('Prices-SeeBuy', 1, 'T', 'See buy prices'),
+  ('Prices-SeeMachine', 1, 'T', 'See machine prices'),
+  ('Orders-SeeAll', 1, 'T', 'See all orders'),
+  ('Orders-SeeSell', 1, 'T', 'See sell orders'),
+  ('Orders-SeeBuy', 1, 'T', 'See buy orders'),
+  ('Invoices-SeeSell', 1, 'T', 'See sell invoices'),
+  ('Invoices-SeeBuy', 1, 'T', 'See buy invoices'),
+  ('Invoices-SeeReturnSell', 1, 'T', 'See sell return invoices'),
+  ('Invoices-SeeReturnBuy', 1, 'T', 'See buy return invoices'),
+  ('Invoices-SeeMachine', 1, 'T', 'See machine invoices');
+
+-- POS buttons (POSButtons.LoadButtons → PosButtonsUi.Build): Action and Hotkey hold enum names;
+-- ItemId names an item, or for ItemsList a 'c_cont' category whose items ItemsListPanel shows.
+CREATE TABLE IF NOT EXISTS posbuttons (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  `Text` VARCHAR(300) NOT NULL DEFAULT '',
+  `Row` INT NOT NULL DEFAULT 0,
+  `Col` INT NOT NULL DEFAULT 0,
+  ColSpan INT NOT NULL DEFAULT 1,
+  RowSpan INT NOT NULL DEFAULT 1,
+  Action VARCHAR(50) NOT NULL DEFAULT 'NONE',
+  Hotkey VARCHAR(30) NOT NULL DEFAULT 'None',
+  ItemId VARCHAR(30) NOT NULL DEFAULT '',
+  IsActive TINYINT(1) NOT NULL DEFAULT 1
+) ENGINE=MyISAM DEFAULT CHARSET=utf8mb4;
+
+-- Item categories (ItemsTypes; ItemsListPanel joins items to it).
+CREATE TABLE IF NOT EXISTS itemstypes (
+  ItemTypeId VARCHAR(50) NOT NULL PRIMARY KEY,
+  ItemTypeString VARCHAR(100) NOT NULL DEFAULT '',
+  Tag1 CHAR(1) NOT NULL DEFAULT '2',
+  Tag2 CHAR(1) NOT NULL DEFAULT '2',
+  Tag3 CHAR(1) NOT NULL DEFAULT '2',
+  Tag4 CHAR(1) NOT NULL DEFAULT '2',
+  OrderNum INT NOT NULL DEFAULT 1,
+  isActive CHAR(1) NOT NULL DEFAULT 'Y'
+) DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO itemstypes (ItemTypeId, ItemTypeString) VALUES ('a_store', 'a_store'), ('c_cont', 'c_cont');

@@ -73,7 +73,7 @@ namespace CydeLio
                 timer.Stop();
                 timer.Dispose();
             }
-            MySQLClass.Localcmd.Dispose();
+            MySQLClass.Localcmd?.Dispose();
             MySQLClass.LocalCon?.Close();
             MySQLClass.LocalCon = null;
 

@@ -28,8 +28,8 @@ namespace Tests
         public ServiceTests()
         {
             foreach (var host in new[] { "127.0.0.1", "127.0.0.2" })
-                DbFixture.Sql("INSERT IGNORE INTO accounts VALUES ('100','Cash customer',1),('200','Sales box',1),('300','Store',1);" +
-                    "INSERT IGNORE INTO stores VALUES (1,'Main store','300','200','200','200','300','Y');" +
+                DbFixture.Sql("INSERT IGNORE INTO accounts (AccountId, AccountString) VALUES ('100','Cash customer'),('200','Sales box'),('300','Store');" +
+                    "INSERT IGNORE INTO stores (StoreId, StoreString, DefAccount, SDefAccount, RBDefAccount, RSDefAccount, FDefAccount) VALUES (1,'Main store','300','200','200','200','300');" +
                     "INSERT IGNORE INTO items (ItemId, ItemString) VALUES ('11','Apple juice'),('12','Bread');", host);
         }
 

@@ -28,7 +28,11 @@ namespace GARDETIA.Style
             coconCollection.AddFontFile("SystemFiles/Fonts/m05.TTF");
             for (int i = 0; i < coconFont.Length; i++)
             {
-                coconFont[i] = new Font(coconCollection.Families[0], 7 + i, FontStyle.Regular);
+                // Under Mono a font made from a private collection's family cannot be measured
+                // (libgdiplus reports FontFamilyNotFound), so there it is taken by the family's name.
+                coconFont[i] = Type.GetType("Mono.Runtime") == null
+                    ? new Font(coconCollection.Families[0], 7 + i, FontStyle.Regular)
+                    : new Font(coconCollection.Families[0].Name, 7 + i, FontStyle.Regular);
             }
 
             string ThemePath = Environment.CurrentDirectory + @"\ConfigFiles\Theme.sty";

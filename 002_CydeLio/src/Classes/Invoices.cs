@@ -80,7 +80,7 @@ namespace CydeLio.Classes
         }
         /// <summary>
         /// Returns false when the invoice is closed or cost linking fails or reports no result;
-        /// true otherwise. For Insert the header and lines are stored before cost linking, so a
+        /// true otherwise. For Add the header and lines are stored before cost linking, so a
         /// false return can follow rows already written. A userid of 0 is recorded as 1, and a null
         /// command falls back to the shared MySQLClass.Localcmd.
         /// </summary>
@@ -96,7 +96,7 @@ namespace CydeLio.Classes
             if (userid == 0)
                 userid = 1;
 
-            if (mode == Enums.ProcessType.Show)
+            if (mode == Enums.ProcessType.Add)
             {
                 // Sell, Machine and returnBuy carry the linked item cost into the accounting
                 // entry. All other types take the second branch with zero cost.

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Threading.Tasks;
+using GARDETIA.Classes;
+using GARDETIA.Classes.Database;
+using GARDETIA.Global;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// GARDETIA's data layer against MariaDB: an invoice and its money rows written and read back,
+    /// the options, and the printing queue.
+    /// </summary>
+    [Collection("db")]
+    public class DataLayerTests
+    {
+        /// <summary>Settings file → GlobalVars, then the program's four connections and options.</summary>
+        static async Task Connect()
+        {
+            Assert.True(Functions.ReadConfigFiles());
+            Assert.True(await MySQLClass.openConnection());
+        }
+
+        static Invoices SaveInvoice(string note)
+        {
+            var inv = new Invoices
+            {
+                InvoiceDate = new DateTime(2026, 3, 14, 10, 30, 0),
+                GetDate = new DateTime(2026, 3, 14, 10, 30, 0),
+                InvoiceNote = note,
+                invoiceType = "Sell",
+                theAccountId = "1201",
+                totValue = 19.5,
+            };
+            inv.InvoiceDetailList.Add(new InvoicesDet { theItemId = "501", Quantity = -2, Price = 5, StoreId = 1 });
+            inv.InvoiceDetailList.Add(new InvoicesDet { theItemId = "502", Quantity = -1.5, Price = 6.333, StoreId = 1, Color = "Red" });
+            Assert.True(inv.insert(MySQLClass.cmd1));
+
+            var money = new Money { MoneyType = "Invoice_S", MoneyString = note };
+            money.MoneyDetailList.Add(new MoneyDet { theAccountId = "1201", MoneyPos = 19.5, invoiceId = inv.InvoiceId, MoneyDetString = note });
+            money.MoneyDetailList.Add(new MoneyDet { theAccountId = "4101", MoneyNeg = 19.5, invoiceId = inv.InvoiceId, MoneyDetString = note });
+            Assert.True(money.Insert(MySQLClass.cmd1));
+            return inv;
+        }
+
+        [Fact]
+        public async Task An_invoice_and_its_money_rows_read_back_the_same()
+        {
+            await Connect();
+            var inv = SaveInvoice("two lines");
+
+            var back = Invoices.retreiveInvoice(inv.InvoiceId, MySQLClass.cmd1);
+            Assert.Equal(inv.InvoiceDate, back.InvoiceDate);
+            Assert.Equal("two lines", back.InvoiceNote);
+            Assert.Equal("Sell", back.invoiceType);
+            Assert.Equal("1201", back.theAccountId);
+            Assert.Equal(19.5, back.totValue);
+            Assert.Equal(new[] { 1, 2 }, back.InvoiceDetailList.Select(d => d.DetId));
+            Assert.Equal(new[] { "501", "502" }, back.InvoiceDetailList.Select(d => d.theItemId));
+            Assert.Equal(new[] { -2, -1.5 }, back.InvoiceDetailList.Select(d => d.Quantity));
+            Assert.Equal(new[] { 5, 6.333 }, back.InvoiceDetailList.Select(d => d.Price));
+            Assert.Equal("Red", back.InvoiceDetailList[1].Color);
+
+            var money = Money.getMoneyFromInvoiceId(inv.InvoiceId, MySQLClass.cmd1);
+            Assert.Equal("Invoice_S", money.MoneyType);
+            Assert.Equal(new[] { "1201", "4101" }, money.MoneyDetailList.Select(d => d.theAccountId));
+            Assert.Equal(new[] { 19.5, 0 }, money.MoneyDetailList.Select(d => d.MoneyPos));
+            Assert.Equal(new[] { 0, 19.5 }, money.MoneyDetailList.Select(d => d.MoneyNeg));
+        }
+
+        [Fact]
+        public async Task SystemOptions_returns_the_stored_option()
+        {
+            await Connect();
+            Assert.Equal("25", SystemOptions.GetVal("Item-Searcher-Width"));
+            // An option written after the load is read from the table.
+            DbFixture.Sql("REPLACE INTO systemoptions (OptionId, OptionDesc, OptionVal) VALUES ('Test-Option', '', 'stored value');");
+            Assert.Equal("stored value", SystemOptions.GetVal("Test-Option"));
+            Assert.Equal("", SystemOptions.GetVal("No-Such-Option"));
+        }
+
+        [Fact]
+        public async Task The_printing_queue_lists_the_invoices_not_printed()
+        {
+            await Connect();
+            var waiting = SaveInvoice("waiting");
+            var printed = SaveInvoice("printed");
+            Assert.True(await new InvoiceStatus { InvoiceId = waiting.InvoiceId, InvStatus = Enums.InvoiceStatus.Saved }.Insert(MySQLClass.cmd1));
+            var st = new InvoiceStatus { InvoiceId = printed.InvoiceId, InvStatus = Enums.InvoiceStatus.Saved };
+            Assert.True(await st.Insert(MySQLClass.cmd1));
+            st = await InvoiceStatus.RetrieveInvoiceStatus(printed.InvoiceId.ToString(), MySQLClass.cmd1);
+            st.PrintStatus = Enums.PrintingStatus.Printed;
+            Assert.True(await st.Update(MySQLClass.cmd1));
+
+            DataTable queue = await Invoices.PrintingQueue();
+            var ids = queue.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["#"])).ToList();
+            Assert.Contains(waiting.InvoiceId, ids);
+            Assert.DoesNotContain(printed.InvoiceId, ids);
+        }
+    }
+}
