@@ -53,7 +53,7 @@ namespace Tests
                 "INSERT INTO itemunitequivalent (Id, ItemUnit, Quantity, Barcode, theItemId, OrderNum) VALUES (71, 'Piece', 1, '6281000000017', '501', 1);" +
                 "INSERT INTO itemsprices (PriceListId, ItemId, SellPrice, BuyPrice, itemunit, Equation) VALUES (1, '501', 5, 3, 'Piece', '');" +
                 "INSERT INTO itemsprices (PriceListId, ItemId, SellPrice, BuyPrice, itemunit, Equation) VALUES (1, '501', 5, 3, '', '');" +
-                "INSERT INTO accounts (AccountId, AccountString, ParentId, AccountType, DefPrc, IsActive) VALUES ('1201', 'Customer Sami', '12', 'C', '1', 'Y');" +
+                "INSERT INTO accounts (AccountId, AccountString, ParentId, AccountType, DefPrc, IsActive) VALUES ('1201', 'Customer Sami', '12', 1, '1', 'Y');" +
                 "INSERT INTO taxes (TaxId, TaxString, TaxType, TaxDesc, TaxValue, AccountId, isActive) VALUES (1, 'VAT', 1, '', '10%', '2101', 'Y');" +
                 "INSERT INTO discounts (DiscountId, DiscountString, DiscountType, DiscountDesc, DiscountValue, BuyAccountId, SellAccountId, isActive) VALUES (1, 'Cash', 0, '', '3', '4101', '4102', 'Y');");
         }

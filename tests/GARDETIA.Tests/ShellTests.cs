@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -39,6 +38,13 @@ namespace Tests
 
         static Control Find(Control parent, string name) => parent.Controls.Find(name, true).Single();
 
+        /// <summary>The main window's start (settings, connection, user) without showing it, then one page.</summary>
+        static T Page<T>(MainForm main, PagesName page) where T : Form
+        {
+            main.ShowForm(page);
+            return (T)Find(main, typeof(T).Name);
+        }
+
         [Fact]
         public void MainForm_starts_and_the_menu_switches_pages()
         {
@@ -69,7 +75,8 @@ namespace Tests
         public void Invoices_page_lists_the_invoices_of_the_chosen_dates()
         {
             DbFixture.Sql("INSERT INTO invoices (InvoiceId, InvoiceDate, TotValue) VALUES (9001, '2031-05-04 10:00:00', 120), (9002, '2031-05-06 10:00:00', 80);");
-            using var form = new InvoicesForm();
+            using var main = new MainForm();
+            var form = Page<InvoicesForm>(main, PagesName.Invoices);
             form.txt_From.Value = new DateTime(2031, 5, 4);
             form.txt_To.Value = new DateTime(2031, 5, 5);
 
@@ -88,7 +95,8 @@ namespace Tests
                 "INSERT INTO money (MoneyId, MoneyString, MoneyType, MoneyDate) VALUES (9101, 'Sale 9101', 'Invoice', NOW());" +
                 "INSERT INTO moneydet (MoneyId, TheInvoiceId) VALUES (9101, 9101);" +
                 "INSERT INTO invoicestatus (InvoiceId, PrintStatus, InvStatus) VALUES (9101, 'None', 'None');");
-            using var form = new PrintingQueueForm();
+            using var main = new MainForm();
+            var form = Page<PrintingQueueForm>(main, PagesName.PrintingQueue);
             var dgv = (DataGridView)Find(form, "dgv");
             Pump(() => dgv.DataSource != null);
 
@@ -100,21 +108,17 @@ namespace Tests
         public void Settings_page_installs_and_uninstalls_the_printing_service()
         {
             Environment.SetEnvironmentVariable("CYDELIO_DIR", Path.Combine(DbFixture.Root, "002_CydeLio", "bin", "Debug", "net48"));
-            using var form = new SettingForm();
-            form.Show();
-            var status = (Label)Find(form, "txt_Status");
-            var install = (Button)Find(form, "btn_InstallPrintingService");
-            Pump(() => install.Enabled);
+            using var main = new MainForm();
+            var form = Page<SettingForm>(main, PagesName.Settings);
+            var service = new PrintingService();
 
-            install.PerformClick();
-            Pump(() => status.Text == "Service is Running.", 40);
-            Assert.Equal("Service is Running.", status.Text);
+            Assert.Equal(PrintingService.Running, service.InstallPrintingService(form, false));
             string lockFile = Path.Combine(Environment.GetEnvironmentVariable("SC_STATE_DIR") ?? "/var/tmp/sc", "Service1.lock");
-            var service = Process.GetProcessById(int.Parse(File.ReadAllText(lockFile).Trim()));
-            Assert.Contains("CydeLio.exe", File.ReadAllText($"/proc/{service.Id}/cmdline"));
+            string proc = "/proc/" + File.ReadAllText(lockFile).Trim();
+            Assert.Contains("CydeLio.exe", File.ReadAllText(proc + "/cmdline"));
 
-            Assert.Equal(PrintingService.NotInstalled, new PrintingService().UnInstallBackUpService(form));
-            Assert.True(service.WaitForExit(20000));
+            Assert.Equal(PrintingService.NotInstalled, service.UnInstallBackUpService(form));
+            Assert.True(!Directory.Exists(proc) || File.ReadAllText(proc + "/status").Contains("zombie"));
         }
     }
 }

@@ -148,7 +148,7 @@ namespace GARDETIA.Jalmetro2024.Controls
                 itemControl.L_Price.Text = "سعر الكغم";
 
                 itemControl.P_OpenProfile.Visible = true;
-                itemControl.P_OpenProfile.Image = Image.FromFile("SystemFiles\\V-Imgs\\change.png");
+                itemControl.P_OpenProfile.Image = Image.FromFile("SystemFiles/V-Imgs/change.png");
             }
             else
             {
@@ -159,7 +159,7 @@ namespace GARDETIA.Jalmetro2024.Controls
                 if (IT24.SubItem == GARDETIA.Global.Enums.SubItem.Gathering)
                 {
                     itemControl.P_OpenProfile.Visible = true;
-                    itemControl.P_OpenProfile.Image = Image.FromFile("SystemFiles\\V-Imgs\\change.png");
+                    itemControl.P_OpenProfile.Image = Image.FromFile("SystemFiles/V-Imgs/change.png");
                 }
                 else
                 {

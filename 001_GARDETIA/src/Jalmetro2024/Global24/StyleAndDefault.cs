@@ -47,9 +47,9 @@ namespace GARDETIA.Jalmetro2024.Global24
             form.LineLabel.Width = 2;
             form.LineLabel.BackColor = Color.White;
 
-            form.pictureBox1.Image =Image.FromFile(@"SystemFiles\Win8\Dashboard\loading.gif");
-            form.Scroll_U.Image = Image.FromFile(@"SystemFiles\V-Imgs\arrow_u.png");
-            form.Scroll_D.Image = Image.FromFile(@"SystemFiles\V-Imgs\arrow_d.png");
+            form.pictureBox1.Image =Image.FromFile("SystemFiles/Win8/Dashboard/loading.gif");
+            form.Scroll_U.Image = Image.FromFile("SystemFiles/V-Imgs/arrow_u.png");
+            form.Scroll_D.Image = Image.FromFile("SystemFiles/V-Imgs/arrow_d.png");
         }
 
         public static void PanelWidth(POSFORM form)
