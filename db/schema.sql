@@ -501,3 +501,23 @@ CREATE TABLE IF NOT EXISTS itemstypes (
   isActive CHAR(1) NOT NULL DEFAULT 'Y'
 ) DEFAULT CHARSET=utf8mb4;
 INSERT IGNORE INTO itemstypes (ItemTypeId, ItemTypeString) VALUES ('a_store', 'a_store'), ('c_cont', 'c_cont');
+
+-- Cost links of invoice lines (CostsDet): each sold line's quantity and cost, and the bought line
+-- (relatedInvoiceId, relatedDetId) it was costed from.
+CREATE TABLE IF NOT EXISTS costsdet (
+  theInvoiceId BIGINT NOT NULL,
+  DetId INT NOT NULL,
+  Quantity DOUBLE NOT NULL DEFAULT 0,
+  Cost DOUBLE NOT NULL DEFAULT 0,
+  Price DOUBLE NOT NULL DEFAULT 0,
+  theItemId VARCHAR(100),
+  relatedDetId INT NOT NULL DEFAULT 0,
+  relatedInvoiceId BIGINT NOT NULL DEFAULT 0,
+  KEY (theInvoiceId, DetId)
+) DEFAULT CHARSET=utf8mb4;
+
+-- Items whose last price is kept per account (ItemLastPriceManage).
+CREATE TABLE IF NOT EXISTS itemlastpricemanage (
+  theItemId VARCHAR(100) NOT NULL PRIMARY KEY,
+  isActive BOOL NOT NULL DEFAULT FALSE
+) DEFAULT CHARSET=utf8mb4;

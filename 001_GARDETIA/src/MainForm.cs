@@ -24,6 +24,7 @@ namespace GARDETIA
         public MainForm()
         {
             Text = "GARDETIA";
+            Size = Screen.PrimaryScreen.WorkingArea.Size;
             WindowState = FormWindowState.Maximized;
             MinimumSize = new Size(1024, 700);
             KeyPreview = true;

@@ -233,9 +233,10 @@ namespace GARDETIA
             if (FirstTime)
             {
                 // StartForm is async void and is not awaited, so the POS buttons are built while
-                // data is still loading.
-                StartForm(Id);
+                // data is still loading. FirstTime is cleared first: StartForm can repaint PP
+                // before it returns.
                 FirstTime = false;
+                StartForm(Id);
 
                 #region POS Buttons
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -44,7 +45,7 @@ namespace Tests
 
         /// <summary>
         /// An item with a unit, a barcode and a sell price of 5, a customer, a 10% tax and a
-        /// discount of 3.
+        /// discount of 3; a store and user 1's default accounts for the entry.
         /// </summary>
         static void ShopData()
         {
@@ -53,9 +54,23 @@ namespace Tests
                 "INSERT INTO itemunitequivalent (Id, ItemUnit, Quantity, Barcode, theItemId, OrderNum) VALUES (71, 'Piece', 1, '6281000000017', '501', 1);" +
                 "INSERT INTO itemsprices (PriceListId, ItemId, SellPrice, BuyPrice, itemunit, Equation) VALUES (1, '501', 5, 3, 'Piece', '');" +
                 "INSERT INTO itemsprices (PriceListId, ItemId, SellPrice, BuyPrice, itemunit, Equation) VALUES (1, '501', 5, 3, '', '');" +
-                "INSERT INTO accounts (AccountId, AccountString, ParentId, AccountType, DefPrc, IsActive) VALUES ('1201', 'Customer Sami', '12', 1, '1', 'Y');" +
+                "INSERT INTO accounts (AccountId, AccountString, ParentId, AccountType, DefPrc, IsActive) VALUES ('1201', 'Customer Sami', '12', 1, '1', 'Y'), " +
+                "('1301', 'Stock', '13', 1, '1', 'Y'), ('4101', 'Sales', '41', 1, '1', 'Y'), ('4201', 'Sales income', '42', 1, '1', 'Y'), ('5101', 'Cost of sales', '51', 1, '1', 'Y');" +
+                "INSERT INTO stores (StoreId, StoreString, DefAccount, SDefAccount, RBDefAccount, RSDefAccount, FDefAccount) VALUES (1, 'Main store', '5101', '4101', '5101', '4101', '1301');" +
+                "UPDATE users SET DefSellBox = '4201', DefBuyBox = '5101' WHERE UserId = 1;" +
                 "INSERT INTO taxes (TaxId, TaxString, TaxType, TaxDesc, TaxValue, AccountId, isActive) VALUES (1, 'VAT', 1, '', '10%', '2101', 'Y');" +
                 "INSERT INTO discounts (DiscountId, DiscountString, DiscountType, DiscountDesc, DiscountValue, BuyAccountId, SellAccountId, isActive) VALUES (1, 'Cash', 0, '', '3', '4101', '4102', 'Y');");
+        }
+
+        /// <summary>Types the text into the box and presses Enter in it.</summary>
+        static void Enter(Control box, string text)
+        {
+            var txt = box as TextBox ?? box.Controls.OfType<TextBox>().First();
+            txt.Focus();
+            txt.Text = text;
+            Pump(() => false, 1);
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(txt, new object[] { new KeyEventArgs(Keys.Enter) });
         }
 
         [Fact]
@@ -65,12 +80,13 @@ namespace Tests
             ShopData();
             using var main = new MainForm();
             main.Show();
-            Pump(() => main.posForm != null && main.posForm.ItemVScroll != null && !main.posForm.PLoading.Visible);
+            Pump(() => main.posForm != null && main.posForm._search != null && !main.posForm.PLoading.Visible);
             var pos = main.posForm;
 
-            // The item twice: the second pick adds to the same line.
-            Run(pos.ItemVScroll.FindInsert("501", "Piece"));
-            Run(pos.ItemVScroll.FindInsert("501", "Piece"));
+            // Part of the name and Enter add the item; its barcode adds it again to the same line.
+            Enter(pos._search, "Green");
+            Pump(() => pos.txt_TAmount.Text == "5.00");
+            Enter(pos._search, "6281000000017");
             Pump(() => pos.txt_TAmount.Text == "10.00");
             Assert.Equal("10.00", pos.txt_TAmount.Text);
 
@@ -78,19 +94,22 @@ namespace Tests
             Assert.False(Run(pos.PerformSave()));
             Assert.Equal(0, Count("invoices"));
 
-            pos.lbl_AccId.Text = "1201";
+            Enter(pos.txt_AccountString, "Sami");
+            Pump(() => pos.lbl_AccId.Text == "1201");
+            Assert.Equal("1201", pos.lbl_AccId.Text);
             Assert.True(Run(pos.PerformSave()));
             Assert.False(pos.isError);
             long id = pos.invoice.InvoiceId;
             Assert.NotEqual(0, id);
             Assert.Equal(GARDETIA.Jalmetro2024.Global24.ProcessType.Edit, pos.ProcessType);
-            Assert.Equal(1, Count("invoices"));
+            Assert.Equal("1201|10", DbFixture.Sql($"SELECT CONCAT(theAccountId, '|', ROUND(totValue)) FROM invoices WHERE InvoiceId = {id};"));
             Assert.Equal("-2", DbFixture.Sql($"SELECT ROUND(Quantity) FROM invoicesdet WHERE theInvoiceId = {id};"));
             Assert.Equal(1, Count("money"));
             Assert.True(Count("moneydet") > 0);
             Assert.Equal(1, Count("invoicestatus", $"InvoiceId = {id}"));
 
             // The price of the line changes; the second save updates the same invoice.
+            Pump(() => pos.ItemVScroll.MyControl[0].Loaded);
             pos.ItemVScroll.MyControl[0].txt_PriceVal.Text = "7";
             Pump(() => pos.txt_TAmount.Text == "14.00");
             Assert.True(Run(pos.PerformSave()));

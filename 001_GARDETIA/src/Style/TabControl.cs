@@ -1,14 +1,13 @@
 namespace GARDETIA.Style
 {
     /// <summary>
-    /// Tab strip whose pages hold panels that already exist on the form; it follows its parent's
-    /// size.
+    /// Tab strip whose pages hold panels that already exist on the form; it fills its parent.
     /// </summary>
     public class TabControl : System.Windows.Forms.TabControl
     {
         public TabControl()
         {
-            Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            Dock = DockStyle.Fill;
         }
 
         /// <summary>

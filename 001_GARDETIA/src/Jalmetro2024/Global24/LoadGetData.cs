@@ -118,7 +118,13 @@ namespace GARDETIA.Jalmetro2024.Global24
             var store = Stores.retreiveStore(long.Parse(storeId), form.DB24.cmd24);
             if (store == null) return;
             form.txt_StoreStr.Text = store.StoreString;
-            SetAccount(form.lbl_StoreAccId, form.txt_StoreAcc, store.DefAccount, form);
+            // The store's accounts as the print service posts them: FDefAccount the stock,
+            // DefAccount buy, SDefAccount sell, RSDefAccount and RBDefAccount the returns.
+            SetAccount(form.lbl_StoreAccId, form.txt_StoreAcc, store.FDefAccount, form);
+            SetAccount(form.lbl_BuyAccId, form.txt_BuyAccount, store.DefAccount, form);
+            SetAccount(form.lbl_SellAccId, form.txt_SellAcc, store.SDefAccount, form);
+            SetAccount(form.lbl_RSellAccId, form.txt_RSellAccount, store.RSDefAccount, form);
+            SetAccount(form.lbl_RBuyAccId, form.txt_RBuyAcc, store.RBDefAccount, form);
         }
 
         static void SetProject(POSFORM form, string projectId)

@@ -107,8 +107,8 @@ namespace GARDETIA.Jalmetro2024.Scroller
 					{
 						// A search box with no text is stored as enabled, so a blank row stays
 						// editable after a restore.
-						_Dic.Add(c.Name + "Enable", itemsearch.Text.Length == 0 || c.Enabled);
-						_Dic.Add(c.Name, c.Text);
+						_Dic.Add(itemsearch.Name + "Enable", itemsearch.Text.Length == 0 || c.Enabled);
+						_Dic.Add(itemsearch.Name, c.Text);
 						_Dic.Add(itemsearch.lbl_ItemId.Name, itemsearch.lbl_ItemId.Text);
 					}
 					else if (c is TextBox || c is Label)
