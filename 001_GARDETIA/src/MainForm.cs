@@ -45,7 +45,8 @@ namespace GARDETIA
             posTabs = new System.Windows.Forms.TabControl { Dock = DockStyle.Fill };
             posTabs.SelectedIndexChanged += (s, e) =>
             {
-                if (posTabs.SelectedTab != null)
+                // A new tab is selected as it is added, before its sale is put in it.
+                if (posTabs.SelectedTab != null && posTabs.SelectedTab.Controls.Count > 0)
                     posForm = (POSFORM)posTabs.SelectedTab.Controls[0];
             };
             Controls.Add(pagesPanel);
@@ -92,8 +93,9 @@ namespace GARDETIA
                     NewSale();
             };
             var tab = new TabPage("POS " + (posTabs.TabPages.Count + 1));
-            tab.Controls.Add(AsChild(form));
+            // The page joins the tabs first, so the sale is laid out at the page's real size.
             posTabs.TabPages.Add(tab);
+            tab.Controls.Add(AsChild(form));
             posForm = form;
             posTabs.SelectedTab = tab;
         }
