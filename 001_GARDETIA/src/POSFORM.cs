@@ -257,6 +257,8 @@ namespace GARDETIA
                                 {
                                     _itemsListPanel = new ItemsListPanel(Items_flowPanel, DB24.cmd24, 1);
                                     _itemsListPanel.SetCartGrid(dgv_Items);
+                                    // The chooser covers the POS buttons, so its Close button hides it.
+                                    btn_CloseItems.Click += (s, e) => P_ItemsChooser.Visible = false;
 
                                     // لما يضغط بند/قطعة → أضفها للفاتورة
                                     _itemsListPanel.ItemClicked += async item =>

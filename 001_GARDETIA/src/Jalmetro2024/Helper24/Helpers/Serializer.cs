@@ -223,6 +223,8 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                             try
                             {
                                 mainform.ShowForm(PagesName.POS);
+                                // The opened sale goes on in this same file, so its save moves it to DBackUp.
+                                mainform.posForm.SerializerFileName = Path.GetFileName(filepath);
                                 await Helper24.Helper.ImportData(mainform.posForm, filepath);
                             }
                             catch
