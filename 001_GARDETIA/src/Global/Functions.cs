@@ -98,35 +98,29 @@ namespace GARDETIA.Global
         internal static string GetVal2Param(string col, string table, string condition, MySqlCommand cmd, params object[] values)
         {
             string sql = "SELECT " + col + " FROM " + table + " WHERE " + (string.IsNullOrWhiteSpace(condition) ? "TRUE" : condition) + " LIMIT 1;";
-            MySqlConnection own = null;
-            try
+            return Run(cmd, sql, values, "", c =>
             {
-                if (cmd == null)
-                {
-                    own = MySQLClass.GetTempConnection();
-                    if (own == null)
-                        return "";
-                    cmd = own.CreateCommand();
-                }
-                cmd.Parameters.Clear();
-                cmd.CommandText = sql;
-                for (int i = 0; i < values.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                object res = cmd.ExecuteScalar();
+                object res = c.ExecuteScalar();
                 return res == null || res == DBNull.Value ? "" : Convert.ToString(res, System.Globalization.CultureInfo.InvariantCulture);
-            }
-            catch
-            {
-                return "";
-            }
-            finally
-            {
-                if (own != null)
-                    own.Dispose();
-            }
+            });
         }
 
         private static int Execute(MySqlCommand cmd, string sql, params object[] values)
+        {
+            return Run(cmd, sql, values, -1, c =>
+            {
+                int n = c.ExecuteNonQuery();
+                if (Vars.SaveQueries)
+                    SaveLogQueries(c.CommandText, c.Parameters);
+                return n;
+            });
+        }
+
+        /// <summary>
+        /// Runs sql with the values as @p0, @p1, … on cmd, or on a connection of its own when cmd
+        /// is null; failed is the result when no connection is had or the statement throws.
+        /// </summary>
+        private static T Run<T>(MySqlCommand cmd, string sql, object[] values, T failed, Func<MySqlCommand, T> run)
         {
             MySqlConnection own = null;
             try
@@ -135,21 +129,18 @@ namespace GARDETIA.Global
                 {
                     own = MySQLClass.GetTempConnection();
                     if (own == null)
-                        return -1;
+                        return failed;
                     cmd = own.CreateCommand();
                 }
                 cmd.Parameters.Clear();
                 cmd.CommandText = sql;
                 for (int i = 0; i < values.Length; i++)
                     cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                int n = cmd.ExecuteNonQuery();
-                if (Vars.SaveQueries)
-                    SaveLogQueries(cmd.CommandText, cmd.Parameters);
-                return n;
+                return run(cmd);
             }
             catch
             {
-                return -1;
+                return failed;
             }
             finally
             {
@@ -174,9 +165,7 @@ namespace GARDETIA.Global
         /// </summary>
         public static T CopyObject<T>(this T obj)
         {
-            if (obj == null)
-                return default(T);
-            return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(obj, CopySettings), CopySettings);
+            return CopyObject<T>((object)obj);
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                 return false;
             }
 
-            // For any ProcessType other than Edit or Insert, nothing is written for the invoice
+            // For any ProcessType other than Edit or Add, nothing is written for the invoice
             // itself, but the entries and stock steps below still run.
             if (form.ProcessType == ProcessType.Edit)
             {
@@ -262,7 +262,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
             {
                 foreach (var it in DetIdSerials.Value)
                 {
-                    // This branch tests opType, not ProcessType. It covers the Insert operation
+                    // This branch tests opType, not ProcessType. It covers the Buy operation
                     // type on both new and edited invoices.
                     if (form.opType == OpType.Buy)
                     {
@@ -438,7 +438,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                 listitemDates.ForEach(it =>
                  {
                      ItemDate itemDate = ItemDate.retreiveItemDate(it.ItemId, it.IDate.ToString(HelperVars.DateOnlyFormat), form.DB24.cmd24);
-                     // Again keyed on opType: the Insert type adds received quantity to the stored
+                     // Again keyed on opType: the Buy type adds received quantity to the stored
                      // batch, for example 10 stored plus 5 gives 15. Other types add to the used
                      // quantity instead.
                      if (form.opType == OpType.Buy)
@@ -536,7 +536,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                     money.MoneyDetailList.Add(mdetsTax);
                 }
 
-                // The Insert and ReturnSell types debit the account side. Sell, Machine and
+                // The Buy and ReturnSell types debit the account side. Sell, Machine and
                 // ReturnBuy take the mirrored branch below.
                 if (form.opType == OpType.Buy || form.opType == OpType.ReturnSell)
                 {
