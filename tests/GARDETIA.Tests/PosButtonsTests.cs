@@ -116,6 +116,11 @@ namespace Tests
             pos.btn_CloseItems.PerformClick();
             Assert.False(pos.P_ItemsChooser.Visible);
 
+            // A second line (Tea) becomes the current line, shown in the first row.
+            Btn(pos, "Tea").PerformClick();
+            Pump(() => pos.ItemVScroll.MyControl[0].txt_ItemString.lbl_ItemId.Text == "501");
+            Assert.Equal("1", Qty(pos, 0));
+
             // + and - change the current line's quantity.
             Btn(pos, "+").PerformClick();
             Pump(() => Qty(pos, 0) == "2");
@@ -124,9 +129,9 @@ namespace Tests
             Pump(() => Qty(pos, 0) == "1");
             Assert.Equal("1", Qty(pos, 0));
 
-            // The price pop-up (the calculator answers 7) sets the line's price.
+            // The price pop-up (the calculator answers 7) sets the current line's price.
             Btn(pos, "Price").PerformClick();
-            Pump(() => pos.txt_TAmount.Text == "7.00");
+            Pump(() => pos.txt_TAmount.Text == "11.00");
             Assert.Equal("7", pos.ItemVScroll.MyControl[0].txt_PriceVal.Text);
 
             // The drawer's bytes reach the printer named in PrinterName.txt.
@@ -138,7 +143,7 @@ namespace Tests
             pos.lbl_AccId.Text = "1201";
             Btn(pos, "Save+New").PerformClick();
             Pump(() => Count("invoices") == 1 && pos.txt_TAmount.Text == "0.00");
-            Assert.Equal("7", DbFixture.Sql("SELECT ROUND(Price) FROM invoicesdet WHERE theItemId = '901';"));
+            Assert.Equal("7 4", DbFixture.Sql("SELECT GROUP_CONCAT(ROUND(Price) ORDER BY theItemId SEPARATOR ' ') FROM invoicesdet;"));
             Assert.Equal("", pos.ItemVScroll.MyControl[0].txt_ItemString.lbl_ItemId.Text);
 
             // A new tab is a second sale.

@@ -23,7 +23,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
         public List<ItemControl> MyControl = new List<ItemControl>();
         /// <summary>Index in listCtrls of the line last added to or entered.</summary>
         public int ScrollLastIdx = -1;
-        /// <summary>Scroll by one line instead of by a page; the current line is then shown in MyControl[0].</summary>
+        /// <summary>Scroll by one line instead of by a page; the current line is then always the one in MyControl[0].</summary>
         public bool OneStep;
         /// <summary>Number of rows on screen.</summary>
         public int NumofP2Records;
@@ -65,7 +65,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
             container.Controls.Add(ic);
             MyControl.Add(ic);
             int pos = i;
-            ic.Enter += (s, e) => ScrollLastIdx = FirstIdx + pos;
+            ic.Enter += (s, e) => { if (!OneStep || pos == 0) ScrollLastIdx = FirstIdx + pos; };
             return ic;
         }
 
@@ -90,7 +90,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
                     listCtrls.Add(DataItemControl.GetControlsData(ic));
                     idx++;
                 }
-                if (listCtrls.Count > 0) ScrollLastIdx = listCtrls.Count - 1;
+                if (listCtrls.Count > 0) ScrollLastIdx = OneStep ? 0 : listCtrls.Count - 1;
             }
             await loadCurrent();
         }
@@ -103,10 +103,12 @@ namespace GARDETIA.Jalmetro2024.Scroller
         }
 
         /// <summary>
-        /// Shows the lines FirstIdx.. in the rows; blank lines are added so every row has one.
+        /// Shows the lines FirstIdx.. (under OneStep from the current line) in the rows; blank
+        /// lines are added so every row has one.
         /// </summary>
         public async Task loadCurrent()
         {
+            if (OneStep && ScrollLastIdx >= 0) FirstIdx = ScrollLastIdx;
             PauseChanges = true;
             try
             {
@@ -190,6 +192,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
             if (first == FirstIdx) return;
             await getCurrent();
             FirstIdx = first;
+            if (OneStep && ScrollLastIdx >= 0) ScrollLastIdx = first;
             await loadCurrent();
         }
 
@@ -199,8 +202,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
         async Task<ItemControl> Show(int idx)
         {
             await EnsureRows(idx + 1);
-            if (idx < FirstIdx || idx >= FirstIdx + NumofP2Records)
-                await ScrollTo(OneStep ? idx : idx - idx % NumofP2Records);
+            await ScrollTo(OneStep ? idx : idx - idx % NumofP2Records);
             return MyControl[idx - FirstIdx];
         }
 
