@@ -6,7 +6,6 @@ set -e
 here=$(cd "$(dirname "$0")/.." && pwd)
 bin="$here/002_CydeLio/bin/Debug/net48"
 sc="$here/stubs/sc/sc"
-export MONO_IOMAP=all
 case "${1:-start}" in
   start)
     bash "$here/scripts/setup.sh"

@@ -8,6 +8,6 @@ dotnet build "$here/002_CydeLio/CydeLio.csproj" -nologo -v q
 dotnet build "$here/001_GARDETIA/GARDETIA.csproj" -nologo -v q
 bin="$here/001_GARDETIA/bin/Debug/net48"
 bash "$here/scripts/config.sh" "$bin"
-export MONO_IOMAP=all PATH="$here/stubs/sc:$PATH"
+export PATH="$here/stubs/sc:$PATH"
 cd "$bin"
 if [ -n "$DISPLAY" ]; then exec mono GARDETIA.exe; else exec xvfb-run -a -s "-screen 0 1366x768x24" mono GARDETIA.exe; fi

@@ -4,7 +4,7 @@
 set -e
 here=$(cd "$(dirname "$0")/.." && pwd)
 bash "$here/scripts/setup.sh"
-export MONO_IOMAP=all PATH="$here/stubs/sc:$PATH"
+export PATH="$here/stubs/sc:$PATH"
 for t in CydeLio GARDETIA; do
   dotnet build "$here/tests/$t.Tests/$t.Tests.csproj" -nologo -v q
 done

@@ -412,7 +412,7 @@ namespace GARDETIA
         /// <summary>
         /// Does nothing until the scroller exists, so events raised while loading are ignored. The
         /// total is shown with two decimals, e.g. 12.5 becomes "12.50". Tax and discount are
-        /// recalculated after the total is written.
+        /// recalculated after the total is written, and on an invoice the net after them replaces it.
         /// </summary>
         public async void UpdateTAmount(object sender, EventArgs e)
         {

@@ -161,10 +161,12 @@ namespace Tests
             string tmp = Path.Combine("UserFiles", "DBackUpTmp", day);
             if (Directory.Exists(tmp)) Directory.Delete(tmp, true);
 
-            // Two lines, then the program closes without saving.
+            // The customer and two lines, then the program closes without saving.
             using (var first = new MainForm())
             {
                 var pos1 = Start(first);
+                pos1.txt_AccountString.Text = "Customer Sami";
+                pos1.lbl_AccId.Text = "1201";
                 Btn(pos1, "Tea").PerformClick();
                 Pump(() => Qty(pos1, 0) == "1");
                 Run(pos1.ItemVScroll.FindInsert("902", "Piece"));
@@ -185,9 +187,9 @@ namespace Tests
 
             string back = Path.Combine("UserFiles", "DBackUp", day);
             var before = Directory.Exists(back) ? Directory.GetFiles(back) : new string[0];
-            pos.lbl_AccId.Text = "1201";
             Btn(pos, "Save").PerformClick();
             Pump(() => Count("invoices") == 1 && !File.Exists(file));
+            Assert.Equal("1201", DbFixture.Sql("SELECT theAccountId FROM invoices;"));
             Assert.Equal(2, Count("invoicesdet"));
             Assert.False(File.Exists(file));
             Assert.EndsWith("-1-1-Sell.Invoice", Assert.Single(Directory.GetFiles(back).Except(before)));

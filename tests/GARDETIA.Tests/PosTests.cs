@@ -127,43 +127,51 @@ namespace Tests
         }
 
         [Fact]
-        public void Tax_and_discount_as_value_or_percent_come_off_and_go_back_on_the_invoice()
+        public void Tax_and_discount_as_value_or_percent_make_the_net_the_customer_is_charged()
         {
             DbFixture.Reload();
             ShopData();
             using var main = new MainForm();
             main.Show();
-            Pump(() => main.posForm != null && main.posForm.ItemVScroll != null && !main.posForm.PLoading.Visible);
+            Pump(() => main.posForm != null && main.posForm._search != null && !main.posForm.PLoading.Visible);
             var pos = main.posForm;
+            Enter(pos._search, "Green");
+            Pump(() => pos.txt_TAmount.Text == "5.00");
+            Enter(pos._search, "6281000000017");
+            Pump(() => pos.txt_TAmount.Text == "10.00");
+            Enter(pos.txt_AccountString, "Sami");
+            Pump(() => pos.lbl_AccId.Text == "1201");
 
+            // Discount 3 of the lines' 10, then 10% tax of the 7 left.
             var tax = ((System.Collections.Generic.List<Taxes>)pos.cmb_TaxType.DataSource).First(t => t.TaxId == 1);
             var disc = ((System.Collections.Generic.List<Discounts>)pos.cmb_DiscType.DataSource).First(d => d.DiscountId == 1);
             pos.cmb_TaxType.SelectedItem = tax;
             pos.cmb_DiscType.SelectedItem = disc;
-            pos.invoice.TaxId = 1;
-            pos.txt_TaxValue.Text = "10%";
-            pos.txt_DiscValue.Text = "3";
-            pos.invoice.totValue = 103;
-            pos.invoice.InvoiceDetailList.Add(new InvoicesDet { theItemId = "501", Quantity = -1, Price = 103 });
+            Pump(() => pos.txt_TAmount.Text == "7.70");
+            Assert.Equal("7.70", pos.txt_TAmount.Text);
+            Assert.True(Run(pos.PerformSave()));
+            long id = pos.invoice.InvoiceId;
+            string Saved() => DbFixture.Sql($"SELECT ROUND(totValue, 2) FROM invoices WHERE InvoiceId = {id};") + " " +
+                DbFixture.Sql("SELECT GROUP_CONCAT(theAccountId, ':', ROUND(MoneyPos, 2), '/', ROUND(MoneyNeg, 2) ORDER BY theAccountId SEPARATOR ' ') " +
+                    "FROM moneydet WHERE theAccountId IN ('1201', '2101', '4101', '4102');");
+            Assert.Equal("7.70 1201:7.70/0.00 2101:0.00/0.70 4101:0.00/10.00 4102:3.00/0.00", Saved());
 
-            // Discount 3 of 103, then 10% tax of the 100 left.
-            Assert.True(GARDETIA.Jalmetro2024.Helper24.Helpers.TaxDiscClass.AddToInvoiceDet(pos, out double taxValue, out double discountValue));
-            Assert.Equal(3, discountValue, 6);
-            Assert.Equal(10, taxValue, 6);
-            Assert.Equal(110, pos.invoice.totValue, 6);
-            Assert.Equal(103, pos.invoice.InvoiceDetailList[0].Price, 6);
+            // Each change recomputes the net from the lines; the second save updates the same rows.
+            pos.txt_DiscValue.Text = "1";
+            Pump(() => pos.txt_TAmount.Text == "9.90");
+            Assert.Equal("9.90", pos.txt_TAmount.Text);
+            pos.ItemVScroll.MyControl[0].txt_PriceVal.Text = "7";
+            Pump(() => pos.txt_TAmount.Text == "14.30");
+            Assert.Equal("14.30", pos.txt_TAmount.Text);
+            Assert.True(Run(pos.PerformSave()));
+            Assert.Equal("14.30 1201:14.30/0.00 2101:0.00/1.30 4101:0.00/14.00 4102:1.00/0.00", Saved());
+            Assert.Equal(1, Count("invoices"));
 
-            // Folded into the prices, a tax comes back out of them on load.
+            // Of type ItemCostExclusive, both are folded into the line prices: 7 * 14.30 / 14.
             tax.TaxType = Taxes.Type.ItemCostExclusive;
             disc.DiscountType = Discounts.Type.ItemCostExclusive;
-            pos.txt_DiscValue.Text = "10%";
-            pos.invoice.totValue = 200;
-            pos.invoice.InvoiceDetailList[0].Price = 200;
-            Assert.True(GARDETIA.Jalmetro2024.Helper24.Helpers.TaxDiscClass.AddToInvoiceDet(pos, out taxValue, out discountValue));
-            Assert.Equal(20, discountValue, 6);
-            Assert.Equal(18, taxValue, 6);
-            Assert.Equal(198, pos.invoice.totValue, 6);
-            Assert.Equal(198, pos.invoice.InvoiceDetailList[0].Price, 6);
+            Assert.True(Run(pos.PerformSave()));
+            Assert.Equal("7.15", DbFixture.Sql($"SELECT ROUND(Price, 2) FROM invoicesdet WHERE theInvoiceId = {id};"));
 
             // A percentage that is not a number stops the save.
             pos.txt_TaxValue.Text = "x%";

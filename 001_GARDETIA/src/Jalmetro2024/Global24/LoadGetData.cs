@@ -44,8 +44,9 @@ namespace GARDETIA.Jalmetro2024.Global24
             bool savedInvoice = form.formType == FormType.Invoice && form.invoice != null && form.invoice.InvoiceId != 0;
             string accId = savedInvoice ? form.invoice.theAccountId : form.order?.theAccountId;
 
-            form.lbl_AccId.Text = accId ?? "";
+            // The text first: its searcher empties the id label whenever the text changes.
             form.txt_AccountString.Text = string.IsNullOrWhiteSpace(accId) ? "" : Accounts.RetreiveAccountString(accId, form.DB24.cmd24);
+            form.lbl_AccId.Text = accId ?? "";
 
             if (savedInvoice)
             {
@@ -114,10 +115,11 @@ namespace GARDETIA.Jalmetro2024.Global24
         static void SetStore(POSFORM form, string storeId)
         {
             if (string.IsNullOrWhiteSpace(storeId)) return;
-            form.lbl_StoreId.Text = storeId;
             var store = Stores.retreiveStore(long.Parse(storeId), form.DB24.cmd24);
+            if (store != null)
+                form.txt_StoreStr.Text = store.StoreString;
+            form.lbl_StoreId.Text = storeId;
             if (store == null) return;
-            form.txt_StoreStr.Text = store.StoreString;
             // The store's accounts as the print service posts them: FDefAccount the stock,
             // DefAccount buy, SDefAccount sell, RSDefAccount and RBDefAccount the returns.
             SetAccount(form.lbl_StoreAccId, form.txt_StoreAcc, store.FDefAccount, form);
@@ -130,15 +132,15 @@ namespace GARDETIA.Jalmetro2024.Global24
         static void SetProject(POSFORM form, string projectId)
         {
             if (string.IsNullOrWhiteSpace(projectId)) return;
-            form.lbl_Project.Text = projectId;
             form.txt_Project.Text = Projects.retreiveProjectString(projectId);
+            form.lbl_Project.Text = projectId;
         }
 
         static void SetAccount(System.Windows.Forms.Label lbl, System.Windows.Forms.TextBox txt, string accId, POSFORM form)
         {
             if (string.IsNullOrWhiteSpace(accId)) return;
-            lbl.Text = accId;
             txt.Text = Accounts.RetreiveAccountString(accId, form.DB24.cmd24);
+            lbl.Text = accId;
         }
     }
 }

@@ -200,30 +200,31 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
         }
 
         /// <summary>
-        /// Keeps form.taxValue and form.discountValue in step with the shown total: the discount is
-        /// taken from the total, the tax is added to what remains.
+        /// Works out form.taxValue and form.discountValue from the lines' total (the discount is
+        /// taken from it, the tax is added to what remains) and shows the net in txt_TAmount.
         /// </summary>
         public static async Task CalculateTaxDiscount(POSFORM form)
         {
-            if (form.formType != FormType.Invoice)
+            if (form.formType != FormType.Invoice || form.ItemVScroll == null)
                 return;
+            double total = await form.ItemVScroll.getTotal();
             try
             {
-                double total = double.Parse("0" + form.txt_TAmount.Text);
                 TaxAndDiscount(form, total, out form.taxValue, out form.discountValue);
             }
             catch
             {
                 form.taxValue = form.discountValue = 0;
             }
+            form.txt_TAmount.Text = (total - form.discountValue + form.taxValue).ToString("0.00");
         }
 
         /// <summary>
-        /// Applies the chosen tax and discount to the invoice being saved, the reverse of
-        /// LoadTaxAndDiscountFromInvoice: the discount (a value, or "n%" of the lines' total) comes
-        /// off totValue, the tax (a value, or "n%" of what remains) goes on it, and a tax or
-        /// discount of type ItemCostExclusive is folded into the line prices. False when a value
-        /// cannot be read.
+        /// Works out the chosen tax and discount for the invoice being saved, whose totValue already
+        /// holds the net shown in txt_TAmount: the discount (a value, or "n%" of the lines' total)
+        /// and the tax (a value, or "n%" of what remains), and a tax or discount of type
+        /// ItemCostExclusive is folded into the line prices, the reverse of
+        /// LoadTaxAndDiscountFromInvoice. False when a value cannot be read.
         /// </summary>
         public static bool AddToInvoiceDet(POSFORM form, out double taxValue, out double discountValue)
         {
@@ -233,11 +234,10 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                 return true;
             try
             {
-                double linesTotal = form.invoice.totValue;
+                double linesTotal = form.ItemVScroll.getTotal().GetAwaiter().GetResult();
                 TaxAndDiscount(form, linesTotal, out taxValue, out discountValue);
 
                 double afterDiscount = linesTotal - discountValue;
-                form.invoice.totValue = afterDiscount + taxValue;
 
                 Discounts _discount = (Discounts)form.cmb_DiscType.SelectedValue;
                 if (_discount != null && _discount.DiscountId > 0 && _discount.DiscountType == Discounts.Type.ItemCostExclusive && linesTotal > 0)
