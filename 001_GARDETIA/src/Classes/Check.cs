@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace GARDETIA.Classes {
 
     [Serializable]
-    public class Check : ICloneable {
+    public class Check {
 
         public string RowId { get; set; }
         public long CheckId { get; set; }
@@ -62,16 +62,6 @@ namespace GARDETIA.Classes {
             BranchBank = "";
         }
         //---------
-        public object Clone() { return MemberwiseClone(); }
-        //---------
-        public static bool DeleteAll() {
-            try {
-                Database.MySQLClass.cmd1.CommandText = "DELETE FROM checksdet;ALTER TABLE checksdet AUTO_INCREMENT = 1;";
-                Database.MySQLClass.cmd1.ExecuteNonQuery();
-                return true;
-            } catch (MySql.Data.MySqlClient.MySqlException) { }
-            return false;
-        }
         /// <summary>
         /// Counts this cheque once more for the commission of the money voucher moneyId (table
         /// checkscommission, one row per cheque and voucher).
@@ -192,22 +182,6 @@ namespace GARDETIA.Classes {
             } catch (MySql.Data.MySqlClient.MySqlException) { }
             return false;
         }//---------
-        //---------
-        public static bool Delete(long checkId) {
-            try {
-                Check chk = GetCheckByCheckId(checkId);
-                if (chk != null)
-                {
-                    if(chk.Status == Global.Enums.CheckDetailStatus.Out.ToString())
-                    {
-                        Database.MySQLClass.cmd1.CommandText = "UPDATE checksdet SET Status = '" + Global.Enums.CheckDetailStatus.In.ToString() + "' WHERE checkId = " + chk.RefId.ToString() +";";
-                        Database.MySQLClass.cmd1.ExecuteNonQuery();
-                    }
-                }
-                Database.MySQLClass.cmd1.CommandText = "DELETE FROM checksdet WHERE CheckId = " + checkId.ToString() +  ";";
-                Database.MySQLClass.cmd1.ExecuteNonQuery();  return true; }
-            catch (Exception) { return false; }
-        }
         //------------
         public static string getSumChecksAcc(string AccountId, bool Flag = false, string ExcludeMe = "", string Dfrom = "")
         {
@@ -262,17 +236,6 @@ namespace GARDETIA.Classes {
             }
             return returnstr;
         }
-        public static Check GetCheckByCheckId(long checkId)
-        {
-            Check chk = new Check();
-            Database.MySQLClass.cmd1.CommandText = "SELECT * FROM checksdet WHERE CheckId = " + checkId.ToString() + " ;";
-            MySql.Data.MySqlClient.MySqlDataReader Reader = Database.MySQLClass.cmd1.ExecuteReader();
-            try { chk = GetCheckDataFromReader(Reader); }
-            catch (Exception) { }
-            finally { Reader.Close(); }
-            return chk;
-        }
-
         //---------
         public static Check GetOutCheckByRefId(long refId) {
             Check chk = new Check();
@@ -389,25 +352,6 @@ namespace GARDETIA.Classes {
             catch (Exception) { } finally { Reader.Close(); }
             return list;
         }
-        //---------
-        public bool CheckExist(string AccountID) {
-            try {
-                Database.MySQLClass.cmd1.CommandText = "SELECT EXISTS(SELECT 1 FROM checksdet WHERE AccountOwnerNo = '" + AccountID + "')";
-                MySql.Data.MySqlClient.MySqlDataReader Reader = Database.MySQLClass.cmd1.ExecuteReader();
-                if (Reader.HasRows) {
-                    Reader.Read();
-                    int i = Reader.GetInt32(0);
-                    Reader.Close();
-                    if (i == 1) {
-                        return true;
-                    } else {
-                        return false;
-                    }
-                }  
-            }
-            catch (MySql.Data.MySqlClient.MySqlException) { }
-            return false;
-        }
         //--------
         public static string SumMyReturnChecks(string AccId)
         {
@@ -428,31 +372,6 @@ namespace GARDETIA.Classes {
             }
             catch { } finally { Reader?.Close(); }
             return str;
-        }
-        //------
-        private static void GetCheckDataFromReader(Dictionary<long, string> Dic, List<Check> ListCheck, MySql.Data.MySqlClient.MySqlDataReader Reader) {
-            while (Reader.Read())
-            {
-                Check chck = new Check();
-                int i = 0;
-                chck.CheckId = Reader.GetInt64(i++);
-                chck._MoneyId = Reader.GetInt64(i++);
-                chck.Status = Reader.GetValue<string>(i++);
-                chck.CheckDate = Reader.GetDateTime(i++);
-                chck.CheckValue = Reader.GetDouble(i++);
-                chck.ChID = Reader.GetValue<string>(i++);
-                chck.BankId = Reader.GetInt32(i++);
-                chck.CheckString = Reader.GetValue<string>(i++);
-                chck.CheckNote = Reader.GetValue<string>(i++);
-                chck.CheckBack = Reader.GetValue<string>(i++);
-                chck.BranchBank = Reader.GetValue<string>(i++);
-                chck.Returned = Reader.GetValue<string>(i++);
-                chck.AccountOwnerNo = Reader.GetValue<string>(i++);
-
-                chck._RefId = Reader.GetInt64(i++);
-                Dic.Add(chck.CheckId, "");
-                ListCheck.Add(chck);
-            }
         }
 
     }

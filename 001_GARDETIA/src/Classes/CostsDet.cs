@@ -23,54 +23,6 @@ namespace GARDETIA.Classes
             InsertMe = false;
         }
 
-        /// <summary>
-        /// Renames an item across all cost lines. Failures are swallowed, so the caller cannot tell
-        /// whether the rename happened.
-        /// </summary>
-        public static void UpdateItemId(string OldId, string NewId)
-        {
-            try
-            {
-                MySQLClass.cmd1.CommandText = "UPDATE costsdet SET theItemId = ?NewId WHERE theItemId = ?OldId;";
-                MySQLClass.cmd1.Parameters.Clear();
-                MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?NewId", NewId));
-                MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?OldId", OldId));
-                MySQLClass.cmd1.ExecuteNonQuery();
-                if (Vars.SaveQueries)
-                    Functions.SaveLogQueries(MySQLClass.cmd1.CommandText, MySQLClass.cmd1.Parameters);
-            }
-            catch { }
-        }
-
-        public static CostsDet retreiveInvoiceDet(Int64 InvoiceId, Int32 DetId)
-        {
-            CostsDet Res = null;
-            MySQLClass.cmd1.CommandText = "SELECT * FROM costsdet WHERE theInvoiceId = ?theInvoiceId AND DetId = ?DetID LIMIT 1;";
-
-            MySQLClass.cmd1.Parameters.Clear();
-            MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?theInvoiceId", InvoiceId));
-            MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?DetId", DetId));
-
-            MySqlDataReader Records = MySQLClass.cmd1.ExecuteReader();
-            if (Records.Read())
-            {
-                Res = new CostsDet();
-                Res.DetId = Records.GetInt32(Records.GetOrdinal("DetId"));
-                Res.theInvoiceId = Records.GetInt64(Records.GetOrdinal("theInvoiceId"));
-                // Reading through the indexer with "as string" yields null for a DBNull item id,
-                // whereas GetString would throw; the numeric columns below are read with typed
-                // getters and throw on NULL.
-                Res.theItemId = Records["theItemId"] as string;
-                Res.Quantity = Records.GetDouble(Records.GetOrdinal("Quantity"));
-                Res.Cost = Records.GetDouble(Records.GetOrdinal("Cost"));
-                Res.Price = Records.GetDouble(Records.GetOrdinal("Price"));
-                Res.relatedDetId = Records.GetInt32(Records.GetOrdinal("relatedDetId"));
-                Res.relatedInvoiceId = Records.GetInt64(Records.GetOrdinal("relatedInvoiceId"));
-            }
-            Records.Close();
-            return Res;
-        }
-
         public static List<CostsDet> retreiveCostsDetList(Int64 InvoiceID, MySqlCommand cmd1)
         {
 
@@ -173,8 +125,6 @@ namespace GARDETIA.Classes
 
                 cmd1.CommandText = "DELETE FROM costsdet WHERE theInvoiceId = ?theInvoiceId;";
                 cmd1.Parameters.Clear();
-                // The parameter is typed Int64 here, while deleteCosts and PermenantDelete pass
-                // the id as a string for the same column.
                 cmd1.Parameters.Add(new MySqlParameter("?theInvoiceId", MySqlDbType.Int64)).Value = InvoiceID;
                 cmd1.ExecuteNonQuery();
                 if (Vars.SaveQueries)
@@ -246,26 +196,6 @@ namespace GARDETIA.Classes
 
         }
 
-        public bool checkValidationErrors()
-        {
-            string error = "";
-            return checkValidationErrors(ref error);
-        }
-        public bool checkValidationErrors(ref string error)
-        {
-            error = "";
-            // An item id equal to a freshly built Items object's default ItemId counts as missing,
-            // just like null or blank.
-            if (theItemId == null || theItemId.Trim() == "" || theItemId == new Items().ItemId)
-                error += "لا يمكن أن يكون جزء الطلبية بدون صنف محدد. \n";
-            // The result is inverted from what the name suggests: true means an error was found,
-            // false means the line is valid.
-            if (error.Trim().Equals(""))
-                return false;
-            else
-                return true;
-        }
-
         /// <summary>
         /// Builds unsaved cost lines from an invoice, numbering DetId from 1 in list order and
         /// skipping items whose ItemType starts with "b_". Quantity is negated, so sold amounts are
@@ -294,47 +224,6 @@ namespace GARDETIA.Classes
             return temp;
 
 
-        }
-
-        public bool CheckExistForItems(String ItemID)
-        {
-            try
-            {
-                MySQLClass.cmd1.CommandText = "SELECT EXISTS(SELECT 1 FROM costsdet WHERE theItemId = ?ItemID)";
-                MySQLClass.cmd1.Parameters.Clear();
-                MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?ItemID", ItemID));
-
-                MySqlDataReader Records = MySQLClass.cmd1.ExecuteReader();
-                // When the read fails the reader is not closed, and the shared command's
-                // connection may still have an open reader on the next call.
-                if (Records.HasRows)
-                {
-                    Records.Read();
-                    Int32 resualt = Records.GetInt32(0);
-                    Records.Close();
-                    if (resualt == 1)
-                        return true;
-                    else
-                        return false;
-                }
-
-            }
-            catch (MySqlException) { }
-            return false;
-        }
-
-        public void PermenantDelete(string invoiceId)
-        {
-            MySQLClass.cmd1.CommandText = "DELETE FROM costsdet where theinvoiceid = ?invoiceId ;";
-            MySQLClass.cmd1.Parameters.Clear();
-            MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?invoiceId", invoiceId));
-            MySQLClass.cmd1.ExecuteNonQuery();
-            if (Vars.SaveQueries)
-                Functions.SaveLogQueries(MySQLClass.cmd1.CommandText, MySQLClass.cmd1.Parameters);
-        }
-
-        static void RepairCode(string theitemid, MySqlCommand cmdtemp)
-        {
         }
     }
 }

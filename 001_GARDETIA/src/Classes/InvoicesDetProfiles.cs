@@ -106,7 +106,7 @@ namespace GARDETIA.Classes
         }
 
         /// <summary>
-        /// Copies of the lines; with CopyDet the copies keep their invoice, item and line.
+        /// Copies of the lines; with CopyDet the copies keep their Id, otherwise Id is 0.
         /// </summary>
         public static List<InvoicesDetProfiles> FromListProf(List<InvoicesDetProfiles> listidetProf, bool CopyDet = false)
         {
@@ -114,14 +114,14 @@ namespace GARDETIA.Classes
             foreach (var p in listidetProf ?? new List<InvoicesDetProfiles>())
                 list.Add(new InvoicesDetProfiles
                 {
-                    Id = p.Id,
+                    Id = CopyDet ? p.Id : 0,
                     SubItemId = p.SubItemId,
                     Quantity = p.Quantity,
                     Price = p.Price,
                     Height = p.Height,
-                    theInvoiceId = CopyDet ? p.theInvoiceId : 0,
-                    theItemId = CopyDet ? p.theItemId : "",
-                    theDetId = CopyDet ? p.theDetId : 0,
+                    theInvoiceId = p.theInvoiceId,
+                    theItemId = p.theItemId,
+                    theDetId = p.theDetId,
                 });
             return list;
         }

@@ -83,7 +83,7 @@ namespace GARDETIA.Classes
         public int theUserId { get; set; } = Global.UserParameter.CurrentUser.UserId;
 
         /// <summary>
-        /// These profiles belong to this line. Insert and update stamp them with this line's order
+        /// These profiles belong to this line. Insert stamps them with this line's order
         /// id, line id and item id before saving.
         /// </summary>
         public List<OrdersDetProfiles> odetProfList = new List<OrdersDetProfiles>();
@@ -93,73 +93,13 @@ namespace GARDETIA.Classes
             Col5 = "";
             Col6 = "";
         }
-        public static void DeleteAll()
-        {
-            try
-            {
-                // Both statements run as one batch. Resetting AUTO_INCREMENT after the delete
-                // makes new DetIds start from 1 again.
-                Database.MySQLClass.cmd1.CommandText = "DELETE FROM ordersdet;" +
-                    "ALTER TABLE ordersdet AUTO_INCREMENT = 1;";
-                Database.MySQLClass.cmd1.ExecuteNonQuery();
-            }
-            catch { }
-        }
-        public bool delete()
-        {
-            try
-            {
-                Database.MySQLClass.cmd1.CommandText =
-                    "DELETE FROM ordersdet WHERE theOrderId = ?theOrderId " +
-                    "AND DetId = ?DetId;";
-                Database.MySQLClass.cmd1.Parameters.Clear();
-                Database.MySQLClass.cmd1.Parameters.Add(
-                    new MySqlParameter("?theOrderId", MySqlDbType.Int64)).Value = theOrderId;
-                Database.MySQLClass.cmd1.Parameters.Add(
-                    new MySqlParameter("?DetId", MySqlDbType.Int32)).Value = DetId;
-                Database.MySQLClass.cmd1.ExecuteNonQuery();
-                return true;
-            }
-            catch (Exception) { return false; }
-        }
-        public static Boolean Repair(MySqlCommand cmd1, string StrId)
-        {
-            try
-            {
-                // Moves every line with store 0 to the given store. A false return means the
-                // update threw.
-                cmd1.CommandText = " UPDATE OrdersDet SET  StoreId = ?StrId where StoreId = '0' ";
-                cmd1.Parameters.Clear();
-                cmd1.Parameters.Add(new MySqlParameter("?StrId", MySqlDbType.VarChar)).Value = StrId;
-                cmd1.ExecuteNonQuery();
-                return true;
-            }
-            catch { }
-            return false;
-        }
-        public static void UpdateItemId(string OldId, string NewId)
-        {
-            try
-            {
-                // The item id is renamed in both the live and archived line tables in one batch,
-                // so lines in either table keep pointing at the item.
-                Database.MySQLClass.cmd1.CommandText =
-                    "UPDATE ordersdet SET theItemId = ?NewId WHERE theItemId = ?OldId;" + 
-                    "UPDATE archivedordersdet SET theItemId = ?NewId WHERE theItemId = ?OldId;";
-                Database.MySQLClass.cmd1.Parameters.Clear();
-                Database.MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?NewId", MySqlDbType.VarChar)).Value = NewId;
-                Database.MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?OldId", MySqlDbType.VarChar)).Value = OldId;
-                Database.MySQLClass.cmd1.ExecuteNonQuery();
-            }
-            catch { }
-        }
         public bool archive(MySqlCommand cmd1)
         {
 
             try
             {
                 // Archiving only copies the line into archivedordersdet. Removing it from
-                // ordersdet is done separately, for example through delete().
+                // ordersdet is done separately.
                 insert(tableName: "ArchivedOrdersDet".ToLower(), cmd1: cmd1);
                 return true;
             }
@@ -343,70 +283,6 @@ namespace GARDETIA.Classes
                 throw ex;
             }
         }
-        /// <summary>
-        /// Updates the line matched by DetId and theOrderId, then rewrites the profiles. Only the
-        /// live ordersdet table is changed.
-        /// </summary>
-        public void update(MySqlCommand cmd1 = null)
-        {
-            try
-            {
-                if (cmd1 == null) { cmd1 = Database.MySQLClass.cmd1; }
-                cmd1.CommandText = "UPDATE ordersdet SET  theItemId = ?theItemId,  Quantity = ?Quantity," +
-                "  Status = ?Status,  Col1 = ?Col1,  Col2 = ?Col2,  Col3 = ?Col3,  Col4 = ?Col4,  Col5 = ?Col5," +
-                "  Col6 = ?Col6,  SPCol7 = ?SPCol7,  SPCol8 = ?SPCol8,  SPCol9 = ?SPCol9,  Size = ?Size,  Color = ?Color," +
-                "  tSize = ?tSize,  tQnts = ?tQnts,  UnitId = ?UnitId,  Note1 = ?Note1,  Note2 = ?Note2,  InvCost = ?InvCost," +
-                "  Cost = ?Cost,  Price = ?Price,  StoreId = ?StoreId,  RefId = ?RefId,  theUserId = ?theUserId  " +
-                "WHERE DetId = ?DetId AND theOrderId = ?theOrderId;";
-                cmd1.Parameters.Clear();
-                cmd1.Parameters.Add(new MySqlParameter("?theOrderId", MySqlDbType.Int64)).Value = theOrderId;
-                cmd1.Parameters.Add(new MySqlParameter("?DetId", MySqlDbType.Int32)).Value = DetId;
-                cmd1.Parameters.Add(new MySqlParameter("?Col1", MySqlDbType.Double)).Value = Col1;
-                cmd1.Parameters.Add(new MySqlParameter("?Col2", MySqlDbType.Double)).Value = Col2;
-                cmd1.Parameters.Add(new MySqlParameter("?Col3", MySqlDbType.Double)).Value = Col3;
-                cmd1.Parameters.Add(new MySqlParameter("?Col4", MySqlDbType.Double)).Value = Col4;
-                cmd1.Parameters.Add(new MySqlParameter("?Col5", MySqlDbType.String)).Value = Col5;
-                cmd1.Parameters.Add(new MySqlParameter("?Col6", MySqlDbType.String)).Value = Col6;
-                cmd1.Parameters.Add(new MySqlParameter("?SPCol7", MySqlDbType.String)).Value = SPCol7;
-                cmd1.Parameters.Add(new MySqlParameter("?SPCol8", MySqlDbType.String)).Value = SPCol8;
-                cmd1.Parameters.Add(new MySqlParameter("?SPCol9", MySqlDbType.String)).Value = SPCol9;
-                cmd1.Parameters.Add(new MySqlParameter("?Size", MySqlDbType.String)).Value = Size;
-                cmd1.Parameters.Add(new MySqlParameter("?Color", MySqlDbType.String)).Value = Color;
-                cmd1.Parameters.Add(new MySqlParameter("?tSize", MySqlDbType.String)).Value = tSize;
-                cmd1.Parameters.Add(new MySqlParameter("?tQnts", MySqlDbType.String)).Value = tQnts;
-                cmd1.Parameters.Add(new MySqlParameter("?UnitId", MySqlDbType.Int64)).Value = UnitId;
-                cmd1.Parameters.Add(new MySqlParameter("?Note1", MySqlDbType.String)).Value = Note1;
-                cmd1.Parameters.Add(new MySqlParameter("?Note2", MySqlDbType.String)).Value = Note2;
-                cmd1.Parameters.Add(new MySqlParameter("?InvCost", MySqlDbType.String)).Value = InvCost;
-                cmd1.Parameters.Add(new MySqlParameter("?Cost", MySqlDbType.Double)).Value = Cost;
-                cmd1.Parameters.Add(new MySqlParameter("?Price", MySqlDbType.Double)).Value = Price;
-                cmd1.Parameters.Add(new MySqlParameter("?StoreId", MySqlDbType.Int32)).Value = StoreId;
-                cmd1.Parameters.Add(new MySqlParameter("?RefId", MySqlDbType.Int32)).Value = RefId;
-                cmd1.Parameters.Add(new MySqlParameter("?theItemId", MySqlDbType.VarChar)).Value = theItemId;
-                cmd1.Parameters.Add(new MySqlParameter("?Quantity", MySqlDbType.Double)).Value = Quantity;
-                cmd1.Parameters.Add(new MySqlParameter("?Status", MySqlDbType.String)).Value = Status;
-                cmd1.Parameters.Add(new MySqlParameter("?theUserId", MySqlDbType.Int32)).Value = theUserId;
-                cmd1.ExecuteNonQuery();
-
-                // All profiles of the whole order are deleted here, not just those of this line,
-                // and only this line's profiles are inserted again. Updating one line of a
-                // multi-line order therefore drops the profiles of its other lines.
-                OrdersDetProfiles.DeleteByOrderId(theOrderId.ToString(), cmd1);
-                foreach (var proprow in odetProfList)
-                {
-
-                    proprow.Id = 0;
-                    proprow.theOrderId = theOrderId;
-                    proprow.theDetId = DetId;
-                    proprow.theItemId = theItemId;
-                    proprow.INSERT(false, cmd1);
-                }
-            }
-            catch (MySqlException ex)
-            {
-                throw ex;
-            }
-        }
         public Boolean checkValidationErrors()
         {
 
@@ -549,52 +425,6 @@ namespace GARDETIA.Classes
 
 
         /// <summary>
-        /// Returns the net stock quantity for one item. On any query error it returns 0, and
-        /// callers cannot tell that apart from an empty result.
-        /// </summary>
-        public static double FreeQuantityItem(string itemId, long storeId = 0, string itemColor = "", string itemSize = "", string AccID = "", string unitid = "")
-        {
-            var total = 0.0;
-            var StoreStr = "";
-            // storeId is a long, so concatenating it into the SQL cannot inject text. A value of 0
-            // or less means all stores.
-            if (storeId > 0) StoreStr = " AND StoreId = " + storeId;
-
-            MySqlDataReader Reader = null;
-
-            // The sum is rounded to three decimals, and IFNULL turns "no matching lines" into 0.
-            Database.MySQLClass.cmd1.CommandText = " SELECT IFNULL(ROUND(SUM(Quantity),3),0) " +
-                 " FROM ordersdet "+
-                 (string.IsNullOrWhiteSpace(AccID)? "" : " JOIN orders ON orderid = theorderid ")+
-                " WHERE theItemId = ?itemId " + StoreStr +
-                ( string.IsNullOrWhiteSpace(AccID) ? "" : " AND theaccountid = ?AccID ") +
-                (itemColor.Equals("") ? "" : " AND Color LIKE CONCAT('%', ?itemColor) ") +
-                (itemSize.Equals("") ? "" : " AND Size = ?itemSize ") +
-                (unitid.Equals("") ? "" : " AND spcol8 = ?unitid ") +
-                ";";
-            Database.MySQLClass.cmd1.Parameters.Clear();
-            Database.MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?itemId", MySqlDbType.VarChar)).Value = itemId;
-            Database.MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?AccID", MySqlDbType.VarChar)).Value = AccID;
-            Database.MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?itemColor", MySqlDbType.VarChar)).Value = itemColor;
-            Database.MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?itemSize", MySqlDbType.VarChar)).Value = itemSize;
-            Database.MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?unitid", MySqlDbType.VarChar)).Value = unitid;
-
-            try
-            {
-                Reader = Database.MySQLClass.cmd1.ExecuteReader();
-
-                if (Reader.Read()){total = Reader.GetDouble(0);}
-
-                Reader.Close();
-
-            }
-            catch {
-                if(Reader != null){Reader.Close();}
-            }
-
-            return total;
-        }
-        /// <summary>
         /// Splits the stock quantity of one item into buy and sell totals, with optional store,
         /// colour, size and unit filters and an optional order to leave out. Errors are swallowed
         /// and give an empty or partial dictionary.
@@ -732,47 +562,6 @@ namespace GARDETIA.Classes
                 }
             }
             return 0;
-        }
-        public bool CheckExistForItems(string ItemID,string Table = "ordersdet")
-        {
-            try
-            {
-                MySqlDataReader reader;
-                // Table is concatenated into the SQL text and must be a known table name.
-                Database.MySQLClass.cmd1.CommandText = "SELECT EXISTS(SELECT 1 FROM "+ Table +" WHERE theItemId = ?ItemID)";
-                Database.MySQLClass.cmd1.Parameters.Clear();
-                Database.MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?ItemID", MySqlDbType.VarChar)).Value = ItemID;
-                reader = Database.MySQLClass.cmd1.ExecuteReader();
-                // SELECT EXISTS always returns one row, with 1 for found and 0 otherwise.
-                if (reader.HasRows)
-                {
-                    reader.Read();
-                    var returnVal = reader.GetInt32(0);
-                    reader.Close();
-                    if (returnVal == 1) { return true; }
-                    else { return false; }
-                }
-            }
-            catch { }
-            return false;
-        }
-        public static List<string> listColName()
-        {
-            var myStrL = new List<string>();
-            // The lookup does not filter by schema, so a table named ordersdet in another schema
-            // on the same server adds its columns too.
-            Database.MySQLClass.cmd1.CommandText = " SELECT COLUMN_NAME " +
-                " FROM INFORMATION_SCHEMA.COLUMNS " +
-                " WHERE TABLE_NAME = 'ordersdet';";
-            MySqlDataReader Reader;
-            Reader = Database.MySQLClass.cmd1.ExecuteReader();
-            while (Reader.Read())
-            {
-                myStrL.Add(Reader.GetValue<string>(0));
-
-            }
-            Reader.Close();
-            return myStrL;
         }
     }
 

@@ -24,8 +24,8 @@ namespace GARDETIA.Classes
         public int theDetId { get; set; }
         public OrdersDetProfiles()
         {
-            // Both string ids start empty rather than null, matching what INSERT and update write
-            // when they are null.
+            // Both string ids start empty rather than null, matching what INSERT writes when they
+            // are null.
             SubItemId = theItemId = "";
         }
         /// <summary>
@@ -71,60 +71,6 @@ namespace GARDETIA.Classes
             return false;
         }
 
-        /// <summary>
-        /// Only the data columns change; the three key columns pick the row. Returns true even when
-        /// no row matched.
-        /// </summary>
-        public bool update(bool Archive = false, MySqlCommand cmd1 = null)
-        {
-            try
-            {
-                string tablename = (Archive ? "Archived" : "") + "OrdersDetProfiles";
-                cmd1 = cmd1 ?? Database.MySQLClass.cmd1;
-                cmd1.CommandText = " UPDATE " + tablename + " SET "
-            + " SubItemId = @SubItemId, "
-            + " Quantity = @Quantity, "
-            + " Price = @Price, "
-            + " Height = @Height, "
-            + " theItemId = @theItemId "
-            + " WHERE Id = @Id AND theDetId = @theDetId AND theOrderId = @theOrderId;";
-                cmd1.Parameters.Clear();
-                cmd1.Parameters.AddWithValue("@SubItemId", SubItemId ?? "");
-                cmd1.Parameters.AddWithValue("@Quantity", Quantity);
-                cmd1.Parameters.AddWithValue("@Price", Price);
-                cmd1.Parameters.AddWithValue("@Height", Height);
-                cmd1.Parameters.AddWithValue("@theItemId", theItemId ?? "");
-                cmd1.Parameters.AddWithValue("@Id", Id);
-                cmd1.Parameters.AddWithValue("@theDetId", theDetId);
-                cmd1.Parameters.AddWithValue("@theOrderId", theOrderId);
-                cmd1.ExecuteNonQuery();
-
-                return true;
-            }
-            catch (MySqlException)
-            { }
-            return false;
-        }
-        /// <summary>
-        /// Matches on id alone. Any exception, not just a MySqlException, gives false.
-        /// </summary>
-        public static bool delete(string id, bool Archive = false , MySqlCommand cmd1 = null)
-        {
-            try
-            {
-                string tablename = (Archive ? "Archived" : "") + "OrdersDetProfiles";
-                cmd1 = cmd1 ?? MySQLClass.cmd1;
-
-                cmd1.CommandText = " DELETE FROM " + tablename + "  WHERE id = @id;";
-                cmd1.Parameters.Clear();
-                cmd1.Parameters.AddWithValue("@id", id ?? "");
-                cmd1.ExecuteNonQuery();
-
-                return true;
-            }
-            catch { }
-            return false;
-        }
         /// <summary>
         /// Removes every profile line of one order, and only in the live table.
         /// </summary>
@@ -288,30 +234,6 @@ namespace GARDETIA.Classes
             // Each element is copied through FromProfInvoice with the same CopyDet flag.
             listidetProf.ForEach(it => listclone.Add(FromProfInvoice(it, CopyDet)));
             return listclone;
-        }
-        /// <summary>
-        /// True when any profile line uses this sub-item. Any error reports false.
-        /// </summary>
-        internal static async Task<bool> isExist(string SubItemId)
-        {
-            System.Data.Common.DbDataReader reader = null;
-            try
-            {
-                MySQLClass.cmd1.CommandText = "SELECT * FROM OrdersDetProfiles WHERE SubItemId = @SubItemId LIMIT 1;";
-                MySQLClass.cmd1.Parameters.Clear();
-                MySQLClass.cmd1.Parameters.AddWithValue("@SubItemId", SubItemId ?? "");
-                reader = await MySQLClass.cmd1.ExecuteReaderAsync() ;
-                bool s = reader != null; 
-                // One readable row is enough, which LIMIT 1 already ensures.
-                if (s) s = await reader.ReadAsync();
-                return s;
-            }
-            catch { }
-            finally
-            {
-                reader?.Close();
-            }
-            return false;
         }
     }
 }
