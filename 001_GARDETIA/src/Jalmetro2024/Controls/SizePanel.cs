@@ -14,12 +14,10 @@ namespace GARDETIA.Jalmetro2024.Controls
     /// </summary>
     public class SizePanel : Form
     {
-        readonly ItemControl itemControl;
         readonly List<NumericUpDown> boxes = new List<NumericUpDown>();
 
         public SizePanel(ItemControl itemControl)
         {
-            this.itemControl = itemControl;
             Text = Functions.getLangStr("ShoesSet", "");
             StartPosition = FormStartPosition.CenterScreen;
             FormBorderStyle = FormBorderStyle.FixedDialog;

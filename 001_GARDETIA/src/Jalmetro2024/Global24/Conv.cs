@@ -8,10 +8,6 @@ namespace GARDETIA.Jalmetro2024.Global24
     /// </summary>
     public static class Conv
     {
-        public static long ToLong(object value) => long.TryParse(ToString(value), out long v) ? v : (long)ToDouble(value);
-
-        public static int ToInt(object value) => int.TryParse(ToString(value), out int v) ? v : (int)ToDouble(value);
-
         public static double ToDouble(object value) => double.TryParse(ToString(value), out double v) ? v : 0;
 
         public static string ToString(object value)

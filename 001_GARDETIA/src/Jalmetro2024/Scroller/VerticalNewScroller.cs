@@ -32,7 +32,6 @@ namespace GARDETIA.Jalmetro2024.Scroller
 
         readonly PictureBox Scroll_U, Scroll_D;
         readonly Control container;
-        readonly string ScrollerName;
         /// <summary>Index in listCtrls of the line shown in MyControl[0].</summary>
         int FirstIdx;
 
@@ -41,7 +40,6 @@ namespace GARDETIA.Jalmetro2024.Scroller
             this.form = form;
             this.Scroll_U = Scroll_U;
             this.Scroll_D = Scroll_D;
-            this.ScrollerName = ScrollerName;
             this.OneStep = OneStep;
             container = form.PAll;
 
