@@ -23,8 +23,6 @@ namespace Microsoft.Reporting.WinForms
     /// <summary>A problem met while rendering (this stand-in reports none).</summary>
     public sealed class Warning
     {
-        public string Code { get; internal set; }
-        public string Message { get; internal set; }
     }
 
     /// <summary>A report parameter and its value.</summary>
