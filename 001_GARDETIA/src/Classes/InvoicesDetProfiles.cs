@@ -127,7 +127,7 @@ namespace GARDETIA.Classes
         }
 
         /// <summary>
-        /// Invoice lines made from an order item's lines; with CopyDet they keep the item and line.
+        /// Invoice lines made from an order item's lines; with CopyDet they keep their Id, otherwise Id is 0.
         /// </summary>
         public static List<InvoicesDetProfiles> FromListProfOrder(List<OrdersDetProfiles> listodetProf, bool CopyDet = false)
         {
@@ -135,13 +135,14 @@ namespace GARDETIA.Classes
             foreach (var p in listodetProf ?? new List<OrdersDetProfiles>())
                 list.Add(new InvoicesDetProfiles
                 {
-                    Id = p.Id,
+                    Id = CopyDet ? p.Id : 0,
                     SubItemId = p.SubItemId,
                     Quantity = p.Quantity,
                     Price = p.Price,
                     Height = p.Height,
-                    theItemId = CopyDet ? p.theItemId : "",
-                    theDetId = CopyDet ? p.theDetId : 0,
+                    theInvoiceId = p.theOrderId,
+                    theItemId = p.theItemId,
+                    theDetId = p.theDetId,
                 });
             return list;
         }
