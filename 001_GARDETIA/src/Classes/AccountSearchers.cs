@@ -33,14 +33,17 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.Parameters.Clear();
             MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?SearcherId", SearcherId));
             var reader = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             string SearcherTypeTmp = "";
+            int firstType;
             if (reader.Read())
             {
                 dump.SearcherId = (reader["SearcherId"] as string);
                 SearcherTypeTmp = (reader["SearcherType"] as string);
                 // A negative first entry marks the list as negated, so the result starts with "N".
-                // A non-numeric first entry throws here, outside the try below.
-                if(int.Parse(SearcherTypeTmp.Split(',')[0]) < 0)
+                // A missing or non-numeric first entry is not marked as negated.
+                if(!string.IsNullOrEmpty(SearcherTypeTmp) && int.TryParse(SearcherTypeTmp.Split(',')[0], out firstType) && firstType < 0)
                 {
                     dump.SearcherType = "N";
                 }    
@@ -62,7 +65,11 @@ namespace GARDETIA.Classes
                 {
                 }
             }
-            reader.Close();
+            }
+            finally
+            {
+                reader.Close();
+            }
             return dump;
         }
         public void insert()
