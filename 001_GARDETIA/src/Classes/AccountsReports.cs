@@ -201,7 +201,7 @@ namespace GARDETIA.Classes
                 + " FROM accountsreports AS accr JOIN accounts AS acc ON accr.`accid` = acc.`AccountId` "
                 + " JOIN treports AS rs ON rs.`id` = accr.reportid "
                 + " LEFT JOIN doctors AS d ON d.`doctorid` = accr.DoctorStr "
-                + " WHERE accr.`dateofreport` BETWEEN ?date1 AND ?date2 "
+                + " WHERE accr.`dateofreport` BETWEEN ?date1 AND ?date2 AND accr.isActive = 'Y' "
                 + (string.IsNullOrWhiteSpace(AccId) ? " " : " AND accr.accid = ?AccId ")
                 + (string.IsNullOrWhiteSpace(RId) ? " " : " AND accr.reportid = ?RId ")
                 + "  GROUP BY accr.gid desc;  ";
