@@ -56,7 +56,7 @@ namespace GARDETIA.Classes
             return usr;
         }
 
-        public AndroidProfiles(string ProfileID)
+        public AndroidProfiles(string ProfileID) : this()
         {
             try
             {
@@ -70,8 +70,8 @@ namespace GARDETIA.Classes
                 if (dr.Read())
                 {
                     // This builds a separate object that is thrown away; the current instance
-                    // already has Users from its field initialisation path only if GetUsers runs
-                    // below.
+                    // already has Users from the parameterless constructor, and GetUsers below
+                    // replaces it.
                     new AndroidProfiles();
 
                     this.ProfileID = dr.GetValue<string>(0);
