@@ -94,6 +94,14 @@ public class Bank
         }
         catch (MySqlException)
         {
+            try
+            {
+                MySQLClass.cmd1.CommandText = "ROLLBACK;";
+                MySQLClass.cmd1.ExecuteNonQuery();
+            }
+            catch (MySqlException)
+            {
+            }
         }
 
         return false;
@@ -352,19 +360,25 @@ public class Bank
 
         MySQLClass.cmd1.CommandText = "SELECT * FROM banks;";
         MySqlDataReader dataReader = MySQLClass.cmd1.ExecuteReader();
-        while (dataReader.Read())
+        try
         {
-            Bank newBank = new();
-            newBank.BankString = dataReader["BankString"] as string;
-            newBank.BankId = dataReader.GetInt32(dataReader.GetOrdinal("BankId"));
-            newBank.BankNameEN = dataReader["BankNameEN"] as string;
-            newBank.Location = dataReader["Location"] as string;
-            newBank.BranchRequest = dataReader.GetBoolean(dataReader.GetOrdinal("BranchRequest"));
-            newBank.Code = dataReader["Code"] as string;
-            BankList.Add(newBank);
+            while (dataReader.Read())
+            {
+                Bank newBank = new();
+                newBank.BankString = dataReader["BankString"] as string;
+                newBank.BankId = dataReader.GetInt32(dataReader.GetOrdinal("BankId"));
+                newBank.BankNameEN = dataReader["BankNameEN"] as string;
+                newBank.Location = dataReader["Location"] as string;
+                newBank.BranchRequest = dataReader.GetBoolean(dataReader.GetOrdinal("BranchRequest"));
+                newBank.Code = dataReader["Code"] as string;
+                BankList.Add(newBank);
+            }
+        }
+        finally
+        {
+            dataReader.Close();
         }
 
-        dataReader.Close();
         return BankList;
     }
 
