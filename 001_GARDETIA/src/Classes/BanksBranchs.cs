@@ -163,9 +163,9 @@ namespace GARDETIA.Classes
         }
 
         /// <summary>
-        /// Reads every branch of one bank, in the order the server returns them. Unlike the other
-        /// readers there is no try block, so an exception skips dr.Close() and leaves the shared
-        /// connection holding an open reader.
+        /// Reads every branch of one bank, in the order the server returns them. The reader is
+        /// closed in a finally block, but unlike the other readers an exception is not swallowed
+        /// and reaches the caller.
         /// </summary>
         public static List<BanksBranchs> AllBanksBranchs( string BankId)
         {
@@ -174,6 +174,8 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.Parameters.Clear();
             MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?BankId", BankId));
             MySqlDataReader dr = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             while (dr.Read())
             {
                 BanksBranchs provider = new BanksBranchs();
@@ -186,7 +188,11 @@ namespace GARDETIA.Classes
                 provider.BranchCode = dr.GetValue<string>(index++);
                 providers.Add(provider);
             }
-            dr.Close();
+            }
+            finally
+            {
+                dr.Close();
+            }
             return providers;
         }
 
