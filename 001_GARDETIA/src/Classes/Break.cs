@@ -106,6 +106,7 @@ namespace GARDETIA.Classes
         public static Dictionary<int, List<Break>> getbreaksForSys()
         {
             Dictionary<int, List<Break>> result = new Dictionary<int, List<Break>>();
+            MySqlDataReader data = null;
             try
             {
                 List<Break> breaks = new List<Break>();
@@ -126,7 +127,7 @@ namespace GARDETIA.Classes
                                             + "ORDER BY br.SysId, TIME(ADDTIME(br.start,-40000));";
 
 
-                MySqlDataReader data = MySQLClass.cmd1.ExecuteReader();
+                data = MySQLClass.cmd1.ExecuteReader();
                 Break br;
                 int sys = 0;
                 if (data.HasRows)
@@ -187,6 +188,10 @@ namespace GARDETIA.Classes
             catch (MySqlException e)
             {
             }
+            finally
+            {
+                if (data != null) data.Close();
+            }
             return result;
         }
 
@@ -209,16 +214,21 @@ namespace GARDETIA.Classes
                                              + "order by Start;";
 
             MySqlDataReader data = MySQLClass.cmd1.ExecuteReader();
-            while (data.Read())
+            try
             {
-                DataRow row = br_table.NewRow();
-                row[0] = data.GetInt32(0).ToString();
-                row[1] = data.GetDateTime(1).ToString(HelperVars.TimeOnlyFormat);
-                row[2] = data.GetDateTime(2).ToString(HelperVars.TimeOnlyFormat);
-                br_table.Rows.Add(row);
+                while (data.Read())
+                {
+                    DataRow row = br_table.NewRow();
+                    row[0] = data.GetInt32(0).ToString();
+                    row[1] = data.GetDateTime(1).ToString(HelperVars.TimeOnlyFormat);
+                    row[2] = data.GetDateTime(2).ToString(HelperVars.TimeOnlyFormat);
+                    br_table.Rows.Add(row);
+                }
             }
-
-            data.Close();
+            finally
+            {
+                data.Close();
+            }
             return br_table;
         }
 
