@@ -49,7 +49,7 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.Clear();
                 MySQLClass.cmd1.Parameters.AddWithValue("@addInfo", AddInfo ?? "");
                 MySQLClass.cmd1.Parameters.AddWithValue("@accId", AccId ?? "");
-                MySQLClass.cmd1.CommandText = @" INSERT INTO carrent (noofhours,ReturnDate,DailyCharges,CarOutBy,CarInBy,CType,AddInfo,MoneyId,AccId,ResId,outmeter,inmeter,rentstatus) VALUES ('" + noofHours + "', '" + ReturnDate.ToString(HelperVars.DateTimeFormat) + "', '" + DailyCharges + "', '" + CarOutBy.ToString(HelperVars.DateTimeFormat) + "', '" + CarInBy.ToString(HelperVars.DateTimeFormat) + "', '" + CType + "', @addInfo, '" + MoneyId + "', @accId, '" + ResId + "', '"+OutMeter+"', '"+InMeter+"', '"+RentStatus+"');";
+                MySQLClass.cmd1.CommandText = @" INSERT INTO carrent (noofhours,ReturnDate,DailyCharges,CarOutBy,CarInBy,CType,AddInfo,MoneyId,AccId,ResId,outmeter,inmeter,rentstatus) VALUES ('" + noofHours.ToString(System.Globalization.CultureInfo.InvariantCulture) + "', '" + ReturnDate.ToString(HelperVars.DateTimeFormat) + "', '" + DailyCharges.ToString(System.Globalization.CultureInfo.InvariantCulture) + "', '" + CarOutBy.ToString(HelperVars.DateTimeFormat) + "', '" + CarInBy.ToString(HelperVars.DateTimeFormat) + "', '" + CType + "', @addInfo, '" + MoneyId + "', @accId, '" + ResId + "', '"+OutMeter+"', '"+InMeter+"', '"+RentStatus+"');";
                 // The id is fetched in the same batch and on the same connection as the INSERT.
                 // The INSERT returns no result set, so ExecuteScalar returns the LAST_INSERT_ID
                 // value, and ID is set from it.
@@ -90,14 +90,14 @@ namespace GARDETIA.Classes
             try
             {
                 // Only the text fields go through parameters. The other values are written into
-                // the SQL text using the current culture's number formatting.
+                // the SQL text; the two fractional numbers use the invariant culture.
                 MySQLClass.cmd1.Parameters.Clear();
                 MySQLClass.cmd1.Parameters.AddWithValue("@addInfo", AddInfo ?? "");
                 MySQLClass.cmd1.Parameters.AddWithValue("@accId", AccId ?? "");
                 MySQLClass.cmd1.CommandText = @" UPDATE carrent SET 
- noofhours = '" + noofHours + @"', 
+ noofhours = '" + noofHours.ToString(System.Globalization.CultureInfo.InvariantCulture) + @"', 
  ReturnDate = '" + ReturnDate.ToString(HelperVars.DateTimeFormat) + @"', 
- DailyCharges = '" + DailyCharges + @"', 
+ DailyCharges = '" + DailyCharges.ToString(System.Globalization.CultureInfo.InvariantCulture) + @"', 
  CarOutBy = '" + CarOutBy.ToString(HelperVars.DateTimeFormat) + @"', 
  CarInBy = '" + CarInBy.ToString(HelperVars.DateTimeFormat) + @"', 
  CType = '" + CType + @"', 
