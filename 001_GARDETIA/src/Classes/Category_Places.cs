@@ -239,8 +239,8 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.CommandText = "SELECT p.`addressid`, p.`addressstring`, IFNULL(privilege,-1) FROM " +
                     "(SELECT PlaceId AS accid, IFNULL(addressid, -1) AS placeid FROM accounts " +
                     "LEFT JOIN places ON address = addressid GROUP BY address) AS ap LEFT JOIN category_places " +
-                    "ON PlaceId = ap.accid RIGHT JOIN places AS p ON ap.placeid = p.addressid " +
-                    "WHERE p.isactive = 'Y' AND cat_user = " + userID.ToString() + " ;";
+                    "ON PlaceId = ap.accid AND cat_user = " + userID.ToString() + " RIGHT JOIN places AS p ON ap.placeid = p.addressid " +
+                    "WHERE p.isactive = 'Y' ;";
 
                 reader = MySQLClass.cmd1.ExecuteReader();
 
