@@ -36,9 +36,8 @@ namespace GARDETIA.Classes
         {
             try
             {
-                // The WHERE matches on PrivilegesCategoryID alone, so every row of this category
-                // gets the same key and user id values.
-                MySQLClass.cmd1.CommandText = "UPDATE category_user SET Category_UserId = '" + Category_UserId.ToString() + "', UserId = '" + UserId.ToString() + "', PrivilegesCategoryID = '" + PrivilegesCategoryID.ToString() + "' WHERE PrivilegesCategoryID = " + PrivilegesCategoryID.ToString() + ";";
+                // The WHERE matches on the Category_UserId key, so only this row is changed.
+                MySQLClass.cmd1.CommandText = "UPDATE category_user SET Category_UserId = '" + Category_UserId.ToString() + "', UserId = '" + UserId.ToString() + "', PrivilegesCategoryID = '" + PrivilegesCategoryID.ToString() + "' WHERE Category_UserId = " + Category_UserId.ToString() + ";";
                 MySQLClass.cmd1.ExecuteNonQuery();
                 return true;
             }
