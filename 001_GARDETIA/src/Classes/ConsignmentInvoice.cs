@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using MySql.Data.MySqlClient;
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
@@ -103,13 +104,13 @@ namespace GARDETIA.Classes
         {
             try
             {
-                // Quantity and Price use ToString with the current culture. Under a culture with a
-                // decimal comma, 2.5 is written as '2,5', which MySQL may not read as 2.5.
+                // Quantity and Price use ToString with the invariant culture, so 2.5 is always
+                // written as '2.5' whatever the current culture.
                 MySQLClass.cmd1.CommandText = " INSERT INTO consignmentinvoice (AccId,ItemId,Quantity,Price,CDate,DRId,CRId,MoneyId) " +
                     "VALUES (?AccId, " +
                     "?ItemId, " +
-                    "'" + Quantity.ToString()+ "', " +
-                    "'" + Price.ToString()+ "', " +
+                    "'" + Quantity.ToString(CultureInfo.InvariantCulture)+ "', " +
+                    "'" + Price.ToString(CultureInfo.InvariantCulture)+ "', " +
                     "'" + CDate.ToString(HelperVars.DateOnlyFormat)+ "', " +
                     "?DRId, " +
                     "?CRId, " +
@@ -142,8 +143,8 @@ namespace GARDETIA.Classes
             {
                 MySQLClass.cmd1.CommandText = " UPDATE consignmentinvoice SET  AccId = ?AccId, " +
                     " ItemId = ?ItemId, " +
-                    " Quantity = '" + Quantity.ToString()+ "', " +
-                    " Price = '" + Price.ToString()+ "', " +
+                    " Quantity = '" + Quantity.ToString(CultureInfo.InvariantCulture)+ "', " +
+                    " Price = '" + Price.ToString(CultureInfo.InvariantCulture)+ "', " +
                     " CDate = '" + CDate.ToString(HelperVars.DateOnlyFormat)+ "', " +
                     " DRId = ?DRId, " +
                     " CRId = ?CRId, " +
