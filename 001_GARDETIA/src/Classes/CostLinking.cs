@@ -338,7 +338,7 @@ namespace GARDETIA.Classes
             CostLinking costlink = null;
             System.Data.Common.DbDataReader Reader = null;
 
-            cmd1.CommandText = "SELECT * FROM CostLinking WHERE SellInvId = @SellInvId LIMIT 1";
+            cmd1.CommandText = "SELECT * FROM CostLinking WHERE InvId = @SellInvId LIMIT 1";
             cmd1.Parameters.Clear();
             cmd1.Parameters.AddWithValue("@SellInvId", SellInvId);
             try
@@ -522,8 +522,8 @@ namespace GARDETIA.Classes
                 Used = Reader.GetValue<double>(i++),
                 theItemId = Reader.GetString(i++),
                 SerialString = Reader.GetString(i++),
-                Color = Reader.GetString(i++),
                 Size = Reader.GetString(i++),
+                Color = Reader.GetString(i++),
                 LInvId = Reader.GetInt64(i++),
                 LDetId = Reader.GetInt32(i++),
                 RefId = Reader.GetInt64(i++)

@@ -370,7 +370,7 @@ namespace CydeLio.Classes
             CostLinking costlink = null;
             DbDataReader Reader = null;
             // Returns at most one row, or null if nothing is found or an error occurs.
-            cmd1.CommandText = @"SELECT * FROM CostLinking WHERE SellInvId = @SellInvId LIMIT 1";
+            cmd1.CommandText = @"SELECT * FROM CostLinking WHERE InvId = @SellInvId LIMIT 1";
 
             cmd1.Parameters.Clear();
             cmd1.Parameters.AddWithValue("@SellInvId", SellInvId);
@@ -567,8 +567,8 @@ namespace CydeLio.Classes
                 Used = Reader.GetValue<double>(i++),
                 theItemId = Reader.GetString(i++),
                 SerialString = Reader.GetString(i++),
-                Color = Reader.GetString(i++),
                 Size = Reader.GetString(i++),
+                Color = Reader.GetString(i++),
                 LInvId = Reader.GetInt64(i++),
                 LDetId = Reader.GetInt32(i++),
                 RefId = Reader.GetInt64(i++),
