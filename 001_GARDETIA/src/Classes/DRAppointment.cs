@@ -212,7 +212,7 @@ namespace GARDETIA.Classes
             // not duplicate appointments.
             MySQLClass.cmd1.CommandText = "SELECT id,IFNULL(mf.mfid,-1),ifNULL(mf.mfiletype,''),(@row:=@row+1) AS 'الرقم',ac.accountString AS 'الزبون',DATE_FORMAT(ADate,'%Y-%m-%d %h:%i') AS 'تاريخ الحضور',IF(ComeWithDate = '0','لا','نعم') AS 'حضر بموعد',u.userstring AS 'الدكتور',IF(checkedornot,'تم','لم يتم') AS 'تم الفحص',info as 'ملاحظة'  FROM drappointment AS dr JOIN accounts AS ac ON dr.accid = ac.AccountId "
                 + " LEFT JOIN users AS u ON u.userid = dr.DRUserId "
-                + " LEFT JOIN (SELECT acc1,MfileType,MAX(moneyfileid) as mfid FROM moneyfile GROUP BY acc1) AS mf ON mf.acc1 = dr.accid  "
+                + " LEFT JOIN (SELECT m.acc1,m.MfileType,m.moneyfileid as mfid FROM moneyfile AS m JOIN (SELECT acc1,MAX(moneyfileid) AS maxid FROM moneyfile GROUP BY acc1) AS mx ON mx.acc1 = m.acc1 AND m.moneyfileid = mx.maxid) AS mf ON mf.acc1 = dr.accid  "
                 + " ,(SELECT @row := 0) r "
                 + " WHERE DATE(ADate) BETWEEN DATE(?dateFrom) AND DATE(?dateTo) "
                 + (string.IsNullOrWhiteSpace(AccId) ? "" : " AND dr.AccId = ?AccId ")
