@@ -11,14 +11,14 @@ namespace GARDETIA.Classes.Database
         public static T? GetValue<T>(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
-            // Convert.ChangeType throws for a nullable T such as int? when the value is non-null.
-            return value == DBNull.Value ? default : (T)Convert.ChangeType(value, typeof(T));
+            // Convert.ChangeType needs the underlying type for a nullable T such as int?.
+            return value == DBNull.Value ? default : (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
         }
 
         public static T? GetValue<T>(this IDataRecord reader, int columnIdx)
         {
             object value = reader[columnIdx];
-            return value == DBNull.Value? default : (T)Convert.ChangeType(value, typeof(T));
+            return value == DBNull.Value? default : (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
         }
     }
 }

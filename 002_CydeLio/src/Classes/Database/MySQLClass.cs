@@ -165,13 +165,13 @@ namespace CydeLio.Classes.Database
         {
             var value = reader[columnName];
             if (value == DBNull.Value) return default(T);
-            return (T)Convert.ChangeType(value, typeof(T));
+            return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
         }
         public static T GetValue<T>(this IDataRecord reader, int columnIdx)
         {
             var value = reader[columnIdx];
             if (value == DBNull.Value) return default(T);
-            return (T)Convert.ChangeType(value, typeof(T));
+            return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
         }
     }
 }
