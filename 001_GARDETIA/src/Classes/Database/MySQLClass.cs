@@ -6,7 +6,7 @@ namespace GARDETIA.Classes.Database
 {
     public class MySQLClass
     {
-        public static string ConnStringOpt = "charset=utf8; Connection Timeout=30;Default Command Timeout=600;Keepalive=60;SslMode=Disabled;AllowPublicKeyRetrieval=True;AllowUserVariables=True;AllowBatch=True;Pooling=true;ConnectionReset=false;AutoEnlist=false;";
+        public static string ConnStringOpt = "charset=utf8; Connection Timeout=30;Default Command Timeout=600;Keepalive=60;SslMode=Preferred;AllowPublicKeyRetrieval=True;AllowUserVariables=True;AllowBatch=True;Pooling=true;ConnectionReset=false;AutoEnlist=false;";
         public static MySqlCommand cmd1, cmd2, cmd3, cmd4, CmdLog=null;
         public static MySqlConnection con1, con2, con3, con4;
 

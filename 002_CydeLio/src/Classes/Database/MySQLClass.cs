@@ -12,7 +12,7 @@ namespace CydeLio.Classes.Database
         public static bool IsLocalHost = true;
 
         public static string ConnStringOpt = "charset=utf8; Connection Timeout=30;Default Command Timeout=600;Keepalive=60;" +
-                                            "SslMode=Disabled;AllowPublicKeyRetrieval=True;AllowUserVariables=True;AllowBatch=True;" +
+                                            "SslMode=Preferred;AllowPublicKeyRetrieval=True;AllowUserVariables=True;AllowBatch=True;" +
                                             "Pooling=true;ConnectionReset=false;AutoEnlist=false;";
 
         public static MySqlConnection LocalCon = null;
