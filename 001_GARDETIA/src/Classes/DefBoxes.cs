@@ -47,9 +47,6 @@ namespace GARDETIA.Classes
             {
 
             }
-            // This runs only after a MySqlException and sends the same command text again; an
-            // exception thrown here leaves the method instead of returning false.
-            MySQLClass.cmd1.ExecuteNonQuery();
             return false;
 
 
@@ -82,7 +79,6 @@ namespace GARDETIA.Classes
             {
 
             }
-            MySQLClass.cmd1.ExecuteNonQuery();
             return false;
 
 
@@ -113,7 +109,6 @@ namespace GARDETIA.Classes
             {
 
             }
-            MySQLClass.cmd1.ExecuteNonQuery();
             return false;
         }
         public void retreiveDefBoxes(long ID)
