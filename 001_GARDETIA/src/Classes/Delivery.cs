@@ -49,8 +49,8 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.AddWithValue("?AccountString", this.AccountString ?? "");
                 MySQLClass.cmd1.Parameters.AddWithValue("?Number", this.Number ?? "");
                 this.Id = Convert.ToInt64(MySQLClass.cmd1.ExecuteScalar());
-                // If an exception is thrown before this point, no COMMIT is sent and the
-                // transaction stays open on the connection.
+                // If a database exception is thrown before this point, ROLLBACK is sent instead of
+                // COMMIT.
                 MySQLClass.cmd1.CommandText = " COMMIT;";
                 MySQLClass.cmd1.ExecuteNonQuery();
                 return true;
@@ -58,7 +58,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-
+                RollbackTransaction();
             }
 
 
@@ -95,7 +95,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-
+                RollbackTransaction();
             }
 
 
@@ -126,6 +126,18 @@ namespace GARDETIA.Classes
             {
             }
             return false;
+        }
+        private static void RollbackTransaction()
+        {
+            try
+            {
+                MySQLClass.cmd1.CommandText = " ROLLBACK;";
+                MySQLClass.cmd1.Parameters.Clear();
+                MySQLClass.cmd1.ExecuteNonQuery();
+            }
+            catch (MySqlException)
+            {
+            }
         }
         public static bool DeleteAll()
         {
