@@ -55,7 +55,14 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-
+                try
+                {
+                    MySQLClass.cmd1.CommandText = " ROLLBACK;";
+                    MySQLClass.cmd1.ExecuteNonQuery();
+                }
+                catch (MySqlException)
+                {
+                }
             }
 
 
@@ -70,8 +77,7 @@ namespace GARDETIA.Classes
             try
             {
                 // START TRANSACTION and the UPDATE run as one batch, followed by a separate
-                // COMMIT. If the update fails, the open transaction is neither committed nor
-                // rolled back.
+                // COMMIT. If the update fails, the open transaction is rolled back.
                 MySQLClass.cmd1.CommandText = " START TRANSACTION;";
                 MySQLClass.cmd1.CommandText += " UPDATE depreciation SET " +
                                               " DType = ?DType, " +
@@ -95,7 +101,14 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-
+                try
+                {
+                    MySQLClass.cmd1.CommandText = " ROLLBACK;";
+                    MySQLClass.cmd1.ExecuteNonQuery();
+                }
+                catch (MySqlException)
+                {
+                }
             }
 
 
