@@ -4,6 +4,7 @@ using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 
 namespace GARDETIA.Classes
 {
@@ -37,10 +38,9 @@ namespace GARDETIA.Classes
         {
             try
             {
-                // NoHour and Cost are concatenated with the current culture's ToString(). Under a
-                // culture that uses a comma as the decimal separator, 7.5 becomes '7,5' in the SQL
-                // text.
-                MySQLClass.cmd1.CommandText = " INSERT INTO employeepayment (EmployeeId,NoHour,WorkPlace,Cost,MDate,MoneyId) VALUES (?EmployeeId, '" + NoHour.ToString() + "', ?WorkPlace, '" + Cost.ToString() + "',  '" + MDate.ToString(HelperVars.DateOnlyFormat) + "',  '" + MoneyId.ToString() + "');";
+                // NoHour and Cost are concatenated with the invariant culture's ToString(), so 7.5
+                // stays '7.5' in the SQL text whatever the current culture is.
+                MySQLClass.cmd1.CommandText = " INSERT INTO employeepayment (EmployeeId,NoHour,WorkPlace,Cost,MDate,MoneyId) VALUES (?EmployeeId, '" + NoHour.ToString(CultureInfo.InvariantCulture) + "', ?WorkPlace, '" + Cost.ToString(CultureInfo.InvariantCulture) + "',  '" + MDate.ToString(HelperVars.DateOnlyFormat) + "',  '" + MoneyId.ToString() + "');";
                 // The row insert and LAST_INSERT_ID run in one command, so Id receives this row's
                 // key.
                 MySQLClass.cmd1.CommandText += "SELECT LAST_INSERT_ID();";
@@ -52,7 +52,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                MySQLClass.cmd1.ExecuteNonQuery();
+                return false;
 
             }
             return false;
@@ -64,9 +64,9 @@ namespace GARDETIA.Classes
             {
                 MySQLClass.cmd1.CommandText = " UPDATE employeepayment SET "
                     + " EmployeeId = ?EmployeeId, "
-                    + " NoHour = '" + NoHour.ToString() + "', "
+                    + " NoHour = '" + NoHour.ToString(CultureInfo.InvariantCulture) + "', "
                     + " WorkPlace = ?WorkPlace, "
-                    + " Cost = '" + Cost.ToString() + "', "
+                    + " Cost = '" + Cost.ToString(CultureInfo.InvariantCulture) + "', "
                     + " MDate = '" + MDate.ToString(HelperVars.DateOnlyFormat) + "', "
                     + " MoneyId = '" + MoneyId.ToString() + "' "
                     + " WHERE Id = '" + Id + "';";
@@ -78,7 +78,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                    MySQLClass.cmd1.ExecuteNonQuery();
+                    return false;
             }
 
             return false;
@@ -94,7 +94,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                    MySQLClass.cmd1.ExecuteNonQuery();
+                    return false;
             }
 
             return false;
@@ -193,7 +193,7 @@ namespace GARDETIA.Classes
             string noHour = " JOIN ( " + newline +
                 " SELECT employeeid, SUM(nohour) AS SumHour,SUM(cost * nohour) AS TotCost FROM employeepayment AS emppay " + newline +
 
-                " WHERE DATE(mdate) BETWEEN DATE(?dateFrom) AND DATE(?dateTo) " + newline +
+                (string.IsNullOrWhiteSpace(from) || string.IsNullOrWhiteSpace(to) ? "" : " WHERE DATE(mdate) BETWEEN DATE(?dateFrom) AND DATE(?dateTo) ") + newline +
                 " GROUP BY employeeid " + newline +
                 " ) AS NHour ON NHour.employeeid = emppay.employeeid" + newline;
 
@@ -202,7 +202,7 @@ namespace GARDETIA.Classes
             string MOutTot = " LEFT JOIN ( " + newline +
                 " SELECT mdet.theaccountid,IFNULL(ABS(SUM(mdet.moneypos)-SUM(mdet.moneyneg)),0) AS MInTot " + newline +
                 " FROM money AS m JOIN moneydet AS mdet ON m.moneyid=mdet.moneyid " + newline +
-                " WHERE m.moneytype = '" + Enums.MoneyType.MoneyOut + "' AND DATE(moneydate) BETWEEN DATE(?dateFrom) AND DATE(?dateTo)  GROUP BY theaccountid " + newline +
+                " WHERE m.moneytype = '" + Enums.MoneyType.MoneyOut + "' " + (string.IsNullOrWhiteSpace(from) || string.IsNullOrWhiteSpace(to) ? "" : " AND DATE(moneydate) BETWEEN DATE(?dateFrom) AND DATE(?dateTo) ") + " GROUP BY theaccountid " + newline +
                 " ) AS acc ON acc.theaccountid = ac.accountid " + newline;
 
             // from is reused to hold the WHERE text. The parameters were already bound from the
