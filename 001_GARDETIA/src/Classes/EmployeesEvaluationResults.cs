@@ -181,8 +181,8 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.AddWithValue("@empId", empId ?? "");
                 MySQLClass.cmd1.Parameters.AddWithValue("@PrjId", PrjId ?? "");
                 MySQLClass.cmd1.CommandText = " SELECT EMP.Employeeid,EMP.EmployeeString,IFNULL(EmpRes.Result,0)  FROM employeesevaluationresults AS EmpRes "
-                                           + " RIGHT JOIN employees AS EMP ON EMP.EmployeeId = EmpRes.EmployeeId "
-                                           + " WHERE IFNULL(EmpRes.Month,@month) = @month ";
+                                           + " RIGHT JOIN employees AS EMP ON EMP.EmployeeId = EmpRes.EmployeeId AND EmpRes.Month = @month "
+                                           + " WHERE 1 = 1 ";
                  if (!empId.Equals(""))
                     MySQLClass.cmd1.CommandText += " AND EMP.EmployeeId = @empId ";
                 if (!PrjId.Equals(""))
@@ -223,9 +223,9 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.AddWithValue("@PrjId", PrjId ?? "");
                 MySQLClass.cmd1.CommandText = " SELECT EMP.EmployeeId , EMP.EmployeeString, IFNULL(ParValue,0)  FROM employeesevaluationdetails  AS t1"
                                            + " RIGHT JOIN employees AS EMP ON t1.EmployeeId = EMP.EmployeeId "
-                                           + " AND MONTH = @month AND ParId = @parId ";
+                                           + " AND MONTH = @month AND ParId = @parId WHERE 1 = 1 ";
                 if (!empId.Equals(""))
-                    MySQLClass.cmd1.CommandText += " WHERE EMP.EmployeeId = @empId ";
+                    MySQLClass.cmd1.CommandText += " AND EMP.EmployeeId = @empId ";
                 if (!PrjId.Equals(""))
                     MySQLClass.cmd1.CommandText += " AND EMP.ProjectId = @PrjId ";
 
