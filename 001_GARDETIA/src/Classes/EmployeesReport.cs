@@ -75,13 +75,19 @@ namespace GARDETIA.Classes
                                               "where EmployeeId = @EmpId and Month = @month and isActive = 'Y' ;";
                 MyReader2 = MySQLClass.cmd1.ExecuteReader();
                 Score = 0;
-                while (MyReader2.Read())
+                try
                 {
-                    FoundEval = true;
-                    // For example, a weight of 40 and a value of 80 add 32 to the score.
-                    Score += MyReader2.GetDouble(0) * MyReader2.GetDouble(1) / 100;
+                    while (MyReader2.Read())
+                    {
+                        FoundEval = true;
+                        // For example, a weight of 40 and a value of 80 add 32 to the score.
+                        Score += MyReader2.GetDouble(0) * MyReader2.GetDouble(1) / 100;
+                    }
                 }
-                MyReader2.Close();
+                finally
+                {
+                    MyReader2.Close();
+                }
                 this.EmpID = EmpId;
                 this.month = month;
                 if (FoundEval) Score = Score;
