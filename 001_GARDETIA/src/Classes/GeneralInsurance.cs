@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
 using MySql.Data.MySqlClient;
@@ -61,7 +62,7 @@ namespace GARDETIA.Classes
                 // returns the id of this insert on the same connection.
                 MySQLClass.cmd1.CommandText = "START TRANSACTION;";
 
-                MySQLClass.cmd1.CommandText += "INSERT INTO generalinsurances VALUES (null,@InsuranceString,@ClientAccountId,@IncomeAccountId," + MoneyInId.ToString() + "," + MoneyInsuranceId.ToString() + ",'" + InsuranceDate.ToString(HelperVars.DateOnlyFormat) + "','" + StartDate.ToString(HelperVars.DateOnlyFormat) + "','" + EndDate.ToString(HelperVars.DateOnlyFormat) + "',@InsuranceType," + InsuranceAmount.ToString() + "," + InstallmentValue.ToString() + ",@Note,'" + IsActive.ToString() + "' );";
+                MySQLClass.cmd1.CommandText += "INSERT INTO generalinsurances VALUES (null,@InsuranceString,@ClientAccountId,@IncomeAccountId," + MoneyInId.ToString() + "," + MoneyInsuranceId.ToString() + ",'" + InsuranceDate.ToString(HelperVars.DateOnlyFormat) + "','" + StartDate.ToString(HelperVars.DateOnlyFormat) + "','" + EndDate.ToString(HelperVars.DateOnlyFormat) + "',@InsuranceType," + InsuranceAmount.ToString(CultureInfo.InvariantCulture) + "," + InstallmentValue.ToString(CultureInfo.InvariantCulture) + ",@Note,'" + IsActive.ToString() + "' );";
                 MySQLClass.cmd1.CommandText += "SELECT LAST_INSERT_ID();";
                 MySQLClass.cmd1.Parameters.Clear();
                 MySQLClass.cmd1.Parameters.AddWithValue("@InsuranceString", InsuranceString ?? "");
@@ -81,6 +82,13 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
+                try
+                {
+                    MySQLClass.cmd1.Parameters.Clear();
+                    MySQLClass.cmd1.CommandText = "ROLLBACK;";
+                    MySQLClass.cmd1.ExecuteNonQuery();
+                }
+                catch (MySqlException) { }
             }
             return false;
         }
@@ -94,8 +102,8 @@ namespace GARDETIA.Classes
             try
             {
                 // The dates and numbers go in as literals, so the shared date format and the
-                // current culture's number text decide what gets stored.
-                cmd1.CommandText = "UPDATE generalinsurances SET InsuranceString = @InsuranceString,ClientAccountId = @ClientAccountId,IncomeAccountId = @IncomeAccountId,InsuranceDate = '" + InsuranceDate.ToString(HelperVars.DateOnlyFormat) + "',StartDate = '" + StartDate.ToString(HelperVars.DateOnlyFormat) + "',EndDate = '" + EndDate.ToString(HelperVars.DateOnlyFormat) + "',InsuranceType = @InsuranceType,InsuranceAmount = '" + InsuranceAmount.ToString() + "',InstallmentValue = '" + InstallmentValue.ToString() + "',Note = @Note,MoneyInId= '" + MoneyInId.ToString() + "', MoneyInsuranceId= '" + MoneyInsuranceId.ToString() + "', IsActive= '" + IsActive.ToString() + "'" + "WHERE InsuranceId = " + InsuranceId.ToString() + ";";
+                // invariant culture's number text decide what gets stored.
+                cmd1.CommandText = "UPDATE generalinsurances SET InsuranceString = @InsuranceString,ClientAccountId = @ClientAccountId,IncomeAccountId = @IncomeAccountId,InsuranceDate = '" + InsuranceDate.ToString(HelperVars.DateOnlyFormat) + "',StartDate = '" + StartDate.ToString(HelperVars.DateOnlyFormat) + "',EndDate = '" + EndDate.ToString(HelperVars.DateOnlyFormat) + "',InsuranceType = @InsuranceType,InsuranceAmount = '" + InsuranceAmount.ToString(CultureInfo.InvariantCulture) + "',InstallmentValue = '" + InstallmentValue.ToString(CultureInfo.InvariantCulture) + "',Note = @Note,MoneyInId= '" + MoneyInId.ToString() + "', MoneyInsuranceId= '" + MoneyInsuranceId.ToString() + "', IsActive= '" + IsActive.ToString() + "'" + "WHERE InsuranceId = " + InsuranceId.ToString() + ";";
                 cmd1.Parameters.Clear();
                 cmd1.Parameters.AddWithValue("@InsuranceString", InsuranceString ?? "");
                 cmd1.Parameters.AddWithValue("@ClientAccountId", ClientAccountId ?? "");
@@ -126,7 +134,6 @@ namespace GARDETIA.Classes
             catch (MySqlException)
             {
             }
-            MySQLClass.cmd1.ExecuteNonQuery();
             return false;
         }
 
@@ -215,7 +222,7 @@ namespace GARDETIA.Classes
             }
             catch (Exception) { }
             // Null means the query failed, which is different from an empty result.
-            if (ds == null) return null;
+            if (ds == null || ds.Tables.Count == 0) return null;
             return ds.Tables[0];
 
         }
