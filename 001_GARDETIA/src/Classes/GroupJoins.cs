@@ -73,7 +73,7 @@ namespace GARDETIA.Classes
         {
             try
             {
-                MySQLClass.cmd1.CommandText = "UPDATE accounttypgroupjoinses SET AccountId = @NewAccountId WHERE AccountId = @AccountId;";
+                MySQLClass.cmd1.CommandText = "UPDATE groupjoins SET AccountId = @NewAccountId WHERE AccountId = @AccountId;";
                 MySQLClass.cmd1.Parameters.Clear();
                 MySQLClass.cmd1.Parameters.AddWithValue("@NewAccountId", AccountID ?? "");
                 MySQLClass.cmd1.Parameters.AddWithValue("@AccountId", AccountId ?? "");
