@@ -310,8 +310,9 @@ namespace GARDETIA.Classes.Helper
             double qty = !string.IsNullOrWhiteSpace(SerialString) ? 1 : Math.Abs(det.Quantity);
             if (qty > 0)
             {
-                foreach (var cl in BuyInvoiceClosedByItemId)
+                foreach (var lot in BuyInvoiceClosedByItemId)
                 {
+                    var cl = BuyCostLinkList.FirstOrDefault(it => it.Id == lot.Id) ?? lot;
                     if (qty <= 0)
                         break;
                     // The remaining stock of a lot is Quantity minus Used. Lots with nothing left
@@ -419,8 +420,9 @@ namespace GARDETIA.Classes.Helper
             double qty = !string.IsNullOrWhiteSpace(SerialString) ? 1 : Math.Abs(det.Quantity);
             if (qty > 0)
             {
-                foreach (var cl in SellInvoiceClosedByItemId)
+                foreach (var lot in SellInvoiceClosedByItemId)
                 {
+                    var cl = SellCostLinkList.FirstOrDefault(it => it.Id == lot.Id) ?? lot;
                     if (qty <= 0)
                         break;
                     var balance = cl.Quantity - cl.Used;
@@ -518,8 +520,9 @@ namespace GARDETIA.Classes.Helper
             double qty = !string.IsNullOrWhiteSpace(SerialString) ? 1 : Math.Abs(det.Quantity);
             if (qty > 0)
             {
-                foreach (var cl in BuyInvoiceClosedByItemId)
+                foreach (var lot in BuyInvoiceClosedByItemId)
                 {
+                    var cl = BuyCostLinkList.FirstOrDefault(it => it.Id == lot.Id) ?? lot;
                     if (qty <= 0)
                         break;
                     var balance = cl.Quantity - cl.Used;

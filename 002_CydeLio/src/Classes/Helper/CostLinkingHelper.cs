@@ -272,8 +272,9 @@ namespace CydeLio.Classes.Helper
             var din = string.IsNullOrWhiteSpace(SerialString) ? Math.Abs(det.Quantity) : 1;
             if (din > 0)
             {
-                foreach (var it in buylist)
+                foreach (var lot in buylist)
                 {
+                    var it = BuyCostLinkList.FirstOrDefault(l => l.Id == lot.Id) ?? lot;
                     if (din <= 0)
                         break;
                     // Only the unused part of a source line can be drawn from, so a line with Used
@@ -392,8 +393,9 @@ namespace CydeLio.Classes.Helper
             var din = string.IsNullOrWhiteSpace(SerialString) ? Math.Abs(det.Quantity) : 1;
             if (din > 0)
             {
-                foreach (var it in buylist)
+                foreach (var lot in buylist)
                 {
+                    var it = SellCostLinkList.FirstOrDefault(l => l.Id == lot.Id) ?? lot;
                     if (din <= 0)
                         break;
                     var remQuan = it.Quantity - it.Used;
@@ -487,8 +489,9 @@ namespace CydeLio.Classes.Helper
             var din = string.IsNullOrWhiteSpace(SerialString) ? Math.Abs(det.Quantity) : 1;
             if (din > 0)
             {
-                foreach (var it in buylist)
+                foreach (var lot in buylist)
                 {
+                    var it = BuyCostLinkList.FirstOrDefault(l => l.Id == lot.Id) ?? lot;
                     if (din <= 0)
                         break;
                     var remQuan = it.Quantity - it.Used;
