@@ -97,11 +97,13 @@ namespace GARDETIA.Classes.Helper
                     //------------------------------------------------------------------------
                     case "ReturnBuy":
                         ReturnBuy(money, invoice, moneydet1, moneydet2, dofaaAccDet, dofaaBoxDet, store.FDefAccount, store.RBDefAccount, cmd1);
+                        moneydet2.MoneyNeg += Math.Round(DiscVal - TaxVal, 2, MidpointRounding.AwayFromZero);
                         break;
                 }
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -258,6 +260,7 @@ namespace GARDETIA.Classes.Helper
             {
                 moneydet1.theAccountId = RSellAccId;
                 moneydet1.MoneyPos = moneydet2.MoneyNeg;
+                moneydet1.MoneyPos += Math.Round(DiscVal - TaxVal, 2, MidpointRounding.AwayFromZero);
             }
 
             money.MoneyDetailList.Add(moneydet1);

@@ -182,9 +182,10 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
             else
             {
                 moneydet1.theAccountId = form.lbl_RSellAccId.Text;
-                // Without inventory, the returns account takes exactly the customer amount; the
-                // adjustment above is overwritten.
+                // Without inventory, the returns account takes the customer amount plus the
+                // discount/tax adjustment, as above.
                 moneydet1.MoneyPos = moneydet2.MoneyNeg;
+                moneydet1.MoneyPos += Math.Round(form.discountValue - form.taxValue, 2, MidpointRounding.AwayFromZero) * form.Crr.CurrVal;
             }
             money.MoneyDetailList.Add(moneydet1);
 
@@ -264,9 +265,10 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                 moneydet2.theAccountId = form.lbl_StoreAccId.Text;
             else
                 moneydet2.theAccountId = form.lbl_RBuyAccId.Text;
-            // ReturnBuy adds no discount or tax adjustment here; those are posted only as the
-            // separate lines from AddTaxAndDiscountDetails.
+            // Adds discount minus tax so the entry balances against the separate lines from
+            // AddTaxAndDiscountDetails.
             moneydet2.MoneyNeg = moneydet1.MoneyPos;
+            moneydet2.MoneyNeg += Math.Round(form.discountValue - form.taxValue, 2, MidpointRounding.AwayFromZero) * form.Crr.CurrVal;
             moneydet2.MoneyDetType = "2";
             money.MoneyDetailList.Add(moneydet2);
 
