@@ -73,6 +73,7 @@ namespace GARDETIA.Classes
         public static List<Holiday> getAllHolidays()
         {
             List<Holiday> h = new List<Holiday>();
+            MySqlDataReader r = null;
             try
             {
                 // Lists holidays only for schedules that have at least one employee with an
@@ -83,7 +84,7 @@ namespace GARDETIA.Classes
                     " JOIN hrattsystems AS hrsys ON hrsys.SysId = emp.AttendanceID " +
                     " JOIN holidays AS hl ON hl.SysId = hrsys.SysId " +
                     " WHERE hrnot.Processed = 'N' ORDER BY hl.SysId, hl.Date;";
-                MySqlDataReader r = MySQLClass.cmd1.ExecuteReader();
+                r = MySQLClass.cmd1.ExecuteReader();
                 while (r.Read())
                 {
                     Holiday myH = new Holiday();
@@ -104,6 +105,13 @@ namespace GARDETIA.Classes
             catch
             {
 
+            }
+            finally
+            {
+                if (r != null)
+                {
+                    r.Close();
+                }
             }
             return h;
         }
@@ -199,10 +207,12 @@ namespace GARDETIA.Classes
                     // or breaks exceed the shift, so the absolute value is used as the key; e.g.
                     // 08:00 to 16:00 with a 1 hour break gives 7.
                     d = Math.Abs(t.TotalHours);
-                    // Add throws on a duplicate key, which cannot happen here because the two
-                    // groups differ in hours; if both groups give equal hours the exception is
-                    // swallowed by the catch below and the map returns partly filled.
-                    HyHours.Add(d, r.GetInt32(0));
+                    // Both groups may give equal hours, so counts for an existing key are summed.
+                    if (!HyHours.ContainsKey(d))
+                    {
+                        HyHours.Add(d, 0);
+                    }
+                    HyHours[d] = HyHours[d] + r.GetInt32(0);
                 }
                 r.Close();
 
@@ -284,8 +294,8 @@ namespace GARDETIA.Classes
             return HyHours;
         }
         /// <summary>
-        /// Unlike the other readers, this has no try/finally, so a failed query throws to the
-        /// caller and can leave the reader open on the shared command.
+        /// Unlike the other readers, this has no catch, so a failed query throws to the
+        /// caller; the reader is still closed.
         /// </summary>
         public static DataTable GetHolidays(int SysId)
         { 
@@ -295,17 +305,28 @@ namespace GARDETIA.Classes
             dt.Columns.Add("Description", typeof(string));
 
             MySQLClass.cmd1.CommandText = " SELECT HolidayId  ,Date , Description FROM holidays  WHERE SysId = " + SysId.ToString() + "  order by Date;";
-            MySqlDataReader r = MySQLClass.cmd1.ExecuteReader();
-            while (r.Read())
+            MySqlDataReader r = null;
+            try
             {
-                DataRow row = dt.NewRow();
-                // GetInt16 limits holiday ids that can be read to 32767.
-                row[0] = r.GetInt16(0).ToString();
-                row[1] = r.GetDateTime(1).ToString(HelperVars.DateOnlyFormat);
-                row[2] = r.GetValue<string>(2).ToString();
-                dt.Rows.Add(row);
+                r = MySQLClass.cmd1.ExecuteReader();
+                while (r.Read())
+                {
+                    DataRow row = dt.NewRow();
+                    // GetInt16 limits holiday ids that can be read to 32767.
+                    row[0] = r.GetInt16(0).ToString();
+                    row[1] = r.GetDateTime(1).ToString(HelperVars.DateOnlyFormat);
+                    row[2] = r.GetValue<string>(2).ToString();
+                    dt.Rows.Add(row);
+                }
+                r.Close();
             }
-            r.Close();
+            finally
+            {
+                if (r != null)
+                {
+                    r.Close();
+                }
+            }
 
             return dt;
         }
