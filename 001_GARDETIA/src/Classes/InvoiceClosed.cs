@@ -186,15 +186,17 @@ namespace GARDETIA.Classes
             return ost;
         }
         /// <summary>
-        /// Rows come newest first. There is no try block here, so database errors reach the caller.
+        /// Rows come newest first. There is no catch block here, so database errors reach the caller.
         /// </summary>
         public static List<InvoiceClosed> AllInvoiceClosed(bool all = false)
         {
             List<InvoiceClosed> lst = new List<InvoiceClosed>();        
             Database.MySQLClass.cmd1.CommandText = "SELECT * FROM InvoiceClosed ORDER BY DateOfClosed DESC;";
             MySqlDataReader Reader = Database.MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             int i = 0;
-            if (all && Reader.HasRows )
+            if (all && Reader.HasRows && Reader.Read())
             {
                 InvoiceClosed itm = new InvoiceClosed();
                 itm.Id = Reader.GetInt64(i++);
@@ -215,7 +217,11 @@ namespace GARDETIA.Classes
                 itm.theInvoiceId = Reader.GetInt64(i++);
                 lst.Add(itm);
             }
-            Reader.Close();
+            }
+            finally
+            {
+                Reader.Close();
+            }
             return lst;
         }
 

@@ -179,8 +179,10 @@ namespace CydeLio.Classes
             // the query are not caught here.
             MySQLClass.Localcmd.CommandText = "SELECT * FROM InvoiceClosed ORDER BY DateOfClosed DESC;";
             MySqlDataReader Reader = MySQLClass.Localcmd.ExecuteReader();
+            try
+            {
             int x;
-            if (all == true && Reader.HasRows)
+            if (all == true && Reader.HasRows && Reader.Read())
             {
                 x = 0;
                 InvoiceClosed ostTemp = new InvoiceClosed();
@@ -202,7 +204,11 @@ namespace CydeLio.Classes
                 ostTemp.theInvoiceId = Reader.GetInt64(x++);
                 ost.Add(ostTemp);
             }
-            Reader.Close();
+            }
+            finally
+            {
+                Reader.Close();
+            }
             return ost;
         }
         /// <summary>
