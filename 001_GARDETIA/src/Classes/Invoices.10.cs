@@ -121,7 +121,7 @@ public partial class Invoices : ICloneable
                     " FROM moneydet AS mdet JOIN money AS m ON mdet.moneyid = m.moneyid " + Environment.NewLine +
                     $" WHERE (m.moneytype = '{Enums.MoneyType.MoneyIn}' ) AND DATE(m.moneydate) >= DATE('{from}') AND DATE(m.moneydate) <= DATE('{to}') " + Environment.NewLine +
                     (IsAdmin == false ? $" AND m.moneyuserid = '{UserParameter.CurrentUser.UserId}' " : "") +
-                    $" AND mdet.theaccountid IN (XXACC) AND mdet.theaccountid NOT IN(SELECT DefDiscountOutBox FROM users)  AND m.currid = 'XXX' AND moneydettype != '{Enums.MoneyDetailType.Checks}' GROUP BY mdet.theaccountid; " + Environment.NewLine;
+                    $" AND mdet.theaccountid IN (XXACC) AND mdet.theaccountid NOT IN(SELECT DefDiscountOutBox FROM users)  AND m.currid = 'XXX' AND moneydettype != '{Enums.MoneyDetailType.Checks}' AND moneydettype != '{Enums.MoneyDetailType.ChecksP}' GROUP BY mdet.theaccountid; " + Environment.NewLine;
     string checksIn = "SELECT mdet.theaccountid,FORMAT(ABS(IFNULL(SUM(mdet.moneypos)-SUM(mdet.moneyneg),0)),1) AS res " + Environment.NewLine +
                       " FROM moneydet AS mdet JOIN money AS m ON mdet.moneyid = m.moneyid " + Environment.NewLine +
                       $" WHERE (m.moneytype = '{Enums.MoneyType.MoneyIn}' ) AND DATE(m.moneydate) >= DATE('{from}') AND DATE(m.moneydate) <= DATE('{to}') " + Environment.NewLine +
