@@ -28,7 +28,7 @@ namespace GARDETIA.Classes
                ",IFNULL(ABS(SUM(idet.price*idet.quantity)/ABS(SUM(idet.quantity))),0) AS 'Price',CONCAT(MONTH(DATE(i.invoicedate)),'-',YEAR(DATE(i.invoicedate))) AS dd" + Environment.NewLine +
                " FROM items AS it JOIN invoicesdet AS idet ON it.itemid = idet.theitemid " + Environment.NewLine +
                " JOIN invoices AS i ON i.invoiceid = idet.theinvoiceid " + Environment.NewLine +
-               ((string.IsNullOrWhiteSpace(AccId)) ? " " : " JOIN (SELECT theitemid FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid " +
+               ((string.IsNullOrWhiteSpace(AccId)) ? " " : " JOIN (SELECT DISTINCT theitemid FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid " +
                    " AND theaccountid = @AccId AND invoicetype = 'Buy' )  AS res ON res.theitemid = it.itemid ") + Environment.NewLine +
                (group ? "JOIN items AS it1 ON it1.itemid = it.itemparent" : "") + Environment.NewLine +
                " WHERE " + ((string.IsNullOrWhiteSpace(ItemId)) ? " " : " it.ItemParent LIKE CONCAT(@ItemId, '%') AND ") +
@@ -170,7 +170,7 @@ namespace GARDETIA.Classes
                         "SELECT it.itemparent,ABS(SUM(idet.quantity)) AS 'Quantity',IFNULL(ABS(SUM(idet.price*idet.quantity)),0) AS 'Price' " + Environment.NewLine +
                         "FROM items AS it JOIN invoicesdet AS idet ON it.itemid = idet.theitemid  " + Environment.NewLine +
                         "JOIN invoices AS i ON i.invoiceid = idet.theinvoiceid  " + Environment.NewLine +
-                        ((string.IsNullOrWhiteSpace(AccId)) ? " " : " JOIN (SELECT theitemid FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid " +
+                        ((string.IsNullOrWhiteSpace(AccId)) ? " " : " JOIN (SELECT DISTINCT theitemid FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid " +
                         " AND theaccountid = @AccId AND invoicetype = 'Buy' )  AS res ON res.theitemid = it.itemid ") +
                         "WHERE " + ((string.IsNullOrWhiteSpace(ItemId)) ? " " : " it.ItemParent LIKE CONCAT(@ItemId, '%') AND ") + " (i.invoicetype = 'Sell' OR i.invoicetype = 'ReturnBuy')  " + Environment.NewLine +
                         "AND DATE(i.invoicedate) BETWEEN DATE(@DateFrom) AND DATE(@DateTo)  " + Environment.NewLine +
@@ -343,7 +343,7 @@ namespace GARDETIA.Classes
             " ABS(SUM(id.col1)) AS 'الوزن',FORMAT(SUM(id.price*ABS(IF(id.COL1=0,id.Quantity,id.COL1)))/ABS(IF(SUM(IFNULL(id.col1,0)) = 0,SUM(IFNULL(id.quantity,0))" +
             " ,SUM(IFNULL(id.col1,0)) )),6)AS  'السعر'  ,FORMAT(SUM(id.col2)/COUNT(id.col2),2) AS 'الفارغ',FORMAT(SUM(id.col3)/COUNT(id.col3),2) AS 'البلدية' " +
             " ,ifnull(ac.specialid,0) AS commission,IFNULL(cc.ssum,0) AS costs " +
-            " FROM costsdet AS cd JOIN invoicesdet AS id ON id.theinvoiceid = cd.theinvoiceid JOIN invoices AS inv ON inv.invoiceid = cd.relatedinvoiceid " +
+            " FROM costsdet AS cd JOIN invoicesdet AS id ON id.theinvoiceid = cd.theinvoiceid AND id.detid = cd.detid JOIN invoices AS inv ON inv.invoiceid = cd.relatedinvoiceid " +
             " JOIN accounts AS ac ON ac.accountid = inv.theaccountid "+
             " LEFT JOIN (SELECT theinvoiceid, SUM(moneyneg)AS ssum FROM moneydet " +
             " WHERE theinvoiceid IN(" + idList + ") AND moneydettype = 'C' " +
@@ -438,7 +438,7 @@ namespace GARDETIA.Classes
                 // column.
                 cmd1.CommandText = cmd1.CommandText.Replace("XXX", "");
             }
-            cmd1.CommandText += " order by 'تاريخ الشراء'; " + Environment.NewLine;
+            cmd1.CommandText += " order by `تاريخ الشراء`; " + Environment.NewLine;
 
             MySqlDataAdapter mydata1 = new MySqlDataAdapter(cmd1);
             DataSet ds1 = new DataSet();
