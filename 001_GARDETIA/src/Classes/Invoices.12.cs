@@ -35,7 +35,7 @@ namespace GARDETIA.Classes
             " DATE_FORMAT(Inv_AND_Det.invoicedate,'%Y-%m-%d') AS 'تاريخ الشراء',Inv_AND_Det.invoiceid,Inv_AND_Det.detid " + Environment.NewLine +
             " FROM (SELECT * FROM invoices AS inv LEFT JOIN invoicesdet AS invDet ON inv.invoiceid = invdet.theinvoiceid " + Environment.NewLine +
             " WHERE  inv.invoicetype = 'Buy' AND invDet.status != 'G' AND inv.theaccountid = @AccId) AS Inv_AND_Det " + Environment.NewLine +
-            " LEFT JOIN items AS itm ON Inv_AND_Det.theitemid = itm.itemid WHERE Inv_AND_Det.theitemid = @ItemId ORDER BY 'تاريخ الشراء';" + Environment.NewLine;
+            " LEFT JOIN items AS itm ON Inv_AND_Det.theitemid = itm.itemid WHERE Inv_AND_Det.theitemid = @ItemId ORDER BY Inv_AND_Det.invoicedate, Inv_AND_Det.invoiceid, Inv_AND_Det.detid;" + Environment.NewLine;
             MySQLClass.cmd1.Parameters.Clear();
             MySQLClass.cmd1.Parameters.AddWithValue("@AccId", AccId);
             MySQLClass.cmd1.Parameters.AddWithValue("@ItemId", ItemId);
