@@ -419,13 +419,13 @@ namespace GARDETIA.Classes
         }
 
         /// <summary>
-        /// AND binds tighter than OR, so invoices whose manualid contains the literal text are
-        /// counted whatever their account or prop1. A NULL prop1 compares as "".
+        /// Invoices of the account whose manualid contains the literal text are counted
+        /// whatever their prop1. A NULL prop1 compares as "".
         /// </summary>
         public static long getCountofAccountInvoices(string ID, string Sh, MySqlCommand cmd1)
         {
             long RetVal = 0;
-            string acc = "select count(Distinct invoiceid) FROM invoices LEFT JOIN invoicesdet on invoiceid = theinvoiceid LEFT JOIN items on itemid = theitemid where theaccountid = ?accId and IFNULL(prop1,'') = ?sh OR manualid LIKE '%ديلفري%';";
+            string acc = "select count(Distinct invoiceid) FROM invoices LEFT JOIN invoicesdet on invoiceid = theinvoiceid LEFT JOIN items on itemid = theitemid where theaccountid = ?accId and (IFNULL(prop1,'') = ?sh OR manualid LIKE '%ديلفري%');";
             cmd1.CommandText = acc;
             cmd1.Parameters.Clear();
             cmd1.Parameters.AddWithValue("?accId", ID);
