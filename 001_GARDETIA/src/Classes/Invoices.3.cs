@@ -223,7 +223,7 @@ namespace GARDETIA.Classes
             Invoices b = null;
             // Invoices with a zero total are left out here. ConsignmentliAllInvoices selects
             // exactly those.
-            MySQLClass.cmd1.CommandText = "SELECT * FROM invoices " + (string.IsNullOrWhiteSpace(date) ? "" : " WHERE DATE(InvoiceDate) = DATE(@date) AND invoicetype = @InvoiceType  AND totvalue != 0;") + options;
+            MySQLClass.cmd1.CommandText = "SELECT * FROM invoices " + (string.IsNullOrWhiteSpace(date) ? "" : " WHERE DATE(InvoiceDate) = DATE(@date) AND invoicetype = @InvoiceType  AND totvalue != 0 ") + options;
             MySQLClass.cmd1.Parameters.Clear();
             MySQLClass.cmd1.Parameters.AddWithValue("@date", date);
             MySQLClass.cmd1.Parameters.AddWithValue("@InvoiceType", InvoiceType);
