@@ -85,6 +85,7 @@ namespace GARDETIA.Classes
         /// </summary>
         public static DataTable ReadyInvoiceForPrint(string type, string dfrom, string dto, string invSIds, bool SameDaybtw)
         {
+            var idList = SafeIdList(invSIds);
             // C5 is the account's specialid, used as a percentage. C8 is Sum × C5 / 100 and C9 is
             // Sum − C8. For example, Sum 1000 and specialid 5 give C8 = 50.00 and C9 = 950.00.
             MySQLClass.cmd1.CommandText = "SELECT invdata.invoiceid AS 'C1'," +//ID
@@ -119,7 +120,7 @@ namespace GARDETIA.Classes
             " LEFT JOIN invoicesdet AS invdet ON invdet.theinvoiceid = invcost.theinvoiceid" +
             " WHERE relatedinvoiceid IN(SELECT DISTINCT theinvoiceid FROM invoicesdet WHERE STATUS = 'G')" +
             " GROUP BY relatedinvoiceid" +
-            " ) AS invcost ON invdata.invoiceid = invcost.theinvoiceid where invdata.invoiceid in ("+ SafeIdList(invSIds) +");";
+            " ) AS invcost ON invdata.invoiceid = invcost.theinvoiceid where invdata.invoiceid in ("+ (string.IsNullOrWhiteSpace(idList) ? "NULL" : idList) +");";
 
             MySQLClass.cmd1.Parameters.Clear();
             MySQLClass.cmd1.Parameters.AddWithValue("@type", type);
@@ -161,10 +162,10 @@ namespace GARDETIA.Classes
                     "FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid WHERE invoicetype IN ('Buy', 'ReturnBuy') AND DATE(invoicedate) <= 'XDATE' " + Environment.NewLine +
                     "GROUP BY theitemid); " + Environment.NewLine + Environment.NewLine;
 
-            // The inner query orders Buy lines newest first before grouping by item, to pick each
-            // item's price.
-            var prcQuery = "CREATE TEMPORARY TABLE fprcXXX AS (SELECT theitemid, price " + Environment.NewLine +
-                            "FROM(SELECT theitemid, price, invoicedate FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid WHERE invoicetype = 'Buy' AND DATE(invoicedate) <= 'XDATE' ORDER BY invoicedate DESC) AS subt " + Environment.NewLine +
+            // Buy lines are ordered newest first within each item, and the first price is kept as
+            // the item's price.
+            var prcQuery = "CREATE TEMPORARY TABLE fprcXXX AS (SELECT theitemid, SUBSTRING_INDEX(GROUP_CONCAT(price ORDER BY invoicedate DESC, invoiceid DESC), ',', 1) + 0 AS price " + Environment.NewLine +
+                            "FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid WHERE invoicetype = 'Buy' AND DATE(invoicedate) <= 'XDATE' " + Environment.NewLine +
                             "GROUP BY theitemid); " + Environment.NewLine + Environment.NewLine;
 
             var aliasQuery =    "LEFT JOIN fqntXXX ON i.itemid = fqntXXX.itemid " + Environment.NewLine +
@@ -229,8 +230,8 @@ namespace GARDETIA.Classes
             }
             else
             {
-                PriceQsy = "SELECT theitemid, price " + Environment.NewLine +
-                            "FROM(SELECT theitemid, price, invoicedate FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid WHERE invoicetype = 'Buy' AND DATE(invoicedate) < DATE(@FDate) ORDER BY invoicedate DESC) AS subt " + Environment.NewLine +
+                PriceQsy = "SELECT theitemid, SUBSTRING_INDEX(GROUP_CONCAT(price ORDER BY invoicedate DESC, invoiceid DESC), ',', 1) + 0 AS price " + Environment.NewLine +
+                            "FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid WHERE invoicetype = 'Buy' AND DATE(invoicedate) < DATE(@FDate) " + Environment.NewLine +
                             "GROUP BY theitemid" + Environment.NewLine;
             }
 
@@ -270,8 +271,8 @@ namespace GARDETIA.Classes
             }
             else
             {
-                PriceQsy = "SELECT theitemid, price " + Environment.NewLine +
-                            "FROM(SELECT theitemid, price, invoicedate FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid WHERE invoicetype = 'Buy' AND DATE(invoicedate) <= DATE(@EDate) ORDER BY invoicedate DESC) AS subt " + Environment.NewLine +
+                PriceQsy = "SELECT theitemid, SUBSTRING_INDEX(GROUP_CONCAT(price ORDER BY invoicedate DESC, invoiceid DESC), ',', 1) + 0 AS price " + Environment.NewLine +
+                            "FROM invoicesdet JOIN invoices ON theinvoiceid = invoiceid WHERE invoicetype = 'Buy' AND DATE(invoicedate) <= DATE(@EDate) " + Environment.NewLine +
                             "GROUP BY theitemid" + Environment.NewLine;
             }
 
@@ -415,12 +416,13 @@ namespace GARDETIA.Classes
             // per unit equivalent, labelled "[unit,qty]" unless the factor is 1. isAdvanced is
             // interpolated into the SQL as True or False.
             bool isAdvanced = SystemOptions.GetVal("Items-Unit-Equivalent") == "Y";
+            var idList = SafeIdList(Ids);
             MySQLClass.cmd1.CommandText = $" SELECT it.barcode,CONCAT( '' ,it.ItemString),SUM(ABS(IF({isAdvanced} ,idet.spcol9,idet.Quantity))) " + Environment.NewLine +
             (isAdvanced ? " ,IF(itq.quantity = 1 ,itq.`itemunit`,CONCAT('[',itq.`itemunit`,',',itq.quantity,']')) " : " , ' ' ") + Environment.NewLine +
             " FROM invoices AS i JOIN accounts AS ac ON i.theAccountId = ac.AccountId  " + Environment.NewLine +
             " JOIN invoicesdet AS idet ON idet.theInvoiceId = i.InvoiceId  JOIN items AS it ON idet.theItemId = it.ItemId  " + Environment.NewLine +
             (isAdvanced ? " LEFT JOIN itemunitequivalent AS itq ON itq.`id` = idet.`SPCol8` " : " ") + Environment.NewLine +
-            $" WHERE i.ManualId != '***'  AND i.invoiceid IN ({SafeIdList(Ids)})  AND DATE(i.InvoiceDate) >= DATE(@DateFrom)   " + Environment.NewLine +
+            $" WHERE i.ManualId != '***'  AND i.invoiceid IN ({(string.IsNullOrWhiteSpace(idList) ? "NULL" : idList)})  AND DATE(i.InvoiceDate) >= DATE(@DateFrom)   " + Environment.NewLine +
             " AND DATE(i.InvoiceDate) <= DATE(@DateTo)  AND i.invoicetype = 'Sell'  AND IFNULL(it.ItemType,'') != 'b_al'  " + Environment.NewLine +
             " GROUP BY it.ItemId " + (isAdvanced ? " ,itq.`id`  " : " ") + Environment.NewLine +
             " ORDER BY it.prop1 DESC,i.invoiceid,idet.detid; ";
