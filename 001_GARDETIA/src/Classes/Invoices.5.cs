@@ -30,7 +30,7 @@ namespace GARDETIA.Classes
             if (!string.IsNullOrWhiteSpace(PlayStationItemId))
             {
                 strPrice = " IF(it.ItemId = '" + PlayStationItemId + "',SUM(idet.Price),idet.Price) ";
-                strQ = " IF(it.ItemId = '" + PlayStationItemId + "',ABS(SUM(idet.Quantity)),ABS(idet.Quantity)) ";
+                strQ = " IF(it.ItemId = '" + PlayStationItemId + "',ABS(SUM(idet.Quantity)),SUM(ABS(IF(it.itemtype = 'a_GatheringGaz' ,idet.spcol7,idet.Quantity)))) ";
             }
 
             bool seeBuy = HelperVars.PrivilegesTable["Prices-SeeBuy"].ToString() == "T";
@@ -92,6 +92,11 @@ namespace GARDETIA.Classes
                 {
                     quantity = dr.GetDouble(1);
                     sum = dr.GetDouble(3);
+                }
+                else
+                {
+                    quantity = 0.0;
+                    sum = 0.0;
                 }
 
                 if (dt.Rows.Count == 0 && dr.GetValue<string>(4).Equals(""))
@@ -275,7 +280,8 @@ namespace GARDETIA.Classes
                                           @") AND i.invoicetype IN ('Sell','ReturnSell')  GROUP BY i.invoiceid) AS hh";
             if (AccountID.Trim() != "")
             {
-                MySQLClass.cmd1.CommandText += " AND theaccountid = @AccountID;";
+                MySQLClass.cmd1.CommandText = MySQLClass.cmd1.CommandText.Replace("GROUP BY i.invoiceid) AS hh",
+                    "AND i.theaccountid = @AccountID GROUP BY i.invoiceid) AS hh;");
             }
             else
             {
