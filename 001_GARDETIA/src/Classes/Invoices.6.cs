@@ -104,7 +104,7 @@ namespace GARDETIA.Classes
                     // yields NULL and IFNULL shows 0%.
                     MySQLClass.cmd1.CommandText = "SELECT DISTINCT invoice.InvoiceId, " + Environment.NewLine +
                         " invoice.ManualId AS '" + HelperVars.langTable["ManualId"].ToString() + "', invoice.InvoiceType AS '" + HelperVars.langTable["InvoiceType"].ToString() + "', acc.AccountString AS '" + HelperVars.langTable["AccountName"].ToString() + "', project.ProjectString AS '" + HelperVars.langTable["Project"].ToString() + "', " +
-                        " @inval := invoice.totValue AS '" + HelperVars.langTable["InvoiceValue"].ToString() + "', @incost := FORMAT((SELECT IFNULL(ABS(SUM( Quantity * " + cost + " )),0) FROM items AS it " + join +
+                        " @inval := invoice.totValue AS '" + HelperVars.langTable["InvoiceValue"].ToString() + "', FORMAT(@incost := (SELECT IFNULL(ABS(SUM( Quantity * " + cost + " )),0) FROM items AS it " + join +
                         ",invoicesdet AS det WHERE det.theinvoiceid = invoice.InvoiceId AND it.itemid = det.theitemid),2) as 'تكلفة الربح' " + Environment.NewLine +
                         " ,CONCAT(IFNULL(FORMAT(((SELECT @inval) -  (SELECT @incost  ) ) * 100 / (SELECT @incost),1),0) , '%') AS 'نسبة الربح' " + Environment.NewLine +
                         ", CONCAT(IF(invoice.InvoiceType='ReturnSell','-',''),FORMAT(invoice.totValue - (SELECT IFNULL(ABS(SUM( Quantity * " + cost + ")),0) FROM items AS it " + join +
@@ -123,7 +123,7 @@ namespace GARDETIA.Classes
                 {
                     MySQLClass.cmd1.CommandText = "SELECT DISTINCT invoice.InvoiceId, " + Environment.NewLine +
                         " invoice.ManualId AS '" + HelperVars.langTable["ManualId"].ToString() + "', invoice.InvoiceType AS '" + HelperVars.langTable["InvoiceType"].ToString() + "', acc.AccountString AS '" + HelperVars.langTable["AccountName"].ToString() + "', project.ProjectString AS '" + HelperVars.langTable["Project"].ToString() + "', " +
-                        " @inval := invoice.totValue AS '" + HelperVars.langTable["InvoiceValue"].ToString() + "', @incost := FORMAT((SELECT IFNULL(ABS(SUM( Quantity * " + cost + " )),0) FROM items AS it " + join +
+                        " @inval := invoice.totValue AS '" + HelperVars.langTable["InvoiceValue"].ToString() + "', FORMAT(@incost := (SELECT IFNULL(ABS(SUM( Quantity * " + cost + " )),0) FROM items AS it " + join +
                         ",invoicesdet AS det WHERE det.theinvoiceid = invoice.InvoiceId AND it.itemid = det.theitemid),2) as 'تكلفة الربح' " + Environment.NewLine +
                         " ,CONCAT(IFNULL(FORMAT(((SELECT @inval) -  (SELECT @incost  ) ) * 100 / (SELECT @incost),1),0) , '%') AS 'نسبة الربح' " + Environment.NewLine +
                         ", CONCAT(IF(invoice.InvoiceType='ReturnSell','-',''),FORMAT(invoice.totValue - (SELECT IFNULL(ABS(SUM( Quantity * " + cost + " )),0) FROM items AS it " + join +
@@ -150,7 +150,7 @@ namespace GARDETIA.Classes
                 {
                     MySQLClass.cmd1.CommandText = "SELECT DISTINCT invoice.InvoiceId, " + Environment.NewLine +
                         " invoice.ManualId AS '" + HelperVars.langTable["ManualId"].ToString() + "', invoice.InvoiceType AS '" + HelperVars.langTable["InvoiceType"].ToString() + "', acc.AccountString AS '" + HelperVars.langTable["AccountName"].ToString() + "', project.ProjectString AS '" + HelperVars.langTable["Project"].ToString() + "', " +
-                        " @inval := IFNULL(FORMAT(" + invamnt + ",1),'0') AS '" + HelperVars.langTable["InvoiceValue"].ToString() + "', @incost := IFNULL(FORMAT((SELECT IFNULL(SUM( Quantity * Cost ),0) FROM costsdet as c WHERE c.theInvoiceId = invoice.InvoiceId),2),'0') AS 'تكلفة الربح' " + Environment.NewLine +
+                        " IFNULL(FORMAT(@inval := " + invamnt + ",1),'0') AS '" + HelperVars.langTable["InvoiceValue"].ToString() + "', IFNULL(FORMAT(@incost := (SELECT IFNULL(SUM( Quantity * Cost ),0) FROM costsdet as c WHERE c.theInvoiceId = invoice.InvoiceId),2),'0') AS 'تكلفة الربح' " + Environment.NewLine +
                         " ,CONCAT(IFNULL(FORMAT(((SELECT @inval) -  (SELECT @incost  ) ) * 100 / (SELECT @incost),1),0) , '%') AS 'نسبة الربح' " + Environment.NewLine +
                         ", IFNULL(FORMAT(" + invamnt + " - (SELECT IFNULL(SUM( Quantity * Cost ),0) FROM costsdet as c WHERE c.theInvoiceId = invoice.InvoiceId),2),'0') AS 'الربح' " + Environment.NewLine +
                         ", DATE_FORMAT(invoice.InvoiceDate,'%Y-%m-%d') AS '" + HelperVars.langTable["InvoiceDate"].ToString() + "' " + Environment.NewLine +
@@ -170,7 +170,7 @@ namespace GARDETIA.Classes
                 {
                     MySQLClass.cmd1.CommandText = "SELECT DISTINCT invoice.InvoiceId, " + Environment.NewLine +
                         " invoice.ManualId AS '" + HelperVars.langTable["ManualId"].ToString() + "', invoice.InvoiceType AS '" + HelperVars.langTable["InvoiceType"].ToString() + "', acc.AccountString AS '" + HelperVars.langTable["AccountName"].ToString() + "', project.ProjectString AS '" + HelperVars.langTable["Project"].ToString() + "', " +
-                        " @inval := FORMAT(" + invamnt + ",1) AS '" + HelperVars.langTable["InvoiceValue"].ToString() + "', @incost := FORMAT((SELECT IFNULL(SUM( Quantity * Cost ),0) FROM costsdet as c WHERE c.theInvoiceId = invoice.InvoiceId),2) as 'تكلفة الربح' " + Environment.NewLine +
+                        " FORMAT(@inval := " + invamnt + ",1) AS '" + HelperVars.langTable["InvoiceValue"].ToString() + "', FORMAT(@incost := (SELECT IFNULL(SUM( Quantity * Cost ),0) FROM costsdet as c WHERE c.theInvoiceId = invoice.InvoiceId),2) as 'تكلفة الربح' " + Environment.NewLine +
                         " ,CONCAT(IFNULL(FORMAT(((SELECT @inval) -  (SELECT @incost  ) ) * 100 / (SELECT @incost),1),0) , '%') AS 'نسبة الربح' " + Environment.NewLine +
                         ", FORMAT(" + invamnt + " - (SELECT IFNULL(SUM( Quantity * Cost ),0) FROM costsdet as c WHERE c.theInvoiceId = invoice.InvoiceId),2) AS 'الربح' " + Environment.NewLine +
                         ", DATE_FORMAT(invoice.InvoiceDate,'%Y-%m-%d') AS '" + HelperVars.langTable["InvoiceDate"].ToString() + "' " + Environment.NewLine +
