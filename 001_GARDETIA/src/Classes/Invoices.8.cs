@@ -12,8 +12,7 @@ namespace GARDETIA.Classes
     public partial class Invoices : ICloneable
     {
         /// <summary>
-        /// Clears every invoice, payment and cost table. Any failure is swallowed, so callers
-        /// cannot tell whether all or some tables were emptied.
+        /// Clears every invoice, payment and cost table. Any failure is passed on to the caller.
         /// </summary>
         public static void DeleteAll(bool restartAutoIncrement = false)
         {
@@ -42,7 +41,7 @@ namespace GARDETIA.Classes
                     Functions.SaveLogQueries(MySQLClass.cmd1.CommandText);
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <summary>
@@ -348,7 +347,7 @@ namespace GARDETIA.Classes
                     allInvoices +=
                                          Reader.GetValue<string>(0) + SEPD2 +
                                             Reader.GetValue<string>(1) + SEPD2 +
-                                            Reader.GetValue<string>(2).Replace(System.Environment.NewLine, "") + SEPD2 +
+                                            (Reader.IsDBNull(2) ? "" : Reader.GetValue<string>(2).Replace(System.Environment.NewLine, "")) + SEPD2 +
                                             Reader.GetDateTime(3).ToString(DateTimeFormat) + SEPD2 +
                                             Reader.GetDateTime(4).ToString(DateTimeFormat) + SEPD2 +
                                            Reader.GetValue<string>(5) + SEPD2 +
@@ -369,9 +368,9 @@ namespace GARDETIA.Classes
             }
             catch (Exception e)
             {
-                // Errors are ignored. The text built before the failure is returned, including the
-                // trailing separator that the cut above would have removed.
+                // Errors are passed on to the caller, so no partial text is returned.
                 _ = e;
+                throw;
             }
             finally
             {
@@ -472,7 +471,7 @@ namespace GARDETIA.Classes
 
         /// <summary>
         /// Returns four totals for AccId, in the order shown by the column aliases. A value stays 0
-        /// when the query fails or returns no row.
+        /// when the query returns no row.
         /// </summary>
         public static double[] TotalsSums(string AccId, string from)
         {
@@ -511,7 +510,7 @@ namespace GARDETIA.Classes
                     values[3] = Reader.GetDouble(3);
                 }
             }
-            catch { }
+            catch { throw; }
             finally
             {
                 Reader?.Close();
