@@ -50,7 +50,7 @@ namespace GARDETIA.Classes
                          " FROM moneydet AS mdet JOIN money AS m ON mdet.moneyid = m.moneyid " + Environment.NewLine +
                          " WHERE (m.moneytype = '" + Enums.MoneyType.MoneyIn.ToString() + "' ) AND DATE(m.moneydate) >= DATE(@from) AND DATE(m.moneydate) <= DATE(@to) " + Environment.NewLine +
                          (my ? "" : " AND m.moneyuserid = '" + UserParameter.CurrentUser.UserId + "' ") + " AND mdet.theaccountid = ac.accountid AND mdet.theaccountid NOT IN(SELECT DefDiscountOutBox FROM users) "
-                         + " AND m.currid = 'XXX' AND moneydettype != '" + Enums.MoneyDetailType.Checks.ToString() + "') " + Environment.NewLine;
+                         + " AND m.currid = 'XXX' AND moneydettype != '" + Enums.MoneyDetailType.Checks.ToString() + "' AND moneydettype != '" + Enums.MoneyDetailType.ChecksP.ToString() + "') " + Environment.NewLine;
 
             var double4 = ",(SELECT FORMAT(ABS(IFNULL(SUM(mdet.moneypos)-SUM(mdet.moneyneg),0)),1) " + Environment.NewLine +
                          " FROM moneydet AS mdet JOIN money AS m ON mdet.moneyid = m.moneyid " + Environment.NewLine +
@@ -67,7 +67,7 @@ namespace GARDETIA.Classes
             " ,IFNULL((SELECT CONCAT(m.currid,'|',mdet.moneyneg/m.currval) FROM money AS m JOIN moneydet AS mdet ON m.moneyid = mdet.moneyid " + Environment.NewLine +
                       " WHERE m.moneynotes1 = i.invoiceid AND m.currid != 1 LIMIT 1),0) AS crr2 " + Environment.NewLine +
             " ,IFNULL((SELECT CONCAT(m.currid,'|',mdet.moneypos/m.currval) FROM money AS m JOIN moneydet AS mdet ON m.moneyid = mdet.moneyid " + Environment.NewLine +
-                      " WHERE m.moneynotes1 = i.invoiceid AND m.currid = 1 LIMIT 1),0) AS crr1 " + Environment.NewLine +
+                      " WHERE m.moneynotes1 = i.invoiceid AND m.currid = 1 LIMIT 1),'0|0') AS crr1 " + Environment.NewLine +
                           double3 +
             Environment.NewLine + " ,i.invoiceid AS 'invoiceid13' " + Environment.NewLine +
             " FROM invoices AS i JOIN invoicesdet AS idet ON i.invoiceid = idet.theinvoiceid " + Environment.NewLine +
@@ -106,11 +106,12 @@ namespace GARDETIA.Classes
             int i = 0;
             long invoice = 0;
             // Slots 0..n-1 hold the chosen item quantities. Slots 9–15 hold other sales, invoice
-            // total, four currencies and cheques, so they overlap item slots when ten or more
-            // items are chosen.
-            double[] total = new double[it1.Count + 7];
+            // total, four currencies and cheques, so only the first nine items are counted.
+            double[] total = new double[Math.Max(it1.Count, 9) + 7];
             double tempAmount = 0;
             int itIndex = 0;
+            try
+            {
             while (Reader.Read())
             {
                 tempAmount = 0;
@@ -169,7 +170,7 @@ namespace GARDETIA.Classes
                     dt.Rows[i - 1][13 + int.Parse(temp[0]) - 1] = double.Parse(dt.Rows[i - 1][13 + int.Parse(temp[0]) - 1].ToString()) + double.Parse(temp[1]);
                 }
                 itIndex = it1.IndexOf(Reader.GetValue<string>(2));
-                if (itIndex >= 0)
+                if (itIndex >= 0 && itIndex < 9)
                 {
                     // Item quantities start at table column 2. An empty cell fails TryParse and
                     // counts as 0.
@@ -179,7 +180,11 @@ namespace GARDETIA.Classes
                     total[itIndex] += tempAmount;
                 }
             }
-            Reader.Close();
+            }
+            finally
+            {
+                Reader.Close();
+            }
 
             return total;
         }
