@@ -296,7 +296,7 @@ namespace GARDETIA.Classes
                 " FROM items AS it JOIN " + Environment.NewLine +
                 " ( " + Environment.NewLine +
                 " SELECT * FROM (" + Environment.NewLine +
-                " SELECT @row_num:= CASE WHEN @q_id = theitemid THEN @row_num +1 ELSE 1 END AS rn, RS1.* FROM ( " + Environment.NewLine +
+                " SELECT @row_num:= CASE WHEN @q_id = theitemid THEN @row_num +1 ELSE 1 END AS rn, @q_id := theitemid AS qid, RS1.* FROM ( " + Environment.NewLine +
                 " SELECT DISTINCT theitemid, price, theinvoiceid " + Environment.NewLine +
                 " FROM invoicesdet WHERE quantity > 0 AND theitemid IN (" + itemParams + ") " + Environment.NewLine +
                 " ORDER BY theitemid, price " + sortOrder + ") AS RS1 " + Environment.NewLine +
@@ -388,9 +388,10 @@ namespace GARDETIA.Classes
             {
                 cmd1.Parameters.Add(new MySqlParameter("?LogId", logid));
             }
+            MySqlDataReader reader = null;
             try
             {
-                MySqlDataReader reader = cmd1.ExecuteReader();
+                reader = cmd1.ExecuteReader();
                 while (reader.Read())
                 {
                     InvoicesDet cur = new InvoicesDet();
@@ -425,7 +426,12 @@ namespace GARDETIA.Classes
 
                 ret.ForEach(it => it.idetProfList = InvoicesDetProfiles.AllInvoicesDetProfiles(it.theInvoiceId.ToString(), it.theItemId, it.DetId.ToString()));
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
+            finally
+            {
+                if (reader != null && !reader.IsClosed)
+                    reader.Close();
+            }
 
             return ret;
         }
@@ -478,9 +484,10 @@ namespace GARDETIA.Classes
             cmd1.CommandText = "SELECT * FROM " + Table + " WHERE theInvoiceId = ?theInvoiceId ORDER BY DetId";
             cmd1.Parameters.Clear();
             cmd1.Parameters.Add(new MySqlParameter("?theInvoiceId", InvoiceID));
+            MySqlDataReader reader = null;
             try
             {
-                MySqlDataReader reader = cmd1.ExecuteReader();
+                reader = cmd1.ExecuteReader();
                 while (reader.Read())
                 {
                     InvoicesDet cur = new InvoicesDet();
@@ -513,8 +520,11 @@ namespace GARDETIA.Classes
                 }
                 reader.Close();
             }
-            catch
+            catch { throw; }
+            finally
             {
+                if (reader != null && !reader.IsClosed)
+                    reader.Close();
             }
         }
 
@@ -555,9 +565,10 @@ namespace GARDETIA.Classes
                 " ORDER BY theInvoiceId, DetId ;";
             cmd1.Parameters.Clear();
             cmd1.Parameters.Add(new MySqlParameter("?theItemId", itemId));
+            MySqlDataReader reader = null;
             try
             {
-                MySqlDataReader reader = cmd1.ExecuteReader();
+                reader = cmd1.ExecuteReader();
                 while (reader.Read())
                 {
                     InvoicesDet cur = new InvoicesDet();
@@ -591,6 +602,11 @@ namespace GARDETIA.Classes
                 reader.Close();
             }
             catch { }
+            finally
+            {
+                if (reader != null && !reader.IsClosed)
+                    reader.Close();
+            }
 
             return ret;
         }
@@ -1072,11 +1088,12 @@ namespace GARDETIA.Classes
         {
             try
             {
-                cmd.CommandText = "UPDATE invoicesdet SET used = ?Used WHERE theItemId = ?theItemId AND theinvoiceid = ?theInvoiceId;";
+                cmd.CommandText = "UPDATE invoicesdet SET used = ?Used WHERE theItemId = ?theItemId AND theinvoiceid = ?theInvoiceId AND DetId = ?DetId;";
                 cmd.Parameters.Clear();
                 cmd.Parameters.Add(new MySqlParameter("?Used", MySqlDbType.Double)).Value = Used;
                 cmd.Parameters.Add(new MySqlParameter("?theItemId", MySqlDbType.VarChar)).Value = theItemId;
                 cmd.Parameters.Add(new MySqlParameter("?theInvoiceId", MySqlDbType.Int64)).Value = theInvoiceId;
+                cmd.Parameters.Add(new MySqlParameter("?DetId", MySqlDbType.Int32)).Value = DetId;
                 await cmd.ExecuteNonQueryAsync();
             }
             catch { }
@@ -1956,7 +1973,8 @@ namespace GARDETIA.Classes
 
             while (reader.Read())
             {
-                ret.Add(reader.GetInt64(0), reader.GetInt32(1));
+                if (!ret.ContainsKey(reader.GetInt64(0)))
+                    ret.Add(reader.GetInt64(0), reader.GetInt32(1));
             }
 
             reader.Close();

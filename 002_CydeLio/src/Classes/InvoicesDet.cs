@@ -259,7 +259,7 @@ namespace CydeLio.Classes
                                                      + " FROM items AS it JOIN " + Environment.NewLine
                                                      + " ( " + Environment.NewLine
                                                      + " SELECT * FROM (" + Environment.NewLine
-                                                     + " SELECT @row_num:= CASE WHEN @q_id = theitemid THEN @row_num +1 ELSE 1 END AS rn, RS1.* FROM ( " + Environment.NewLine
+                                                     + " SELECT @row_num:= CASE WHEN @q_id = theitemid THEN @row_num +1 ELSE 1 END AS rn, @q_id := theitemid AS qid, RS1.* FROM ( " + Environment.NewLine
                                                      + " SELECT DISTINCT theitemid, price, theinvoiceid " + Environment.NewLine
                                                      + " FROM invoicesdet WHERE quantity > 0 AND theitemid IN ("+itemParams+") " + Environment.NewLine
                                                      + " ORDER BY theitemid, price "+orderDir+") AS RS1 " + Environment.NewLine
@@ -354,9 +354,10 @@ namespace CydeLio.Classes
             cmd1.Parameters.Add(new MySqlParameter("?theInvoiceId", InvoiceID));
             if (logid > 0)
                 cmd1.Parameters.Add(new MySqlParameter("?LogId", logid));
+            MySqlDataReader Reader = null;
             try
             {
-                MySqlDataReader Reader = cmd1.ExecuteReader();
+                Reader = cmd1.ExecuteReader();
                 while (Reader.Read())
                 {
                     InvoicesDet c = new InvoicesDet();
@@ -397,7 +398,12 @@ namespace CydeLio.Classes
                     it.idetProfList = InvoicesDetProfiles.AllInvoicesDetProfiles(it.theInvoiceId.ToString(),it.theItemId,it.DetId.ToString());
                 });
             }
-            catch { }
+            catch { throw; }
+            finally
+            {
+                if (Reader != null && !Reader.IsClosed)
+                    Reader.Close();
+            }
 
             return res;
         }
@@ -454,9 +460,10 @@ namespace CydeLio.Classes
             cmd1.CommandText = "SELECT * FROM " + Table + " WHERE theInvoiceId = ?theInvoiceId ORDER BY DetId";
             cmd1.Parameters.Clear();
             cmd1.Parameters.Add(new MySqlParameter("?theInvoiceId", InvoiceID));
+            MySqlDataReader Reader = null;
             try
             {
-                MySqlDataReader Reader = cmd1.ExecuteReader();
+                Reader = cmd1.ExecuteReader();
                 while (Reader.Read())
                 {
                     InvoicesDet c = new InvoicesDet();
@@ -491,7 +498,12 @@ namespace CydeLio.Classes
                 Reader.Close();
 
             }
-            catch { }
+            catch { throw; }
+            finally
+            {
+                if (Reader != null && !Reader.IsClosed)
+                    Reader.Close();
+            }
         }
         /// <summary>
         /// Returns lines of the item in the store that still have unused quantity (Used differs
@@ -506,9 +518,10 @@ namespace CydeLio.Classes
                                " ORDER BY theInvoiceId, DetId ;";
             cmd1.Parameters.Clear();
             cmd1.Parameters.Add(new MySqlParameter("?itemId", itemId));
+            MySqlDataReader Reader = null;
             try
             {
-                MySqlDataReader Reader = cmd1.ExecuteReader();
+                Reader = cmd1.ExecuteReader();
                 while (Reader.Read())
                 {
                     InvoicesDet c = new InvoicesDet();
@@ -543,6 +556,11 @@ namespace CydeLio.Classes
                 Reader.Close();
             }
             catch { }
+            finally
+            {
+                if (Reader != null && !Reader.IsClosed)
+                    Reader.Close();
+            }
 
             return res;
         }
@@ -1042,17 +1060,18 @@ namespace CydeLio.Classes
             catch { }
         }
         /// <summary>
-        /// Sets Used on every line of this item in this invoice, not only on this DetId.
+        /// Sets Used on this line (item, invoice and DetId).
         /// </summary>
         public async Task UpdateUsed(MySqlCommand cmd)
         {
             try
             {
-                cmd.CommandText = "UPDATE invoicesdet SET used = ?Used WHERE theItemId = ?theItemId AND theinvoiceid = ?theInvoiceId;";
+                cmd.CommandText = "UPDATE invoicesdet SET used = ?Used WHERE theItemId = ?theItemId AND theinvoiceid = ?theInvoiceId AND DetId = ?DetId;";
                 cmd.Parameters.Clear();
                 cmd.Parameters.Add(new MySqlParameter("?Used", Used));
                 cmd.Parameters.Add(new MySqlParameter("?theItemId", theItemId));
                 cmd.Parameters.Add(new MySqlParameter("?theInvoiceId", theInvoiceId));
+                cmd.Parameters.Add(new MySqlParameter("?DetId", DetId));
                 await cmd.ExecuteNonQueryAsync();
                 return;
             }
@@ -1499,7 +1518,7 @@ namespace CydeLio.Classes
             return res;
         }
         /// <summary>
-        /// Adding a duplicate key throws, so an invoice whose lines span two stores fails here.
+        /// An invoice whose lines span two stores keeps the first store read.
         /// </summary>
         public static Dictionary<long, int> listInvStore(string invIds)
         {
@@ -1513,7 +1532,8 @@ namespace CydeLio.Classes
             MySqlDataReader Reader = Database.MySQLClass.Localcmd.ExecuteReader();
             while (Reader.Read())
             {
-                res.Add(Reader.GetInt64(0), Reader.GetInt32(1));
+                if (!res.ContainsKey(Reader.GetInt64(0)))
+                    res.Add(Reader.GetInt64(0), Reader.GetInt32(1));
             }
             Reader.Close();
 
