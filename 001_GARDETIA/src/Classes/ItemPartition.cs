@@ -160,8 +160,6 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                MySQLClass.cmd1.ExecuteNonQuery();
-
                 if (Vars.SaveQueries)
                     Functions.SaveLogQueries(MySQLClass.cmd1.CommandText, null);
             }
