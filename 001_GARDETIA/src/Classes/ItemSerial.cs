@@ -225,7 +225,6 @@ namespace GARDETIA.Classes
             {
             }
 
-            cmd1.ExecuteNonQuery();
             return false;
         }
 

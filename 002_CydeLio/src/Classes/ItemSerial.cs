@@ -214,7 +214,6 @@ namespace CydeLio.Classes
             catch (MySqlException ex)
             {
             }
-            MySQLClass.Localcmd.ExecuteNonQuery();
             return false;
         }
 
