@@ -55,7 +55,7 @@ namespace GARDETIA.Classes
 
 
             }
-            catch (MySqlException Se) { }
+            catch (MySqlException Se) { throw; }
         }
         public bool update()
         {
