@@ -459,7 +459,8 @@ namespace GARDETIA.Classes
                     Environment.NewLine + " UPDATE items SET barcode = '', prop5 = '0' WHERE itemtype = 'a_store'; " +
                     Environment.NewLine + " UPDATE invoicesdet SET spcol7 = 'IEU█1', spcol8 = detid, spcol9 = quantity WHERE theitemid IN(SELECT itemid FROM items WHERE itemtype = 'a_store'); " +
                     Environment.NewLine + " UPDATE invoicesdet AS idet JOIN itemunitequivalent AS itu " +
-                    " ON idet.theitemid = itu.theitemid AND itu.quantity = 1 SET spcol8 = itu.id; " +
+                    " ON idet.theitemid = itu.theitemid AND itu.quantity = 1 SET spcol8 = itu.id " +
+                    " WHERE idet.theitemid IN(SELECT itemid FROM items WHERE itemtype = 'a_store'); " +
                     Environment.NewLine + "";
                 MySQLClass.cmd1.Parameters.Clear();
                 // The new base unit is named from the localized "Segment" string, and the same
@@ -493,7 +494,7 @@ namespace GARDETIA.Classes
             string query = "SELECT DISTINCT i.itemid,CONCAT(i.barcode,ie.barcode),i.itemstring" + (Qnt ? ",' '" : "") +
                 " FROM itemunitequivalent AS ie " +
                 " LEFT JOIN items AS i ON i.itemid = ie.theitemid " +
-                " WHERE ie.barcode LIKE CONCAT('%', @srch, '%') OR i.barcode = CONCAT('%', @srch, '%') " +
+                " WHERE ie.barcode LIKE CONCAT('%', @srch, '%') OR i.barcode LIKE CONCAT('%', @srch, '%') " +
                 "LIMIT " + limit.ToString() + " ;";
             MySQLClass.cmd1.CommandText = query;
             MySQLClass.cmd1.Parameters.Clear();
@@ -699,6 +700,11 @@ namespace GARDETIA.Classes
             finally { if (Reader != null) Reader.Close(); }
             return ret;
         }
+        private static string JsonEscape(string s)
+        {
+            if (s == null) return "";
+            return s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t");
+        }
         public static string GetItemUnitEquivalentJSON()
         {
             // The LEFT JOIN gives one row per matching price row, so a unit with several price
@@ -718,10 +724,10 @@ namespace GARDETIA.Classes
                 while (dataReader.Read())
                 {
                     result += "{\"Id\":\"" + dataReader.GetValue<string>(0) + "\"," +
-                            "\"ItemUnit\":\"" + dataReader.GetValue<string>(1) + "\"," +
+                            "\"ItemUnit\":\"" + JsonEscape(dataReader.GetValue<string>(1)) + "\"," +
                             "\"Quantity\":\"" + dataReader.GetValue<string>(2) + "\"," +
-                            "\"Barcode\":\"" + dataReader.GetValue<string>(3) + "\"," +
-                            "\"theItemId\":\"" + dataReader.GetValue<string>(4) + "\"," +
+                            "\"Barcode\":\"" + JsonEscape(dataReader.GetValue<string>(3)) + "\"," +
+                            "\"theItemId\":\"" + JsonEscape(dataReader.GetValue<string>(4)) + "\"," +
                             "\"SellPrice\":\"" + dataReader.GetValue<string>(5) + "\"," +
                             "\"BuyPrice\":\"" + dataReader.GetValue<string>(6) + "\"," +
                             "\"PriceListId\":\"" + dataReader.GetValue<string>(7) + "\"" +
