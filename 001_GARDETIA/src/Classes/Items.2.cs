@@ -307,6 +307,8 @@ namespace GARDETIA.Classes
             cmd1.Parameters.Clear();
             cmd1.Parameters.Add(new MySqlParameter("?ID", ID));
             MySqlDataReader MyReader2 = cmd1.ExecuteReader();
+            try
+            {
             if (MyReader2.Read())
             {
                 retItem = new Items();
@@ -338,7 +340,11 @@ namespace GARDETIA.Classes
                 retItem.isActive = MyReader2.GetChar(MyReader2.GetOrdinal("isActive"));
             }
 
-            MyReader2.Close();
+            }
+            finally
+            {
+                MyReader2.Close();
+            }
             return retItem;
         }
         /// <summary>
