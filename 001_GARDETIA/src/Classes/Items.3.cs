@@ -20,6 +20,8 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.CommandText = "SELECT * FROM items WHERE Barcode = ?Barcode ;";
             MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?Barcode", BarcodeStr ?? ""));
             MySqlDataReader rdr = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             if (rdr.Read())
             {
                 mm = new Items();
@@ -50,10 +52,13 @@ namespace GARDETIA.Classes
                 mm.prop9 = rdr["prop9"] as string;
                 mm.isActive = rdr.GetChar(rdr.GetOrdinal("isActive"));
             }
-
-            // The reader must be closed before cmd1 or its connection runs another command,
-            // because the connection allows only one open reader.
-            rdr.Close();
+            }
+            finally
+            {
+                // The reader must be closed before cmd1 or its connection runs another command,
+                // because the connection allows only one open reader.
+                rdr.Close();
+            }
             return mm;
         }
         /// <summary>
