@@ -308,7 +308,7 @@ namespace GARDETIA.Classes
                 }
             }
             catch
-            { }
+            { throw; }
             finally
             {
                 if (Reader != null)
