@@ -96,6 +96,8 @@ namespace GARDETIA.Classes
             List<Items> products = new List<Items>();
             MySQLClass.cmd1.CommandText = "SELECT * FROM items Where ItemType = 'c_cont' " + barcode + " order by barcode;";
             MySqlDataReader reader = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             while (reader.Read())
             {
 
@@ -130,7 +132,8 @@ namespace GARDETIA.Classes
                 //fill List
                 products.Add(item);
             }
-            reader.Close();
+            }
+            finally { reader.Close(); }
             return products;
         }
 
@@ -154,6 +157,8 @@ namespace GARDETIA.Classes
             sqlComand += "order by barcode;";
             MySQLClass.cmd1.CommandText = sqlComand;
             reader = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             while (reader.Read())
             {
 
@@ -188,7 +193,8 @@ namespace GARDETIA.Classes
                 //fill List
                 products.Add(item);
             }
-            reader.Close();
+            }
+            finally { reader.Close(); }
             return products;
         }
 
@@ -220,6 +226,8 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.Parameters.AddWithValue("@name", "%" + name + "%");
             MySQLClass.cmd1.CommandText = "SELECT * FROM items Where ItemString LIKE @name order by itemid;";
             MySqlDataReader reader = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             while (reader.Read())
             {
 
@@ -254,7 +262,8 @@ namespace GARDETIA.Classes
                 //fill List
                 products.Add(item);
             }
-            reader.Close();
+            }
+            finally { reader.Close(); }
             return products;
         }
 
