@@ -13,8 +13,8 @@ namespace GARDETIA.Classes
             int q = 0;
             MySQLClass.cmd1.Parameters.Clear();
             MySQLClass.cmd1.Parameters.AddWithValue("@itemId", this.ItemId);
-            // Only "a_al" and "a_store" set a query. For any other ItemType, cmd1 runs whatever
-            // CommandText it last held. "a_al" sums Col1 rather than Quantity.
+            // Only "a_al" and "a_store" set a query. For any other ItemType, the count is 0.
+            // "a_al" sums Col1 rather than Quantity.
             if (ItemType.Equals("a_al"))
             {
                 MySQLClass.cmd1.CommandText = " SELECT SUM(Col1) FROM invoicesdet WHERE theItemId=@itemId;";
@@ -22,6 +22,10 @@ namespace GARDETIA.Classes
             else if (ItemType.Equals("a_store"))
             {
                 MySQLClass.cmd1.CommandText = " SELECT SUM(Quantity) FROM invoicesdet WHERE theItemId=@itemId;";
+            }
+            else
+            {
+                return q;
             }
             MySqlDataReader r = MySQLClass.cmd1.ExecuteReader();
             if (r.Read())
