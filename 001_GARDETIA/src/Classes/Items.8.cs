@@ -29,16 +29,16 @@ public partial class Items : ICloneable
             else if (FilterType == "Project")
                 ExtraCondition1 = " AND invoice.theProjectId = @AccId";
             else if (FilterType == "Place")
-                ExtraCondition1 = " AND acc.address = @AccId";
+                ExtraCondition1 = " AND invoice.theAccountId IN (SELECT AccountId FROM accounts WHERE address = @AccId)";
             else if (FilterType == "Store")
             {
                 // GlobalVars.STN picks between filtering on the detail line's store column and
                 // matching the cost row's related detail line in invoicesdet.
                 if (GlobalVars.STN)
-                    ExtraCondition1 = " AND det.storeid = @AccId ";
+                    ExtraCondition1 = " AND invoice.invoiceid IN (SELECT det.theinvoiceid FROM invoicesdet AS det WHERE det.storeid = @AccId) ";
                 else
                     ExtraCondition1 =
-                        " AND (cost.relateddetid IN (SELECT detid FROM invoicesdet AS idet WHERE idet.theinvoiceid = cost.relatedinvoiceid AND idet.storeid = @AccId)) ";
+                        " AND (cd.relateddetid IN (SELECT detid FROM invoicesdet AS idet WHERE idet.theinvoiceid = cd.relatedinvoiceid AND idet.storeid = @AccId)) ";
             }
             else if (FilterType == "ManualId")
                 ExtraCondition1 = " AND invoice.ManualId LIKE CONCAT('%', @ManualStr, '%') ";
@@ -68,9 +68,8 @@ public partial class Items : ICloneable
         MySQLClass.cmd1.Parameters.AddWithValue("@ManualStr", ManualStr ?? "");
         MySQLClass.cmd1.Parameters.AddWithValue("@ItemId", ItemId ?? "");
 
-        // @inval and @incost are MySQL session variables set per row from FORMAT() text. Net
-        // profit subtracts those strings, so a formatted value with a thousands separator, such as
-        // "1,250.00", converts only up to the comma. The profit percentage is (Price - Cost) * 100
+        // @inval and @incost are MySQL session variables set per row from the unformatted
+        // totals, and net profit subtracts those numbers. The profit percentage is (Price - Cost) * 100
         // / Cost, for example (12 - 10) * 100 / 10 = 20.0%. A zero or NULL cost makes the division
         // NULL, and IFNULL turns that into 0%. ORDER BY uses a quoted string literal, so it does
         // not sort by the profit column. The inner subquery keeps only invoices of type Sell,
@@ -88,10 +87,10 @@ public partial class Items : ICloneable
             " FORMAT(cost.Price,2) AS 'سعر الوحدة ', " + enter +
             " FORMAT(idet.col2,2) AS 'الفارغ', " + enter +
             " FORMAT(cost.Cost,2) AS 'تكلفة الوحدة ', " + enter +
-            " @inval := FORMAT(cost.Quantity * cost.Price,2) AS 'السعر الكلي', " + enter +
+            " FORMAT(@inval := cost.Quantity * cost.Price,2) AS 'السعر الكلي', " + enter +
             " CONCAT(IFNULL(FORMAT((cost.Price -  cost.Cost ) * 100 / cost.Cost,1),0) , '%') AS 'نسبة الربح', " +
             enter +
-            " @incost := FORMAT(cost.Cost * cost.Quantity,2) AS 'التكلفة الكلية', " + enter +
+            " FORMAT(@incost := cost.Cost * cost.Quantity,2) AS 'التكلفة الكلية', " + enter +
             " ((SELECT @inval) - (SELECT @incost)) AS 'صافي الربح', " + enter +
             " DATE_FORMAT(invoice.InvoiceDate,'%Y-%m-%d') AS 'تاريخ الفاتورة'  " + enter +
             " FROM invoices AS invoice JOIN invoicesdet AS idet ON idet.theinvoiceid = invoiceid " + enter +
@@ -152,22 +151,22 @@ public partial class Items : ICloneable
 
     /// <summary>
     /// Like the account version, but limited to Sell invoices dated from date1 to date2, both days
-    /// inclusive. InvoiceDate is compared with a DATE cast, so a datetime on date2 after midnight
-    /// is greater than date2 and falls outside the range. accountID is not used in the query, so
-    /// rows for all accounts are returned.
+    /// inclusive. The date part of InvoiceDate is compared with a DATE cast, so any time on date2
+    /// falls inside the range. Only rows for accountID are returned.
     /// </summary>
     public static DataTable allItemsEarningsBetweenByAccountId(DateTime date1, DateTime date2, string accountID,
         string ItemId = "")
     {
-        // Only @ItemId is bound. The dates are inserted as text in HelperVars.DateOnlyFormat,
+        // Only @ItemId and @accountID are bound. The dates are inserted as text in HelperVars.DateOnlyFormat,
         // which must be a format MySQL's CAST(... AS DATE) accepts.
         MySQLClass.cmd1.Parameters.Clear();
+        MySQLClass.cmd1.Parameters.AddWithValue("@accountID", accountID ?? "");
         MySQLClass.cmd1.Parameters.AddWithValue("@ItemId", ItemId ?? "");
         MySQLClass.cmd1.CommandText = selectStr_ItemsEarnings + " FROM invoices,accounts,items,costsdet " +
                                       "WHERE theAccountId=AccountId AND " +
-                                      " theInvoiceId = InvoiceId AND theItemId=ItemId AND InvoiceDate >= CAST('" +
+                                      " theInvoiceId = InvoiceId AND theItemId=ItemId AND theAccountId =@accountID AND InvoiceDate >= CAST('" +
                                       date1.ToString(HelperVars.DateOnlyFormat) +
-                                      "' AS DATE) AND InvoiceDate <= CAST('" +
+                                      "' AS DATE) AND DATE(InvoiceDate) <= CAST('" +
                                       date2.ToString(HelperVars.DateOnlyFormat) + "' AS DATE) AND InvoiceType='Sell' " +
                                       (ItemId == "" ? ";" : "AND ItemId=@ItemId;");
         var da = new MySqlDataAdapter(MySQLClass.cmd1);
