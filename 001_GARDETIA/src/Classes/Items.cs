@@ -211,7 +211,7 @@ namespace GARDETIA.Classes
                     // on that invoice gets cost 0.
                     if (string.IsNullOrWhiteSpace(itemids)) { return; }
                     cmdtemp.CommandText = $@" UPDATE items AS i SET itemcost = ROUND ( ({decCostAdded} *IFNULL(({Environment.NewLine}" +
-                        $@" SELECT {costString} FROM invoicesdet as idet JOIN invoices AS inv ON inv.invoiceid = idet.theinvoiceid " +
+                        $@" SELECT ifnull(Sum(ifnull(idet.quantity,0) * ifnull({costString},0))/sum(ifnull(idet.quantity,0)),0) FROM invoicesdet as idet JOIN invoices AS inv ON inv.invoiceid = idet.theinvoiceid " +
                         $@" LEFT JOIN discounts AS disc ON disc.discountid = inv.discountid {Environment.NewLine}" +
                         $@" LEFT JOIN taxes AS tx ON tx.taxid = inv.taxid {Environment.NewLine}" +
                         $@" WHERE idet.theinvoiceid = '{EscapeSqlValue(invid)}' and idet.theitemid = i.itemid AND inv.invoicetype IN ('Buy')" +

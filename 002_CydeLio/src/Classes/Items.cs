@@ -86,6 +86,8 @@ namespace CydeLio.Classes
             cmd1.Parameters.Clear();
             cmd1.Parameters.Add(new MySql.Data.MySqlClient.MySqlParameter("?ID", ID));
             MySql.Data.MySqlClient.MySqlDataReader rdr = cmd1.ExecuteReader();
+            try
+            {
             if (rdr.Read())
             {
                 it = new Items();
@@ -117,8 +119,12 @@ namespace CydeLio.Classes
                 it.prop9 = rdr["prop9"] as string;
                 it.isActive = rdr.GetChar(rdr.GetOrdinal("isActive"));
             }
-            // The reader must be closed before the shared command runs another query.
-            rdr.Close();
+            }
+            finally
+            {
+                // The reader must be closed before the shared command runs another query.
+                rdr.Close();
+            }
 
             return it;
         }
@@ -289,10 +295,10 @@ namespace CydeLio.Classes
                     if (string.IsNullOrWhiteSpace(itemids))
                         return;
 
-                    // Single-invoice mode: the cost is the net price on invoice ?invid times the
-                    // factor. An item with no matching line gets 0.
+                    // Single-invoice mode: the cost is the quantity-weighted net price of the item's
+                    // lines on invoice ?invid times the factor. An item with no matching line gets 0.
                     var sql = " UPDATE items AS i SET itemcost = ROUND ( ("+val.ToString()+" *IFNULL(("+Environment.NewLine+
-                        " SELECT "+discountNoTaxs+" " +
+                        " SELECT ifnull(Sum(ifnull(idet.quantity,0) * ifnull(" + discountNoTaxs + ",0))/sum(ifnull(idet.quantity,0)),0) " +
                         " FROM invoicesdet as idet JOIN invoices AS inv ON inv.invoiceid = idet.theinvoiceid  LEFT JOIN discounts AS disc ON disc.discountid = inv.discountid "+Environment.NewLine +
                         " LEFT JOIN taxes AS tx ON tx.taxid = inv.taxid "+Environment.NewLine +
                         " WHERE idet.theinvoiceid = ?invid and idet.theitemid = i.itemid AND inv.invoicetype IN ('Buy') AND inv.manualid != '***'  ),0)),2)"+Environment.NewLine+
