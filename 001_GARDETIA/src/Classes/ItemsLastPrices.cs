@@ -457,16 +457,22 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?AccountId", AccountId));
             MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?itemunit", itemunit));
             MySqlDataReader reader = MySQLClass.cmd1.ExecuteReader();
-            if (reader.Read())
+            try
             {
-                lp = new ItemsLastPrices();
-                lp.Cost = reader.GetDouble(reader.GetOrdinal("Cost"));
-                lp.theAccountId = reader.GetValue<string>(reader.GetOrdinal("theAccountId"));
-                lp.theItemId = reader.GetValue <string>(reader.GetOrdinal("theItemId"));
-                lp.Field1 = reader.GetDouble(reader.GetOrdinal("Field1"));
-                lp.itemunit = reader.GetValue<string>(reader.GetOrdinal("itemunit"));
+                if (reader.Read())
+                {
+                    lp = new ItemsLastPrices();
+                    lp.Cost = reader.GetDouble(reader.GetOrdinal("Cost"));
+                    lp.theAccountId = reader.GetValue<string>(reader.GetOrdinal("theAccountId"));
+                    lp.theItemId = reader.GetValue <string>(reader.GetOrdinal("theItemId"));
+                    lp.Field1 = reader.GetDouble(reader.GetOrdinal("Field1"));
+                    lp.itemunit = reader.GetValue<string>(reader.GetOrdinal("itemunit"));
+                }
             }
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
             return lp;
         }
 
@@ -598,7 +604,7 @@ namespace GARDETIA.Classes
             string ItemsLastPrices = "";
 
             string strCode = " SELECT theAccountId,theItemId,Cost,Field1,itemslastprices.itemunit  FROM itemslastprices JOIN items ON itemslastprices.theItemId = items.itemid " +
-            (!string.IsNullOrWhiteSpace(PrevAcc) ? " WHERE theAccountId NOT IN (" + PrevAcc + ") " : "") + " GROUP BY theAccountId,theItemId;";
+            (!string.IsNullOrWhiteSpace(PrevAcc) ? " WHERE theAccountId NOT IN (" + PrevAcc + ") " : "") + " GROUP BY theAccountId,theItemId,itemslastprices.itemunit;";
             MySqlDataReader reader = null;
             if (cmd1 == null)
             {
