@@ -42,6 +42,18 @@ namespace GARDETIA.Classes
             return value == null ? "" : MySql.Data.MySqlClient.MySqlHelper.EscapeString(value);
         }
 
+        private static void RollbackQuietly()
+        {
+            try
+            {
+                MySQLClass.cmd1.CommandText = "ROLLBACK;";
+                MySQLClass.cmd1.ExecuteNonQuery();
+            }
+            catch (MySql.Data.MySqlClient.MySqlException)
+            {
+            }
+        }
+
         /// <summary>
         /// Returns true and sets Id to the new key when it succeeds; only a MySqlException is
         /// caught and turned into false.
@@ -51,8 +63,8 @@ namespace GARDETIA.Classes
             try
             {
                 // The statements go out as one batch, so the SELECT in the same batch reads the id
-                // of this INSERT. If the batch fails, COMMIT never runs and the transaction stays
-                // open on the shared command's connection.
+                // of this INSERT. If the batch fails, COMMIT never runs and the transaction is
+                // rolled back on the shared command's connection.
                 MySQLClass.cmd1.CommandText = "START TRANSACTION;";
                 // The leading null lets the auto-increment column pick the Id, and the values
                 // follow the table's column order.
@@ -71,7 +83,7 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException)
             {
-
+                RollbackQuietly();
             }
             return false;
         }
@@ -99,7 +111,7 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException)
             {
-
+                RollbackQuietly();
             }
             return false;
         }
@@ -209,7 +221,7 @@ namespace GARDETIA.Classes
         }
         /// <summary>
         /// Keyed by ItemId, so a second row with the same ItemId makes Add throw, and the reader is
-        /// then left open.
+        /// still closed.
         /// </summary>
         public static Dictionary<string, ItemsMoneyAccounts> RetreiveItemMAccDic()
         {
@@ -218,6 +230,8 @@ namespace GARDETIA.Classes
             MySql.Data.MySqlClient.MySqlDataReader myReader;
             myReader = MySQLClass.cmd1.ExecuteReader();
             ItemsMoneyAccounts ItemMAcc = null;
+            try
+            {
             while (myReader.Read())
             {
                 ItemMAcc = new ItemsMoneyAccounts();
@@ -231,7 +245,11 @@ namespace GARDETIA.Classes
                 ItemMAcc.FDefAccount = myReader.GetValue<string>(i++);
                 retItem.Add(ItemMAcc.ItemId, ItemMAcc);
             }
-            myReader.Close();
+            }
+            finally
+            {
+                myReader.Close();
+            }
             return retItem;
         }
     }
