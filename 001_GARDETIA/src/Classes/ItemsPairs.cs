@@ -44,7 +44,7 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException)
             {
-
+                throw;
             }
         }
 
