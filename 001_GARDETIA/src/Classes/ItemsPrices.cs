@@ -184,14 +184,14 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.CommandText = @"SELECT i.itemstring,iu.itemunit,CONCAT(IFNULL(ip.sellprice,'')),CONCAT(IFNULL(ip.buyprice,'0')),iu.theitemid,'0' AS isEdit " + Environment.NewLine +
                 @" FROM itemunitequivalent AS iu " + Environment.NewLine +
                 @" LEFT JOIN items AS i ON i.itemid = iu.theitemid " + Environment.NewLine +
-                @" LEFT JOIN itemsprices AS ip ON ip.itemid = iu.theitemid AND ip.itemunit = iu.itemunit " + @"Where ip.pricelistid = '" + EscapeValue(PriceListId) + @"' " + Stringitemid;
+                @" LEFT JOIN itemsprices AS ip ON ip.itemid = iu.theitemid AND ip.itemunit = iu.itemunit " + @"AND ip.pricelistid = '" + EscapeValue(PriceListId) + @"' WHERE 1=1 " + Stringitemid;
             }
             else
             {
                 MySQLClass.cmd1.CommandText = @"SELECT i.itemstring,i.itemunit,concat(ifnull(ip.sellprice,'')),concat(ifnull(ip.buyprice,'0')),i.itemid,'0' isEdit " + Environment.NewLine +
                 @" FROM items AS i " + Environment.NewLine +
-                @" LEFT JOIN itemsprices AS ip ON ip.itemid = i.itemid " + Environment.NewLine +
-                @" WHERE ip.pricelistid = '" + EscapeValue(PriceListId) + "' " + Environment.NewLine + Stringitemid;
+                @" LEFT JOIN itemsprices AS ip ON ip.itemid = i.itemid AND ip.pricelistid = '" + EscapeValue(PriceListId) + "' " + Environment.NewLine +
+                @" WHERE 1=1 " + Environment.NewLine + Stringitemid;
             }
             MySqlDataAdapter dataadapter = new MySqlDataAdapter(MySQLClass.cmd1);
             DataSet ds = null;
