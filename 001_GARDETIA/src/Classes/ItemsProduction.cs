@@ -32,8 +32,8 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.Clear();
                 MySQLClass.cmd1.CommandText = "INSERT INTO itemsproduction VALUES (@theItemId, @Quantity, @RefItemId);";
                 MySQLClass.cmd1.Parameters.AddWithValue("@theItemId", theItemId);
-                // Quantity is sent as text, so its format follows the current culture.
-                MySQLClass.cmd1.Parameters.AddWithValue("@Quantity", Quantity.ToString());
+                // Quantity is sent as a numeric value, so its format does not depend on the current culture.
+                MySQLClass.cmd1.Parameters.AddWithValue("@Quantity", Quantity);
                 MySQLClass.cmd1.Parameters.AddWithValue("@RefItemId", RefItemId);
                 MySQLClass.cmd1.ExecuteNonQuery();
                 return true;
@@ -53,7 +53,7 @@ namespace GARDETIA.Classes
                 // changes; setting theItemId to itself has no effect.
                 MySQLClass.cmd1.CommandText = "UPDATE itemsproduction SET theItemId = @theItemId, Quantity = @Quantity WHERE theItemId = @theItemId AND RefItemId = @RefItemId; ";
                 MySQLClass.cmd1.Parameters.AddWithValue("@theItemId", theItemId);
-                MySQLClass.cmd1.Parameters.AddWithValue("@Quantity", Quantity.ToString());
+                MySQLClass.cmd1.Parameters.AddWithValue("@Quantity", Quantity);
                 MySQLClass.cmd1.Parameters.AddWithValue("@RefItemId", RefItemId);
                 MySQLClass.cmd1.ExecuteNonQuery();
                 return true;
@@ -234,8 +234,9 @@ namespace GARDETIA.Classes
 
 
             }
-            catch
+            catch (Exception ex)
             {
+                gErrMSg = gErrMSg + Col4 + HelperVars.SEPR2 + ex.Message + "||";
 
             }
             finally
