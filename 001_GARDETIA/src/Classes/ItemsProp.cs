@@ -37,6 +37,7 @@ namespace GARDETIA.Classes
             }
             catch
             {
+                throw;
             }
         }
 
