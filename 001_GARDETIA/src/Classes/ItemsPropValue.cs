@@ -39,6 +39,7 @@ namespace GARDETIA.Classes
             }
             catch
             {
+                throw;
             }
         }
 
