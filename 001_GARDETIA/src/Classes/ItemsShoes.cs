@@ -262,10 +262,14 @@ namespace GARDETIA.Classes
                 // Lines are appended even when the loop ended early on a message.
                 listInvoicesDet.AddRange(ListToReturn);
             }
-            catch (MySql.Data.MySqlClient.MySqlException) { }
+            catch (MySql.Data.MySqlClient.MySqlException ex)
+            {
+                st = ex.Message;
+                addthis += Col4.ToString() + SEPR2 + ex.Message + "||";
+            }
             finally { if (Reader != null) { Reader.Close(); } }
-            // A database error leaves st or addthis as they were at that moment, so the caller
-            // cannot tell an error from a normal result.
+            // A database error returns its text in st or addthis, so the caller receives it as a
+            // message rather than a total.
             return breakme ? st : addthis;
         }
         /// <summary>
@@ -563,8 +567,8 @@ namespace GARDETIA.Classes
             return getitemsshoesMap;
         }
         /// <summary>
-        /// Prefix match, so a partial barcode returns the first row that starts with it. With no
-        /// ORDER BY, which row that is is not fixed.
+        /// Prefix match, so a partial barcode returns the first row that starts with it. An exact
+        /// match is preferred; otherwise which row that is is not fixed.
         /// </summary>
         public static ItemsShoesMap GetItemsMap(string Barcode)
         {
@@ -575,7 +579,7 @@ namespace GARDETIA.Classes
                 GARDETIA.Classes.Database.MySQLClass.cmd1.Parameters.Clear();
                 GARDETIA.Classes.Database.MySQLClass.cmd1.Parameters.AddWithValue("@Barcode", Barcode ?? "");
                 // % and _ in the input act as LIKE wildcards.
-                GARDETIA.Classes.Database.MySQLClass.cmd1.CommandText = "SELECT * FROM ItemsShoesMap WHERE Barcode LIKE CONCAT(@Barcode, '%') LIMIT 1;";
+                GARDETIA.Classes.Database.MySQLClass.cmd1.CommandText = "SELECT * FROM ItemsShoesMap WHERE Barcode LIKE CONCAT(@Barcode, '%') ORDER BY Barcode = @Barcode DESC LIMIT 1;";
                 Reader = GARDETIA.Classes.Database.MySQLClass.cmd1.ExecuteReader();
                 if (Reader.Read())
                 {
