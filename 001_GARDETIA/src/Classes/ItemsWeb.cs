@@ -35,7 +35,7 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.ExecuteNonQuery();
 
             }
-            catch { }
+            catch { throw; }
         }
         /// <summary>
         /// Returns true even when no row has this theItemId.
