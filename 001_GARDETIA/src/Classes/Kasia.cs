@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
 using MySql.Data.MySqlClient;
@@ -36,10 +37,10 @@ namespace GARDETIA.Classes
         {
             try
             {
-                // Values are formatted with the current culture; a culture using a comma decimal
-                // separator would send something like 12,5 for 12.5.
+                // Values are formatted with the invariant culture so the decimal separator is
+                // always a dot, e.g. 12.5.
                 MySQLClass.cmd1.CommandText =
-                     " INSERT INTO kasia (rscid,PrevRead,CurrRead,Price,InvId,PrjId) VALUES ('" + rscid.ToString() + "', '" + PrevRead.ToString() + "', '" + CurrRead.ToString() + "', '" + Price.ToString() + "', '" + InvId.ToString() + "', '" + PrjId.ToString() + "');";
+                     " INSERT INTO kasia (rscid,PrevRead,CurrRead,Price,InvId,PrjId) VALUES ('" + rscid.ToString() + "', '" + PrevRead.ToString(CultureInfo.InvariantCulture) + "', '" + CurrRead.ToString(CultureInfo.InvariantCulture) + "', '" + Price.ToString(CultureInfo.InvariantCulture) + "', '" + InvId.ToString() + "', '" + PrjId.ToString() + "');";
                 // The id query rides in the same command text, so ExecuteScalar returns the new
                 // row's id rather than an affected-row count.
                 MySQLClass.cmd1.CommandText += "SELECT LAST_INSERT_ID();";
@@ -61,9 +62,9 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.CommandText =
                     " UPDATE kasia SET " +
                     " rscid = '" + rscid.ToString() + "', " +
-                    " PrevRead = '" + PrevRead.ToString() + "', " +
-                    " CurrRead = '" + CurrRead.ToString() + "', " +
-                    " Price = '" + Price.ToString() + "', " +
+                    " PrevRead = '" + PrevRead.ToString(CultureInfo.InvariantCulture) + "', " +
+                    " CurrRead = '" + CurrRead.ToString(CultureInfo.InvariantCulture) + "', " +
+                    " Price = '" + Price.ToString(CultureInfo.InvariantCulture) + "', " +
                     " InvId = '" + InvId.ToString() + "', " +
                     " PrjId = '" + PrjId.ToString() + "' " +
                     " WHERE Id = '" + Id.ToString() + "';";
@@ -144,7 +145,7 @@ namespace GARDETIA.Classes
         {
             MySQLClass.cmd1.CommandText =
 
-             "SELECT (@row:=@row+1) AS 'C1',rs.resourcestring AS 'C2',mp.projectstring AS 'C3',DATE_FORMAT(inv.invoicedate, '%Y-%m-%d') AS 'C4',(ka.currread - ka.prevread) AS 'C5',ka.price AS 'C6',(ka.currread - ka.prevread) * ka.price AS 'C7' " + Environment.NewLine
+             "SELECT (@row:=@row+1) AS 'C1',rs.resourcestring AS 'C2',mp.projectstring AS 'C3',DATE_FORMAT(inv.invoicedate, '%Y-%m-%d') AS 'C4',SUM(ka.currread - ka.prevread) AS 'C5',ka.price AS 'C6',SUM((ka.currread - ka.prevread) * ka.price) AS 'C7' " + Environment.NewLine
              + " FROM kasia AS ka JOIN resources AS rs ON rscid = resourceid " + Environment.NewLine
              + " JOIN invoices AS inv ON inv.invoiceid = ka.invid " + Environment.NewLine
              + " JOIN projects AS mp ON mp.projectid = ka.prjid " + Environment.NewLine
@@ -218,6 +219,7 @@ namespace GARDETIA.Classes
             }
             catch
             {
+                throw;
             }
             finally
             {
