@@ -152,7 +152,8 @@ namespace GARDETIA.Classes
                     + (string.IsNullOrWhiteSpace(TrainerId) ? "" : " AND TrainerId = ?TrainerId ")
                     + (string.IsNullOrWhiteSpace(CarId) ? "" : " AND CarId = ?CarId ")
                      + (exam == "0" ? "" : " AND exam = ?exam ")
-                    + " AND Result = ?result ORDER BY id DESC;";
+                    + (string.IsNullOrWhiteSpace(result) ? "" : " AND Result = ?result ")
+                    + " ORDER BY id DESC;";
             MySQLClass.cmd1.Parameters.Clear();
             MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?from", from));
             MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?to", to));
