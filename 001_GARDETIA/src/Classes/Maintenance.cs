@@ -82,7 +82,6 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException od)
             { ;}
-            MySQLClass.cmd1.ExecuteNonQuery();
 
             return false;
         }
@@ -121,7 +120,6 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException od)
             { ;}
-            MySQLClass.cmd1.ExecuteNonQuery();
 
             return false;
 
@@ -155,7 +153,6 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException od)
             { ;}
-            MySQLClass.cmd1.ExecuteNonQuery();
 
             return false;
         }
