@@ -173,7 +173,6 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException)
             { }
-            Database.MySQLClass.cmd1.ExecuteNonQuery();
             return false;
         }
 
