@@ -58,7 +58,6 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException)
             { }
-            Database.MySQLClass.cmd1.ExecuteNonQuery();
             return false;
         }
 
@@ -90,7 +89,6 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException)
             { }
-            Database.MySQLClass.cmd1.ExecuteNonQuery();
             return false;
         }
         /// <summary>
@@ -114,7 +112,6 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException)
             { }
-            Database.MySQLClass.cmd1.ExecuteNonQuery();
             return false;
         }
         /// <summary>
