@@ -198,6 +198,8 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.CommandText = "SELECT * FROM maintenancenew WHERE MaintenanceId = @ID LIMIT 1;";
             MySQLClass.cmd1.Parameters.AddWithValue("@ID", ID);
             MySqlDataReader reader = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             if (reader.Read())
             {
                 // Column 0 is read as MaintenanceId, which relies on it being the first column of
@@ -222,10 +224,14 @@ namespace GARDETIA.Classes
                 Guarantor = reader.GetValue<string>(reader.GetOrdinal("Guarantor"));
                 theinvoiceid = reader.GetInt64(reader.GetOrdinal("theinvoiceid"));
             }
+            }
+            finally
+            {
             // The reader is closed explicitly because cmd1 shares one connection, and the next
-            // command on it cannot run while a reader is open; an exception above skips this
-            // close.
+            // command on it cannot run while a reader is open; the close runs even when a read
+            // above throws.
             reader.Close();
+            }
         }
 
         /// <summary>
