@@ -42,7 +42,7 @@ namespace GARDETIA.Classes
                 columnsstr += ",IFNULL(acc.accountstring,'') AS 'Account' ";
                 accCols += $",IFNULL(acc.accounttels,'') AS '{Functions.getLangStr("OtherContact")}',IFNULL(acc.worktime,'') AS '{Functions.getLangStr("AttendanceTime")}',IFNULL(acc.email,'') AS '{Functions.getLangStr("Email")}' ";
 
-                var accountType = type.Substring(5).Trim();
+                var accountType = type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim();
                 if (!string.IsNullOrWhiteSpace(accountType))
                 {
                     SetParam(MySQLClass.cmd1, "@mnAccType", accountType);
@@ -175,10 +175,10 @@ namespace GARDETIA.Classes
             string accJoinCondition = "";
             if (type.StartsWith("InOut") || type.StartsWith("All"))
             {
-                var accType = type.Substring(5).Trim();
+                var accType = type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim();
                 if (!accType.Equals(""))
                 {
-                    var t = Accounts.RetreiveAccountType(type.Substring(5));
+                    var t = Accounts.RetreiveAccountType(accType);
                     SetParam(MySQLClass.cmd1, "@mnAccType", accType);
                     accJoinCondition = " AND IFNULL((SELECT " + (int.Parse(t) != (Int32)(AccountType.Parent) ? " ac.accountid " : " ac.parentid ")  +Environment.NewLine+
                         " FROM moneydet AS d JOIN money AS m ON m.moneyid = d.moneyid " + Environment.NewLine
@@ -240,7 +240,7 @@ namespace GARDETIA.Classes
             cash = discount = checks= "0.0";
             if (type.StartsWith("InOut") || type.StartsWith("All"))
             {
-                var accType = type.Substring(5).Trim();
+                var accType = type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim();
                 if (!accType.Equals(""))
                 {
                     SetParam(MySQLClass.cmd1, "@mnAccType", accType);

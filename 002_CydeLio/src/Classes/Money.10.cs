@@ -57,10 +57,9 @@ namespace CydeLio.Classes
                 orderby += ",IFNULL(acc.accounttels,'') AS '" + Functions.getLangStr("OtherContact") + "',IFNULL(acc.worktime,'') AS '" + Functions.getLangStr("AttendanceTime")
                     + "',IFNULL(acc.email,'') AS '" + Functions.getLangStr("Email") + "' ";
 
-                // Both "InOut" and "All" are cut at a fixed five characters, so a type starting
-                // with either must be at least five characters long or Substring throws. The
-                // remainder is the account filter value.
-                string _AccTyp = type.Substring(5).Trim();
+                // The "InOut" or "All" prefix is cut off. The remainder is the account filter
+                // value.
+                string _AccTyp = type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim();
                 if (!string.IsNullOrWhiteSpace(_AccTyp))
                 {
                     AddMoneyParam(MySQLClass.Localcmd, "@mAccType", _AccTyp);
@@ -216,12 +215,12 @@ namespace CydeLio.Classes
 
             if (type.StartsWith("InOut") || type.StartsWith("All"))
             {
-                if (!type.Substring(5).Trim().Equals(""))
+                if (!type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim().Equals(""))
                 {
                     // The account filter here is a scalar subquery with LIMIT 1, so only the first
                     // matching account detail of a voucher is compared.
-                    string _acctyp = Accounts.RetreiveAccountType(type.Substring(5));
-                    AddMoneyParam(MySQLClass.Localcmd, "@mAccType", type.Substring(5).Trim());
+                    string _acctyp = Accounts.RetreiveAccountType(type.Substring(type.StartsWith("InOut") ? 5 : 3));
+                    AddMoneyParam(MySQLClass.Localcmd, "@mAccType", type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim());
                     _InOutIndxAcc = @" AND IFNULL((SELECT " + (int.Parse(_acctyp) != 2 ? @" ac.accountid " : " ac.parentid ") + Environment.NewLine
                         + " FROM moneydet AS d JOIN money AS m ON m.moneyid = d.moneyid " + Environment.NewLine
                         + " JOIN accounts AS ac ON ac.accountid = theaccountid " + Environment.NewLine
@@ -310,9 +309,9 @@ namespace CydeLio.Classes
 
             if (type.StartsWith("InOut") || type.StartsWith("All"))
             {
-                if (!type.Substring(5).Trim().Equals(""))
+                if (!type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim().Equals(""))
                 {
-                    AddMoneyParam(MySQLClass.Localcmd, "@mAccType", type.Substring(5).Trim());
+                    AddMoneyParam(MySQLClass.Localcmd, "@mAccType", type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim());
                     _InOutIndxAcc = @" AND IFNULL((SELECT ac.accountid "
                                   + @" FROM moneydet AS d JOIN money AS m ON m.moneyid = d.moneyid "
                                   + @" JOIN accounts AS ac ON ac.accountid = theaccountid "
