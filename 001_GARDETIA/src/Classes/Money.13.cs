@@ -202,7 +202,7 @@ namespace GARDETIA.Classes
                 M.MoneyHand = Reader.GetValue<string>(idd++);
                 M.MoneyPrjId = Reader.GetInt64(idd++);
                 M.FileId = Reader.GetInt64(idd++);
-                M.isActive = 'Y';
+                M.isActive = Reader.GetChar(idd++);
                 res.Add(M);
             }
             Reader.Close();

@@ -222,7 +222,7 @@ namespace CydeLio.Classes
                 s.MoneyHand = Reader.GetValue<string>(i++);
                 s.MoneyPrjId = Reader.GetInt64(i++);
                 s.FileId = Reader.GetInt64(i++);
-                s.isActive = 'Y';
+                s.isActive = Reader.GetChar(i++);
                 res.Add(s);
             }
 
