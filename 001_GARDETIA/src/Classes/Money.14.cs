@@ -345,7 +345,8 @@ namespace GARDETIA.Classes
                                     newMdet.theAccountId = invoice.invoiceType == "Buy" ? iMAccount.BDefAccount : iMAccount.RSDefAccount;
                             }
                             newMdet.MoneyPos = Math.Abs(invoice.InvoiceDetailList[i].Price * invoice.InvoiceDetailList[i].Quantity);
-                            last.MoneyPos -= newMdet.MoneyPos;
+                            if (!string.IsNullOrWhiteSpace(newMdet.theAccountId))
+                                last.MoneyPos -= newMdet.MoneyPos;
                         }
                         else
                         {
@@ -355,12 +356,12 @@ namespace GARDETIA.Classes
                             newMdet.MoneyDetType = newMdet.MoneyDetType + u.ToString();
                             newMdet.MoneyNeg = Math.Abs(invoice.InvoiceDetailList[i].Price * invoice.InvoiceDetailList[i].Quantity);
 
-                            last.MoneyNeg -= newMdet.MoneyNeg;
+                            if (!string.IsNullOrWhiteSpace(newMdet.theAccountId))
+                                last.MoneyNeg -= newMdet.MoneyNeg;
                         }
                         newMdet.MoneyDetType = newMdet.MoneyDetType+u.ToString();
                         // A line whose group has no account for this invoice type is dropped. Its
-                        // amount has already been taken off the last line, so the entry no longer
-                        // balances by that much.
+                        // amount stays on the last line, so the entry still balances.
                         if (!string.IsNullOrWhiteSpace(newMdet.theAccountId))
                         {
                             // Items that share an account are merged into the newest existing line
