@@ -250,11 +250,11 @@ namespace GARDETIA.Classes
 
             if (!SearchStr.Trim().Equals(""))
             {
-                MySQLClass.cmd1.CommandText = " SELECT MoneyId,CONCAT(moneystring,IF(moneystring LIKE '%سند%',CONCAT(' رقم ',typecntr),''))  FROM money  WHERE " + SearchStr + " (moneytype = 'MoneyIn' || moneytype = 'MoneyOut' || moneytype LIKE 'Invoice%'); ";
+                MySQLClass.cmd1.CommandText = " SELECT MoneyId,CONCAT(moneystring,IF(moneystring LIKE '%سند%',CONCAT(' رقم ',typecntr),''))  FROM money  WHERE " + SearchStr + " (moneytype = 'MoneyIn' || moneytype = 'MoneyOut' || moneytype LIKE 'Invoice%')" + Limit + "; ";
             }
             else
             {
-                MySQLClass.cmd1.CommandText = " SELECT MoneyId,CONCAT(moneystring,IF(moneystring LIKE '%سند%',CONCAT(' رقم ',typecntr),''))  FROM money  WHERE (moneytype = 'MoneyIn' || moneytype = 'MoneyOut' || moneytype LIKE 'Invoice%') ";
+                MySQLClass.cmd1.CommandText = " SELECT MoneyId,CONCAT(moneystring,IF(moneystring LIKE '%سند%',CONCAT(' رقم ',typecntr),''))  FROM money  WHERE (moneytype = 'MoneyIn' || moneytype = 'MoneyOut' || moneytype LIKE 'Invoice%') " + Limit;
             }
             MySQLClass.cmd1.CommandText = MySQLClass.cmd1.CommandText.ToLower().Replace("like", "REGEXP").Replace("%", "");
 

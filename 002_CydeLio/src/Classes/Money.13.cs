@@ -73,11 +73,11 @@ namespace CydeLio.Classes
                 // Receipt strings containing the receipt word get their typecntr number appended
                 // to the display text.
                 MySQLClass.Localcmd.CommandText = " SELECT MoneyId,CONCAT(moneystring,IF(moneystring LIKE '%سند%',CONCAT(' رقم ',typecntr),''))  FROM money  WHERE " + SearchStr +
-                                                  " (moneytype = 'MoneyIn' || moneytype = 'MoneyOut' || moneytype LIKE 'Invoice%'); ";
+                                                  " (moneytype = 'MoneyIn' || moneytype = 'MoneyOut' || moneytype LIKE 'Invoice%')" + Limit + "; ";
             }
             else
             {
-                MySQLClass.Localcmd.CommandText = " SELECT MoneyId,CONCAT(moneystring,IF(moneystring LIKE '%سند%',CONCAT(' رقم ',typecntr),''))  FROM money  WHERE (moneytype = 'MoneyIn' || moneytype = 'MoneyOut' || moneytype LIKE 'Invoice%') ";
+                MySQLClass.Localcmd.CommandText = " SELECT MoneyId,CONCAT(moneystring,IF(moneystring LIKE '%سند%',CONCAT(' رقم ',typecntr),''))  FROM money  WHERE (moneytype = 'MoneyIn' || moneytype = 'MoneyOut' || moneytype LIKE 'Invoice%') " + Limit;
             }
 
 
