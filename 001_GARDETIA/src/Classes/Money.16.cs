@@ -23,23 +23,23 @@ namespace GARDETIA.Classes {
                     // Numeric columns go unquoted so they stay numbers in the JSON, and text
                     // columns are quoted.
                     MoneyStr += "{\"MoneyId\":" + Con.GetValue<string>(Con.GetOrdinal("MoneyId")) + ",";
-                    MoneyStr += "\"MoneyType\":\"" + Con.GetValue<string>(Con.GetOrdinal("MoneyType")) + "\",";
-                    MoneyStr += "\"MoneyString\":\"" + Con.GetValue<string>(Con.GetOrdinal("MoneyString")) + "\",";
+                    MoneyStr += "\"MoneyType\":\"" + JsonEsc(Con.GetValue<string>(Con.GetOrdinal("MoneyType"))) + "\",";
+                    MoneyStr += "\"MoneyString\":\"" + JsonEsc(Con.GetValue<string>(Con.GetOrdinal("MoneyString"))) + "\",";
                     MoneyStr += "\"MoneyDate\":\"" + Con.GetDateTime(Con.GetOrdinal("MoneyDate")).ToString("yyyy-MM-dd HH:mm:ss") + "\",";
                     MoneyStr += "\"MoneyInsertDate\":\"" + Con.GetDateTime(Con.GetOrdinal("MoneyInsertDate")).ToString("yyyy-MM-dd HH:mm:ss") + "\",";
-                    MoneyStr += "\"CurrId\":" + Con.GetValue<string>(Con.GetOrdinal("CurrId")) + ",";
-                    MoneyStr += "\"CurrVal\":" + Con.GetValue<string>(Con.GetOrdinal("CurrVal")) + ",";
-                    MoneyStr += "\"MoneyUserId\":" + Con.GetValue<string>(Con.GetOrdinal("MoneyUserId")) + ",";
-                    MoneyStr += "\"TypeCNTR\":" + Con.GetValue<string>(Con.GetOrdinal("TypeCNTR")) + ",";
-                    MoneyStr += "\"MoneyNotes1\":\"" + Con.GetValue<string>(Con.GetOrdinal("MoneyNotes1")) + "\",";
-                    MoneyStr += "\"MoneyNotes2\":\"" + Con.GetValue<string>(Con.GetOrdinal("MoneyNotes2")) + "\",";
+                    MoneyStr += "\"CurrId\":" + JsonNum(Con, "CurrId") + ",";
+                    MoneyStr += "\"CurrVal\":" + JsonNum(Con, "CurrVal") + ",";
+                    MoneyStr += "\"MoneyUserId\":" + JsonNum(Con, "MoneyUserId") + ",";
+                    MoneyStr += "\"TypeCNTR\":" + JsonNum(Con, "TypeCNTR") + ",";
+                    MoneyStr += "\"MoneyNotes1\":\"" + JsonEsc(Con.GetValue<string>(Con.GetOrdinal("MoneyNotes1"))) + "\",";
+                    MoneyStr += "\"MoneyNotes2\":\"" + JsonEsc(Con.GetValue<string>(Con.GetOrdinal("MoneyNotes2"))) + "\",";
                     // The exported hand is this program's id between dollar signs, not the stored
                     // value.
                     MoneyStr += "\"MonayHand\":\"" + "$" + progid + "$" + "\",";
-                    MoneyStr += "\"MoneyPrjId\":" + Con.GetValue<string>(Con.GetOrdinal("MoneyPrjId")) + ",";
-                    MoneyStr += "\"FileId\":" + Con.GetValue<string>(Con.GetOrdinal("FileId")) + ",";
-                    MoneyStr += "\"isActive\":\"" + Con.GetValue<string>(Con.GetOrdinal("isActive")) + "\",";
-                    MoneyStr += "\"theAccountId\":\"" + Con.GetValue<string>(Con.GetOrdinal("theaccountid")) + "\"},";
+                    MoneyStr += "\"MoneyPrjId\":" + JsonNum(Con, "MoneyPrjId") + ",";
+                    MoneyStr += "\"FileId\":" + JsonNum(Con, "FileId") + ",";
+                    MoneyStr += "\"isActive\":\"" + JsonEsc(Con.GetValue<string>(Con.GetOrdinal("isActive"))) + "\",";
+                    MoneyStr += "\"theAccountId\":\"" + JsonEsc(Con.GetValue<string>(Con.GetOrdinal("theaccountid"))) + "\"},";
                 }
             }
             catch (Exception ex)
@@ -78,8 +78,33 @@ namespace GARDETIA.Classes {
                 MySQLClass.cmd1.Parameters.Clear();
                 MySQLClass.cmd1.Parameters.AddWithValue("@invoiceID", invoiceID);
                 MySQLClass.cmd1.ExecuteNonQuery();
-            } catch {
+            } catch (Exception ex) {
+                MessageBox.Show(ex.Message);
             }
+        }
+
+        private static string JsonEsc(string s) {
+            if (s == null) return "";
+            var sb = new System.Text.StringBuilder();
+            foreach (char c in s) {
+                switch (c) {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
+                        else sb.Append(c);
+                        break;
+                }
+            }
+            return sb.ToString();
+        }
+
+        private static string JsonNum(MySql.Data.MySqlClient.MySqlDataReader r, string col) {
+            int i = r.GetOrdinal(col);
+            return r.IsDBNull(i) ? "null" : r.GetValue<string>(i);
         }
 
         public static string StrQuery = "CREATE TABLE IF NOT EXISTS Money (MoneyId BIGINT AUTO_INCREMENT,MoneyType VARCHAR(20),MoneyString VARCHAR(300),MoneyDate DateTime,MoneyInsertDate DateTime,CurrId INT,CurrVal DOUBLE,MoneyUserId INT,TypeCNTR INT,MoneyNotes1 text,MoneyNotes2 text,MonayHand text,MoneyPrjId BIGINT,FileId BIGINT,isActive CHAR(1),PRIMARY KEY(MoneyId)) ENGINE=MyISAM DEFAULT CHARSET=utf8;";

@@ -343,14 +343,14 @@ namespace CydeLio.Classes
                 while (dataReader.Read())
                 {
                     ids += dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyId")) + @",";
-                    retValueString += "{\"MoneyId\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyId")) + @",""MoneyType"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyType")) +
-                                      @""",""MoneyString"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyString")) + @""",""MoneyDate"":""" + dataReader.GetDateTime(dataReader.GetOrdinal("MoneyDate")).ToString("yyyy-MM-dd HH:mm:ss") +
-                                      @""",""MoneyInsertDate"":""" + dataReader.GetDateTime(dataReader.GetOrdinal("MoneyInsertDate")).ToString("yyyy-MM-dd HH:mm:ss") + @""",""CurrId"":" + dataReader.GetValue<string>(dataReader.GetOrdinal("CurrId")) +
-                                      ",\"CurrVal\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("CurrVal")) + ",\"MoneyUserId\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyUserId")) +
-                                      ",\"TypeCNTR\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("TypeCNTR")) + @",""MoneyNotes1"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyNotes1")) +
-                                      @""",""MoneyNotes2"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyNotes2")) + @""",""MonayHand"":""$" + progid + @"$""" +
-                                      ",\"MoneyPrjId\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyPrjId")) + ",\"FileId\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("FileId")) + ",\"isActive\":\"" +
-                                      dataReader.GetValue<string>(dataReader.GetOrdinal("isActive")) + "\",\"theAccountId\":\"" + dataReader.GetValue<string>(dataReader.GetOrdinal("theaccountid")) + "\"},";
+                    retValueString += "{\"MoneyId\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyId")) + @",""MoneyType"":""" + JsonEsc(dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyType"))) +
+                                      @""",""MoneyString"":""" + JsonEsc(dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyString"))) + @""",""MoneyDate"":""" + dataReader.GetDateTime(dataReader.GetOrdinal("MoneyDate")).ToString("yyyy-MM-dd HH:mm:ss") +
+                                      @""",""MoneyInsertDate"":""" + dataReader.GetDateTime(dataReader.GetOrdinal("MoneyInsertDate")).ToString("yyyy-MM-dd HH:mm:ss") + @""",""CurrId"":" + JsonNum(dataReader, "CurrId") +
+                                      ",\"CurrVal\":" + JsonNum(dataReader, "CurrVal") + ",\"MoneyUserId\":" + JsonNum(dataReader, "MoneyUserId") +
+                                      ",\"TypeCNTR\":" + JsonNum(dataReader, "TypeCNTR") + @",""MoneyNotes1"":""" + JsonEsc(dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyNotes1"))) +
+                                      @""",""MoneyNotes2"":""" + JsonEsc(dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyNotes2"))) + @""",""MonayHand"":""$" + progid + @"$""" +
+                                      ",\"MoneyPrjId\":" + JsonNum(dataReader, "MoneyPrjId") + ",\"FileId\":" + JsonNum(dataReader, "FileId") + ",\"isActive\":\"" +
+                                      JsonEsc(dataReader.GetValue<string>(dataReader.GetOrdinal("isActive"))) + "\",\"theAccountId\":\"" + JsonEsc(dataReader.GetValue<string>(dataReader.GetOrdinal("theaccountid"))) + "\"},";
                 }
 
             }
@@ -387,7 +387,7 @@ namespace CydeLio.Classes
    
         /// <summary>
         /// Removes only the down-payment detail lines of the invoice, from both the account and the
-        /// cash box. Errors are swallowed, so the caller cannot tell whether the delete succeeded.
+        /// cash box. An error is shown in a message box.
         /// </summary>
         public static void deleteDofaaFromInvoice(string invoiceID)
         {
@@ -397,11 +397,39 @@ namespace CydeLio.Classes
                         
                 MySQLClass.Localcmd.ExecuteNonQuery();
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
            
+        }
+
+        private static string JsonEsc(string s)
+        {
+            if (s == null) return "";
+            var sb = new System.Text.StringBuilder();
+            foreach (char c in s)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
+                        else sb.Append(c);
+                        break;
+                }
+            }
+            return sb.ToString();
+        }
+
+        private static string JsonNum(MySqlDataReader r, string col)
+        {
+            int i = r.GetOrdinal(col);
+            return r.IsDBNull(i) ? "null" : r.GetValue<string>(i);
         }
 
     }
