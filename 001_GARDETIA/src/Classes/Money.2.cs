@@ -242,8 +242,8 @@ public partial class Money : ICloneable
 				" LEFT JOIN (SELECT theaccountid, ROUND(SUM(moneypos - moneyneg), 1) AS d " + Environment.NewLine +
 				" FROM moneydet WHERE theaccountid LIKE CONCAT(@AccountId, '%') AND theaccountid != @AccountId " + Environment.NewLine +
 				" GROUP BY theaccountid) AS AccMoney ON AccMoney.theaccountid = ac.accountid " + Environment.NewLine +
-				" WHERE accountid LIKE CONCAT(@AccountId, '%') AND accountid != @AccountId AND ABS(AccMoney.d) > 1 " +
-				(ZeroAccMoney ? " " : " AND AccMoney.d != 0 ") + " ORDER BY ac.accountstring;";
+				" WHERE accountid LIKE CONCAT(@AccountId, '%') AND accountid != @AccountId " +
+				(ZeroAccMoney ? " " : " AND ABS(AccMoney.d) > 1 ") + " ORDER BY ac.accountstring;";
 		MySQLClass.cmd1.Parameters.Clear();
 		MySQLClass.cmd1.Parameters.AddWithValue("@AccountId", Accountid);
 		MySqlDataAdapter dataAdapter = new MySqlDataAdapter(MySQLClass.cmd1);
@@ -257,6 +257,7 @@ public partial class Money : ICloneable
 		}
 		catch (Exception)
 		{
+			return TotalSum;
 		}
 		finally
 		{
@@ -432,11 +433,11 @@ $" GROUP BY i.itemid LIMIT 8 ";
 		else if (Type.Equals("Now"))
 		{
 
-			// Here the raw sums are used when CurrId is 1. Otherwise other currencies are first
-			// divided by their own rate, then by CurrVal.
+			// Here the raw sums are used when CurrId is 1. Otherwise one in the target currency is
+			// divided by its own rate and any other by CurrVal.
 			cmd3.CommandText = " SELECT IFNULL(SUM(MPos),0),IFNULL(SUM(MNeg),0) FROM ( SELECT " +
-					" IF(@CurrId = 1,IFNULL(SUM(D.MoneyPos),0),IF(M.CurrId = @CurrId,IFNULL(SUM(D.MoneyPos/M.CurrVal),0),IFNULL(SUM(D.MoneyPos/M.CurrVal)/@CurrVal,0))) AS MPos, " +
-					" IF(@CurrId = 1,IFNULL(SUM(D.MoneyNeg),0),IF(M.CurrId = @CurrId,IFNULL(SUM(D.MoneyNeg/M.CurrVal),0),IFNULL(SUM(D.MoneyNeg/M.CurrVal)/@CurrVal,0))) AS MNeg " +
+					" IF(@CurrId = 1,IFNULL(SUM(D.MoneyPos),0),IF(M.CurrId = @CurrId,IFNULL(SUM(D.MoneyPos/M.CurrVal),0),IFNULL(SUM(D.MoneyPos/@CurrVal),0))) AS MPos, " +
+					" IF(@CurrId = 1,IFNULL(SUM(D.MoneyNeg),0),IF(M.CurrId = @CurrId,IFNULL(SUM(D.MoneyNeg/M.CurrVal),0),IFNULL(SUM(D.MoneyNeg/@CurrVal),0))) AS MNeg " +
 					" FROM money AS M JOIN moneydet AS D ON  D.MoneyId = M.MoneyId " +
 					" WHERE D.theAccountId = @AccountId " + (JustForThisCurr ? " AND m.currid = @CurrId " : " ") + Environment.NewLine +
 					(String.IsNullOrWhiteSpace(PrjId) ? "" : " AND m.moneyprjid = @PrjId ") +

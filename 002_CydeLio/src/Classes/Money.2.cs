@@ -209,7 +209,8 @@ namespace CydeLio.Classes
             // C4 is the last MoneyIn or MoneyOut date and C5 is the last voucher date of any type,
             // with a blank when absent. C6..C13 are placeholders for item prices. The balance is
             // split so that C14 holds its magnitude when it is negative and C15 holds it when it
-            // is non-negative. Balances whose absolute value is 1 or less are always excluded.
+            // is non-negative. Balances whose absolute value is 1 or less are excluded unless
+            // ZeroAccMoney is set.
             MySQLClass.Localcmd.CommandText = "SELECT ac.accountid AS C1,ac.accountstring AS C2,ac.tel1 AS C3,IFNULL(LastMIn.d,' ') AS C4,IFNULL(LastMon.d,' ') AS C5, " + Environment.NewLine +
                             " '' AS C6,'' AS C7,'' AS C8,'' AS C9,'' AS C10, '' AS C11,'' AS C12,'' AS C13, " + Environment.NewLine +
                             " IF(AccMoney.d < 0, -AccMoney.d, 0.0) AS C14, IF(AccMoney.d >= 0, AccMoney.d, 0.0) AS C15" + Environment.NewLine +
@@ -223,7 +224,7 @@ namespace CydeLio.Classes
                             " LEFT JOIN (SELECT theaccountid, ROUND(SUM(moneypos - moneyneg), 1) AS d " + Environment.NewLine +
                             " FROM moneydet WHERE theaccountid LIKE CONCAT(@AccountId, '%') AND theaccountid != @AccountId " + Environment.NewLine +
                             " GROUP BY theaccountid) AS AccMoney ON AccMoney.theaccountid = ac.accountid " + Environment.NewLine +
-                            " WHERE accountid LIKE CONCAT(@AccountId, '%') AND accountid != @AccountId AND ABS(AccMoney.d) > 1 " + (ZeroAccMoney ? " " : " AND AccMoney.d != 0 ") +
+                            " WHERE accountid LIKE CONCAT(@AccountId, '%') AND accountid != @AccountId " + (ZeroAccMoney ? " " : " AND ABS(AccMoney.d) > 1 ") +
                             " ORDER BY ac.accountstring;";
 
             MySQLClass.Localcmd.Parameters.Clear();
@@ -234,11 +235,12 @@ namespace CydeLio.Classes
             try
             {
                 Xdt = new DataSet();
-                // If filling fails, Xdt has no table, so the loop below throws.
+                // If filling fails, the zero totals are returned.
                 daa.Fill(Xdt);
             }
             catch (Exception)
             {
+                return CommissionDetails;
             }
             finally
             {
@@ -420,8 +422,8 @@ namespace CydeLio.Classes
             {
                 // لا يتم تحويل توازن أي عملة سوى عملة الحساب الأساسية لأن توازن أي عملة عدا عملة الحساب الأساسية مرهون على قيمة العملة في وقت التعامل
                 cmd3.CommandText = " SELECT IFNULL(SUM(MPos),0),IFNULL(SUM(MNeg),0) FROM ( SELECT " +
-                    " IF(@CurrId = 1,IFNULL(SUM(D.MoneyPos),0),IF(M.CurrId = @CurrId,IFNULL(SUM(D.MoneyPos/M.CurrVal),0),IFNULL(SUM(D.MoneyPos/M.CurrVal)/@CurrVal,0))) AS MPos, " +
-                    " IF(@CurrId = 1,IFNULL(SUM(D.MoneyNeg),0),IF(M.CurrId = @CurrId,IFNULL(SUM(D.MoneyNeg/M.CurrVal),0),IFNULL(SUM(D.MoneyNeg/M.CurrVal)/@CurrVal,0))) AS MNeg " +
+                    " IF(@CurrId = 1,IFNULL(SUM(D.MoneyPos),0),IF(M.CurrId = @CurrId,IFNULL(SUM(D.MoneyPos/M.CurrVal),0),IFNULL(SUM(D.MoneyPos/@CurrVal),0))) AS MPos, " +
+                    " IF(@CurrId = 1,IFNULL(SUM(D.MoneyNeg),0),IF(M.CurrId = @CurrId,IFNULL(SUM(D.MoneyNeg/M.CurrVal),0),IFNULL(SUM(D.MoneyNeg/@CurrVal),0))) AS MNeg " +
                     " FROM money AS M JOIN moneydet AS D ON " +
                     " D.MoneyId = M.MoneyId " +
                     " WHERE D.theAccountId = @AccountId " +
