@@ -31,7 +31,7 @@ namespace GARDETIA.Classes
                     " (SELECT * FROM(SELECT CONCAT(md.moneyid,'|',idet.theinvoiceid, '-', inv.invoicetype) AS C1, (inv.invoicedate)AS C2, " + Environment.NewLine +
                     " inv.invoicetype AS C3 " + Environment.NewLine +
                     " , i.itemstring AS C4, idet.price AS C5, CONCAT(IF(idet.quantity - CAST(idet.quantity AS SIGNED) = 0,CAST(TRUNCATE(ABS(idet.quantity),0) AS SIGNED),TRUNCATE(ABS(idet.quantity),1)),'') AS C6, SUM(idet.col1) AS C7, idet.col2 AS C8, " + Environment.NewLine +
-                    " CONCAT(IFNULL(SUM(md.moneypos - md.moneyneg), 0) / @CurrVal, '') AS C9, '' AS C10  FROM invoicesdet AS idet " + Environment.NewLine +
+                    " CONCAT(IFNULL(SUM(md.moneypos - md.moneyneg)/COUNT(idet.detid), 0) / @CurrVal, '') AS C9, '' AS C10  FROM invoicesdet AS idet " + Environment.NewLine +
                     " JOIN(SELECT * FROM items WHERE itemtype = 'a_VegetableMarket') AS i ON i.itemid = idet.theitemid  LEFT JOIN invoices AS inv ON inv.invoiceid = idet.theinvoiceid " + Environment.NewLine +
                     " LEFT JOIN moneydet AS md ON md.theinvoiceid = idet.theinvoiceid " + Environment.NewLine +
                     " WHERE md.theaccountid = @Account AND DATE(inv.invoicedate) BETWEEN DATE(@dateFrom) AND DATE(@dateTo) " + Environment.NewLine +
@@ -78,7 +78,7 @@ namespace GARDETIA.Classes
                     " WHERE m.moneytype IN('MoneyIn', 'MoneyOut') AND md.moneydettype like '%Checks%' AND  md.theaccountid = @Account AND moneypos+moneyneg != 0 " + Environment.NewLine +
                     " AND DATE(m.moneydate) BETWEEN DATE(@dateFrom) AND DATE(@dateTo) " + Environment.NewLine +
                     " UNION " + Environment.NewLine +
-                    " SELECT CONCAT(m.moneyid, '|', m.moneytype,'-',md.moneydettype,'*') AS C1, (m.moneydate)AS C2, m.moneytype AS C3,moneystring AS C4, '' AS C5, '' AS C6, '' AS C7, '' AS C8,   CONCAT(IFNULL((moneypos - moneyneg), 0) / 1, '') AS C9, '' AS C10 " + Environment.NewLine +
+                    " SELECT CONCAT(m.moneyid, '|', m.moneytype,'-',md.moneydettype,'*') AS C1, (m.moneydate)AS C2, m.moneytype AS C3,moneystring AS C4, '' AS C5, '' AS C6, '' AS C7, '' AS C8,   CONCAT(IFNULL((moneypos - moneyneg), 0) / @CurrVal, '') AS C9, '' AS C10 " + Environment.NewLine +
                     " FROM money AS m LEFT JOIN moneydet AS md ON md.moneyid = m.moneyid " + Environment.NewLine +
                     " WHERE m.moneytype = ('ImptMoney') AND IFNULL((moneypos - moneyneg), 0) != 0 " + Environment.NewLine +
                     " AND md.theaccountid = @Account AND DATE(m.moneydate) BETWEEN DATE(@dateFrom) AND DATE(@dateTo) " + Environment.NewLine +
@@ -102,12 +102,12 @@ namespace GARDETIA.Classes
             try
             {
                 ds = new DataSet();
-                // Any exception from Fill is discarded here.
+                // Any exception from Fill is passed on to the caller.
                 da.Fill(ds);
             }
             catch (Exception)
             {
-
+                throw;
             }
             finally
             {
@@ -188,7 +188,7 @@ namespace GARDETIA.Classes
             }
             catch (Exception)
             {
-
+                throw;
             }
             finally
             {

@@ -13,8 +13,7 @@ namespace CydeLio.Classes
         /// <summary>
         /// Fills dt with the statement rows and dt1 with item balances for Account. Both tables
         /// must already have columns matching the query results: ten for dt and at least three for
-        /// dt1. Every amount is divided by CurrVal, except imported amounts, which are divided by
-        /// 1.
+        /// dt1. Every amount is divided by CurrVal.
         /// </summary>
         public static void GetCommisssionDetails(string Account ,string from ,string to , System.Data.DataTable dt,System.Data.DataTable dt1,string CurrVal ,string Currid,string prjid ) {
             var bankId = SystemOptions.GetVal("Commission-Special-Bank");
@@ -30,7 +29,7 @@ namespace CydeLio.Classes
 			                " (SELECT * FROM(SELECT CONCAT(md.moneyid,'|',idet.theinvoiceid, '-', inv.invoicetype) AS C1, (inv.invoicedate)AS C2, " +
 			                " inv.invoicetype AS C3 " +
 			                " , i.itemstring AS C4, idet.price AS C5, CONCAT(IF(idet.quantity - CAST(idet.quantity AS SIGNED) = 0,CAST(TRUNCATE(ABS(idet.quantity),0) AS SIGNED),TRUNCATE(ABS(idet.quantity),1)),'') AS C6, SUM(idet.col1) AS C7, idet.col2 AS C8, " +
-			                " CONCAT(IFNULL(SUM(md.moneypos - md.moneyneg), 0) / @currVal, '') AS C9, '' AS C10  FROM invoicesdet AS idet " +
+			                " CONCAT(IFNULL(SUM(md.moneypos - md.moneyneg)/COUNT(idet.detid), 0) / @currVal, '') AS C9, '' AS C10  FROM invoicesdet AS idet " +
 			                " JOIN(SELECT * FROM items WHERE itemtype = 'a_VegetableMarket') AS i ON i.itemid = idet.theitemid  LEFT JOIN invoices AS inv ON inv.invoiceid = idet.theinvoiceid " +
 			                " LEFT JOIN moneydet AS md ON md.theinvoiceid = idet.theinvoiceid " +
 			                " WHERE md.theaccountid = @account AND DATE(inv.invoicedate) BETWEEN DATE(@from) AND DATE(@to) " +
@@ -79,7 +78,7 @@ namespace CydeLio.Classes
 			                " AND DATE(m.moneydate) BETWEEN DATE(@from) AND DATE(@to) " +
 
 			                " UNION " +
-			                " SELECT CONCAT(m.moneyid, '|', m.moneytype,'-',md.moneydettype,'*') AS C1, (m.moneydate)AS C2, m.moneytype AS C3,moneystring AS C4, '' AS C5, '' AS C6, '' AS C7, '' AS C8,   CONCAT(IFNULL((moneypos - moneyneg), 0) / 1, '') AS C9, '' AS C10 " +
+			                " SELECT CONCAT(m.moneyid, '|', m.moneytype,'-',md.moneydettype,'*') AS C1, (m.moneydate)AS C2, m.moneytype AS C3,moneystring AS C4, '' AS C5, '' AS C6, '' AS C7, '' AS C8,   CONCAT(IFNULL((moneypos - moneyneg), 0) / @currVal, '') AS C9, '' AS C10 " +
 			                " FROM money AS m LEFT JOIN moneydet AS md ON md.moneyid = m.moneyid " +
 			                " WHERE m.moneytype = ('ImptMoney') AND IFNULL((moneypos - moneyneg), 0) != 0 " +
 			                " AND md.theaccountid = @account AND DATE(m.moneydate) BETWEEN DATE(@from) AND DATE(@to) " +
@@ -105,8 +104,7 @@ namespace CydeLio.Classes
                
 
             } catch (Exception) {
-
-           
+                throw;
             } finally {
                 sda.Dispose();
             }
@@ -185,7 +183,7 @@ namespace CydeLio.Classes
               
 
             } catch (Exception) {
-
+                throw;
             } finally {
                 sda.Dispose();
             }
