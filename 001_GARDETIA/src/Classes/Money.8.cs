@@ -140,7 +140,7 @@ namespace GARDETIA.Classes
                     "IFNULL(odet.col1, '0') AS '32',IFNULL(odet.col3, '0') AS '33',o.orderid AS 'MoneyId', 0 AS '35', 0 AS '36', 0 AS '37',0 AS '38', '' AS '39', " + Environment.NewLine +
                     "IFNULL(odet.spcol7, 'IEU█x') AS '40',IFNULL(odet.spcol9, '') AS '41', " + Environment.NewLine +
                     "IFNULL(odet.col1, '') AS '42',IFNULL(odet.col2, '') AS '43',IFNULL(odet.col3, '') AS '44', IFNULL(odet.col5, '') AS '45', IFNULL(odet.spcol8, '') AS '46', " + Environment.NewLine +
-                    "'1' AS ddd,odet.size,odet.color,odet.tsize,odet.tqnts FROM orders AS o LEFT JOIN ordersdet AS odet ON odet.theorderId = o.orderId " + Environment.NewLine +
+                    "'1' AS ddd,'' AS '48',odet.size,odet.color,odet.tsize,odet.tqnts,'' AS '53','' AS '54',o.orderid AS TYPECNTR,'' AS MoneyDetString,0 AS currid,'' AS currstring,1 AS currval,'' AS 'OtherAccStr' FROM orders AS o LEFT JOIN ordersdet AS odet ON odet.theorderId = o.orderId " + Environment.NewLine +
                     "LEFT JOIN items AS it ON it.ItemId = odet.theItemId " + Environment.NewLine +
                     "WHERE o.theAccountId = @AccountID " + Environment.NewLine +
                     "AND DATE(o.orderDate) BETWEEN DATE(@DateFrom) AND DATE(@DateTo) " + Environment.NewLine;
@@ -207,7 +207,6 @@ namespace GARDETIA.Classes
                                         $"{(JustHolla ? " AND i.invoiceid != '0' " : " ")}" + Environment.NewLine +
                                         " AND m.moneytype != 'Invoice_ST' " + Environment.NewLine +
                                         $"{(string.IsNullOrWhiteSpace(PrjId) ? "" : " AND m.moneyprjid = @PrjId ")}" + Environment.NewLine +
-                                        $"{(string.IsNullOrWhiteSpace(SrchStr) ? "" : " HAVING Rs1 LIKE CONCAT('%', @SrchStr, '%') ")}" + Environment.NewLine +
                                         $" AND IF(moneydettype = '{"dofaaAcc"}' AND NOT ISNULL(id.detid),id.detid =1,TRUE) " + Environment.NewLine +
                                         $" AND IF(moneydettype = '{"dofaaBox"}' AND NOT ISNULL(id.detid),id.detid =1,TRUE) " + Environment.NewLine +
                                         $" AND IF(moneydettype = '{"C"}' AND NOT ISNULL(id.detid),id.detid =1,TRUE)  " +
@@ -216,8 +215,11 @@ namespace GARDETIA.Classes
                                         $" AND IF((m.moneytype = 'MoneyIn' OR m.moneytype = 'MoneyOut') AND d.theinvoiceid != 0,id.detid = 1,TRUE) " + Environment.NewLine +  // بند الفاتورة لو فيها
                                         $" GROUP BY m.moneyid,d.theaccountid,id.theitemid,id.detid,c.checkid,IF(m.moneytype = 'ByHand' OR m.moneytype LIKE 'Money%' OR d.moneydettype LIKE 'dofaa%',d.detid,TRUE) " + Environment.NewLine +
                                         $"{(JustHolla ? " HAVING ( n35 != 0 OR n36 != 0) " : " ")}" + Environment.NewLine + 
+                                        $"{(string.IsNullOrWhiteSpace(SrchStr) ? "" : (JustHolla ? " AND " : " HAVING ") + " Rs1 LIKE CONCAT('%', @SrchStr, '%') ")}" + Environment.NewLine +
                                         (string.IsNullOrWhiteSpace(accLessonNote) ? "" : accLessonNote) +
-                                        $" ORDER BY {(!string.IsNullOrWhiteSpace(accLessonNote) ? " ddd ASC," : " ")} {(SpecOrderBy ? " moneytype ASC," : " ")} CAST( m.MoneyDate AS DATETIME) ASC,m.MoneyId ASC,MoneyDetType ASC" + (AccountHas_ShoesItems ? ",id.detid" : ",id.detid") + ";" + Environment.NewLine;
+                                        $" ORDER BY {(!string.IsNullOrWhiteSpace(accLessonNote) ? " ddd ASC," : " ")} {(SpecOrderBy ? " moneytype ASC," : " ")} " +
+                                        // After a UNION the ORDER BY may name only result columns, not m. or id.
+                                        (string.IsNullOrWhiteSpace(accLessonNote) ? "CAST( m.MoneyDate AS DATETIME) ASC,m.MoneyId ASC,MoneyDetType ASC" + (AccountHas_ShoesItems ? ",id.detid" : ",id.detid") : "CAST(MoneyDate AS DATETIME) ASC,MoneyId ASC,MoneyDetType ASC,`20` + 0") + ";" + Environment.NewLine;
 
             // The command object is shared, so parameters from any earlier query are cleared
             // before this query's values are bound.
@@ -234,6 +236,8 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.AddWithValue("@SrchStr", SrchStr);
 
             var cmd = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             bool hasRow = cmd.Read();
             // Rows come ordered by date, money id, detail type and detail id. All grouping below
             // relies on the rows of one invoice arriving next to each other.
@@ -338,8 +342,6 @@ namespace GARDETIA.Classes
 
                                 SumInOut[0] += sumPos;
                                 SumInOut[1] += sumNeg;
-                                SumInOut[2] += amount;
-                                SumInOut[3] += cost;
 
                                 RS1 = cmd.GetValue<string>(0);
                                 tempRs1 = cmd.GetValue<string>(1);
@@ -966,6 +968,8 @@ namespace GARDETIA.Classes
 
                             if (cmd.GetValue<string>(45) != null && cmd.GetValue<string>(45).Equals("*"))
                             {
+                                MarkZuon = true;
+                                lastinvocid = printserial;
                                 hasRow = cmd.Read();
                                 continue;
                             }
@@ -1228,7 +1232,11 @@ namespace GARDETIA.Classes
                 }
             }
 
-            cmd.Close();
+            }
+            finally
+            {
+                cmd.Close();
+            }
             // Lists the items whose unit field had no separator and fell back to a factor of 1.
             if (!string.IsNullOrWhiteSpace(BorrowedMoneyString))
             {
