@@ -81,7 +81,7 @@ namespace GARDETIA.Classes
         {
             // A decimal number anywhere in the text takes precedence over the integer search
             // below.
-            Match match = Regex.Match(input, @"^.*([0-9]+\.[0-9]+).*$");
+            Match match = Regex.Match(input, @"^.*?([0-9]+\.[0-9]+).*$");
             if (match.Success)
                 return Convert.ToDouble(match.Groups[1].Value, CultureInfo.InvariantCulture);
 
@@ -137,8 +137,8 @@ namespace GARDETIA.Classes
                 " AND DATE(m.MoneyDate) BETWEEN @DateFrom AND @DateTo " + Environment.NewLine
                 + @" AND IF(m.moneytype != 'Maint' AND m.moneytype != 'ByHand',( d.MoneyPos != 0 OR d.MoneyNeg != 0), TRUE) "
                 + Environment.NewLine + (string.IsNullOrWhiteSpace(PrjId) ? "" : " AND m.moneyprjid = @PrjId ")
-                + Environment.NewLine + (string.IsNullOrWhiteSpace(SrchStr) ? "" : " HAVING Rs1 LIKE CONCAT('%', @SrchStr, '%') ")
-                + Environment.NewLine + (GroupByDate ? " GROUP BY DATE(m.MoneyDate) " : "") + " ORDER BY "
+                + Environment.NewLine + (GroupByDate ? " GROUP BY DATE(m.MoneyDate) " : "")
+                + Environment.NewLine + (string.IsNullOrWhiteSpace(SrchStr) ? "" : " HAVING Rs1 LIKE CONCAT('%', @SrchStr, '%') ") + " ORDER BY "
                 + (SpecOrderBy ? " m.moneytype ASC," : " ") + " m.MoneyDate,m.MoneyId,d.detid ASC;";
 
             MySQLClass.cmd1.Parameters.Clear();
@@ -277,7 +277,7 @@ namespace GARDETIA.Classes
             // 0.04. With GoldSys, a gold total (holla) outside -1..1 keeps the account even when
             // its money balance is zero.
             MySQLClass.cmd1.CommandText += @" GROUP BY " + (!Egmaly1 ? " acc.AccountID " : " IF(acc.parentid >= 6,acc.parentid, acc.AccountID) ") + Environment.NewLine +
-                @" HAVING "+(GoldSys ? " (holla > 1 OR holla < -1) OR " : "") +@" FORMAT((SUM(D.MoneyPos)-SUM(D.MoneyNeg)),1) != 0 " + Environment.NewLine;
+                @" HAVING ("+(GoldSys ? " (holla > 1 OR holla < -1) OR " : "") +@" FORMAT((SUM(D.MoneyPos)-SUM(D.MoneyNeg)),1) != 0) " + Environment.NewLine;
 
 
             // These conditions are added with AND to the HAVING clause above, so they narrow the
@@ -360,7 +360,7 @@ namespace GARDETIA.Classes
                     dt.Rows.Add(dataReader.GetValue<string>(6), "", "", "");
                 }
                 double money = positive - negative;
-                if (money != 0)
+                if (money != 0 || GoldSys)
                 {
                     oldDebt = 0;
                     // Column 8 is '' when GoldSys is off. GetDouble then throws and oldDebt stays
@@ -381,8 +381,7 @@ namespace GARDETIA.Classes
                             dataReader.GetValue<string>(7), oldDebt == 0 ? "" : oldDebt.ToString("0.000"), dof3aAccountMoneyDate, "", ""   );
                     }
                 }
-                // oldDebt keeps its value from the last row that had a balance. A zero-balance row
-                // adds that earlier value again.
+                // oldDebt holds this row's gold total when GoldSys is on.
                 if (GoldSys)
                 {
                     masa[2] += oldDebt;

@@ -213,13 +213,12 @@ namespace CydeLio.Classes
         }
 
         /// <summary>
-        /// A decimal anywhere in the text wins; the greedy prefix means the last decimal's trailing
-        /// digits are captured. Otherwise the first whole number after the lesson-count marker is
-        /// read.
+        /// A decimal anywhere in the text wins, the first one whole. Otherwise the first whole
+        /// number after the lesson-count marker is read.
         /// </summary>
         static double GetValueLesson(string input)
         {
-            Match decimalMatch = Regex.Match(input, @"^.*([0-9]+\.[0-9]+).*$");
+            Match decimalMatch = Regex.Match(input, @"^.*?([0-9]+\.[0-9]+).*$");
             if (decimalMatch.Success)
             {
                 return Convert.ToDouble(decimalMatch.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
@@ -294,8 +293,8 @@ namespace CydeLio.Classes
                 " WHERE d.theAccountId = @AccountID  AND DATE(m.MoneyDate) BETWEEN @DateFrom AND @DateTo " + Environment.NewLine +
                 " AND IF(m.moneytype != 'Maint' AND m.moneytype != 'ByHand',( d.MoneyPos != 0 OR d.MoneyNeg != 0), TRUE) " + Environment.NewLine +
                 (String.IsNullOrWhiteSpace(PrjId) ? "" : " AND m.moneyprjid = @PrjId ") + Environment.NewLine +
-                (String.IsNullOrWhiteSpace(SrchStr) ? "" : " HAVING Rs1 LIKE CONCAT('%', @SrchStr, '%') ") + Environment.NewLine +
-                (GroupByDate ? " GROUP BY DATE(m.MoneyDate) " : "") +
+                (GroupByDate ? " GROUP BY DATE(m.MoneyDate) " : "") + Environment.NewLine +
+                (String.IsNullOrWhiteSpace(SrchStr) ? "" : " HAVING Rs1 LIKE CONCAT('%', @SrchStr, '%') ") +
                 " ORDER BY " + (SpecOrderBy ? " m.moneytype ASC," : " ") + " m.MoneyDate,m.MoneyId,d.detid ASC;";
             MySQLClass.Localcmd.Parameters.Clear();
             MySQLClass.Localcmd.Parameters.AddWithValue("@CurrId", CurrId);
@@ -457,7 +456,7 @@ namespace CydeLio.Classes
             //
             MySQLClass.Localcmd.CommandText += " GROUP BY " + (!Egmaly1 ? " acc.AccountID " : " IF(acc.parentid >= 6,acc.parentid, acc.AccountID) ") + Environment.NewLine +  
 
-                " HAVING " + (GoldSys ? " (holla > 1 OR holla < -1) OR " : "") + " FORMAT((SUM(D.MoneyPos)-SUM(D.MoneyNeg)),1) != 0 " + Environment.NewLine;
+                " HAVING (" + (GoldSys ? " (holla > 1 OR holla < -1) OR " : "") + " FORMAT((SUM(D.MoneyPos)-SUM(D.MoneyNeg)),1) != 0) " + Environment.NewLine;
             if (PosOrNeg == 1)
             {
                 MySQLClass.Localcmd.CommandText += " AND ((IFNULL(SUM(D.MoneyPos),0)-IFNULL(SUM(D.MoneyNeg),0)) > 0) " + Environment.NewLine;
@@ -551,7 +550,7 @@ namespace CydeLio.Classes
                 }
 
                 double HeaderDiff = dt13 - dt14;
-                if (HeaderDiff != 0)
+                if (HeaderDiff != 0 || GoldSys)
                 {
                     mardoodInk = 0;
 
@@ -576,8 +575,7 @@ namespace CydeLio.Classes
                     }
                 }
 
-                // The gold total uses the previous row's value when this row's balance is zero,
-                // since it is reset only inside the non-zero branch.
+                // mardoodInk holds this row's gold total when GoldSys is on.
                 if (GoldSys)
                 {
                     resultDebtCredit[2] += mardoodInk;
