@@ -465,7 +465,7 @@ namespace GARDETIA.Classes
                 if (Vars.SaveQueries)
                     Functions.SaveLogQueries(cmd1.CommandText);
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <summary>

@@ -407,6 +407,7 @@ namespace CydeLio.Classes
             }
             catch
             {
+                throw;
             }
         }
 
