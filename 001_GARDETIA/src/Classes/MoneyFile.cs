@@ -370,7 +370,7 @@ namespace GARDETIA.Classes
             if (!string.IsNullOrWhiteSpace(Userid))
             {
                 MySQLClass.cmd1.Parameters.AddWithValue("@Userid", Userid);
-                SearchCondition += " AND mdet.moneydettype = @Userid ";
+                SearchCondition += " AND EXISTS (SELECT 1 FROM money AS um JOIN moneydet AS mdet ON mdet.moneyid = um.moneyid WHERE um.fileid = mf.moneyfileid AND mdet.moneydettype = @Userid) ";
             }
             if (!string.IsNullOrWhiteSpace(AllowedNotes))
             {
@@ -432,9 +432,8 @@ namespace GARDETIA.Classes
                 SearchWhereMFNumber = SearchWhereMFNumber.Substring(0, SearchWhereMFNumber.Length - 4);
                 SearchWhereNotes = SearchWhereNotes.Substring(0, SearchWhereNotes.Length - 4);
                 SearchWhereMoneyString = SearchWhereMoneyString.Substring(0, SearchWhereMoneyString.Length - 4);
-                // This group keeps its leading AND, so when no other filter is set the WHERE
-                // clause starts with AND.
-                SearchCondition += " AND (" + SearchWhereMFNumber + " OR " + SearchWhereNotes + " OR " + SearchWhereMoneyString + ") ";
+                // This group takes a leading AND only when another filter is already set.
+                SearchCondition += (SearchCondition.Length == 0 ? " (" : " AND (") + SearchWhereMFNumber + " OR " + SearchWhereNotes + " OR " + SearchWhereMoneyString + ") ";
             }
 
             // Only these columns are taken from moneyfile, so any column the outer query uses must
@@ -459,7 +458,7 @@ namespace GARDETIA.Classes
                                                 {NotesString} 
                                                 {DateFirstLastJoin} 
                                                 {Environment.NewLine}
-                                                WHERE {SearchCondition} ORDER BY mf.moneyfileid DESC;" + Environment.NewLine;
+                                                {(string.IsNullOrWhiteSpace(SearchCondition) ? "" : "WHERE " + SearchCondition)} ORDER BY mf.moneyfileid DESC;" + Environment.NewLine;
 
             DataTable dt = new();
             MySqlDataAdapter DataSet = new(MySQLClass.cmd1);
@@ -522,12 +521,12 @@ namespace GARDETIA.Classes
             {
                 if (AccID.Contains("WHERE"))
                 {
-                    // The IN list and the ISNULL test are added without parentheses.
-                    AccID += " AND nt.notestypesid IN (" + AddListParameters("AllowedNote", AllowedNotes) + ") OR ISNULL(nt.notestypesid) ";
+                    // The IN list and the ISNULL test are grouped in parentheses.
+                    AccID += " AND (nt.notestypesid IN (" + AddListParameters("AllowedNote", AllowedNotes) + ") OR ISNULL(nt.notestypesid)) ";
                 }
                 else
                 {
-                    AccID += " WHERE nt.notestypesid IN (" + AddListParameters("AllowedNote", AllowedNotes) + ") OR ISNULL(nt.notestypesid) ";
+                    AccID += " WHERE (nt.notestypesid IN (" + AddListParameters("AllowedNote", AllowedNotes) + ") OR ISNULL(nt.notestypesid)) ";
                 }
             }
             if (!string.IsNullOrWhiteSpace(Userid))
@@ -535,11 +534,11 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.AddWithValue("@Userid", Userid);
                 if (AccID.Contains("WHERE"))
                 {
-                    AccID += " AND mdet.moneydettype = @Userid ";
+                    AccID += " AND EXISTS (SELECT 1 FROM money AS um JOIN moneydet AS mdet ON mdet.moneyid = um.moneyid WHERE um.fileid = mf.moneyfileid AND mdet.moneydettype = @Userid) ";
                 }
                 else
                 {
-                    AccID += " WHERE mdet.moneydettype = @Userid ";
+                    AccID += " WHERE EXISTS (SELECT 1 FROM money AS um JOIN moneydet AS mdet ON mdet.moneyid = um.moneyid WHERE um.fileid = mf.moneyfileid AND mdet.moneydettype = @Userid) ";
                 }
             }
 
