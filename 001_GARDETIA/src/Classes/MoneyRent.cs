@@ -1,6 +1,7 @@
 using GARDETIA.Classes.Database;
 using MySql.Data.MySqlClient;
 using System;
+using System.Globalization;
 
 namespace GARDETIA.Classes
 {
@@ -27,12 +28,12 @@ namespace GARDETIA.Classes
         {
             try
             {
-                // Doubles are written with the current culture's ToString, so the text sent
-                // depends on the machine's decimal separator.
+                // Doubles are written with the invariant culture, so the text sent does not
+                // depend on the machine's decimal separator.
                 MySQLClass.cmd1.CommandText =
 
                     " INSERT INTO moneyrent (InsteadOfRenting,InsteadKM,Damage,Discount,TotBeforeVat,Vat,CarRentId) VALUES " +
-                    "('" + InsteadOfRenting.ToString() + "', '" + InsteadKM.ToString() + "', '" + Damage.ToString() + "', '" + Discount.ToString() + "', '" + TotBeforeVat.ToString() + "', '" + Vat.ToString() + "', '" + CarRentId.ToString() + "');";
+                    "('" + InsteadOfRenting.ToString(CultureInfo.InvariantCulture) + "', '" + InsteadKM.ToString(CultureInfo.InvariantCulture) + "', '" + Damage.ToString(CultureInfo.InvariantCulture) + "', '" + Discount.ToString(CultureInfo.InvariantCulture) + "', '" + TotBeforeVat.ToString(CultureInfo.InvariantCulture) + "', '" + Vat.ToString(CultureInfo.InvariantCulture) + "', '" + CarRentId.ToString() + "');";
                 // Both statements run in one batch, so ExecuteScalar returns the new row's key and
                 // ID is set only when the insert succeeds.
                 MySQLClass.cmd1.CommandText += "SELECT LAST_INSERT_ID();";
@@ -56,12 +57,12 @@ namespace GARDETIA.Classes
                 // Parameters are not cleared here; values are inlined, so parameters left over
                 // from an earlier call are ignored by this text.
                 MySQLClass.cmd1.CommandText = " UPDATE moneyrent SET " +
-                    " InsteadOfRenting = '" + InsteadOfRenting.ToString() + "', " +
-                    " InsteadKM = '" + InsteadKM.ToString() + "', " +
-                    " Damage = '" + Damage.ToString() + "', " +
-                    " Discount = '" + Discount.ToString() + "', " +
-                    " TotBeforeVat = '" + TotBeforeVat.ToString() + "', " +
-                    " Vat = '" + Vat.ToString() + "', " +
+                    " InsteadOfRenting = '" + InsteadOfRenting.ToString(CultureInfo.InvariantCulture) + "', " +
+                    " InsteadKM = '" + InsteadKM.ToString(CultureInfo.InvariantCulture) + "', " +
+                    " Damage = '" + Damage.ToString(CultureInfo.InvariantCulture) + "', " +
+                    " Discount = '" + Discount.ToString(CultureInfo.InvariantCulture) + "', " +
+                    " TotBeforeVat = '" + TotBeforeVat.ToString(CultureInfo.InvariantCulture) + "', " +
+                    " Vat = '" + Vat.ToString(CultureInfo.InvariantCulture) + "', " +
                     " CarRentId = '" + CarRentId.ToString() + "' " +
                     " WHERE ID = '" + ID.ToString() + "';";
 
