@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MySql.Data.MySqlClient;
 using System.Data;
+using System.Globalization;
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
 
@@ -56,14 +57,14 @@ namespace GARDETIA.Classes
             try
             {
                 MySQLClass.cmd1.Parameters.Clear();
-                // Strings go through parameters, but the date and numbers are inlined, so numbers
-                // depend on the current culture's format.
+                // Strings go through parameters, but the date and numbers are inlined; numbers are
+                // written in the invariant format.
                 MySQLClass.cmd1.CommandText =
                      @" INSERT INTO Nekoy (NString,NDate,AccId,MaktabId,MandobId,CompanyId,MaktabPer,MandobPer,CompanyPer,NekoyPer,OtherPer,InvTotal,TaxValue,IsActive) VALUES "
                     +$@"(@NString,'{NDate.ToString(HelperVars.DateTimeFormat)}',"
                     +$@"@AccId,@MaktabId,@MandobId,@CompanyId,'"
-                    +$@"{MaktabPer}','{MandobPer}','{CompanyPer}','{NekoyPer}','{OtherPer}','"
-                    +$@"{InvTotal}',@TaxValue,'{IsActive}');";
+                    +$@"{MaktabPer.ToString(CultureInfo.InvariantCulture)}','{MandobPer.ToString(CultureInfo.InvariantCulture)}','{CompanyPer.ToString(CultureInfo.InvariantCulture)}','{NekoyPer.ToString(CultureInfo.InvariantCulture)}','{OtherPer.ToString(CultureInfo.InvariantCulture)}','"
+                    +$@"{InvTotal.ToString(CultureInfo.InvariantCulture)}',@TaxValue,'{IsActive}');";
                 // Returns the generated key in the same round trip so Id can be set.
                 MySQLClass.cmd1.CommandText += "SELECT LAST_INSERT_ID();";
                 MySQLClass.cmd1.Parameters.AddWithValue("@NString", NString ?? "");
@@ -95,12 +96,12 @@ namespace GARDETIA.Classes
                    @" MaktabId = @MaktabId, " +
                    @" MandobId = @MandobId, " +
                    @" CompanyId = @CompanyId, " +
-                   @" MaktabPer = '" + MaktabPer.ToString() + "', " +
-                   @" MandobPer = '" + MandobPer.ToString() + "', " +
-                   @" CompanyPer = '" + CompanyPer.ToString() + "', " +
-                   @" NekoyPer = '" + NekoyPer.ToString() + "', " +
-                   @" OtherPer = '" + OtherPer.ToString() + "', " +
-                   @" InvTotal = '" + InvTotal.ToString() + "', " +
+                   @" MaktabPer = '" + MaktabPer.ToString(CultureInfo.InvariantCulture) + "', " +
+                   @" MandobPer = '" + MandobPer.ToString(CultureInfo.InvariantCulture) + "', " +
+                   @" CompanyPer = '" + CompanyPer.ToString(CultureInfo.InvariantCulture) + "', " +
+                   @" NekoyPer = '" + NekoyPer.ToString(CultureInfo.InvariantCulture) + "', " +
+                   @" OtherPer = '" + OtherPer.ToString(CultureInfo.InvariantCulture) + "', " +
+                   @" InvTotal = '" + InvTotal.ToString(CultureInfo.InvariantCulture) + "', " +
                    @" TaxValue = @TaxValue, " +
                    @" IsActive = '" + IsActive.ToString() + "' " +
                     " WHERE Id = '" + Id.ToString() + "';";
@@ -186,14 +187,14 @@ namespace GARDETIA.Classes
                     Nekoy.MaktabId = dr.GetValue<string>(x++);
                     Nekoy.MandobId = dr.GetValue<string>(x++);
                     Nekoy.CompanyId = dr.GetValue<string>(x++);
-                    // These columns are VARCHAR in the schema; GetDouble relies on the provider
-                    // converting the stored text.
-                    Nekoy.MaktabPer = dr.GetDouble(x++);
-                    Nekoy.MandobPer = dr.GetDouble(x++);
-                    Nekoy.CompanyPer = dr.GetDouble(x++);
-                    Nekoy.NekoyPer = dr.GetDouble(x++);
-                    Nekoy.OtherPer = dr.GetDouble(x++);
-                    Nekoy.InvTotal = dr.GetDouble(x++);
+                    // These columns are VARCHAR in the schema; the stored text is read with the
+                    // invariant culture, the format INSERT and Update write.
+                    Nekoy.MaktabPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                    Nekoy.MandobPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                    Nekoy.CompanyPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                    Nekoy.NekoyPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                    Nekoy.OtherPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                    Nekoy.InvTotal = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
                     Nekoy.TaxValue = dr.GetValue<string>(x++);
                     Nekoy.IsActive = dr.GetChar(x++);
 
@@ -224,6 +225,8 @@ namespace GARDETIA.Classes
                     $" FROM Nekoy AS tr" +
                     $" ORDER BY Id; ";
             MySqlDataReader dr = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             // With all set, a blank first entry with Id 0 is added ahead of the rows, for example
             // as a "none" item in a list; it is added only when rows exist.
             if (all && dr.HasRows)
@@ -243,17 +246,21 @@ namespace GARDETIA.Classes
                 Nekoy.MaktabId = dr.GetValue<string>(x++);
                 Nekoy.MandobId = dr.GetValue<string>(x++);
                 Nekoy.CompanyId = dr.GetValue<string>(x++);
-                Nekoy.MaktabPer = dr.GetDouble(x++);
-                Nekoy.MandobPer = dr.GetDouble(x++);
-                Nekoy.CompanyPer = dr.GetDouble(x++);
-                Nekoy.NekoyPer = dr.GetDouble(x++);
-                Nekoy.OtherPer = dr.GetDouble(x++);
-                Nekoy.InvTotal = dr.GetDouble(x++);
+                Nekoy.MaktabPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                Nekoy.MandobPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                Nekoy.CompanyPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                Nekoy.NekoyPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                Nekoy.OtherPer = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
+                Nekoy.InvTotal = Convert.ToDouble(dr.GetValue(x++), CultureInfo.InvariantCulture);
                 Nekoy.TaxValue = dr.GetValue<string>(x++);
                 Nekoy.IsActive = dr.GetChar(x++);
                 Nekoylst.Add(Nekoy);
             }
-            dr.Close();
+            }
+            finally
+            {
+                dr.Close();
+            }
             return Nekoylst;
         }
         /// <summary>
