@@ -124,7 +124,7 @@ namespace GARDETIA.Classes
                     NoteTitle = dataReader.GetValue<string>(index++);
                     NoteUsers = dataReader.GetValue<string>(index++);
                     NoteAccountId = dataReader.GetValue<string>(index++);
-                    NoteRoomId = dataReader.GetInt32(index++);
+                    NoteRoomId = dataReader.IsDBNull(index++) ? (int?)null : dataReader.GetInt32(index - 1);
                     NoteF = dataReader.GetChar(index++);
                     NoteDate1 = dataReader.GetDateTime(index++);
                     NoteDate2 = dataReader.GetDateTime(index++);
@@ -147,6 +147,7 @@ namespace GARDETIA.Classes
                     NoteChecked = dataReader.GetChar(index++);
                     NoteRepetition = dataReader.GetValue<string>(index++);
                     NoteFileExt = dataReader.GetValue<string>(index++);
+                    NoteRefId = dataReader.IsDBNull(index) ? 0 : System.Convert.ToInt64(dataReader.GetValue(index));
                     return true;
                 }
                 return false;
@@ -239,7 +240,7 @@ namespace GARDETIA.Classes
                 note.NoteTitle = reader.GetValue<string>(index++);
                 note.NoteUsers = reader.GetValue<string>(index++);
                 note.NoteAccountId = reader.GetValue<string>(index++);
-                note.NoteRoomId = reader.GetInt32(index++);
+                note.NoteRoomId = reader.IsDBNull(index++) ? (int?)null : reader.GetInt32(index - 1);
                 note.NoteF = reader.GetChar(index++);
                 note.NoteDate1 = reader.GetDateTime(index++);
                 note.NoteDate2 = reader.GetDateTime(index++);
@@ -283,7 +284,7 @@ namespace GARDETIA.Classes
                 note.NoteTitle = reader.GetValue<string>(index++);
                 note.NoteUsers = reader.GetValue<string>(index++);
                 note.NoteAccountId = reader.GetValue<string>(index++);
-                note.NoteRoomId = reader.GetInt32(index++);
+                note.NoteRoomId = reader.IsDBNull(index++) ? (int?)null : reader.GetInt32(index - 1);
                 note.NoteF = reader.GetChar(index++);
                 note.NoteDate1 = reader.GetDateTime(index++);
                 note.NoteDate2 = reader.GetDateTime(index++);
@@ -443,11 +444,11 @@ namespace GARDETIA.Classes
                                                  " + paymentNotesStr + @"
                                                  FROM notes as n " + @"
                                                  " + joinStr + @"
-                                              WHERE (NoteF = '" + noteType + @"' ) " + @"
+                                              WHERE ((NoteF = '" + noteType + @"' ) " + @"
                                               " + @"OR (n.NoteF='N' AND " + @"
                                               " + @" (IF(n.NoteF11='True',TRUE,FALSE)  " + @"
                                               " + @" OR IF(n.NoteF12='True',TRUE,FALSE) " + @"
-                                              " + @" OR IF(n.NoteF13='True',TRUE,FALSE))) " + @"
+                                              " + @" OR IF(n.NoteF13='True',TRUE,FALSE)))) " + @"
                                               " + dateStr + groupByStr + @"; ";
             }
 
@@ -590,9 +591,9 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.CommandText = selectStr + paymentNotesStr + @"
                                                  FROM notes as n" + @"
                                                  " + joinStr + @"
-                                              WHERE " + (!string.IsNullOrWhiteSpace(suitId) ? $"NoteF3 = '{suitId}' OR NoteF9 = '{suitId}' OR {queryPartial} " +
+                                              WHERE (" + (!string.IsNullOrWhiteSpace(suitId) ? $"NoteF3 = '{suitId}' OR NoteF9 = '{suitId}' OR {queryPartial} " +
                                                                                         $" OR (n.NoteF='N' AND NoteF3='{suitId}'OR NoteF9='{suitId}' AND " +
-                                                                                        @"  (IF(n.NoteF11='True',TRUE,FALSE)   OR IF(n.NoteF12='True',TRUE,FALSE)  OR IF(n.NoteF13='True',TRUE,FALSE))) " : !string.IsNullOrWhiteSpace(UserId) ? "NoteUsers = '" + UserId + @"'" : " '1' = '1' ")+
+                                                                                        @"  (IF(n.NoteF11='True',TRUE,FALSE)   OR IF(n.NoteF12='True',TRUE,FALSE)  OR IF(n.NoteF13='True',TRUE,FALSE))) " : !string.IsNullOrWhiteSpace(UserId) ? "NoteUsers = '" + UserId + @"'" : " '1' = '1' ") + ")" +
                                               (!after?"":
                                               " AND CAST(n.NoteDate2 AS DATE) >= CAST('" + DateTime.Now.ToString(GARDETIA.Global.HelperVars.DateOnlyFormat) + @"' AS DATE)")+ @"
                                               " + groupByStr + " ORDER BY n.noteid DESC;";
