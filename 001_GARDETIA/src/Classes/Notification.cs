@@ -39,9 +39,9 @@ namespace GARDETIA.Classes
 		public static DataTable AllNotes()
 		{
 			DataSet dataSet = null;
-			// The NoteF and NoteCategory tests sit inside the LEFT JOIN, so every note is returned
-			// and they only decide whether an account name is attached.
-			MySQLClass.cmd1.CommandText = selectStr_Notes + ", Account.AccountString AS 'حساب التذكير' FROM notes LEFT JOIN accounts AS Account ON NoteAccountId = Account.AccountId AND NoteF = 'A' AND NoteCategory = 'N' ORDER BY NoteDate2 ASC, NoteDate1 ASC;";
+			// The NoteF and NoteCategory tests sit in the WHERE clause, so only active notifications
+			// are returned; the LEFT JOIN only decides whether an account name is attached.
+			MySQLClass.cmd1.CommandText = selectStr_Notes + ", Account.AccountString AS 'حساب التذكير' FROM notes LEFT JOIN accounts AS Account ON NoteAccountId = Account.AccountId WHERE NoteF = 'A' AND NoteCategory = 'N' ORDER BY NoteDate2 ASC, NoteDate1 ASC;";
 			MySqlDataAdapter mySqlDataAdapter = new MySqlDataAdapter(MySQLClass.cmd1);
 			dataSet = new DataSet();
 			mySqlDataAdapter.Fill(dataSet);
