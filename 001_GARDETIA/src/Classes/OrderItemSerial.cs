@@ -51,7 +51,7 @@ namespace GARDETIA.Classes
                 // VALUES lists every column by position, with null letting SerialId
                 // auto-increment.
                 cmd1.CommandText += "INSERT INTO OrderItemSerial VALUES (null,@SerialString," + OrderId.ToString() + "," +
-                    DetId.ToString() + ",@ItemId,'" + Quantity.ToString() + "',@OrderType" +
+                    DetId.ToString() + ",@ItemId,'" + Quantity.ToString(System.Globalization.CultureInfo.InvariantCulture) + "',@OrderType" +
                         ",'" + EndDate.ToString(Global.HelperVars.DateOnlyFormat) + "');";
                 cmd1.CommandText += "COMMIT;";
                 cmd1.CommandText += "SELECT LAST_INSERT_ID();";
@@ -84,7 +84,7 @@ namespace GARDETIA.Classes
                    " OrderId = '" + OrderId.ToString() + "'," +
                    " DetId = '" + DetId.ToString() + "'," +
                    " ItemId = @ItemId," +
-                   " Quantity = '" + Quantity.ToString() + "'," +
+                   " Quantity = '" + Quantity.ToString(System.Globalization.CultureInfo.InvariantCulture) + "'," +
                    " OrderType = @OrderType," +
                    " EndDate = '" + EndDate.ToString(Global.HelperVars.DateOnlyFormat) +
                    "'  WHERE SerialId = '" + SerialId.ToString() + "' ";
@@ -167,14 +167,13 @@ namespace GARDETIA.Classes
             return warehousedetserial_list;
         }
         /// <summary>
-        /// Selects only three columns, but FillItemserialValues reads eight by position, so the
-        /// first row throws; the catch then returns an empty list.
+        /// Selects all columns, as FillItemserialValues reads eight by position.
         /// </summary>
         public static List<OrderItemSerial> GetItemserialAsListStringDate(long OrderId, string DetID, string itemId, MySqlCommand cmd1 = null)
         {
             if (cmd1 == null) cmd1 = MySQLClass.cmd1;
             List<OrderItemSerial> warehousedetserial_list = new List<OrderItemSerial>();
-            cmd1.CommandText = "SELECT SerialString,Quantity,EndDate FROM " +
+            cmd1.CommandText = "SELECT * FROM " +
             " OrderItemSerial WHERE OrderId = '" + OrderId.ToString() + "' AND DetId = @DetId AND ItemId = @ItemId ;";
             cmd1.Parameters.Clear();
             cmd1.Parameters.AddWithValue("@DetId", DetID ?? "");
@@ -290,8 +289,11 @@ namespace GARDETIA.Classes
                     GROUP BY its.`SerialId`
                     HAVING totqnt != 0;";
             }
-            // When type is neither Sell nor ReturnSell, CommandText is left from the previous use
-            // of the command.
+            else
+            {
+                // When type is neither Sell nor ReturnSell, no serials are listed.
+                return warehousedetserial_list;
+            }
             MySqlDataReader Reader = cmd1.ExecuteReader();
             try
             {
