@@ -150,6 +150,11 @@ namespace GARDETIA.Classes
         cmdtemp = MySQLClass.cmd1;
 
       string inList = AddListParameters(cmdtemp, orderids);
+      if (inList == "")
+      {
+        cmdtemp.Parameters.Clear();
+        return "";
+      }
       cmdtemp.CommandText = "SELECT max(id) FROM orderstatuslog where orderid in (" + inList + ");";
       MySqlDataReader mySqlDataReader = cmdtemp.ExecuteReader();
       try
@@ -259,9 +264,9 @@ namespace GARDETIA.Classes
           if (str3.Equals("*"))
             str1 += " '1' = '1' OR ";
           else if (str3.StartsWith("u"))
-            str2 = str2 + " theuserid LIKE '%," + Escape(s.ToLower().Replace("u", "")) + ",%' OR ";
+            str2 = str2 + " theuserid LIKE '%," + Escape(str3.Replace("u", "")) + ",%' OR ";
           else
-            str1 = str1 + " defprj = '" + Escape(s.ToLower().Replace("p", "")) + "' OR ";
+            str1 = str1 + " defprj = '" + Escape(str3.Replace("p", "")) + "' OR ";
         }
 
         if (str2 != "")
@@ -276,7 +281,7 @@ namespace GARDETIA.Classes
         $" WHERE orderstatus = '{Escape(StatusId)}' " + (str1 == ""
           ? ""
           : " AND theaccountid IN (SELECT accountid FROM accounts WHERE " + str1 + " ) ") +
-        (str2 == "" ? "" : " AND " + str2) + " ;";
+        (str2 == "" ? "" : " AND (" + str2 + ")") + " ;";
       List<Tuple<string, string>> tupleList = new List<Tuple<string, string>>();
       MySqlDataReader mySqlDataReader = cmdtemp.ExecuteReader();
       try
