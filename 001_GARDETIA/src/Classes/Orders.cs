@@ -603,7 +603,7 @@ namespace GARDETIA.Classes
             var ordertable = isarchived ? "archivedorders" : "orders";
             var odettable = isarchived ? "archivedordersdet" : "ordersdet";
             double total = 0;
-            Database.MySQLClass.cmd1.CommandText = "SELECT I.orderId,I.ManualId AS 'رقم يدوي', (SELECT SUM(quantity*price) FROM ordersdet WHERE theorderid = i.orderid) AS 'قيمة الفاتورة',IF(I.orderType = 'Buy','شراء',IF(I.orderType = 'Sell','بيع',IF(I.orderType = 'Machine','ماكينة',''))) AS 'نوع الفاتورة'" +
+            Database.MySQLClass.cmd1.CommandText = "SELECT I.orderId,I.ManualId AS 'رقم يدوي', (SELECT SUM(quantity*price) FROM " + odettable + " WHERE theorderid = i.orderid) AS 'قيمة الفاتورة',IF(I.orderType = 'Buy','شراء',IF(I.orderType = 'Sell','بيع',IF(I.orderType = 'Machine','ماكينة',''))) AS 'نوع الفاتورة'" +
                                                 ",  ac.AccountString AS 'اسم الحساب', DATE_FORMAT(I.orderDate,'%Y-%m-%d') AS 'تاريخ الفاتورة',IT.ItemString,IDet.Price,ABS(IDet.Quantity) ,getdate,(SELECT MAX(detid) FROM ordersdet WHERE theorderid = i.orderid),(SELECT COUNT(detid) FROM ordersdet WHERE theorderid = orderid AND STATUS LIKE 'G%')" +
                                                 " FROM " + ordertable + " AS i" +
                                                 " JOIN accounts AS ac ON I.theAccountId=ac.AccountId " +
@@ -613,7 +613,7 @@ namespace GARDETIA.Classes
                                                 " AND Date(I.orderDate) <= Date(?DateTo) " +
                                                 " AND IFNULL(IT.ItemType,'') != 'b_al' " +
                                                 (OrderType.Equals("") ? "" : " AND i.ordertype = ?OrderType ") +
-                                                (AccId.Equals("") ? "" : " AND ac.AccountId = ?AccId") +
+                                                (AccId.Equals("0") || AccId.Equals("") ? "" : " AND ac.AccountId = ?AccId") +
                                                 (ManualId.Equals("") ? "" : " AND I.ManualId like ?ManualId ") +
                                                 (HelperVars.PrivilegesTable["Orders-SeeBuy"].ToString() == "T" ? "" : " AND OrderType <> 'Buy' ") +
                                                 (HelperVars.PrivilegesTable["Orders-SeeSell"].ToString() == "T" ? "" : " AND OrderType <> 'Sell' ") +
@@ -768,7 +768,7 @@ namespace GARDETIA.Classes
             double total = 0.0;
             Database.MySQLClass.cmd3.CommandText = " SELECT it.itemstring,DAY(DATE(i.orderdate)),ABS(SUM(idet.quantity)) AS 'Res',ABS(SUM(idet.price*idet.quantity)/ABS(SUM(idet.quantity)))  FROM items AS it JOIN ordersdet AS idet ON it.itemid = idet.theitemid " +
                " JOIN orders AS i ON i.orderid = idet.theorderid WHERE (i.ordertype = 'Sell' OR i.ordertype = 'ReturnBuy') " +
-               " AND (MONTH(i.orderdate) = MONTH(DATE(?Date))) " +
+               " AND (MONTH(i.orderdate) = MONTH(DATE(?Date))) AND (YEAR(i.orderdate) = YEAR(DATE(?Date))) " +
                " GROUP BY it.itemid,DAY(DATE(i.orderdate)) " +
                " ORDER BY it.itemid,i.orderdate;";
             Database.MySQLClass.cmd3.Parameters.Clear();
@@ -888,7 +888,8 @@ namespace GARDETIA.Classes
                 if (!toArchive && OrderId != 0 && askWithId)
                     withCode = Style.ScreenMessages.GetPanel("تأكيد !", "ارجاع بنفس الرقم ؟", true, true, true, Global.Functions.getLangStr("Yes"), Global.Functions.getLangStr("No"));
 
-                this.insert(destTable, withCode, cmd1);
+                if (!this.insert(destTable, withCode, cmd1))
+                    return false;
                 cmd1.Parameters.Clear();
                 cmd1.CommandText = "DELETE FROM " + detTable + " WHERE theOrderId = '" + id.ToString() + "';";
                 cmd1.CommandText += "DELETE FROM " + sourceTable + " WHERE OrderId = '" + id.ToString() + "';";
@@ -1136,7 +1137,7 @@ namespace GARDETIA.Classes
                     " JOIN itemunitequivalent AS itq ON itq.id = idet.spcol8 " + Environment.NewLine +
                     " JOIN orders AS o ON o.orderid = idet.theorderid " + Environment.NewLine +
                     " JOIN accounts AS acc ON acc.accountid = o.theaccountid " + Environment.NewLine +
-                    " WHERE idet.theinvoiceid IN (" + id + ") AND (i.itemtype NOT LIKE 'a_Shoes%' OR i.itemtype NOT LIKE 'a_storePicture%') " + Environment.NewLine +
+                    " WHERE idet.theinvoiceid IN (" + id + ") AND (i.itemtype NOT LIKE 'a_Shoes%' AND i.itemtype NOT LIKE 'a_storePicture%') " + Environment.NewLine +
                     " GROUP BY idet.theorderid,idet.theitemid,spcol8,idet.color,idet.price " + Environment.NewLine +
                     " ORDER BY idet.theorderid,idet.theitemid,idet.spcol8,idet.price;";
             }

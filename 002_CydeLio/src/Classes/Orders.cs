@@ -669,7 +669,7 @@ namespace CydeLio.Classes
             double totalBalance = 0;
             MySQLClass.Localcmd.CommandText =
                 @"SELECT I.orderId,I.ManualId AS 'رقم يدوي', 
-              (SELECT SUM(quantity*price) FROM ordersdet WHERE theorderid = i.orderid) AS 'قيمة الفاتورة',
+              (SELECT SUM(quantity*price) FROM " + theTabledet + @" WHERE theorderid = i.orderid) AS 'قيمة الفاتورة',
               IF(I.orderType = 'Buy','شراء',IF(I.orderType = 'Sell','بيع',IF(I.orderType = 'Machine','ماكينة',''))) AS 'نوع الفاتورة', 
                ac.AccountString AS 'اسم الحساب', DATE_FORMAT(I.orderDate,'%Y-%m-%d') AS 'تاريخ الفاتورة',IT.ItemString,IDet.Price,ABS(IDet.Quantity),
  getdate,(SELECT MAX(detid) FROM ordersdet WHERE theorderid = i.orderid),
@@ -683,7 +683,7 @@ namespace CydeLio.Classes
                 " AND Date(I.orderDate) <= Date(?DateTo) " +
                 " AND IFNULL(IT.ItemType,'') != 'b_al' " +
                 (OrderType.Equals("") ? "" : " AND i.ordertype = ?OrderType ") +
-                (AccId.Equals("") ? "" : " AND ac.AccountId = ?AccId") +
+                (AccId.Equals("0") || AccId.Equals("") ? "" : " AND ac.AccountId = ?AccId") +
                 (ManualId.Equals("") ? "" : " AND I.ManualId like CONCAT('%', ?ManualId, '%') ") +
                 (Global.HelperVars.PrivilegesTable["Orders-SeeBuy"].ToString() == "T" ? "" : " AND OrderType <> 'Buy' ") +
                 (Global.HelperVars.PrivilegesTable["Orders-SeeSell"].ToString() == "T" ? "" : " AND OrderType <> 'Sell' ") +
@@ -1056,7 +1056,7 @@ namespace CydeLio.Classes
                     " JOIN itemunitequivalent AS itq ON itq.id = idet.spcol8 " + Environment.NewLine +
                     " JOIN orders AS o ON o.orderid = idet.theorderid " + Environment.NewLine +
                     " JOIN accounts AS acc ON acc.accountid = o.theaccountid " + Environment.NewLine +
-                    " WHERE idet.theinvoiceid IN (" + id + ") AND (i.itemtype NOT LIKE 'a_Shoes%' OR i.itemtype NOT LIKE 'a_storePicture%') " + Environment.NewLine +
+                    " WHERE idet.theinvoiceid IN (" + id + ") AND (i.itemtype NOT LIKE 'a_Shoes%' AND i.itemtype NOT LIKE 'a_storePicture%') " + Environment.NewLine +
                     " GROUP BY idet.theorderid,idet.theitemid,spcol8,idet.color,idet.price " + Environment.NewLine +
                     " ORDER BY idet.theorderid,idet.theitemid,idet.spcol8,idet.price;";
             }
