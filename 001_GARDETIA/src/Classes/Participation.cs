@@ -55,13 +55,19 @@ namespace GARDETIA.Classes
                 PId = Convert.ToInt64(MySQLClass.cmd1.ExecuteScalar());
 
                 // COMMIT runs only when the batch succeeded; after a failure the transaction is
-                // left open on the shared command's connection.
+                // rolled back on the shared command's connection.
                 MySQLClass.cmd1.CommandText = "COMMIT;";
                 MySQLClass.cmd1.ExecuteNonQuery();
                 return true;
             }
             catch (Exception)
             {
+                try
+                {
+                    MySQLClass.cmd1.CommandText = "ROLLBACK;";
+                    MySQLClass.cmd1.ExecuteNonQuery();
+                }
+                catch (Exception) { }
             }
             return false;
         }
