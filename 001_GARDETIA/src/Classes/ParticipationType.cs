@@ -41,9 +41,9 @@ namespace GARDETIA.Classes
             try
             {
                 // Only PTString is sent as a parameter; the numeric fields are written into the
-                // text with ToString(), so PPirce follows the current culture's decimal separator.
+                // text with ToString(), and PPirce uses the invariant culture's decimal separator.
                 MySQLClass.cmd1.CommandText =
-                    @" INSERT INTO participationtype (PTString,PTType,POC,PMVisit,PMonth,PPirce) VALUES (?PTString, '" + PTType.ToString() + "', '" + POC.ToString() + "', '" + PMVisit.ToString() + "', '" + PMonth.ToString() + "', '" + PPirce.ToString() + "');";
+                    @" INSERT INTO participationtype (PTString,PTType,POC,PMVisit,PMonth,PPirce) VALUES (?PTString, '" + PTType.ToString() + "', '" + POC.ToString() + "', '" + PMVisit.ToString() + "', '" + PMonth.ToString() + "', '" + PPirce.ToString(System.Globalization.CultureInfo.InvariantCulture) + "');";
                 // The identity query runs in the same batch as the INSERT, so ExecuteScalar
                 // returns the new key and Id is only set when the insert succeeds.
                 MySQLClass.cmd1.CommandText += "SELECT LAST_INSERT_ID();";
@@ -66,7 +66,7 @@ namespace GARDETIA.Classes
                 // Rewrites every column of the row that matches Id; an Id that matches no row
                 // still returns true.
                 MySQLClass.cmd1.CommandText =
-                    @" UPDATE participationtype SET  PTString = ?PTString,  PTType = '" + PTType.ToString() + "',  POC = '" + POC.ToString() + "',  PMVisit = '" + PMVisit.ToString() + "',  PMonth = '" + PMonth.ToString() + "',  PPirce = '" + PPirce.ToString() + "'  WHERE Id = '" + Id.ToString() + "';";
+                    @" UPDATE participationtype SET  PTString = ?PTString,  PTType = '" + PTType.ToString() + "',  POC = '" + POC.ToString() + "',  PMVisit = '" + PMVisit.ToString() + "',  PMonth = '" + PMonth.ToString() + "',  PPirce = '" + PPirce.ToString(System.Globalization.CultureInfo.InvariantCulture) + "'  WHERE Id = '" + Id.ToString() + "';";
                 MySQLClass.cmd1.Parameters.Clear();
                 MySQLClass.cmd1.Parameters.Add(new MySql.Data.MySqlClient.MySqlParameter("?PTString", PTString));
                 MySQLClass.cmd1.ExecuteNonQuery();
