@@ -52,7 +52,6 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             { }
-            MySQLClass.cmd1.ExecuteNonQuery();
 
             return false;
         }
@@ -75,7 +74,6 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             { }
-            MySQLClass.cmd1.ExecuteNonQuery();
             return false;
         }
 
