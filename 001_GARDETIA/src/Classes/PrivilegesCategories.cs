@@ -310,10 +310,9 @@ namespace GARDETIA.Classes
                                 + " theCategoryId = 'X2', "
                                 + " PrivilegeVal = 'X3', "
                                 + " PrivilegeDesc = X4; ";
-                // Every "2" in the string becomes "1" before splitting, so entries that differ
-                // only in that digit collapse into one under Distinct.
+                // Identical entries collapse into one under Distinct.
                 IEnumerable<string> res = Enumerable.Distinct(SystemOptions.GetPrivilegesStr()
-                    .Replace("2", "1").Split(';'));
+                    .Split(';'));
                 string sql1 = "";
                 foreach (string s in res)
                 {
