@@ -334,7 +334,6 @@ public class Production
             return true;
         }
         catch (MySqlException) { }
-        MySQLClass.cmd1.ExecuteNonQuery();
         // Return.
         return false;
     }
