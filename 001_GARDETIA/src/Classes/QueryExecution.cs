@@ -151,14 +151,19 @@ namespace GARDETIA.Classes
                 new MySql.Data.MySqlClient.MySqlParameter("?ID", ID));
             MySql.Data.MySqlClient.MySqlDataReader ObjReader;
             ObjReader = Database.MySQLClass.cmd1.ExecuteReader();
-
+            try
+            {
             if (ObjReader.Read())
             {
                 Q.Id = ObjReader.GetInt64(0);
                 Q.QueryName = ObjReader.GetValue<string>(1);
                 Q.QueryString = ObjReader.GetValue<string>(2);
             }
-            ObjReader.Close();
+            }
+            finally
+            {
+                ObjReader.Close();
+            }
             return Q;
         }
         #endregion
