@@ -132,9 +132,8 @@ namespace GARDETIA.Classes
             }
             finally
             {
-                // Reader stays null if ExecuteReaderAsync throws, so Close here would then throw
-                // from the finally block.
-                Reader.Close();
+                // Reader stays null if ExecuteReaderAsync throws, so Close is skipped in that case.
+                Reader?.Close();
             }
             return serialnote;
         }
@@ -147,9 +146,9 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.CommandText = "SELECT * FROM SerialNotes ;";
             MySqlDataReader reader = MySQLClass.cmd1.ExecuteReader();
             int i = 0;
-            // When all is true, this reads the current row before any Read call.
+            // When all is true, the first row is read here and the loop reads the rest.
             if (all)
-                if (reader.HasRows)
+                if (reader.HasRows && reader.Read())
                 {
                     SerialNotes serialnote = new SerialNotes();
                     serialnote.Id = reader.GetInt64(i++);
