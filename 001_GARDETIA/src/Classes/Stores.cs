@@ -368,7 +368,14 @@ public class Stores
             MySQLClass.cmd1.CommandText = "COMMIT;";
             MySQLClass.cmd1.ExecuteNonQuery();
             return true;
-        }catch(MySqlException){}
+        }catch(MySqlException)
+        {
+            try
+            {
+                MySQLClass.cmd1.CommandText = "ROLLBACK;";
+                MySQLClass.cmd1.ExecuteNonQuery();
+            }catch(MySqlException){}
+        }
         return false;
     }
     public bool Insert()
@@ -397,7 +404,14 @@ public class Stores
             MySQLClass.cmd1.CommandText = "COMMIT;";
             MySQLClass.cmd1.ExecuteNonQuery();
             return true;
-        }catch(MySqlException){}
+        }catch(MySqlException)
+        {
+            try
+            {
+                MySQLClass.cmd1.CommandText = "ROLLBACK;";
+                MySQLClass.cmd1.ExecuteNonQuery();
+            }catch(MySqlException){}
+        }
         return false;
     }
 

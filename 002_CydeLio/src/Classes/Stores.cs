@@ -356,7 +356,15 @@ namespace CydeLio.Classes
                 MySQLClass.Localcmd.ExecuteNonQuery();
                 return true;
             }
-            catch (MySqlException) { }
+            catch (MySqlException)
+            {
+                try
+                {
+                    MySQLClass.Localcmd.CommandText = "ROLLBACK;";
+                    MySQLClass.Localcmd.ExecuteNonQuery();
+                }
+                catch (MySqlException) { }
+            }
             return false;
         }
         public bool Insert()
@@ -387,7 +395,15 @@ namespace CydeLio.Classes
                 MySQLClass.Localcmd.ExecuteNonQuery();
                 return true;
             }
-            catch (MySqlException) { }
+            catch (MySqlException)
+            {
+                try
+                {
+                    MySQLClass.Localcmd.CommandText = "ROLLBACK;";
+                    MySQLClass.Localcmd.ExecuteNonQuery();
+                }
+                catch (MySqlException) { }
+            }
             return false;
         }
         public bool InsertWithId()
