@@ -446,7 +446,7 @@ namespace GARDETIA.Classes
                 i = -1;
             }
             // A style with no stored tiles still gets one blank page 0, so the panel can be drawn.
-            if (pagesCount == 0)
+            if (pagesCount <= 0)
             {
                 Styling[,] sty2 = new Styling[8, 5];
                 for (var j = 1; j < 8; j++)
