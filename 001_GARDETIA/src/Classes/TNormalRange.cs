@@ -235,6 +235,8 @@ namespace GARDETIA.Classes
                 ShipList.Add(Temp);
             }
 
+            try
+            {
             while (Reader.Read())
             {
                 TNormalRange Temp = new TNormalRange();
@@ -248,7 +250,11 @@ namespace GARDETIA.Classes
                 Temp.Value = Reader.GetValue<string>(5);
                 ShipList.Add(Temp);
             }
-            Reader.Close();
+            }
+            finally
+            {
+                Reader.Close();
+            }
             MySQLClass.cmd1.Parameters.Clear();
             return ShipList;
         }
