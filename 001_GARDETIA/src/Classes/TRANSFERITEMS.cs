@@ -99,6 +99,14 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException ex)
             {
+                try
+                {
+                    MySQLClass.cmd1.CommandText = "ROLLBACK;";
+                    MySQLClass.cmd1.ExecuteNonQuery();
+                }
+                catch (MySqlException)
+                {
+                }
             }
             return false;
         }
@@ -126,6 +134,14 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException ex)
             {
+                try
+                {
+                    MySQLClass.cmd1.CommandText = "ROLLBACK;";
+                    MySQLClass.cmd1.ExecuteNonQuery();
+                }
+                catch (MySqlException)
+                {
+                }
             }
             return false;
         }
@@ -238,6 +254,7 @@ namespace GARDETIA.Classes
             t.TransferItemDate = Reader.GetDateTime(n++);
             t.Note = Reader.GetValue<string>(n++);
             t.IsActive = Reader.GetChar(n++);
+            t.SendD();
             return t;
         }
 
@@ -303,6 +320,7 @@ namespace GARDETIA.Classes
             to.Note = from.Note;
             to.TransferItemDate = from.TransferItemDate;
             to.IsActive = from.IsActive;
+            to.SendD();
 
             to.InvoiceSell = Invoices.CopyInvoice(from.InvoiceSell, false);
             to.InvoiceBuy = Invoices.CopyInvoice(from.InvoiceBuy, false);
