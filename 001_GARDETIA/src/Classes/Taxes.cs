@@ -158,7 +158,7 @@ namespace GARDETIA.Classes
             if (cmd1 == null)
                 cmd1 = Database.MySQLClass.cmd1;
             Taxes HR = null;
-            cmd1.CommandText = "SELECT * FROM taxes WHERE TaxId = ?ID " + (String.IsNullOrWhiteSpace(type) ? "" : " OR (taxtype = ?type) ") + " LIMIT 1;";
+            cmd1.CommandText = "SELECT * FROM taxes WHERE TaxId = ?ID " + (String.IsNullOrWhiteSpace(type) ? "" : " OR (taxtype = ?type) ") + " ORDER BY (TaxId = ?ID) DESC LIMIT 1;";
             cmd1.Parameters.Clear();
             cmd1.Parameters.Add(new MySqlParameter("?ID", ID));
             if (!String.IsNullOrWhiteSpace(type))
