@@ -165,9 +165,9 @@ namespace GARDETIA.Classes
                                                        GlobalVars.theDBName + ".checksdet AS cd " +
                                                        " LEFT JOIN(SELECT cd.checkid, m.currval " +
                                                        " FROM " + GlobalVars.theDBName + ".checksdet AS cd " +
-                                                       "LEFT JOIN " + GlobalVars.theDBName + ".money AS m ON m.moneyid = FORMAT(cd.moneyid / 10, 0) " +
+                                                       "LEFT JOIN " + GlobalVars.theDBName + ".money AS m ON m.moneyid = FLOOR(cd.moneyid / 10) " +
                                                        " WHERE refid = checkid) AS cdet ON cdet.checkid = cd.refid " +
-                                                       " WHERE Format(cd.moneyid/10,0) = '" + TransactionID.ToString() + "' )";
+                                                       " WHERE FLOOR(cd.moneyid/10) = '" + TransactionID.ToString() + "' )";
                         MySQLClass.CmdLog.ExecuteNonQuery();
                         break;
                     default:
@@ -242,7 +242,7 @@ namespace GARDETIA.Classes
             cmdlog.Parameters.AddWithValue("@FilterAction", action ?? "");
             cmdlog.Parameters.AddWithValue("@FilterTransactionId", transactionid ?? "");
             cmdlog.CommandText = "select x.* from ("
-            + ((string.IsNullOrWhiteSpace(type) || type.Equals("AccountMoney") || type.Equals("FilesTree")) ? " SELECT ul.id AS '#',u.userstring AS 'المستخدم' ,DATE_FORMAT(DATE(ul.tdate), '%Y-%m-%d') AS 'التاريخ',TIME(ul.tdate) AS 'الوقت' ,  IF(ul.action = 'Add', 'اضافة', IF(ul.action = 'Print','طباعة','تعديل')) AS `الاجراء` ,  title AS 'الوصف','-' AS 'القيمة' ,ltype  FROM userslog AS ul  LEFT JOIN GARDETIA.users AS u ON u.userid = ul.userid  WHERE opname = 'FilesTree' OR opname = 'AccountMoney' "
+            + ((string.IsNullOrWhiteSpace(type) || type.Equals("AccountMoney") || type.Equals("FilesTree")) ? " SELECT ul.id AS '#',u.userstring AS 'المستخدم' ,DATE_FORMAT(DATE(ul.tdate), '%Y-%m-%d') AS 'التاريخ',TIME(ul.tdate) AS 'الوقت' ,  IF(ul.action = 'Add', 'اضافة', IF(ul.action = 'Print','طباعة','تعديل')) AS `الاجراء` ,  title AS 'الوصف','-' AS 'القيمة' ,ltype  FROM userslog AS ul  LEFT JOIN GARDETIA.users AS u ON u.userid = ul.userid  WHERE (opname = 'FilesTree' OR opname = 'AccountMoney') "
             + (isAuth ? "" : " AND (ul.tdate)  >= (@FilterDate1) AND (ul.tdate) <= (@FilterDate2)  ")
             + filter_user + filter_action : "")
 
