@@ -268,8 +268,8 @@ namespace GARDETIA.Classes
 
        /// <summary>
        /// Turns the text into the property's type. A value that fails to parse becomes 0 or
-       /// DateTime.MinValue with no error. Decimal falls into the double branch, so a Decimal
-       /// property receives a boxed double. Any type not listed gets the raw string back.
+       /// DateTime.MinValue with no error. Decimal and Single get values of their own type.
+       /// Any type not listed gets the raw string back.
        /// </summary>
        public static Object IsNumericType(Type tt, string o)
        {
@@ -288,18 +288,22 @@ namespace GARDETIA.Classes
                    long.TryParse(o, out c);
                   return  c;
                case "Float":
-               case "Decimal":
                case "Double":
                    double d;
                    double.TryParse(o, out d);
                   return  d;              
+               case "Decimal":
+                   decimal dm;
+                   decimal.TryParse(o, out dm);
+                  return  dm;
                case "DateTime":
                    DateTime e;
                    DateTime.TryParse(o, out e);
                   return  e;
-               // Single properties always get true, whatever text is stored.
                case "Single":
-                  return true;
+                   float f;
+                   float.TryParse(o, out f);
+                  return  f;
            }
           return o;         
        }
