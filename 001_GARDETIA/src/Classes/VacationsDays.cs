@@ -157,15 +157,14 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.AddWithValue("@myempid", myempid ?? "");
                 MySQLClass.cmd1.Parameters.AddWithValue("@date1", date1);
                 MySQLClass.cmd1.Parameters.AddWithValue("@date2", date2);
-                MySql.Data.MySqlClient.MySqlDataReader MyRead = MySQLClass.cmd1.ExecuteReader();
+                using MySql.Data.MySqlClient.MySqlDataReader MyRead = MySQLClass.cmd1.ExecuteReader();
 
                 double Total = 0;
                 string empid = "";
                 while (MyRead.Read())
                 {
-                    // The loop stops at the first row whose scheme has computevac off. It does not
-                    // skip that row, so later rows are dropped too.
-                    if (MyRead.GetBoolean(6) == false) break; //MyRead.computevac[6]
+                    // Rows whose scheme has computevac off are skipped; later rows are still read.
+                    if (MyRead.GetBoolean(6) == false) continue; //MyRead.computevac[6]
                     if (empid != MyRead.GetValue<string>(0))
                     {
                         Total = 0;
@@ -180,10 +179,10 @@ namespace GARDETIA.Classes
                     double Hours = (EndSts - StartSts).TotalHours;
                     double CostPerHour = MyRead.GetDouble(1);
 
-                    // Example: Mon 10:00 to Thu 12:00 gives Diff 3.08, so i=2 and i=3 add two full
+                    // Example: Mon 10:00 to Thu 12:00 gives Diff 3 calendar days, so i=1 and i=2 add two full
                     // days. The partial first and last days are added below.
-                    double Diff = (TransInfo2 - TransInfo1).TotalDays;
-                    for (int i = 2; i < Diff; i++)
+                    double Diff = (TransInfo2.Date - TransInfo1.Date).TotalDays;
+                    for (int i = 1; i < Diff; i++)
                     {
                         Total += Hours * CostPerHour;
                     }
@@ -323,7 +322,7 @@ JOIN hrattsystems AS hr ON hr.`sysid` = e.`attendanceid`
 LEFT JOIN vacationsdays AS vc ON e.`employeeid` = vc.`empid` 
 AND IFNULL(accepted,'1') = '1' AND IFNULL(YEAR(vc.`transinfo1`),'{now}') = '{now}' AND IFNULL(YEAR(vc.`transinfo2`),'{now}') = '{now}'
 
-WHERE emplog.id IN (SELECT empselc.id FROM (SELECT * FROM employeeslog ORDER BY id DESC) AS empselc GROUP BY empselc.empid )
+WHERE emplog.id IN (SELECT MAX(empselc.id) FROM employeeslog AS empselc GROUP BY empselc.empid )
 AND emplog.`eopname` = '0'
 
 GROUP BY e.employeeid
