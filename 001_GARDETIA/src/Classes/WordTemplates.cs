@@ -113,18 +113,20 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.Parameters.Clear();
             MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?ID", ID));
 
-            // Unlike the list methods, there is no try/finally here, so a failing read propagates
-            // and the reader is not closed.
+            // Unlike the list methods, a failing read propagates here; the reader is still closed.
             var reader = MySQLClass.cmd1.ExecuteReader();
-            if (reader.Read())
+            try
             {
-                this.Id = ID;
-                this.TempString = reader.GetValue<string>(0);
-                this.WordVariable = reader.GetValue<string>(1);
-                this.WordValue = reader.GetValue<string>(2);
-                this.WordName = reader.GetValue<string>(3);
+                if (reader.Read())
+                {
+                    this.Id = ID;
+                    this.TempString = reader.GetValue<string>(1);
+                    this.WordVariable = reader.GetValue<string>(2);
+                    this.WordValue = reader.GetValue<string>(3);
+                    this.WordName = reader.GetValue<string>(4);
+                }
             }
-            reader.Close();
+            finally { reader.Close(); }
         }
 
         /// <summary>
