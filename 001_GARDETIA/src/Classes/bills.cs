@@ -3,6 +3,7 @@ using GARDETIA.Global;
 using MySql.Data.MySqlClient;
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace GARDETIA.Classes
@@ -43,11 +44,11 @@ namespace GARDETIA.Classes
             try
             {
                 // BuyDate is written as a date only, so the time part of DateTime.Now is dropped.
-                // The doubles use ToString() with the current culture. A culture with a comma
-                // decimal separator writes, for example, 12,5, which MySQL will not read as 12.5.
+                // The doubles use ToString() with the invariant culture, so the decimal separator
+                // is always a point, which MySQL reads correctly.
                 MySQLClass.cmd1.CommandText = " INSERT INTO bills (AccId,DevType,BuyDate,Tel1,DevSource,Price,FPay,NumOfMonths,BStatus) " +
-                    "VALUES (?AccId, ?DevType, '" + this.BuyDate.ToString(HelperVars.DateOnlyFormat) + "', ?Tel1, ?DevSource, '" + this.Price.ToString() + "', '"
-                    + this.FPay.ToString() + "', '" + this.NumOfMonths.ToString() + "', ?BStatus);";
+                    "VALUES (?AccId, ?DevType, '" + this.BuyDate.ToString(HelperVars.DateOnlyFormat) + "', ?Tel1, ?DevSource, '" + this.Price.ToString(CultureInfo.InvariantCulture) + "', '"
+                    + this.FPay.ToString(CultureInfo.InvariantCulture) + "', '" + this.NumOfMonths.ToString() + "', ?BStatus);";
 
                 // This returns the new Id on the same connection. It is read with Convert.ToInt64
                 // because the Id is 64-bit.
@@ -73,7 +74,7 @@ namespace GARDETIA.Classes
                 // deleted bill keeps it deleted unless BStatus was changed.
                 MySQLClass.cmd1.CommandText = " UPDATE bills SET  AccId = ?AccId,  DevType = ?DevType,  BuyDate = '" +
                     this.BuyDate.ToString(HelperVars.DateOnlyFormat) + "',  Tel1 = ?Tel1,  DevSource = ?DevSource" +
-                    ",  Price = '" + this.Price.ToString() + "',  FPay = '" + this.FPay.ToString() + "',  NumOfMonths = '" + this.NumOfMonths.ToString() + "',  BStatus = ?BStatus  WHERE Id = '" + this.Id.ToString() + "';";
+                    ",  Price = '" + this.Price.ToString(CultureInfo.InvariantCulture) + "',  FPay = '" + this.FPay.ToString(CultureInfo.InvariantCulture) + "',  NumOfMonths = '" + this.NumOfMonths.ToString() + "',  BStatus = ?BStatus  WHERE Id = '" + this.Id.ToString() + "';";
                 MySQLClass.cmd1.Parameters.Clear();
                 MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?AccId", this.AccId));
                 MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?DevType", this.DevType));
