@@ -3,6 +3,7 @@ using GARDETIA.Global;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace GARDETIA.Classes
 {
@@ -29,10 +30,10 @@ namespace GARDETIA.Classes
         {
             try
             {
-                // COST uses culture-dependent ToString(), the same as the Bills prices. PDate
+                // COST is written with the invariant culture, so the decimal separator is a dot. PDate
                 // keeps only its date.
                 MySQLClass.cmd1.CommandText = " INSERT INTO billsdet (theId,COST,PDate,PStatus) " +
-                    "VALUES ('" + this.theId.ToString() + "', '" + this.COST.ToString() + "', '" + this.PDate.ToString(HelperVars.DateOnlyFormat) + "', ?PStatus);";
+                    "VALUES ('" + this.theId.ToString() + "', '" + this.COST.ToString(CultureInfo.InvariantCulture) + "', '" + this.PDate.ToString(HelperVars.DateOnlyFormat) + "', ?PStatus);";
 
                 MySQLClass.cmd1.CommandText += "SELECT LAST_INSERT_ID();";
                 MySQLClass.cmd1.Parameters.Clear();
@@ -51,7 +52,7 @@ namespace GARDETIA.Classes
             {
                 // The WHERE clause needs both theId and DetId, so a row cannot be moved to a
                 // different bill.
-                MySQLClass.cmd1.CommandText = " UPDATE billsdet SET  COST = '" + this.COST.ToString() + "',  PDate = '" + this.PDate.ToString(HelperVars.DateOnlyFormat) + "',  PStatus = ?PStatus  WHERE theId = '" + this.theId.ToString() + "' AND detid = '" + this.DetId.ToString() + "';";
+                MySQLClass.cmd1.CommandText = " UPDATE billsdet SET  COST = '" + this.COST.ToString(CultureInfo.InvariantCulture) + "',  PDate = '" + this.PDate.ToString(HelperVars.DateOnlyFormat) + "',  PStatus = ?PStatus  WHERE theId = '" + this.theId.ToString() + "' AND detid = '" + this.DetId.ToString() + "';";
                 MySQLClass.cmd1.Parameters.Clear();
                 MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?PStatus", this.PStatus));
                 MySQLClass.cmd1.ExecuteNonQuery();
