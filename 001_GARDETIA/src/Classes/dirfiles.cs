@@ -340,6 +340,8 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?ID", ID));
             MySqlDataReader read1 = MySQLClass.cmd1.ExecuteReader();
             // Column reads depend on the table's column order, because the query uses SELECT *.
+            try
+            {
             if (read1.Read())
             {
                 dirfile = new DirFiles();
@@ -355,7 +357,8 @@ namespace GARDETIA.Classes
                 dirfile.Description = read1.GetValue<string>(9);
                 dirfile.isActive = read1.GetChar(10);
             }
-            read1.Close();
+            }
+            finally { read1.Close(); }
             return dirfile;
         }
 
@@ -400,9 +403,10 @@ namespace GARDETIA.Classes
                                       @"SELECT dirf.FileId AS 'رقم الملف',dirf.FileString AS 'اسم الملف',Pdirf.FileString AS 'المجلد',dirf.Description AS 'الوصف' " +
                                       "FROM dirfiles AS dirf LEFT JOIN userfilesprivilege AS usrfp ON dirf.FileId = usrfp.FileId " +
                                       "JOIN dirfiles AS Pdirf ON dirf.FileParent= Pdirf.FileId " +
-                                      "WHERE dirf.isActive != 'N' AND IFNULL(usrfp.groupname,'admin') = 'admin' AND IFNULL(usrfp.Privilege,-1) != 0 "
+                                      "WHERE dirf.isActive != 'N' AND IFNULL(usrfp.groupname,?UserTen) = ?UserTen AND IFNULL(usrfp.Privilege,-1) != 0 "
                                        + searchquery + " ORDER BY dirf.FileId ASC; ";
                 MySQLClass.cmd1.Parameters.Clear();
+                MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?UserTen", UserParameter.CurrentUser.UserTen));
                 foreach (MySqlParameter p in searchparams)
                     MySQLClass.cmd1.Parameters.Add(p);
 
