@@ -179,14 +179,14 @@ namespace GARDETIA.Classes
         }
 
         /// <summary>
-        /// Unlike the invoice report, points here use COUNT, which counts linked rows with non-null
-        /// Points rather than summing them. The first column holds the link row Id under the
+        /// As in the invoice report, points here are summed over each employee's linked rows.
+        /// The first column holds the employee Id under the
         /// employee number header.
         /// </summary>
         public static DataTable AllEmployeeNotesDt(string date1, string date2)
         {
             Classes.Database.MySQLClass.cmd1.CommandText =
-        $" SELECT DISTINCT invEmp.id AS '{Functions.getLangStr("EmployeeNumber")}',emp.employeestring AS '{Functions.getLangStr("Employee")}',n.noteid AS '{Functions.getLangStr("Number")}',COUNT(Points) AS 'النقاط',acc.accountstring AS '{Functions.getLangStr("AccountName")}' " + Environment.NewLine +
+        $" SELECT DISTINCT emp.employeeid AS '{Functions.getLangStr("EmployeeNumber")}',emp.employeestring AS '{Functions.getLangStr("Employee")}',n.noteid AS '{Functions.getLangStr("Number")}',SUM(Points) AS 'النقاط',acc.accountstring AS '{Functions.getLangStr("AccountName")}' " + Environment.NewLine +
         " FROM invoiceemployee AS invEmp  " + Environment.NewLine +
         " JOIN Employees AS emp ON emp.employeeid = invEmp.theempid  " + Environment.NewLine +
         " JOIN notes AS n ON n.noteid = invEmp.noteid  " + Environment.NewLine +
