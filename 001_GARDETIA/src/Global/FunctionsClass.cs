@@ -68,12 +68,12 @@ namespace GARDETIA.Global
         }
         /// <summary>
         /// Builds a regular-expression pattern in which alef and ha forms match each other. Blank
-        /// input becomes "." first, and "." is escaped to "[.]" further down.
+        /// input returns "." unescaped, so it matches any value.
         /// </summary>
         public static string StringChangeUsingREGEXP(string theName)
         {
             if (string.IsNullOrWhiteSpace(theName))
-                theName = ".";
+                return ".";
             // Unifies the letter forms and strips spaces, quotes and brackets. Regex
             // metacharacters are then wrapped in [] so they match literally; '|' and '^' are
             // removed.
