@@ -255,7 +255,7 @@ namespace ItemSearcher
         {
             if (left >= 0) this.Left = left;
             // top is measured from the textbox, as with the Top property.
-            if (top >= 0) this.Top = top - _txt.Top;
+            if (top >= 0) this.Top = top;
         }
 
         /// <summary>
@@ -356,7 +356,7 @@ namespace ItemSearcher
             // never reach the text.
             if (e.KeyCode == Keys.Add 
                 || e.KeyCode == Keys.Subtract)
-            { AddSubtractEvent?.Invoke(this, e); e.Handled = true; return; }
+            { AddSubtractEvent?.Invoke(this, e); e.Handled = true; e.SuppressKeyPress = true; return; }
 
             if (_dropPanel == null || !_dropPanel.Visible) return;
             switch (e.KeyCode)
