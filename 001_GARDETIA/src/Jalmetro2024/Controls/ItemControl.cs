@@ -64,12 +64,8 @@ namespace GARDETIA.Jalmetro2024.Controls
                 else ControlsStyle.PanelBackground(PP, ControlsStyle.BackColorVariant.V0, ControlsStyle.ImageVariant.V4);
             }
             // Passes lbl + 1 as the row index, so lbl 0 is passed as 1.
+            // CalcTot, Loaded and the events are set once LoadInvoiceDet has finished loading.
             LoadInvoiceDet(odet, lbl + 1);
-            CalcTot();
-            Loaded = true;
-
-            // Add Events stats here
-            itemControlEvents = new ItemControlEvents(this);
         }
 
         void AddSearcherTextBox()
@@ -93,36 +89,48 @@ namespace GARDETIA.Jalmetro2024.Controls
         }
 
         /// <summary>
-        /// Declared async void, so callers cannot await it. The constructor continues to CalcTot
-        /// and sets Loaded as soon as the first await here yields, before the order data has
-        /// loaded.
+        /// Declared async void, so callers cannot await it. On the first load, CalcTot, Loaded and
+        /// the events are set only after the order data has loaded.
         /// </summary>
         public async void LoadInvoiceDet(OrdersDet odet, long idx)
         {
-            // A null line is replaced with an empty one, so the reads of theItemId below do not
-            // fail.
-            if (odet == null) odet = new OrdersDet();
-            if (odetSubItem == null) odetSubItem = new List<OrdersDet>();
-            OrderDet = odet;
-            await LoadItemData.AddItemsTypes24RunTime(form, odet.theItemId, form.DB24.cmd24);
-
-            if (!JustView)
+            try
             {
-                await itemControlStyle.InitColorANumber(idx);
-                if (!string.IsNullOrWhiteSpace(OrderDet.theItemId)) await itemControlStyle.InitTypes(OrderDet.theItemId);
+                // A null line is replaced with an empty one, so the reads of theItemId below do not
+                // fail.
+                if (odet == null) odet = new OrdersDet();
+                if (odetSubItem == null) odetSubItem = new List<OrdersDet>();
+                OrderDet = odet;
+                await LoadItemData.AddItemsTypes24RunTime(form, odet.theItemId, form.DB24.cmd24);
+
+                if (!JustView)
+                {
+                    await itemControlStyle.InitColorANumber(idx);
+                    if (!string.IsNullOrWhiteSpace(OrderDet.theItemId)) await itemControlStyle.InitTypes(OrderDet.theItemId);
+                }
+
+                await LoadItemData.LoadOrderData(this);
+
+                if (JustView)
+                {
+                    await CalcTot();
+                }
+                else if (string.IsNullOrWhiteSpace(OrderDet.theItemId))
+                {
+                    LNumMenu.RemoveMenu();
+                }
+                else LNumMenu.CreateMenu();
             }
+            catch { }
 
-            await LoadItemData.LoadOrderData(this);
-
-            if (JustView)
+            if (itemControlEvents == null)
             {
                 await CalcTot();
+                Loaded = true;
+
+                // Add Events stats here
+                itemControlEvents = new ItemControlEvents(this);
             }
-            else if (string.IsNullOrWhiteSpace(OrderDet.theItemId))
-            {
-                LNumMenu.RemoveMenu();
-            }
-            else LNumMenu.CreateMenu();
         }
 
         public OrdersDet GetInvoiceDet()
