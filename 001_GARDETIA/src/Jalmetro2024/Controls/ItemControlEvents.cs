@@ -310,7 +310,7 @@ namespace GARDETIA.Jalmetro2024.Controls
         {
             // The size panel opens only for the "ShoesSet" type, compared against the localized
             // text. After it closes the totals are recalculated and focus returns to quantity.
-            if (this.itemControl.cmb_ShoesType.SelectedItem.ToString() == Functions.getLangStr("ShoesSet")
+            if (this.itemControl.cmb_ShoesType.SelectedItem?.ToString() == Functions.getLangStr("ShoesSet")
                 && this.itemControl.Loaded)
             {
                 new SizePanel(this.itemControl).ShowDialog();
