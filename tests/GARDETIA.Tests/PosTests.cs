@@ -156,6 +156,15 @@ namespace Tests
                     "FROM moneydet WHERE theAccountId IN ('1201', '2101', '4101', '4102');");
             Assert.Equal("7.70 1201:7.70/0.00 2101:0.00/0.70 4101:0.00/10.00 4102:3.00/0.00", Saved());
 
+            // The entry of a return with the same discount and tax balances too.
+            foreach (var op in new[] { GARDETIA.Jalmetro2024.Global24.OpType.ReturnSell, GARDETIA.Jalmetro2024.Global24.OpType.ReturnBuy })
+            {
+                pos.opType = op;
+                Assert.True(Run(GARDETIA.Jalmetro2024.Helper24.Helpers.MoneyHelper.PutMoneyData(pos)));
+                Assert.Equal(pos.money.MoneyDetailList.Sum(d => d.MoneyPos), pos.money.MoneyDetailList.Sum(d => d.MoneyNeg), 2);
+            }
+            pos.opType = GARDETIA.Jalmetro2024.Global24.OpType.Sell;
+
             // Each change recomputes the net from the lines; the second save updates the same rows.
             pos.txt_DiscValue.Text = "1";
             Pump(() => pos.txt_TAmount.Text == "9.90");
