@@ -318,7 +318,6 @@ namespace GARDETIA.Classes
                     row[2] = r.GetValue<string>(2).ToString();
                     dt.Rows.Add(row);
                 }
-                r.Close();
             }
             finally
             {

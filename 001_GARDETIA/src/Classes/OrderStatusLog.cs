@@ -151,10 +151,7 @@ namespace GARDETIA.Classes
 
       string inList = AddListParameters(cmdtemp, orderids);
       if (inList == "")
-      {
-        cmdtemp.Parameters.Clear();
         return "";
-      }
       cmdtemp.CommandText = "SELECT max(id) FROM orderstatuslog where orderid in (" + inList + ");";
       MySqlDataReader mySqlDataReader = cmdtemp.ExecuteReader();
       try

@@ -215,12 +215,13 @@ namespace CydeLio.Classes
 
             if (type.StartsWith("InOut") || type.StartsWith("All"))
             {
-                if (!type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim().Equals(""))
+                var accType = type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim();
+                if (!accType.Equals(""))
                 {
                     // The account filter here is a scalar subquery with LIMIT 1, so only the first
                     // matching account detail of a voucher is compared.
-                    string _acctyp = Accounts.RetreiveAccountType(type.Substring(type.StartsWith("InOut") ? 5 : 3));
-                    AddMoneyParam(MySQLClass.Localcmd, "@mAccType", type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim());
+                    string _acctyp = Accounts.RetreiveAccountType(accType);
+                    AddMoneyParam(MySQLClass.Localcmd, "@mAccType", accType);
                     _InOutIndxAcc = @" AND IFNULL((SELECT " + (int.Parse(_acctyp) != 2 ? @" ac.accountid " : " ac.parentid ") + Environment.NewLine
                         + " FROM moneydet AS d JOIN money AS m ON m.moneyid = d.moneyid " + Environment.NewLine
                         + " JOIN accounts AS ac ON ac.accountid = theaccountid " + Environment.NewLine
@@ -309,9 +310,10 @@ namespace CydeLio.Classes
 
             if (type.StartsWith("InOut") || type.StartsWith("All"))
             {
-                if (!type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim().Equals(""))
+                var accType = type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim();
+                if (!accType.Equals(""))
                 {
-                    AddMoneyParam(MySQLClass.Localcmd, "@mAccType", type.Substring(type.StartsWith("InOut") ? 5 : 3).Trim());
+                    AddMoneyParam(MySQLClass.Localcmd, "@mAccType", accType);
                     _InOutIndxAcc = @" AND IFNULL((SELECT ac.accountid "
                                   + @" FROM moneydet AS d JOIN money AS m ON m.moneyid = d.moneyid "
                                   + @" JOIN accounts AS ac ON ac.accountid = theaccountid "
