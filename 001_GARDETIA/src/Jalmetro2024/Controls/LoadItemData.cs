@@ -79,8 +79,8 @@ namespace GARDETIA.Jalmetro2024.Controls
                 await Global.OFunctions.isRoundAluminum(itemControl);
             }
             // These loaders each look up ItemIdType by the current item id, so that entry must
-            // already be cached; with an empty item id the lookups would fail. LoadDateItem runs
-            // before LoadSerialItem, and both write the serial fields.
+            // already be cached; an empty item id finds the empty entry that FormContext keeps.
+            // LoadDateItem runs before LoadSerialItem, and both write the serial fields.
             await LoadBonus(itemControl);
             await LoadDateItem(itemControl);
             await LoadSerialItem(itemControl);
@@ -109,14 +109,14 @@ namespace GARDETIA.Jalmetro2024.Controls
                 // units only. Example: price 10, quantity 12, bonus 2 gives 10 * 12 / 10 = 12 per
                 // paid unit. Quantity and bonus equal gives infinity, zero over zero gives NaN;
                 // both fall back to 0.
-                var priceVal = itemControl.OrderDet.Price * Math.Abs(itemControl.OrderDet.Quantity) / (Math.Abs(itemControl.OrderDet.Quantity) - itemControl.OrderDet.Col2);
+                var priceVal = itemControl.OrderDet.Price * Math.Abs(itemControl.OrderDet.Quantity) / (Math.Abs(itemControl.OrderDet.Quantity) - Math.Abs(itemControl.OrderDet.Col2));
                 // Only positive infinity is caught here; a negative result passes through
                 // unchanged.
                 if (double.IsNaN(priceVal) || priceVal == double.PositiveInfinity)
                     priceVal = 0;
                 // The price was already divided by the currency value in LoadOrderData, so it is
-                // divided again here, and a currency value of 0 is not guarded on this path.
-                itemControl.txt_PriceVal.Text = (priceVal / itemControl.form.Crr.CurrVal).ToString();
+                // shown as is here.
+                itemControl.txt_PriceVal.Text = priceVal.ToString();
             }
             else
                 itemControl.txt_Bonus.Text = "0";
