@@ -245,13 +245,13 @@ namespace GARDETIA.Jalmetro2024.Controls.SubItemAlmFolder
 
             if (subitem != null || sitemcustom != null)
             {
-                // A per-parent custom value wins only when it is nonzero. Otherwise the base
-                // sub-item value is used.
-                txt_Height.Text = (sitemcustom != null && sitemcustom.height != 0)
+                // A per-parent custom value wins when it is nonzero or when there is no base
+                // sub-item. Otherwise the base sub-item value is used.
+                txt_Height.Text = (sitemcustom != null && (sitemcustom.height != 0 || subitem == null))
                     ? sitemcustom.height.ToString()
                     : subitem.height.ToString();
 
-                txt_Weight.Text = (sitemcustom != null && sitemcustom.weight != 0)
+                txt_Weight.Text = (sitemcustom != null && (sitemcustom.weight != 0 || subitem == null))
                     ? sitemcustom.weight.ToString()
                     : subitem.weight.ToString();
 
