@@ -181,8 +181,8 @@ public class SubItemAlmFunc
 
     /// <summary>
     /// Returns (true, null) when the quantity is available. Otherwise it returns false with Red
-    /// when the stock alone falls short, Orange when stock plus reserved falls short, and
-    /// DarkSalmon when stock plus reserved plus ordered falls short. Any failure gives (false,
+    /// when the stock alone falls short, Orange when stock less reserved falls short, and
+    /// DarkSalmon when stock less reserved and ordered falls short. Any failure gives (false,
     /// null).
     /// </summary>
     public static async Task<Tuple<bool, Color?>> GetProfileItemQuantity(POSFORM form, string subitemid,string ParentItemId,
@@ -214,11 +214,12 @@ public class SubItemAlmFunc
                 var InvDetQnt = InvoicesDetProfiles.GetQuantity(subitemid, ParentItemId,
                     form.formType == FormType.Invoice && form.ProcessType == ProcessType.Edit ? form.invoice.InvoiceId.ToString() : "",
                     ColorString, form.DB24.cmd24);
-                // The tests widen step by step. For example, with stock 5, reserved 3 and ordered
-                // 2, a request of 7 gives Orange and a request of 9 gives DarkSalmon.
+                // Reserved and ordered are the order lines' outgoing quantities, so they narrow the
+                // stock step by step. For example, with stock 10, reserved 3 and ordered 2, a
+                // request of 11 gives Red, 8 gives Orange, 6 gives DarkSalmon and 5 passes.
                 if (RequeredQnt > InvDetQnt) return new Tuple<bool, Color?>((false), Color.Red);
-                if (RequeredQnt > InvDetQnt + OdetQntReserved) return new Tuple<bool, Color?>((false), Color.Orange);
-                if (RequeredQnt > InvDetQnt + OdetQntReserved + DetOrderQnt) return new Tuple<bool, Color?>((false), Color.DarkSalmon);
+                if (RequeredQnt > InvDetQnt - OdetQntReserved) return new Tuple<bool, Color?>((false), Color.Orange);
+                if (RequeredQnt > InvDetQnt - OdetQntReserved - DetOrderQnt) return new Tuple<bool, Color?>((false), Color.DarkSalmon);
                 return new Tuple<bool, Color?>((true), null);
             }
 
@@ -237,8 +238,8 @@ public class SubItemAlmFunc
                                 (string.IsNullOrWhiteSpace(SizeString) || det.Size == SizeString))
                             .Sum(itt => itt.Quantity));
                     if (OrderQnt - RequeredQnt > InvDetQnt) return new Tuple<bool, Color?>((false), Color.Red);
-                    if (OrderQnt - RequeredQnt > InvDetQnt + OdetQntReserved) return new Tuple<bool, Color?>((false), Color.Orange);
-                    if (OrderQnt - RequeredQnt > InvDetQnt + OdetQntReserved + DetOrderQnt) return new Tuple<bool, Color?>((false), Color.DarkSalmon);
+                    if (OrderQnt - RequeredQnt > InvDetQnt - OdetQntReserved) return new Tuple<bool, Color?>((false), Color.Orange);
+                    if (OrderQnt - RequeredQnt > InvDetQnt - OdetQntReserved - DetOrderQnt) return new Tuple<bool, Color?>((false), Color.DarkSalmon);
                     return new Tuple<bool, Color?>((true), null);
                 }
             }
