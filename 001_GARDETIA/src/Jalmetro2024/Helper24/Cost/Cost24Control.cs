@@ -230,6 +230,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Cost
                 txt_NegVal.Text = ("0.0");
                 // A fresh Cost24 has Id 0, so the row counts as unsaved again.
                 cost24 = new Cost24();
+                cost24.FormType = form.formType;
                 this.ChangeBackGround();
             }
         }
