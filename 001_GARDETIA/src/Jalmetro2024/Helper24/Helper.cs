@@ -278,6 +278,8 @@ namespace GARDETIA.Jalmetro2024.Helper24
             {
                 ListReady = new List<OrdersDet>();
                 ListNotReady = new List<OrdersDet>();
+                Ready = true;
+                NotReady = true;
                 for (int i = 0; i < form.order.OrderDetailList.Count; i++)
                 {
                     OrdersDet odet = form.order.OrderDetailList[i];
@@ -331,7 +333,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
                                 // -1 = -6.
                                 ok.Quantity = (Math.Abs(ok.Quantity) - Math.Abs(partDet.Quantity)) * MulBy;
                                 if (ok.Quantity == 0)
-                                    form.order.OrderDetailList.Remove(partDet);
+                                    form.order.OrderDetailList.Remove(ok);
                             }
 
 
