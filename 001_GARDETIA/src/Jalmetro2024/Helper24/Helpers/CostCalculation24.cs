@@ -75,11 +75,11 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                         // Value share: with a cost of 50 and total value 1000, a line worth 200
                         // gets 10, spread over its quantity.
                         double ItemPercentage = ItemTotalVal / AbsValQTotal;
-                        it.Price += ItemPercentage * CostVal / it.Quantity;
+                        it.Price += ItemPercentage * CostVal / Math.Abs(it.Quantity);
                     }
 
-                    // A zero total turns the division into NaN, which is reset to a price of 0.
-                    if (double.IsNaN(it.Price))
+                    // A zero total turns the division into NaN or Infinity, which is reset to a price of 0.
+                    if (double.IsNaN(it.Price) || double.IsInfinity(it.Price))
                     {
                         it.Price = 0;
                     }
