@@ -43,6 +43,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
         public async Task<bool?> BuyLinking()
         {
             if (form.opType != OpType.Buy || form.formType != FormType.Invoice) return true;
+            BuyCostLinkList.Clear();
             var listItemSerial = await GetSerials();
             try
             {
@@ -189,8 +190,10 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
             double quantityToSell = !string.IsNullOrWhiteSpace(SerialString) ? 1 : Math.Abs(det.Quantity);
             if (quantityToSell > 0)
             {
-                foreach (var BuyCostLink in CostLinkList)
+                foreach (var fetchedLink in CostLinkList)
                 {
+                    // A lot already taken by an earlier line is reused, so its lowered quantity counts.
+                    var BuyCostLink = BuyCostLinkList.Find(it => it.Id == fetchedLink.Id) ?? fetchedLink;
                     if (quantityToSell <= 0)
                         break;
 
@@ -308,8 +311,9 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
             double quantityToSell = !string.IsNullOrWhiteSpace(SerialString) ? 1 : Math.Abs(det.Quantity);
             if (quantityToSell > 0)
             {
-                foreach (var BuyCostLink in CostLinkList)
+                foreach (var fetchedLink in CostLinkList)
                 {
+                    var BuyCostLink = SellCostLinkList.Find(it => it.Id == fetchedLink.Id) ?? fetchedLink;
                     if (quantityToSell <= 0)
                         break;
 
@@ -418,8 +422,9 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
             double quantityToSell = !string.IsNullOrWhiteSpace(SerialString) ? 1 : Math.Abs(det.Quantity);
             if (quantityToSell > 0)
             {
-                foreach (var BuyCostLink in CostLinkList)
+                foreach (var fetchedLink in CostLinkList)
                 {
+                    var BuyCostLink = BuyCostLinkList.Find(it => it.Id == fetchedLink.Id) ?? fetchedLink;
                     if (quantityToSell <= 0)
                         break;
 
@@ -549,6 +554,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                 return;
             }
             form.totalCost = 0;
+            var closeStarted = false;
             try
             {
                 if (IsInvoiceClosed(form))
@@ -601,6 +607,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                     await RollBackCostLinking();
                     return;
                 }
+                closeStarted = true;
                 if (!await ChangeInvoiceStateClose())
                 {
                     await RollBackCostLinking();
@@ -616,11 +623,19 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                     BeautifulDialog.ShowError("خطأ", "مشكلة عمل القيود");
                     return;
                 }
+                closeStarted = false;
                 await StyleAndDefault.InvoiceClosedStyle(form);
                 BeautifulDialog.Show("رسالة", "تم إغلاق الفاتورة بنجاح", DialogType.Success, false);
             }
-            catch
-            {}
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+                if (closeStarted)
+                {
+                    await RollBackInERROR();
+                    form.isError = false;
+                }
+            }
         }
 
         /// <summary>
@@ -634,7 +649,10 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                 {
                     return true;
                 }
-                return await invoiceclosed.DeleteAsync(form.DB24.cmd24);
+                var deleted = await invoiceclosed.DeleteAsync(form.DB24.cmd24);
+                if (deleted)
+                    invoiceclosed = null;
+                return deleted;
             }
             catch(Exception ex)
             {
