@@ -3,6 +3,7 @@ using GARDETIA.Jalmetro2024.Global24;
 using GARDETIA.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Serialization;
 using System.Runtime.Versioning;
 
 namespace GARDETIA.Jalmetro2024.Helper24.Helpers
@@ -196,7 +197,35 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                Formatting = Formatting.None,
                ReferenceLoopHandling = ReferenceLoopHandling.Ignore, // Ignore parent object when there is a reference loop. Instead of serialize it again and again.
                Converters = { new ColorJsonConverter(), new ObjectConverter(),new StringEnumConverter() }, // Add converter for converting Object type
+               SerializationBinder = new InvoiceTypeBinder(), // Restrict embedded type names to known data types.
            };
+
+        private sealed class InvoiceTypeBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!IsAllowed(type))
+                    throw new JsonSerializationException($"Type {typeName} is not allowed.");
+                return type;
+            }
+
+            static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType)
+                {
+                    var def = type.GetGenericTypeDefinition();
+                    if (def != typeof(List<>) && def != typeof(Dictionary<,>) && def != typeof(Nullable<>) && !(def.Namespace ?? "").StartsWith("GARDETIA"))
+                        return false;
+                    return type.GetGenericArguments().All(IsAllowed);
+                }
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)
+                    || type == typeof(DateTimeOffset) || type == typeof(TimeSpan) || type == typeof(Guid) || type == typeof(object)
+                    || type == typeof(System.Drawing.Color) || (type.Namespace ?? "").StartsWith("GARDETIA");
+            }
+        }
 
         public static void OpenNotTmpFiles(MainForm mainform)
         {
