@@ -63,8 +63,7 @@ namespace GARDETIA.Jalmetro2024.Helper24
             PPOrder.Visible = true;
             ControlsStyle.PanelBackground(PPOrder, 1, 4);
             LoadOrderData();
-            // Neither call awaits anything, so the image request finishes or fails before the
-            // constructor returns.
+            // The image request runs in the background and sets the picture when it finishes.
             GetImage();
         }
         private async System.Threading.Tasks.Task GetImage()
@@ -81,10 +80,13 @@ namespace GARDETIA.Jalmetro2024.Helper24
                 // Any request or decode failure leaves the picture empty.
                 try
                 {
-                    using (var response = request.GetResponse())
+                    using (var response = await System.Threading.Tasks.Task.Run(() => request.GetResponse()))
                     using (var stream = response.GetResponseStream())
                     {
-                        Image image = Image.FromStream(stream);
+                        var buffer = new System.IO.MemoryStream();
+                        await stream.CopyToAsync(buffer);
+                        buffer.Position = 0;
+                        Image image = Image.FromStream(buffer);
                         UpdateImage(image);
                         return;
                     }

@@ -356,11 +356,14 @@ namespace GARDETIA.Jalmetro2024.Controls.SubItemAlmFolder
                 try
                 {
                     // code for get response
-                    using (WebResponse response = request.GetResponse())
+                    using (WebResponse response = await Task.Run(() => request.GetResponse()))
                     {
                         using (Stream stream = response.GetResponseStream())
                         {
-                            Pic_img.Image = System.Drawing.Image.FromStream(stream);
+                            var buffer = new MemoryStream();
+                            await stream.CopyToAsync(buffer);
+                            buffer.Position = 0;
+                            Pic_img.Image = System.Drawing.Image.FromStream(buffer);
                         }
                     }
                 }
