@@ -123,11 +123,11 @@ namespace GARDETIA.Jalmetro2024.Helper24
             }
 
             double newprice = Price;
-            // This multiplies by Quantity a second time when an equivalent was loaded, e.g. 5
-            // becomes 60, then 720 with Quantity 12.
+            // Price is already at the unit level when an equivalent was loaded, e.g. 5 becomes 60
+            // with Quantity 12.
             if (UnitId > 0 && uniteq != null)
             {
-                newprice = newprice * uniteq.Quantity;
+                newprice = Price;
             }
 
             PriceLists pr = new PriceLists();
