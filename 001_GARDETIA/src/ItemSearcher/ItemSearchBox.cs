@@ -668,7 +668,7 @@ namespace ItemSearcher
         /// Invariant culture is used so decimal points from the database parse the same on every
         /// locale. Values that cannot be parsed become 0.
         /// </summary>
-        static double SafeDouble(object v) => double.TryParse(v?.ToString(), System.Globalization.NumberStyles.Any,
+        static double SafeDouble(object v) => double.TryParse(Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Any,
                                                                System.Globalization.CultureInfo.InvariantCulture, out double d) ? d : 0;
 
         // ── Owner-draw row ────────────────────────────────────────────────────

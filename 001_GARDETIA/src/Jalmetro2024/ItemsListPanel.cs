@@ -131,9 +131,13 @@ public class ItemsListPanel
         // Layout stays suspended while all buttons are built and added in one AddRange, so the
         // panel lays out once instead of once per button.
         _flp.SuspendLayout();
-        // Clear removes the old buttons without disposing them; their delayed colour reset checks
+        // Clear removes the old buttons, which are then disposed; their delayed colour reset checks
         // IsDisposed before invoking.
+        var oldButtons = new Control[_flp.Controls.Count];
+        _flp.Controls.CopyTo(oldButtons, 0);
         _flp.Controls.Clear();
+        foreach (var old in oldButtons)
+            old.Dispose();
 
         var buttons = new Control[items.Count];
         for (int i = 0; i < items.Count; i++)
@@ -264,6 +268,8 @@ public class ItemsListPanel
             { Name = "colQty", HeaderText = "الكمية", Width = 70, ReadOnly = false });
         _dgv.Columns.Add(new DataGridViewTextBoxColumn
             { Name = "colTotal", HeaderText = "الإجمالي", Width = 90, ReadOnly = true });
+        foreach (DataGridViewColumn col in _dgv.Columns)
+            col.SortMode = DataGridViewColumnSortMode.NotSortable;
 
         // حذف الصف
         _dgv.KeyDown += (s, e) =>
@@ -414,11 +420,11 @@ public class ItemsListPanel
     private static int SafeInt(object? v) => int.TryParse(v?.ToString(), out var i) ? i : 0;
 
     /// <summary>
-    /// Any number style in invariant culture, so "12.50" parses the same on any machine locale;
-    /// unparsable or null values become 0.
+    /// Formatted and parsed with any number style in invariant culture, so 12.50 reads the same on
+    /// any machine locale; unparsable or null values become 0.
     /// </summary>
     private static double SafeDouble(object? v) =>
-        double.TryParse(v?.ToString(), System.Globalization.NumberStyles.Any,
+        double.TryParse(Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Any,
             System.Globalization.CultureInfo.InvariantCulture, out var d) ? d : 0;
 
     // ---- مودل داخلي للسلة ----
