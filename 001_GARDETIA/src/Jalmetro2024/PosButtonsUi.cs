@@ -16,6 +16,9 @@ namespace GARDETIA.Jalmetro2024
         // cleaned up when the form closes.
         static readonly Dictionary<Form, List<KeyEventHandler>> _handlers = [];
 
+        // The handler most recently attached for each panel, so a rebuild replaces it.
+        static readonly Dictionary<Control, (Form Form, KeyEventHandler Handler)> _panelHandlers = [];
+
         public static void Build(TableLayoutPanel tlp, List<POSButtons> buttons, Action<POSButtons> onClick)
         {
             // An empty or null list returns early, leaving the panel's existing buttons and
@@ -108,6 +111,16 @@ namespace GARDETIA.Jalmetro2024
 
         static void AttachKeyHandler(Control tlp, List<POSButtons> buttons, Action<POSButtons> onClick)
         {
+            if (_panelHandlers.TryGetValue(tlp, out (Form Form, KeyEventHandler Handler) prev))
+            {
+                prev.Form.KeyDown -= prev.Handler;
+                if (_handlers.TryGetValue(prev.Form, out List<KeyEventHandler> prevList))
+                {
+                    prevList.Remove(prev.Handler);
+                }
+                _panelHandlers.Remove(tlp);
+            }
+
             // A panel not yet placed on a Form gets no hotkeys, so Build must run after the panel
             // is parented.
             if (tlp.TopLevelControl is not Form topLevel)
@@ -139,7 +152,7 @@ namespace GARDETIA.Jalmetro2024
 
             KeyEventHandler handler = (sender, e) =>
             {
-                if (!map.ContainsKey(e.KeyCode))
+                if (!map.ContainsKey(e.KeyData))
                 {
                     return;
                 }
@@ -159,7 +172,7 @@ namespace GARDETIA.Jalmetro2024
                 // so a focused textbox does not receive the character.
                 e.Handled = true;
                 e.SuppressKeyPress = true;
-                onClick(map[e.KeyCode]);
+                onClick(map[e.KeyData]);
             };
 
             if (!_handlers.ContainsKey(topLevel))
@@ -171,12 +184,14 @@ namespace GARDETIA.Jalmetro2024
 
             _handlers[topLevel].Add(handler);
             topLevel.KeyDown += handler;
+            _panelHandlers[tlp] = (topLevel, handler);
 
-            // Each Build adds another handler; it is removed when this panel is disposed or the
-            // form closes.
+            // Each Build replaces the panel's previous handler; it is removed when this panel is
+            // disposed or the form closes.
             tlp.Disposed += (s, e) =>
             {
                 topLevel.KeyDown -= handler;
+                _panelHandlers.Remove(tlp);
                 // After DetachAll has removed the form's entry, this lookup fails and only the
                 // event unsubscription applies.
                 if (_handlers.TryGetValue(topLevel, out List<KeyEventHandler> handlers))
