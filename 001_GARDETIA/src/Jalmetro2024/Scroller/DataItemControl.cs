@@ -48,7 +48,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
 								BeautifulDialog.ShowError("خطأ", "لا يوجد كميات كافية", RightToLeft.Yes);
 								return false;
 							}
-							if (serial.Quantity > Math.Abs(OSerial.Quantity))
+							if (Math.Abs(OSerial.Quantity) > serial.Quantity)
 							{
 								BeautifulDialog.ShowError("خطأ", "الكمية المطلوبة أكبر من الموجودة", RightToLeft.Yes);
 								return false;
