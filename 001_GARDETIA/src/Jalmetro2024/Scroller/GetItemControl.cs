@@ -87,8 +87,8 @@ namespace GARDETIA.Jalmetro2024.Scroller
                     odet.Price *= scroller.form.Crr.CurrVal == 0 ? 1 : scroller.form.Crr.CurrVal;
                     Jalmetro2024.Global24.StaticVars.LogStage(scroller.form, "Start ", "getOrdersDets GetBonus() " + odet.theItemId);
                     // This runs after the currency conversion. GetBonus then replaces the price
-                    // with TotPrice spread over the paid plus bonus quantity, and that TotPrice is
-                    // not converted here.
+                    // with TotPrice spread over the paid plus bonus quantity, and converts that
+                    // price itself.
                     await GetBonus(scroller, dic, odet);
                     Jalmetro2024.Global24.StaticVars.LogStage(scroller.form, "End ", "getOrdersDets GetBonus()" + odet.theItemId);
                     
@@ -239,7 +239,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
             {
                 TotPrice = 0;
             }
-            odet.Price = TotPrice;
+            odet.Price = TotPrice * (scroller.form.Crr.CurrVal == 0 ? 1 : scroller.form.Crr.CurrVal);
             int sign = scroller.form.opType == Jalmetro2024.Global24.OpType.Sell || scroller.form.opType == Jalmetro2024.Global24.OpType.ReturnBuy ? -1 : 1;
             odet.Quantity *= sign;
 
@@ -336,7 +336,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
                         {
                             ODicItemSerialList.Add(listorder.Count + 1, new List<Classes.OrderItemSerial>());
                         }
-                        ODicItemSerialList[listorder.Count + 1].Add(item);
+                        ODicItemSerialList[listorder.Count + 1].Add(its);
                     }
                 }
             }
@@ -368,7 +368,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
                         {
                             DicItemSerialList.Add(listorder.Count + 1, new List<Classes.ItemSerialNew>());
                         }
-                        DicItemSerialList[listorder.Count + 1].Add(item);
+                        DicItemSerialList[listorder.Count + 1].Add(its);
                     }
                 }
 
