@@ -654,7 +654,11 @@ namespace GARDETIA
                 this.isWarning = false;
                 return true;
             }
-            catch { }
+            catch (Exception ex)
+            {
+                this.isError = true;
+                Global24.Messages.ShowError(this, ex.Message);
+            }
             finally { this.OperationRunning = false; }
             // Reached only when an exception was caught.
             return false;
