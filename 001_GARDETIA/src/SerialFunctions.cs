@@ -106,8 +106,10 @@ namespace GARDETIA
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Global24.Messages.ShowError(form, ex.Message, true);
+                form.isError = true;
             }
             Global24.StaticVars.LogStage(form, "End ", "CheckSerialQuantityDate");
         }
