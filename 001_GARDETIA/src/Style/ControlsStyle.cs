@@ -790,8 +790,8 @@ namespace GARDETIA.Style
                         if (colsort != null && sortOrder != SortOrder.None)
                         {
                             ListSortDirection ls = (sortOrder == SortOrder.Ascending) ? ListSortDirection.Ascending : ListSortDirection.Descending;
-                            dgv.Sort(dgv.Columns[colsort.HeaderText], ls);
-                            dgv.Columns[colsort.HeaderText].HeaderCell.SortGlyphDirection = (ls == ListSortDirection.Ascending) ? SortOrder.Ascending : SortOrder.Descending;
+                            dgv.Sort(dgv.Columns[colsort.Name], ls);
+                            dgv.Columns[colsort.Name].HeaderCell.SortGlyphDirection = (ls == ListSortDirection.Ascending) ? SortOrder.Ascending : SortOrder.Descending;
                         }
 
                         selectedRow.ForEach(it =>
