@@ -18,6 +18,7 @@ namespace GARDETIA.Style
         private bool Searcher;
         private bool SingleChoice;
         private CheckBox lastChecked;
+        private List<int> ListOrigIdx;
         int CountTxt = 0;
         public const int WM_NCLBUTTONDOWN = 0xA1;
         public const int HT_CAPTION = 0x2;
@@ -171,7 +172,7 @@ namespace GARDETIA.Style
                 {
                     AddCheckBoxNew(ListItemStr[i], ListItemIds[i],       
                         i < ListTextBoxVal.Count ? ListTextBoxVal[i] : "",
-                        i);
+                        ListOrigIdx != null ? ListOrigIdx[i] : i);
                 }
             }
             else if (ListItemIds == null)
@@ -263,6 +264,7 @@ namespace GARDETIA.Style
             if (selectedList.Count() > 0 && selectedList.Contains(chk.Tag.ToString()))
             {
                 chk.Checked = true;
+                if (SingleChoice) lastChecked = chk;
             }
             else
             {
@@ -544,6 +546,7 @@ namespace GARDETIA.Style
                     List<string> ListItemStrTemp = new List<string>();
                     List<string> ListItemIdsTemp = new List<string>();
                     List<string> ListTextBoxValTemp = new List<string>();
+                    ListOrigIdx = new List<int>();
                     for (int i = 0; i < ListItemStr.Count; i++)
                     {
                         // Case-sensitive substring match on the full item text, including any
@@ -551,13 +554,14 @@ namespace GARDETIA.Style
                         if (ListItemStr[i].Contains(txt_Searcher.Text))
                         {
                             ListItemStrTemp.Add(ListItemStr[i]);
+                            ListOrigIdx.Add(i);
                             if (ListItemIds != null)
                             {
                                 ListItemIdsTemp.Add(ListItemIds[i]);
                             }
                             if(ListTextBoxVal!=null)
                             {
-                                ListTextBoxValTemp.Add(ListTextBoxVal[i]);
+                                ListTextBoxValTemp.Add(i < ListTextBoxVal.Count ? ListTextBoxVal[i] : "");
                             }
                         }
                     }
@@ -569,6 +573,7 @@ namespace GARDETIA.Style
                 }
                 else
                 {
+                    ListOrigIdx = null;
                     filldata(ListItemStr, ListItemIds, ListTextBoxVal);
                 }
             }
