@@ -120,14 +120,16 @@ namespace GARDETIA.Style
                 }
             }
 
-            // The box grows by 130 while the form and the OK button move by 100. btn_Cancel is not
-            // moved here.
+            // The box grows by 130, and the form, the panel and both buttons grow or move by the
+            // same amount.
             if (multiline)
             {
                 txt_ItemStr.Multiline = true;
                 txt_ItemStr.Height += 130;
-                this.Height += 100;
-                btn_Ok.Top += 100;
+                this.Height += 130;
+                PP.Height += 130;
+                btn_Ok.Top += 130;
+                btn_Cancel.Top += 130;
                 txt_ItemStr.ScrollBars = ScrollBars.Vertical;
             }
 
