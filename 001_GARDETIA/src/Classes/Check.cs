@@ -79,6 +79,10 @@ namespace GARDETIA.Classes {
             return false;
         }
         //---------
+        private static string Esc(string s) {
+            return s == null ? "" : MySql.Data.MySqlClient.MySqlHelper.EscapeString(s);
+        }
+        //---------
         public bool Insert(long moneyId) {
             try {
                 _MoneyId = moneyId;
@@ -91,7 +95,7 @@ namespace GARDETIA.Classes {
                     global::GARDETIA.Global.Functions.setval(global::GARDETIA.Classes.Database.MySQLClass.cmd1, "status", Global.Enums.CheckDetailStatus.InClosed.ToString(), "checksdet", "CheckId", CheckId.ToString());
                 }
                 Database.MySQLClass.cmd1.CommandText = "START TRANSACTION;";
-                Database.MySQLClass.cmd1.CommandText = Database.MySQLClass.cmd1.CommandText + "INSERT INTO checksdet VALUES (NULL," + MoneyId.ToString() + ",'" + Status + "','" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + CheckValue.ToString() + ",'" + ChID + "'," + BankId.ToString() + ",'" + CheckString + "','" + CheckNote + "','" + CheckBack + "','" + BranchBank + "','" + Returned + "','" + AccountOwnerNo + "'," + RefId.ToString() + ");";
+                Database.MySQLClass.cmd1.CommandText = Database.MySQLClass.cmd1.CommandText + "INSERT INTO checksdet VALUES (NULL," + MoneyId.ToString() + ",'" + Esc(Status) + "','" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + CheckValue.ToString() + ",'" + Esc(ChID) + "'," + BankId.ToString() + ",'" + Esc(CheckString) + "','" + Esc(CheckNote) + "','" + Esc(CheckBack) + "','" + Esc(BranchBank) + "','" + Esc(Returned) + "','" + Esc(AccountOwnerNo) + "'," + RefId.ToString() + ");";
                 Database.MySQLClass.cmd1.CommandText = Database.MySQLClass.cmd1.CommandText + "SELECT LAST_INSERT_ID();";
                 CheckId = Convert.ToInt64(Database.MySQLClass.cmd1.ExecuteScalar());
       
@@ -118,7 +122,7 @@ namespace GARDETIA.Classes {
         public bool Update() {
             try {
                 Database.MySQLClass.cmd1.CommandText = "START TRANSACTION;";
-                Database.MySQLClass.cmd1.CommandText = Database.MySQLClass.cmd1.CommandText + "UPDATE checksdet SET MoneyId = '" + MoneyId.ToString() + "'," + "Status = '" + Status + "'," + "CheckDate = '" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + "CheckValue = '" + CheckValue.ToString() + "'," + "ChID = '" + ChID + "'," + "BankId = '" + BankId.ToString() + "'," + "CheckString = '" + CheckString + "'," + "CheckNote = '" + CheckNote + "'," + "CheckBack = '" + CheckBack + "'," + "BranchBank = '" + BranchBank + "'," + "Returned = '" + Returned + "'," + "AccountOwnerNo = '" + AccountOwnerNo + "'," + "RefId = '" + RefId.ToString() + "' WHERE CheckId = '" + CheckId.ToString() + "';";
+                Database.MySQLClass.cmd1.CommandText = Database.MySQLClass.cmd1.CommandText + "UPDATE checksdet SET MoneyId = '" + MoneyId.ToString() + "'," + "Status = '" + Esc(Status) + "'," + "CheckDate = '" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + "CheckValue = '" + CheckValue.ToString() + "'," + "ChID = '" + Esc(ChID) + "'," + "BankId = '" + BankId.ToString() + "'," + "CheckString = '" + Esc(CheckString) + "'," + "CheckNote = '" + Esc(CheckNote) + "'," + "CheckBack = '" + Esc(CheckBack) + "'," + "BranchBank = '" + Esc(BranchBank) + "'," + "Returned = '" + Esc(Returned) + "'," + "AccountOwnerNo = '" + Esc(AccountOwnerNo) + "'," + "RefId = '" + RefId.ToString() + "' WHERE CheckId = '" + CheckId.ToString() + "';";
                 Database.MySQLClass.cmd1.CommandText = Database.MySQLClass.cmd1.CommandText + "COMMIT;";
                 Database.MySQLClass.cmd1.ExecuteNonQuery();
 
@@ -165,7 +169,7 @@ namespace GARDETIA.Classes {
 #endregion
                     }
                     Database.MySQLClass.cmd1.CommandText = "START TRANSACTION;";
-                    Database.MySQLClass.cmd1.CommandText = Database.MySQLClass.cmd1.CommandText + "UPDATE checksdet SET MoneyId = '" + MoneyId.ToString() + "'," + "Status = '" + Status + "'," + "CheckDate = '" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + "CheckValue = '" + CheckValue.ToString() + "'," + "ChID = '" + ChID + "'," + "BankId = '" + BankId.ToString() + "'," + "CheckString = '" + CheckString + "'," + "CheckNote = '" + CheckNote + "'," + "CheckBack = '" + CheckBack + "'," + "BranchBank = '" + BranchBank + "'," + "Returned = '" + Returned + "'," + "AccountOwnerNo = '" + AccountOwnerNo + "'," + "RefId = '" + RefId.ToString() + "' WHERE CheckId = '" + CheckId.ToString() + "';";
+                    Database.MySQLClass.cmd1.CommandText = Database.MySQLClass.cmd1.CommandText + "UPDATE checksdet SET MoneyId = '" + MoneyId.ToString() + "'," + "Status = '" + Esc(Status) + "'," + "CheckDate = '" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + "CheckValue = '" + CheckValue.ToString() + "'," + "ChID = '" + Esc(ChID) + "'," + "BankId = '" + BankId.ToString() + "'," + "CheckString = '" + Esc(CheckString) + "'," + "CheckNote = '" + Esc(CheckNote) + "'," + "CheckBack = '" + Esc(CheckBack) + "'," + "BranchBank = '" + Esc(BranchBank) + "'," + "Returned = '" + Esc(Returned) + "'," + "AccountOwnerNo = '" + Esc(AccountOwnerNo) + "'," + "RefId = '" + RefId.ToString() + "' WHERE CheckId = '" + CheckId.ToString() + "';";
                     Database.MySQLClass.cmd1.CommandText = Database.MySQLClass.cmd1.CommandText + "COMMIT;";
                     Database.MySQLClass.cmd1.ExecuteNonQuery();
 
@@ -177,7 +181,7 @@ namespace GARDETIA.Classes {
                     }
                     if (Vars.SaveQueries) Functions.SaveLogQueries(Database.MySQLClass.cmd1.CommandText);
                 }
-                else Insert(moneyId);
+                else return Insert(moneyId);
                 return true;
             } catch (MySql.Data.MySqlClient.MySqlException) { }
             return false;

@@ -64,6 +64,10 @@ namespace CydeLio.Classes {
         //---------
         public object Clone() { return MemberwiseClone(); }
         //---------
+        private static string Esc(string s) {
+            return s == null ? "" : MySql.Data.MySqlClient.MySqlHelper.EscapeString(s);
+        }
+        //---------
         public static bool DeleteAll() {
             try {
                 Database.MySQLClass.Localcmd.CommandText = "DELETE FROM checksdet;ALTER TABLE checksdet AUTO_INCREMENT = 1;";
@@ -85,7 +89,7 @@ namespace CydeLio.Classes {
                     global::CydeLio.Global.Functions.setval(global::CydeLio.Classes.Database.MySQLClass.Localcmd, "status", Global.Enums.CheckDetailStatus.InClosed.ToString(), "checksdet", "CheckId", CheckId.ToString());
                 }
                 Database.MySQLClass.Localcmd.CommandText = "START TRANSACTION;";
-                Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "INSERT INTO checksdet VALUES (NULL," + MoneyId.ToString() + ",'" + Status + "','" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + CheckValue.ToString() + ",'" + ChID + "'," + BankId.ToString() + ",'" + CheckString + "','" + CheckNote + "','" + CheckBack + "','" + BranchBank + "','" + Returned + "','" + AccountOwnerNo + "'," + RefId.ToString() + ");";
+                Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "INSERT INTO checksdet VALUES (NULL," + MoneyId.ToString() + ",'" + Esc(Status) + "','" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + CheckValue.ToString() + ",'" + Esc(ChID) + "'," + BankId.ToString() + ",'" + Esc(CheckString) + "','" + Esc(CheckNote) + "','" + Esc(CheckBack) + "','" + Esc(BranchBank) + "','" + Esc(Returned) + "','" + Esc(AccountOwnerNo) + "'," + RefId.ToString() + ");";
                 Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "SELECT LAST_INSERT_ID();";
                 CheckId = Convert.ToInt64(Database.MySQLClass.Localcmd.ExecuteScalar());
       
@@ -120,7 +124,7 @@ namespace CydeLio.Classes {
         public bool Update() {
             try {
                 Database.MySQLClass.Localcmd.CommandText = "START TRANSACTION;";
-                Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "UPDATE checksdet SET MoneyId = '" + MoneyId.ToString() + "'," + "Status = '" + Status + "'," + "CheckDate = '" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + "CheckValue = '" + CheckValue.ToString() + "'," + "ChID = '" + ChID + "'," + "BankId = '" + BankId.ToString() + "'," + "CheckString = '" + CheckString + "'," + "CheckNote = '" + CheckNote + "'," + "CheckBack = '" + CheckBack + "'," + "BranchBank = '" + BranchBank + "'," + "Returned = '" + Returned + "'," + "AccountOwnerNo = '" + AccountOwnerNo + "'," + "RefId = '" + RefId.ToString() + "' WHERE CheckId = '" + CheckId.ToString() + "';";
+                Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "UPDATE checksdet SET MoneyId = '" + MoneyId.ToString() + "'," + "Status = '" + Esc(Status) + "'," + "CheckDate = '" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + "CheckValue = '" + CheckValue.ToString() + "'," + "ChID = '" + Esc(ChID) + "'," + "BankId = '" + BankId.ToString() + "'," + "CheckString = '" + Esc(CheckString) + "'," + "CheckNote = '" + Esc(CheckNote) + "'," + "CheckBack = '" + Esc(CheckBack) + "'," + "BranchBank = '" + Esc(BranchBank) + "'," + "Returned = '" + Esc(Returned) + "'," + "AccountOwnerNo = '" + Esc(AccountOwnerNo) + "'," + "RefId = '" + RefId.ToString() + "' WHERE CheckId = '" + CheckId.ToString() + "';";
                 Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "COMMIT;";
                 Database.MySQLClass.Localcmd.ExecuteNonQuery();
 
@@ -142,10 +146,10 @@ namespace CydeLio.Classes {
 
                 Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "UPDATE checksdet SET " +
                      "BankId = '" + BankId.ToString() + "'," +
-                     "CheckNote = '" + CheckNote + "'," +
-                     "CheckBack = '" + CheckBack + "'," +
-                     "Returned = '" + Returned + "'," +
-                     "BranchBank = '" + BranchBank + "'  " +
+                     "CheckNote = '" + Esc(CheckNote) + "'," +
+                     "CheckBack = '" + Esc(CheckBack) + "'," +
+                     "Returned = '" + Esc(Returned) + "'," +
+                     "BranchBank = '" + Esc(BranchBank) + "'  " +
                      "WHERE CheckId = '" + CheckId.ToString() + "';";
 
                 Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "COMMIT;";
@@ -194,7 +198,7 @@ namespace CydeLio.Classes {
 #endregion
                     }
                     Database.MySQLClass.Localcmd.CommandText = "START TRANSACTION;";
-                    Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "UPDATE checksdet SET MoneyId = '" + MoneyId.ToString() + "'," + "Status = '" + Status + "'," + "CheckDate = '" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + "CheckValue = '" + CheckValue.ToString() + "'," + "ChID = '" + ChID + "'," + "BankId = '" + BankId.ToString() + "'," + "CheckString = '" + CheckString + "'," + "CheckNote = '" + CheckNote + "'," + "CheckBack = '" + CheckBack + "'," + "BranchBank = '" + BranchBank + "'," + "Returned = '" + Returned + "'," + "AccountOwnerNo = '" + AccountOwnerNo + "'," + "RefId = '" + RefId.ToString() + "' WHERE CheckId = '" + CheckId.ToString() + "';";
+                    Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "UPDATE checksdet SET MoneyId = '" + MoneyId.ToString() + "'," + "Status = '" + Esc(Status) + "'," + "CheckDate = '" + CheckDate.ToString(HelperVars.DateOnlyFormat) + "'," + "CheckValue = '" + CheckValue.ToString() + "'," + "ChID = '" + Esc(ChID) + "'," + "BankId = '" + BankId.ToString() + "'," + "CheckString = '" + Esc(CheckString) + "'," + "CheckNote = '" + Esc(CheckNote) + "'," + "CheckBack = '" + Esc(CheckBack) + "'," + "BranchBank = '" + Esc(BranchBank) + "'," + "Returned = '" + Esc(Returned) + "'," + "AccountOwnerNo = '" + Esc(AccountOwnerNo) + "'," + "RefId = '" + RefId.ToString() + "' WHERE CheckId = '" + CheckId.ToString() + "';";
                     Database.MySQLClass.Localcmd.CommandText = Database.MySQLClass.Localcmd.CommandText + "COMMIT;";
                     Database.MySQLClass.Localcmd.ExecuteNonQuery();
 
@@ -206,7 +210,7 @@ namespace CydeLio.Classes {
                     }
                     if (Vars.SaveQueries) Functions.SaveLogQueries(Database.MySQLClass.Localcmd.CommandText);
                 }
-                else Insert(moneyId);
+                else return Insert(moneyId);
                 return true;
             } catch (MySql.Data.MySqlClient.MySqlException) { }
             return false;
@@ -702,8 +706,8 @@ namespace CydeLio.Classes {
                                                            " JOIN money AS m ON m.MoneyId = d.MoneyId " + Environment.NewLine +
                                                            " JOIN currency AS Crr ON  m.CurrId = Crr.CurrId " + Environment.NewLine +
                                                            " WHERE  " + dateQ + " d.MoneyNeg != '0' AND  d.theAccountId = '" + accountId + "' AND cd.Status = '" + Status + "' " +Environment.NewLine +
-                                                           " AND (" + q1 + "  OR " + q2 + " OR " + q3  + " OR " + q4 + " OR cd.CheckId = '" + searchstr +
-                                                           "' OR cd.ChId like '%" + searchstr + "%' OR Crr.CurrString like '%" + searchstr + "%' OR cd.checkvalue = '" + searchstr + "') "+ Environment.NewLine +
+                                                           " AND (" + q1 + "  OR " + q2 + " OR " + q3  + " OR " + q4 + " OR cd.CheckId = '" + Esc(searchstr) +
+                                                           "' OR cd.ChId like '%" + Esc(searchstr) + "%' OR Crr.CurrString like '%" + Esc(searchstr) + "%' OR cd.checkvalue = '" + Esc(searchstr) + "') "+ Environment.NewLine +
                                                            " AND d1.MoneyNeg != '0' AND d2.MoneyPos != '0' AND cd.MoneyId%10 = 1 ORDER BY Crr.CurrString,m.CurrVal DESC;" + Environment.NewLine;
 
             } else {
@@ -809,8 +813,8 @@ namespace CydeLio.Classes {
                                                            " JOIN accounts AS ac1 ON ac1.AccountId = d.theAccountId " + Environment.NewLine +
                                                            " WHERE d.MoneyPos != '0' AND d.theAccountId = '" + AccountId + "' " + q0 +" AND d1.MoneyNeg != '0' " + Environment.NewLine +
                                                            " AND (" + q1 + " OR " + q2 + " OR " + q3 + " OR cd.CheckId = '" + 
-                                                           ChecksString + "' OR cd.ChId like '%" + ChecksString + "%' OR Crr.CurrString like '%" + 
-                                                           ChecksString + "%' OR cd.checkvalue = '" + ChecksString + "') " + Environment.NewLine + ChkIds + DateQuery + " ORDER BY Crr.CurrString,m.CurrVal DESC;";
+                                                           Esc(ChecksString) + "' OR cd.ChId like '%" + Esc(ChecksString) + "%' OR Crr.CurrString like '%" + 
+                                                           Esc(ChecksString) + "%' OR cd.checkvalue = '" + Esc(ChecksString) + "') " + Environment.NewLine + ChkIds + DateQuery + " ORDER BY Crr.CurrString,m.CurrVal DESC;";
             } else {
                 Database.MySQLClass.Localcmd.CommandText = " SELECT cd.CheckId," +
                                                            "cd.ChID AS '" + Global.Functions.getLangStr("CheckNumber", "رقم الشيك")+ "'," +
@@ -1289,8 +1293,7 @@ namespace CydeLio.Classes {
         //------------
         public static bool DeleteCheckList(long moneyID) {
             try {
-                Check chk = GetCheckByCheckId(moneyID);
-                if (chk != null)
+                foreach (Check chk in GetCheckByMoneyId(moneyID))
                 {
                     if (chk.Status == Global.Enums.CheckDetailStatus.Out.ToString())
                     {
@@ -1784,7 +1787,7 @@ namespace CydeLio.Classes {
             Database.MySQLClass.Localcmd.CommandText = "SELECT IFNULL(SUM(IFNULL(chk.checkvalue,0)),0) " +
                                                        " FROM checksdet AS chk " +
                                                        " WHERE chk.status = '" + Global.Enums.CheckDetailStatus.Out.ToString() + "' " +
-                                                       (moneyid != "0" ? " AND FORMAT(chk.moneyid /10,0,0) != '" + moneyid + "' " : "") +
+                                                       (moneyid != "0" ? " AND TRUNCATE(chk.moneyid /10,0) != '" + moneyid + "' " : "") +
                                                        " AND MONTH(chk.checkdate) = MONTH(DATE('" + date + "')) " +
                                                        " AND YEAR(chk.checkdate) = YEAR(DATE('" + date + "')); ";
             MySql.Data.MySqlClient.MySqlDataReader Reader = Database.MySQLClass.Localcmd.ExecuteReader();
