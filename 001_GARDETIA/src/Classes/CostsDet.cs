@@ -158,16 +158,13 @@ namespace GARDETIA.Classes
                 cmd1.Parameters.Add(new MySqlParameter("?relatedDetId", relatedDetId));
                 cmd1.Parameters.Add(new MySqlParameter("?relatedInvoiceId", relatedInvoiceId));
 
-                // ExecuteScalar runs both statements and returns the LAST_INSERT_ID result, and
-                // this overwrites DetId. DetId is set before the insert, so a caller holding this
-                // object afterwards sees whatever LAST_INSERT_ID reports rather than the number it
-                // passed in.
-                DetId = Convert.ToInt32(cmd1.ExecuteScalar());
+                // Both statements run; DetId keeps the number set before the insert.
+                cmd1.ExecuteNonQuery();
 
                 if (Vars.SaveQueries)
                     Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
             }
-            catch { }
+            catch { throw; }
 
         }
 
@@ -192,7 +189,7 @@ namespace GARDETIA.Classes
                 if (Vars.SaveQueries)
                     Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
             }
-            catch (MySqlException) { }
+            catch (MySqlException) { throw; }
 
         }
 

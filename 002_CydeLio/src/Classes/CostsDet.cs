@@ -24,8 +24,7 @@ namespace CydeLio.Classes
         }
 
         /// <summary>
-        /// Renames an item across all cost lines. Failures are swallowed, so the caller cannot tell
-        /// whether the rename happened.
+        /// Renames an item across all cost lines. Failures are passed on to the caller.
         /// </summary>
         public static void UpdateItemId(string OldId, string NewId)
         {
@@ -39,7 +38,7 @@ namespace CydeLio.Classes
                 if (Vars.SaveQueries)
                     Functions.SaveLogQueries(MySQLClass.Localcmd.CommandText, MySQLClass.Localcmd.Parameters);
             }
-            catch { }
+            catch { throw; }
         }
 
         public static CostsDet retreiveInvoiceDet(Int64 InvoiceId, Int32 DetId)
@@ -393,16 +392,13 @@ namespace CydeLio.Classes
                 cmd1.Parameters.Add(new MySqlParameter("?relatedDetId", relatedDetId));
                 cmd1.Parameters.Add(new MySqlParameter("?relatedInvoiceId", relatedInvoiceId));
 
-                // ExecuteScalar runs both statements and returns the LAST_INSERT_ID result, and
-                // this overwrites DetId. DetId is set before the insert, so a caller holding this
-                // object afterwards sees whatever LAST_INSERT_ID reports rather than the number it
-                // passed in.
-                DetId = Convert.ToInt32(cmd1.ExecuteScalar());
+                // Both statements run; DetId keeps the number set before the insert.
+                cmd1.ExecuteNonQuery();
 
                 if (Vars.SaveQueries)
                     Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
             }
-            catch { }
+            catch { throw; }
 
         }
 
@@ -427,7 +423,7 @@ namespace CydeLio.Classes
                 if (Vars.SaveQueries)
                     Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
             }
-            catch (MySqlException) { }
+            catch (MySqlException) { throw; }
 
         }
 
