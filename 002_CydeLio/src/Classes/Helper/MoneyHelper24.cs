@@ -8,8 +8,8 @@ namespace CydeLio.Classes.Helper
     { 
         public static void PutMoneyData( Money money, Invoices invoice, double totalCost = 0, double TaxVal = 0, double DiscVal = 0, string DisAcc = "", string TaxAcc = "", int userid = 0 ,MySqlCommand cmd1 = null)
         {
-            // Every failure, including the argument checks below and a null store, is swallowed,
-            // so the caller gets no sign that the entry was left partial or empty.
+            // Every failure, including the argument checks below and a null store, is passed on
+            // to the caller.
             try
             {
                 // Validate input parameters
@@ -105,6 +105,7 @@ namespace CydeLio.Classes.Helper
             }
             catch (Exception)
             {
+                throw;
             }
         }
         
@@ -245,14 +246,13 @@ namespace CydeLio.Classes.Helper
             {
                 moneydet1.theAccountId = StoreAccId;
                 // Closed returns restore stock at cost, and this replaces the adjusted total set
-                // above. Open ones mirror the customer credit exactly, and the discount/tax
-                // adjustment is dropped.
+                // above. Open ones mirror the customer credit plus the discount/tax adjustment.
                 moneydet1.MoneyPos = totalCost;
             }
             else
             {
                 moneydet1.theAccountId = RSellAccId;
-                moneydet1.MoneyPos = moneydet2.MoneyNeg;
+                moneydet1.MoneyPos = moneydet2.MoneyNeg + Math.Round(DiscVal - TaxVal, 2, MidpointRounding.AwayFromZero);
             }
             money.MoneyDetailList.Add(moneydet1);
 
@@ -361,9 +361,16 @@ namespace CydeLio.Classes.Helper
                 moneydet2.theAccountId = RBuyAccId;
             }
 
-            // ReturnBuy ignores discount and tax here, so the counter credit equals the customer
-            // debit.
+            // The counter credit is the customer debit adjusted by the discount and tax lines
+            // already posted, so the entry balances.
             moneydet2.MoneyNeg = moneydet1.MoneyPos;
+            foreach (var det in money.MoneyDetailList)
+            {
+                if (det.MoneyDetType == "5" || det.MoneyDetType == "6")
+                {
+                    moneydet2.MoneyNeg += det.MoneyPos - det.MoneyNeg;
+                }
+            }
             moneydet2.MoneyDetType = "2";
             money.MoneyDetailList.Add(moneydet2);
 
