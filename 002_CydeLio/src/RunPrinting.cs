@@ -137,8 +137,8 @@ namespace CydeLio
                     {
                         // When the database is local there is no server to upload to, yet the
                         // invoice is still marked as sent so it stops being selected.
-                        if (!MySQLClass.IsLocalHost)
-                            await invoice.InsertInvoiceAsync(Enums.ProcessType.Add, "", MySQLClass.Servercmd, 0, 0, "0", "0", 1, 1, 0, 1, null, false, "", 0, null, "", false, false);
+                        if (!MySQLClass.IsLocalHost && !await invoice.InsertInvoiceAsync(Enums.ProcessType.Add, "", MySQLClass.Servercmd, 0, 0, "0", "0", 1, 1, 0, 1, null, false, "", 0, null, "", false, false))
+                            throw new Exception($"Invoice #{invoice.InvoiceId} was not saved on the server");
                         AppendLog($"Invoice #{invoice.InvoiceId} Sended to Server" + Environment.NewLine);
 
                         // The status is updated only after the upload call returns; an exception

@@ -368,7 +368,7 @@ namespace GARDETIA.Classes
 
         /// <summary>
         /// Returns the item ids on the return invoice that appear on no closed invoice of InvType
-        /// for the same account. If an error occurs, the list is returned as far as it was read.
+        /// for the same account. An error is passed on to the caller.
         /// </summary>
         public static async Task<List<string>> IsItemNotExistInInvoiceSameAcc(long ReturnInvoiceId, string InvType, MySqlCommand cmd)
         {
@@ -407,6 +407,7 @@ namespace GARDETIA.Classes
             }
             catch
             {
+                throw;
             }
             finally
             {

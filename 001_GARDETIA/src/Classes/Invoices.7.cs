@@ -422,7 +422,8 @@ public partial class Invoices : ICloneable
             {
                 // The invoice is inserted before cost linking, because linking works from the
                 // saved invoice and its lines.
-                insert(cmd1, "invoices", "invoicesdet");
+                if (!insert(cmd1, "invoices", "invoicesdet"))
+                    return false;
                 CostLinkingHelper.WorkResult WorkResult = null;
                 if (CloseInvoice)
                 {
@@ -457,7 +458,8 @@ public partial class Invoices : ICloneable
             }
             else
             {
-                insert(cmd1, "invoices", "invoicesdet");
+                if (!insert(cmd1, "invoices", "invoicesdet"))
+                    return false;
 
                 CostLinkingHelper.WorkResult WorkResult = null;
                 if (CloseInvoice)
@@ -512,7 +514,8 @@ public partial class Invoices : ICloneable
                 // Used is cleared on every line before saving, so the quantities consumed by
                 // earlier links start again from zero.
                 InvoiceDetailList.ForEach(it => it.Used = 0);
-                update(cmd1, "invoices", "invoicesdet");
+                if (!update(cmd1, "invoices", "invoicesdet"))
+                    return false;
 
                 CostLinkingHelper.WorkResult WorkResult = null;
                 if (CloseInvoice)
@@ -554,7 +557,8 @@ public partial class Invoices : ICloneable
             {
 
                 InvoiceDetailList.ForEach(it => it.Used = 0);
-                update(cmd1, "invoices", "invoicesdet");
+                if (!update(cmd1, "invoices", "invoicesdet"))
+                    return false;
                 CostLinkingHelper.WorkResult WorkResult = null;
                 if (CloseInvoice)
                 {
@@ -582,6 +586,7 @@ public partial class Invoices : ICloneable
                     moneyFromInvoiceId.CurrVal = currval;
                     moneyFromInvoiceId.CurrId = currid;
                     MoneyHelper24.PutMoneyData(moneyFromInvoiceId, this, 0, tax, disc, disid, taxid, 0, cmd1);
+                    Money.putCostDetsData(moneyFromInvoiceId, this, listCostmdets, CostsAccid);
                     moneyFromInvoiceId.MoneyUserId = userid;
                     moneyFromInvoiceId.Update(cmd1, "money", "moneydet");
                 }
@@ -618,7 +623,8 @@ public partial class Invoices : ICloneable
             if (invoiceType == "Sell" || invoiceType == "Machine" || invoiceType == "returnBuy")
             {
                 double theCost = 0.0;
-                insert(cmd1, "invoices", "invoicesdet");
+                if (!insert(cmd1, "invoices", "invoicesdet"))
+                    return;
                 if (GlobalVars.FIFO && Connect)
                 {
                     List<CostsDet> list = CostsDet.costsdetsFromInvoice(this, cmd1);
@@ -668,7 +674,8 @@ public partial class Invoices : ICloneable
             }
             else
             {
-                insert(cmd1, "invoices", "invoicesdet");
+                if (!insert(cmd1, "invoices", "invoicesdet"))
+                    return;
                 if (GlobalVars.FIFO && Connect)
                 {
                     // The dictionary keys remove duplicate item ids, so each item's purchase lines
@@ -736,7 +743,8 @@ public partial class Invoices : ICloneable
                     removeConnections(CostsDet.retreiveCostsDetList(InvoiceId, cmd1), cmd1);
                 }
                 InvoiceDetailList.ForEach(it => it.Used = 0);
-                update(cmd1, "invoices", "invoicesdet");
+                if (!update(cmd1, "invoices", "invoicesdet"))
+                    return;
 
                 if (GlobalVars.FIFO && Connect)
                 {
@@ -809,7 +817,8 @@ public partial class Invoices : ICloneable
                     removeConnections(costdets, cmd1);
                 }
                 InvoiceDetailList.ForEach(it => it.Used = 0);
-                update(cmd1, "invoices", "invoicesdet");
+                if (!update(cmd1, "invoices", "invoicesdet"))
+                    return;
                 {
                     var moneyFromInvoiceId = Money.getMoneyFromInvoiceId(InvoiceId, cmd1, "money", "moneydet");
                     if (moneyFromInvoiceId == null)
@@ -843,6 +852,7 @@ public partial class Invoices : ICloneable
                         {
                             Money.putMoneyData(moneyFromInvoiceId, this, cmd1, totValue, 0.0, 0.0, "", "", Paid, true, 0);
                         }
+                        Money.putCostDetsData(moneyFromInvoiceId, this, listCostmdets, CostsAccid);
                         moneyFromInvoiceId.MoneyUserId = userid;
                         moneyFromInvoiceId.Update(cmd1, "money", "moneydet");
                     }

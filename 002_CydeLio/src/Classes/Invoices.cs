@@ -79,7 +79,7 @@ namespace CydeLio.Classes
             return this.MemberwiseClone();
         }
         /// <summary>
-        /// Returns false when the invoice is closed or cost linking fails or reports no result;
+        /// Returns false when the invoice is closed, saving the invoice fails, or cost linking fails or reports no result;
         /// true otherwise. For Add the header and lines are stored before cost linking, so a
         /// false return can follow rows already written. A userid of 0 is recorded as 1, and a null
         /// command falls back to the shared MySQLClass.Localcmd.
@@ -102,7 +102,8 @@ namespace CydeLio.Classes
                 // entry. All other types take the second branch with zero cost.
                 if (this.invoiceType == "Sell" || this.invoiceType == "Machine" || this.invoiceType == "returnBuy")
                 {
-                    insert(cmd1, "invoices", "invoicesdet");
+                    if (!insert(cmd1, "invoices", "invoicesdet"))
+                        return false;
                     CostLinkingHelper.WorkResult res = null;
                     if (CloseInvoice)
                     {
@@ -158,7 +159,8 @@ namespace CydeLio.Classes
                 {
                     // Same order as above: header and lines first, then cost linking, then the
                     // accounting entry.
-                    insert(cmd1, "invoices", "invoicesdet");
+                    if (!insert(cmd1, "invoices", "invoicesdet"))
+                        return false;
 
 
                     CostLinkingHelper.WorkResult res2 = null;
@@ -225,7 +227,8 @@ namespace CydeLio.Classes
                     // Every line's Used is reset to 0 before the lines are rewritten, so cost
                     // linking below starts from unlinked lines.
                     this.InvoiceDetailList.ForEach(it => it.Used = 0);
-                    this.update(cmd1, "invoices", "invoicesdet");
+                    if (!this.update(cmd1, "invoices", "invoicesdet"))
+                        return false;
 
 
                     CostLinkingHelper.WorkResult res = null;
@@ -286,7 +289,8 @@ namespace CydeLio.Classes
                 else 
                 {
                     this.InvoiceDetailList.ForEach(it => it.Used = 0);
-                    this.update(cmd1, "invoices", "invoicesdet");
+                    if (!this.update(cmd1, "invoices", "invoicesdet"))
+                        return false;
 
 
                     CostLinkingHelper.WorkResult res = null;
@@ -326,6 +330,7 @@ namespace CydeLio.Classes
                         money.CurrVal = currval;
                         money.CurrId = currid;
                         MoneyHelper24.PutMoneyData(money, this, 0, tax, disc, disid, taxid, 0, cmd1);
+                        Money.putCostDetsData(money, this, listCostmdets, CostsAccid);
                         money.MoneyUserId = userid;
                         money.Update(cmd1, "money", "moneydet");
                     }
@@ -580,6 +585,7 @@ namespace CydeLio.Classes
             }
             catch
             {
+                throw;
             }
             finally
             {
