@@ -43,11 +43,11 @@ namespace GARDETIA.Classes
                 // unit of the item.
                 var Stringitemunit = (string.IsNullOrWhiteSpace(itemunit) ? "" : $" AND itemunit = '{EscapeValue(itemunit)}' ");
                 // Only price list 1 is changed here, whatever other lists exist. Any error is
-                // swallowed, so the caller cannot tell whether a row changed.
+                // passed on to the caller.
                 MySQLClass.cmd1.CommandText = $"UPDATE itemsprices SET {FieldToUpdate} = '{EscapeValue(PriceVal)}' WHERE ItemId = '{EscapeValue(ItemId)}' AND PriceListId = '1' {Stringitemunit};";
                 MySQLClass.cmd1.ExecuteNonQuery();
             }
-            catch { }
+            catch { throw; }
         }
         public static void UpdateItemId(string OldId, string NewId)
         {
@@ -61,7 +61,7 @@ namespace GARDETIA.Classes
                     Functions.SaveLogQueries(MySQLClass.cmd1.CommandText);
                 }
             }
-            catch { }
+            catch { throw; }
         }
         public static void DeleteAll()
         {
@@ -76,7 +76,7 @@ namespace GARDETIA.Classes
                     Functions.SaveLogQueries(MySQLClass.cmd1.CommandText);
                 }
             }
-            catch { }
+            catch { throw; }
         }
         public static Int64 getCountofItemPrices()
         {

@@ -41,6 +41,7 @@ namespace CydeLio.Classes
             }
             catch
             {
+                throw;
             }
         }
         /// <summary>
@@ -58,6 +59,7 @@ namespace CydeLio.Classes
             }
             catch
             {
+                throw;
             }
         }
 
@@ -70,7 +72,7 @@ namespace CydeLio.Classes
                 MySQLClass.Localcmd.CommandText = "TRUNCATE TABLE itemsprices;";
                 MySQLClass.Localcmd.ExecuteNonQuery();
             }
-            catch { }
+            catch { throw; }
         }
 
         public static long getCountofItemPrices()
