@@ -78,7 +78,7 @@ namespace GARDETIA.Classes
                 TotalCol = " JOIN " +
                            " (SELECT money.moneyid,ABS(SUM((moneypos-moneyneg)/money.CurrVal) )AS sm FROM moneydet JOIN money ON moneydet.moneyid = money.moneyid " +
                            " JOIN currency AS crr ON  money.CurrId = crr.CurrId" +
-                           " WHERE moneydettype in ('Cash','Checks', 'ChecksP') AND detid in ('1','3','7') " + CNewLine + " GROUP BY money.moneyid HAVING sm != 0) AS subSum ON subSum.moneyid = money.moneyid";
+                           " WHERE moneydettype in ('Cash','Checks', 'ChecksP', 'DisCount') AND detid in ('1','3','5','7') " + CNewLine + " GROUP BY money.moneyid HAVING sm != 0) AS subSum ON subSum.moneyid = money.moneyid";
             }
 
             MySqlCommand cmd = MySQLClass.cmd1;

@@ -109,7 +109,7 @@ namespace CydeLio.Classes
             {
                 _subSum = @" JOIN  (SELECT money.moneyid,ABS(SUM((moneypos-moneyneg)/money.CurrVal) )AS sm FROM moneydet JOIN money ON moneydet.moneyid = money.moneyid " +
                                   @" JOIN currency AS crr ON  money.CurrId = crr.CurrId" +
-                                  @" WHERE moneydettype in ('Cash','Checks', 'ChecksP') AND detid in ('1','3','7') " + nl + " GROUP BY money.moneyid HAVING sm != 0) AS subSum ON subSum.moneyid = money.moneyid";
+                                  @" WHERE moneydettype in ('Cash','Checks', 'ChecksP', 'DisCount') AND detid in ('1','3','5','7') " + nl + " GROUP BY money.moneyid HAVING sm != 0) AS subSum ON subSum.moneyid = money.moneyid";
             }
             MySqlCommand cmd1 = MySQLClass.Localcmd;
             // The Condition argument goes straight before the IF(...) that follows WHERE, so it
