@@ -182,7 +182,7 @@ namespace GARDETIA.Classes
         public static async Task<List<Money>> AllMoney(string Table = "money", string Table1 = "moneydet")
         {
             var res = new List<Money>();
-            MySQLClass.cmd1.CommandText = "SELECT * FROM " + Table + ";";
+            MySQLClass.cmd1.CommandText = "SELECT * FROM " + Table + " WHERE isActive='Y';";
             DbDataReader Reader = await ((DbCommand)MySQLClass.cmd1).ExecuteReaderAsync();
             while (await Reader.ReadAsync())
             {

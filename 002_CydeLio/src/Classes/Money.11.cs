@@ -201,7 +201,7 @@ namespace CydeLio.Classes
         {
             var res = new List<Money>();
 
-            MySQLClass.Localcmd.CommandText = "SELECT * FROM " + Table + ";";
+            MySQLClass.Localcmd.CommandText = "SELECT * FROM " + Table + " WHERE isActive='Y';";
 
             var Reader = await MySQLClass.Localcmd.ExecuteReaderAsync();
             while (await Reader.ReadAsync())
