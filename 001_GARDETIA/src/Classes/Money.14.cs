@@ -583,7 +583,7 @@ namespace GARDETIA.Classes
             string query1 = "SELECT accountstring, SUM(m.monayhand) AS 'C3'  FROM accounts LEFT JOIN moneydet AS d ON AccountId = d.theAccountId " +
                 " LEFT JOIN money AS m ON M.MoneyId = d.MoneyId " +
                 $" WHERE {(Acc.Equals("0") ? "" : " accounts.AccountID LIKE CONCAT(@acc, '%') AND ")} AccountId != '2' AND AccountId !=0 AND AccountType != 2 AND detid = '1' " +
-                $" GROUP BY AccountID {(zero? " HAVING IFNULL(SUM(d.MoneyPos),0) - IFNULL(SUM(d.MoneyNeg),0) !=0 ":"")} ORDER BY AccountString ASC;";
+                $" GROUP BY AccountID {(zero? " HAVING (SELECT IFNULL(SUM(d2.MoneyPos),0) - IFNULL(SUM(d2.MoneyNeg),0) FROM moneydet AS d2 WHERE d2.theAccountId = accounts.AccountId) !=0 ":"")} ORDER BY AccountString ASC;";
 
 
             MySQLClass.cmd1.CommandText = "SELECT AccountString AS 'C1',Tel1 AS 'C2', " +
