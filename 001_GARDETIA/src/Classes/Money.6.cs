@@ -248,11 +248,12 @@ namespace GARDETIA.Classes
                                 }
                                 SumInOut[2] += InvQnty;
                                 temp = addThingsToNote(langid, ItemType, invd, rd.GetValue<string>(40));
+                                double XPrice = InvQnty * InvPrice;
                                 if (ItemType.StartsWith("a_VegetableMarket"))
                                 {
-                                    // The parsed value is discarded. A non-numeric column 18
+                                    // Column 18 supplies the line total. A non-numeric column 18
                                     // throws here.
-                                    double.Parse(rd.GetValue<string>(18));
+                                    XPrice = double.Parse(rd.GetValue<string>(18));
                                 }
                                 else if (ItemType.StartsWith("a_SerialNumber"))
                                 {
@@ -288,9 +289,10 @@ namespace GARDETIA.Classes
                                         // handed to the outer loop through pendingRow.
                                         while (rd.Read())
                                         {
-                                            if (rd.GetValue<string>(0) == RsTemp3 && RsTemp.Equals(rd.GetValue<string>(18) + invd.Color + invd.tSize + rd.GetValue<string>(rd.GetOrdinal("tqnts"))))
+                                            if (rd.GetValue<string>(0) == RsTemp3 && RsTemp.Equals(rd.GetValue<string>(18) + rd.GetValue<string>(rd.GetOrdinal("color")) + rd.GetValue<string>(rd.GetOrdinal("tsize")) + rd.GetValue<string>(rd.GetOrdinal("tqnts"))))
                                             {
                                                 InvQnty = InvQnty + Math.Abs(rd.GetDouble(10));
+                                                SumInOut[2] += Math.Abs(rd.GetDouble(10));
                                                 frthItem = frthItem + Math.Abs(rd.GetDouble(10)) + "-" + rd.GetValue<string>(rd.GetOrdinal("size")) + "      ";
                                             }
                                             else
@@ -315,7 +317,7 @@ namespace GARDETIA.Classes
                                     }
                                 }
                                 if (!string.IsNullOrWhiteSpace(NewInvoice))
-                                    dt.Rows.Add(NewInvoice, InvQnty.ToString("0.00"), InvPrice.ToString("0.00"), (InvQnty * InvPrice).ToString("0.00") + "   ", temp, "1", string.IsNullOrWhiteSpace(frthItem) ? "" : "s", frthItem, "", "", "", "", "", "", InvId2);
+                                    dt.Rows.Add(NewInvoice, InvQnty.ToString("0.00"), InvPrice.ToString("0.00"), (XPrice).ToString("0.00") + "   ", temp, "1", string.IsNullOrWhiteSpace(frthItem) ? "" : "s", frthItem, "", "", "", "", "", "", InvId2);
 
                                 invitemdet = true;
                             }
@@ -510,9 +512,10 @@ namespace GARDETIA.Classes
                                         bool nextRow = false;
                                         while (rd.Read())
                                         {
-                                            if (rd.GetValue<string>(0) == RsTemp3 && RsTemp.Equals(rd.GetValue<string>(18) + invd.Color + invd.tSize + rd.GetValue<string>(rd.GetOrdinal("tqnts"))))
+                                            if (rd.GetValue<string>(0) == RsTemp3 && RsTemp.Equals(rd.GetValue<string>(18) + rd.GetValue<string>(rd.GetOrdinal("color")) + rd.GetValue<string>(rd.GetOrdinal("tsize")) + rd.GetValue<string>(rd.GetOrdinal("tqnts"))))
                                             {
                                                 InvQnty = InvQnty + Math.Abs(rd.GetDouble(10));
+                                                SumInOut[2] += Math.Abs(rd.GetDouble(10));
                                                 frthItem = frthItem + Math.Abs(rd.GetDouble(10)) + "-" + rd.GetValue<string>(rd.GetOrdinal("size")) + "      ";
                                             }
                                             else
@@ -521,7 +524,7 @@ namespace GARDETIA.Classes
                                                 {
                                                     dt.Rows.Add(NewInvoice, InvQnty.ToString("0.00"), InvPrice.ToString("0.00"), (InvQnty * InvPrice).ToString("0.00") + "   ", temp, "1", "s", frthItem, "", "", "", "", "", "", InvId2);
                                                 }
-                                                invitemdet = true; nextRow = true; break;
+                                                invitemdet = true; nextRow = true; MoneyId2 = MoneyId1; PrevInvId2 = InvId2; break;
                                             }
                                         }
                                         if (nextRow)

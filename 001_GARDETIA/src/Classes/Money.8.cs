@@ -576,7 +576,7 @@ namespace GARDETIA.Classes
                                         // continue sends it straight to the top of the outer loop.
                                         while (cmd.Read())
                                         {
-                                            if (cmd.GetValue<string>(0) == tempName && itemat_cola5.Equals(cmd.GetValue<string>(18) + theOrder.Color + theOrder.tSize + theOrder.tQnts))
+                                            if (cmd.GetValue<string>(0) == tempName && itemat_cola5.Equals(cmd.GetValue<string>(18) + cmd.GetValue<string>(cmd.GetOrdinal("color")) + cmd.GetValue<string>(cmd.GetOrdinal("tsize")) + cmd.GetValue<string>(cmd.GetOrdinal("tqnts"))))
                                             {
                                                 itemSize = cmd.GetValue<string>(cmd.GetOrdinal("size"));
 
@@ -1022,7 +1022,7 @@ namespace GARDETIA.Classes
 
                                     while (cmd.Read())
                                     {
-                                        if (cmd.GetValue<string>(0) == tempName && itemat_cola5.Equals(cmd.GetValue<string>(18) + theOrder.Color + theOrder.tSize + theOrder.tQnts))
+                                        if (cmd.GetValue<string>(0) == tempName && itemat_cola5.Equals(cmd.GetValue<string>(18) + cmd.GetValue<string>(cmd.GetOrdinal("color")) + cmd.GetValue<string>(cmd.GetOrdinal("tsize")) + cmd.GetValue<string>(cmd.GetOrdinal("tqnts"))))
                                         {
                                             itemSize = cmd.GetValue<string>(cmd.GetOrdinal("size"));
 

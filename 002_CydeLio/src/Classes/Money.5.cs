@@ -264,9 +264,10 @@ namespace CydeLio.Classes
                                 }
                                 SumInOut[2] += qnt;
                                 Rs2 = addThingsToNote(langid, typeOrOrder, ordOrders, dr.GetValue<string>(40));
+                                double total = qnt * price;
                                 if (typeOrOrder.StartsWith("a_VegetableMarket"))
                                 {
-                                    double.Parse(dr.GetValue<string>(18));
+                                    total = double.Parse(dr.GetValue<string>(18));
                                 }
                                 else if (typeOrOrder.StartsWith("a_SerialNumber"))
                                 {
@@ -300,9 +301,10 @@ namespace CydeLio.Classes
                                         while (dr.Read())
                                         {
                                             if (dr.GetValue<string>(0) == groupName &&
-                                                valRs.Equals(dr.GetValue<string>(18) + ordOrders.Color + ordOrders.tSize + dr.GetValue<string>(dr.GetOrdinal("tqnts"))))
+                                                valRs.Equals(dr.GetValue<string>(18) + dr.GetValue<string>(dr.GetOrdinal("color")) + dr.GetValue<string>(dr.GetOrdinal("tsize")) + dr.GetValue<string>(dr.GetOrdinal("tqnts"))))
                                             {
                                                 qnt += Math.Abs(dr.GetDouble(10));
+                                                SumInOut[2] += Math.Abs(dr.GetDouble(10));
                                                 typeOrDetails += Math.Abs(dr.GetDouble(10)) + "-" + dr.GetValue<string>(dr.GetOrdinal("size")) + "      ";
                                             }
                                             else
@@ -333,7 +335,7 @@ namespace CydeLio.Classes
                                 // Lines with an empty item name, such as a money line with no
                                 // invoice item, produce no item row.
                                 if (!string.IsNullOrWhiteSpace(val))
-                                    dt.Rows.Add(new object[] { val, qnt.ToString("0.00"), price.ToString("0.00"), (qnt * price).ToString("0.00") + "   ", Rs2, "1", string.IsNullOrWhiteSpace(typeOrDetails) ? "" : "s", typeOrDetails, "", "", "", "", "", "", iidqntOut });
+                                    dt.Rows.Add(new object[] { val, qnt.ToString("0.00"), price.ToString("0.00"), total.ToString("0.00") + "   ", Rs2, "1", string.IsNullOrWhiteSpace(typeOrDetails) ? "" : "s", typeOrDetails, "", "", "", "", "", "", iidqntOut });
                             }
                         }
                     }
@@ -503,9 +505,10 @@ namespace CydeLio.Classes
                                         while (dr.Read())
                                         {
                                             if (dr.GetValue<string>(0) == groupName &&
-                                                valRs.Equals(dr.GetValue<string>(18) + ordOrders.Color + ordOrders.tSize + dr.GetValue<string>(dr.GetOrdinal("tqnts"))))
+                                                valRs.Equals(dr.GetValue<string>(18) + dr.GetValue<string>(dr.GetOrdinal("color")) + dr.GetValue<string>(dr.GetOrdinal("tsize")) + dr.GetValue<string>(dr.GetOrdinal("tqnts"))))
                                             {
                                                 qnt += Math.Abs(dr.GetDouble(10));
+                                                SumInOut[2] += Math.Abs(dr.GetDouble(10));
                                                 typeOrDetails += Math.Abs(dr.GetDouble(10)) + "-" + dr.GetValue<string>(dr.GetOrdinal("size")) + "      ";
                                             }
                                             else
@@ -515,7 +518,7 @@ namespace CydeLio.Classes
                                                     lastReaded = true;
                                                     dt.Rows.Add(new object[] { val, qnt.ToString("0.00"), price.ToString("0.00"), (qnt * price).ToString("0.00") + "   ", Rs2, "1", "s", typeOrDetails, "", "", "", "", "", "", iidqntOut });
                                                 }
-                                                IsMoney = true; readNext = false;
+                                                IsMoney = true; readNext = false; iidqnt = iidIN; iidOut = iidqntOut;
                                                 break;
                                             }
                                         }
