@@ -66,6 +66,8 @@ namespace GARDETIA.Classes
 
             MySqlDataReader dr;
             dr = MySQLClass.cmd1.ExecuteReader();
+            try
+            {
             string note1;
             string note2;
             string date;
@@ -483,7 +485,11 @@ namespace GARDETIA.Classes
                         "2", accTitleNames, accTitle, TotSums[0].ToString("0.0"), TotSums[1].ToString("0.0"), TotalFormat(TotSums[0] - TotSums[1], "0.0"));
             }
 
-            dr.Close();
+            }
+            finally
+            {
+                dr.Close();
+            }
             return TotSums;
         }
 
@@ -527,6 +533,7 @@ namespace GARDETIA.Classes
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {

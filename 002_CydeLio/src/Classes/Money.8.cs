@@ -71,6 +71,8 @@ namespace CydeLio.Classes
                 MySQLClass.Localcmd.Parameters.AddWithValue("@lateAcc" + i, lateAccIds[i]);
             }
             MySqlDataReader mdr = MySQLClass.Localcmd.ExecuteReader();
+            try
+            {
 
             string trans, trans2, date;
             double post = 0, val = 0;
@@ -362,7 +364,11 @@ namespace CydeLio.Classes
                 }
             }
 
-            mdr.Close();
+            }
+            finally
+            {
+                mdr.Close();
+            }
 
             // The result is the last account's totals including movements after DateTo. It is
             // [0,0] when the reader returned no rows.
@@ -389,8 +395,7 @@ namespace CydeLio.Classes
             MySQLClass.Localcmd.Parameters.AddWithValue("@date2", date2);
 
             MySqlDataAdapter adapter = new MySqlDataAdapter(MySQLClass.Localcmd);
-            // If Fill throws, the error is swallowed and whatever tables were loaded before it are
-            // used.
+            // If Fill throws, the error is passed on to the caller.
             DataSet ds = null;
             try
             {
@@ -399,7 +404,7 @@ namespace CydeLio.Classes
             }
             catch (Exception ex)
             {
-
+                throw;
             }
             finally
             {
