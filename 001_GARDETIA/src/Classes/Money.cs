@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using MySql.Data.MySqlClient;
 using GARDETIA.Classes.Database;
 using GARDETIA.Global;
@@ -77,7 +78,7 @@ namespace GARDETIA.Classes
                 cmd1.CommandText +=
                     "INSERT INTO " + Table + " (MoneyType,MoneyString,MoneyDate,MoneyInsertDate,CurrId,CurrVal,MoneyUserId,TypeCNTR,MoneyNotes1,MoneyNotes2,MonayHand,MoneyPrjId,FileId,isActive) " +
                     " VALUES (?MoneyType,?MoneyString,'" + MoneyDate.ToString(HelperVars.DateTimeFormat) + "','" + MoneyInsertDate.ToString(HelperVars.DateTimeFormat) + "','" +
-                    CurrId.ToString() + "','" + CurrVal.ToString() + "','" + MoneyUserId.ToString() + "','" + TypeCNTR.ToString() + "',?MoneyNotes1,?MoneyNotes2,?MoneyHand,'" +
+                    CurrId.ToString() + "','" + CurrVal.ToString(CultureInfo.InvariantCulture) + "','" + MoneyUserId.ToString() + "','" + TypeCNTR.ToString() + "',?MoneyNotes1,?MoneyNotes2,?MoneyHand,'" +
                     MoneyPrjId.ToString() + "','" + FileId.ToString() + "','" + isActive.ToString() + "');";
 
                 cmd1.Parameters.Clear();
@@ -93,18 +94,13 @@ namespace GARDETIA.Classes
                 cmd1.CommandText += "SELECT LAST_INSERT_ID();";
                 MoneyId = Convert.ToInt64(cmd1.ExecuteScalar());
 
-                // This COMMIT goes through the shared MySQLClass.cmd1, not the cmd1 passed in;
-                // when a caller supplies its own command, the COMMIT is sent on the shared one
-                // instead.
-                MySQLClass.cmd1.CommandText = "COMMIT;";
-                MySQLClass.cmd1.ExecuteNonQuery();
                 // The logged text is the full batch, including the SELECT, since cmd1.CommandText
                 // has not been replaced yet.
                 if (Vars.SaveQueries) Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
 
 
 
-                // Detail lines are inserted only after the voucher row is committed, because they
+                // Detail lines are inserted only after the voucher row is written, because they
                 // need the MoneyId it was given.
                 for (int i = 0; i < MoneyDetailList.Count; i++)
                 {
@@ -162,6 +158,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
+                RollbackQuietly(cmd1);
             }
             return false;
 
@@ -179,7 +176,7 @@ namespace GARDETIA.Classes
                 cmd1.CommandText +=
                     "INSERT INTO money (MoneyId,MoneyType,MoneyString,MoneyDate,MoneyInsertDate,CurrId,CurrVal,MoneyUserId,TypeCNTR,MoneyNotes1,MoneyNotes2,MonayHand,MoneyPrjId,FileId,isActive) " +
                     " VALUES ('" + MoneyId.ToString() + "',?MoneyType,?MoneyString,'" + MoneyDate.ToString(HelperVars.DateTimeFormat) + "','" + MoneyInsertDate.ToString(HelperVars.DateTimeFormat) + "','" +
-                    CurrId.ToString() + "','" + CurrVal.ToString() + "','" + MoneyUserId.ToString() + "','" + TypeCNTR.ToString() + "',?MoneyNotes1,?MoneyNotes2,?MoneyHand,'" +
+                    CurrId.ToString() + "','" + CurrVal.ToString(CultureInfo.InvariantCulture) + "','" + MoneyUserId.ToString() + "','" + TypeCNTR.ToString() + "',?MoneyNotes1,?MoneyNotes2,?MoneyHand,'" +
                     MoneyPrjId.ToString() + "','" + FileId.ToString() + "','" + isActive.ToString() + "');";
 
                 cmd1.Parameters.Clear();
@@ -191,16 +188,15 @@ namespace GARDETIA.Classes
 
                 cmd1.ExecuteNonQuery();
 
-                // As in Insert, the COMMIT goes through MySQLClass.cmd1 and not through the cmd1
-                // passed in.
-                MySQLClass.cmd1.CommandText = "COMMIT;";
-                MySQLClass.cmd1.ExecuteNonQuery();
+                cmd1.CommandText = "COMMIT;";
+                cmd1.ExecuteNonQuery();
                 if (Vars.SaveQueries) Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
                 return true;
 
             }
             catch (MySqlException)
             {
+                RollbackQuietly(cmd1);
             }
             return false;
         }
@@ -220,7 +216,7 @@ namespace GARDETIA.Classes
                     " MoneyDate = '" + MoneyDate.ToString(HelperVars.DateTimeFormat) + "', " +
                     " MoneyInsertDate = '" + MoneyInsertDate.ToString(HelperVars.DateTimeFormat) + "', " +
                     " CurrId = " + CurrId.ToString() + ", " +
-                    " CurrVal = " + CurrVal.ToString() + ", " +
+                    " CurrVal = " + CurrVal.ToString(CultureInfo.InvariantCulture) + ", " +
                     " MoneyUserId = " + MoneyUserId.ToString() + ", " +
                     " MoneyNotes1 = ?MoneyNotes1, " +
                     " MoneyNotes2 = ?MoneyNotes2, " +
@@ -239,10 +235,6 @@ namespace GARDETIA.Classes
 
                 cmd1.ExecuteNonQuery();
 
-                // As in Insert, the COMMIT goes through MySQLClass.cmd1 and not through the cmd1
-                // passed in.
-                MySQLClass.cmd1.CommandText = "COMMIT;";
-                MySQLClass.cmd1.ExecuteNonQuery();
                 if (Vars.SaveQueries) Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
 
                 //retract money details
@@ -299,9 +291,21 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
+                RollbackQuietly(cmd1);
             }
             return false;
 
+        }
+
+        private static void RollbackQuietly(MySqlCommand cmd)
+        {
+            try
+            {
+                cmd.Parameters.Clear();
+                cmd.CommandText = "ROLLBACK;";
+                cmd.ExecuteNonQuery();
+            }
+            catch (Exception) { }
         }
 
         /// <summary>
@@ -459,7 +463,7 @@ namespace GARDETIA.Classes
             }
 
             // This cuts the trailing "OR" so the clause parses. If no line qualifies, itms stays
-            // empty, the WHERE ends with "AND ()", and the query fails.
+            // empty and no detail condition is added.
             if (itms != "") itms = itms.Substring(0, itms.Length - 3);
 
             Money mon = null;
@@ -468,7 +472,7 @@ namespace GARDETIA.Classes
                     " WHERE m.MoneyType = ?MoneyType " +
                     " AND m.MoneyString = ?MoneyString " +
                     " AND DATE(m.MoneyDate) = DATE(NOW()) " +
-                    " AND (" + itms + ") " +
+                    (itms != "" ? " AND (" + itms + ") " : "") +
                     " LIMIT 1;";
             cmd1.Parameters.AddWithValue("?MoneyType", MoneySrch.MoneyType);
             cmd1.Parameters.AddWithValue("?MoneyString", MoneySrch.MoneyString);

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Windows.Forms;
 using CydeLio.Global;
 
@@ -88,7 +89,7 @@ namespace CydeLio.Classes
                 MoneyDate.ToString(HelperVars.DateTimeFormat) + "','" +
                 MoneyInsertDate.ToString(HelperVars.DateTimeFormat) + "','" +
                 CurrId.ToString() + "','" +
-                CurrVal.ToString() + "','" +
+                CurrVal.ToString(CultureInfo.InvariantCulture) + "','" +
                 MoneyUserId.ToString() + "','" +
                 TypeCNTR.ToString() + "',"
                 + "?MoneyNotes1" + "," + "?MoneyNotes2" + "," + "?MoneyHand" + ",'"
@@ -107,9 +108,6 @@ namespace CydeLio.Classes
                 // returns the new id from the final SELECT, not a row count.
                 cmd1.CommandText += "SELECT LAST_INSERT_ID();";
                 MoneyId = Convert.ToInt64(cmd1.ExecuteScalar());
-
-                Database.MySQLClass.Localcmd.CommandText = "COMMIT;";
-                Database.MySQLClass.Localcmd.ExecuteNonQuery();
 
                 if (Global.Vars.SaveQueries)
                     Global.Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
@@ -166,7 +164,7 @@ namespace CydeLio.Classes
 
                 return true;
             }
-            catch (MySqlException) { }
+            catch (MySqlException) { RollbackQuietly(cmd1); }
             return false;
         }
         /// <summary>
@@ -189,7 +187,7 @@ namespace CydeLio.Classes
                   MoneyDate.ToString(HelperVars.DateTimeFormat) + "','" +
                   MoneyInsertDate.ToString(HelperVars.DateTimeFormat) + "','" +
                   CurrId.ToString() + "','" +
-                  CurrVal.ToString() + "','" +
+                  CurrVal.ToString(CultureInfo.InvariantCulture) + "','" +
                   MoneyUserId.ToString() + "','" +
                   TypeCNTR.ToString() + "',"
                   + "?MoneyNotes1" + "," + "?MoneyNotes2" + "," + "?MoneyHand" + ",'"
@@ -206,15 +204,15 @@ namespace CydeLio.Classes
 
                 cmd1.ExecuteNonQuery();
 
-                Database.MySQLClass.Localcmd.CommandText = "COMMIT;";
-                Database.MySQLClass.Localcmd.ExecuteNonQuery();
+                cmd1.CommandText = "COMMIT;";
+                cmd1.ExecuteNonQuery();
 
                 if (Global.Vars.SaveQueries)
                     Global.Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
 
                 return true;
             }
-            catch (MySqlException) { }
+            catch (MySqlException) { RollbackQuietly(cmd1); }
             return false;
         }
         public bool Update(MySql.Data.MySqlClient.MySqlCommand cmd1 = null, string Table = "money", string Table1 = "moneydet")
@@ -233,7 +231,7 @@ namespace CydeLio.Classes
                 " MoneyDate = '" + MoneyDate.ToString(HelperVars.DateTimeFormat) + "', " +
                 " MoneyInsertDate = '" + MoneyInsertDate.ToString(HelperVars.DateTimeFormat) + "', " +
                 " CurrId = " + CurrId.ToString() + ", " +
-                " CurrVal = " + CurrVal.ToString() + ", " +
+                " CurrVal = " + CurrVal.ToString(CultureInfo.InvariantCulture) + ", " +
                 " MoneyUserId = " + MoneyUserId.ToString() + ", " +
                 " MoneyNotes1 = " + "?MoneyNotes1" + ", " +
                 " MoneyNotes2 = " + "?MoneyNotes2" + ", " +
@@ -250,9 +248,6 @@ namespace CydeLio.Classes
                 cmd1.Parameters.Add("?MoneyHand", MySqlDbType.Text).Value = MoneyHand;
 
                 cmd1.ExecuteNonQuery();
-
-                Database.MySQLClass.Localcmd.CommandText = "COMMIT;";
-                Database.MySQLClass.Localcmd.ExecuteNonQuery();
 
                 if (Global.Vars.SaveQueries)
                     Global.Functions.SaveLogQueries(cmd1.CommandText, cmd1.Parameters);
@@ -305,8 +300,18 @@ namespace CydeLio.Classes
 
                 return true;
             }
-            catch (MySqlException) { }
+            catch (MySqlException) { RollbackQuietly(cmd1); }
             return false;
+        }
+        private static void RollbackQuietly(MySqlCommand cmd)
+        {
+            try
+            {
+                cmd.Parameters.Clear();
+                cmd.CommandText = "ROLLBACK;";
+                cmd.ExecuteNonQuery();
+            }
+            catch (Exception) { }
         }
         /// <summary>
         /// This is a soft delete. The row stays in the table with isActive = 'N', so lookups by id
@@ -385,7 +390,7 @@ namespace CydeLio.Classes
                 // Cheque rows are stored under the derived keys MoneyId * 10 + 1 and MoneyId * 10
                 // + 2, not under MoneyId itself.
                 cmd1.CommandText += " Delete From " + TableCheck + " WHERE " + TableCheck + ".moneyId = '" +
-                  (MoneyId * 10 + 2).ToString() + "' OR checksdet.moneyId = '" +
+                  (MoneyId * 10 + 2).ToString() + "' OR " + TableCheck + ".moneyId = '" +
                   (MoneyId * 10 + 1).ToString() + "';";
                 cmd1.ExecuteNonQuery();
             }
@@ -477,7 +482,7 @@ namespace CydeLio.Classes
                     " WHERE m.MoneyType = ?MoneyType" +
                     " AND m.MoneyString = ?MoneyString" +
                     " AND DATE(m.MoneyDate) = DATE(NOW())" +
-                    " AND (" + MoneyDet_str + ")" +
+                    (MoneyDet_str != "" ? " AND (" + MoneyDet_str + ")" : "") +
                     " LIMIT 1;";
             cmd1.Parameters.AddWithValue("?MoneyType", MoneySrch.MoneyType);
             cmd1.Parameters.AddWithValue("?MoneyString", MoneySrch.MoneyString);
