@@ -209,7 +209,7 @@ namespace GARDETIA.Classes
         }
         /// <summary>
         /// Inserts this line into tableName, which is concatenated into the SQL text and must be a
-        /// known table name. DetId is overwritten with the generated id.
+        /// known table name. A DetId of 0 is overwritten with the generated id.
         /// </summary>
         public void insert(string tableName = "ordersdet", MySqlCommand cmd1 = null)
         {
@@ -223,8 +223,8 @@ namespace GARDETIA.Classes
                     "Cost, Price, StoreId, RefId, theItemId,theUserId) " +
                     "VALUES (?theOrderId, ?DetId, ?Quantity, ?Status, ?Col1, ?Col2, ?Col3, ?Col4, ?Col5, ?Col6,?SPCol7,?SPCol8,?SPCol9,?Size,?Color,?tSize,?tQnts,?unitid,?note1,?note2,?InvCost, ?Cost, ?Price, ?StoreId, ?RefId, ?theItemId,?theUserId);";
                 // The insert and LAST_INSERT_ID run as one batch on the same connection, so the
-                // returned id belongs to this insert. It becomes the line's DetId and is passed on
-                // to the profiles.
+                // returned id belongs to this insert. When DetId was 0 it becomes the line's DetId,
+                // and the line's DetId is passed on to the profiles.
                 cmd1.CommandText += "SELECT LAST_INSERT_ID();";
                 cmd1.Parameters.Clear();
                 cmd1.Parameters.Add(new MySqlParameter("?theOrderId", MySqlDbType.Int64)).Value = theOrderId;
@@ -256,11 +256,12 @@ namespace GARDETIA.Classes
                 cmd1.Parameters.Add(new MySqlParameter("?theUserId", MySqlDbType.Int32)).Value = theUserId;
                 try
                 {
-                    // A failure of the insert itself only shows a message box and continues. The
-                    // profiles are then written with the DetId that was there before.
-                    DetId = Convert.ToInt32(cmd1.ExecuteScalar());
+                    // A failure of the insert itself shows a message box and is then thrown on,
+                    // so no profiles are written.
+                    var newId = Convert.ToInt32(cmd1.ExecuteScalar());
+                    if (DetId == 0) { DetId = newId; }
                 }
-                catch (Exception ex) { MessageBox.Show(ex.Message); }
+                catch (Exception ex) { MessageBox.Show(ex.Message); throw; }
                 foreach (var prof in odetProfList)
                 {
 
