@@ -50,7 +50,7 @@ namespace GARDETIA.Classes
                 + " (Id,SubItemId,Quantity,Price,Height,theOrderId,theItemId,theDetId) VALUES "
                 + "(@Id,@SubItemId,@Quantity,@Price,@Height,@theOrderId,@theItemId,@theDetId);";
                 // LAST_INSERT_ID runs in the same batch, so ExecuteScalar returns the key this
-                // insert generated. With Id = 0 the server assigns the next number for the group.
+                // insert generated when Id is 0; a nonzero Id is written as given and kept.
                 cmd1.CommandText += "SELECT LAST_INSERT_ID();";
                 // The command object is shared and reused, so parameters left by an earlier call
                 // are removed first.
@@ -63,7 +63,9 @@ namespace GARDETIA.Classes
                 cmd1.Parameters.AddWithValue("@theOrderId", theOrderId);
                 cmd1.Parameters.AddWithValue("@theItemId", theItemId ?? "");
                 cmd1.Parameters.AddWithValue("@theDetId", theDetId);
-                Id = Convert.ToInt64(cmd1.ExecuteScalar());
+                long newId = Convert.ToInt64(cmd1.ExecuteScalar());
+                if (Id == 0)
+                    Id = newId;
                 return true;
             }
             catch (MySqlException)
