@@ -546,6 +546,7 @@ namespace CydeLio.Classes
             usr.AUserPassword = Reader["AUserPassword"] as string;
             MySql.Data.Types.MySqlDateTime dt = Reader.GetMySqlDateTime(Reader.GetOrdinal("LastDate"));
             DateTime ActiveDate = dt.IsValidDateTime ? dt.GetDateTime() : DateTime.MinValue;
+            usr.LastDate = ActiveDate;
             usr.LastPlace = Reader["LastPlace"] as string;
             usr.UserPriv = Reader["UserPriv"] as string;
             usr.UserTen = Reader["UserTen"] as string;
