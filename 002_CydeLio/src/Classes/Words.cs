@@ -51,6 +51,10 @@ namespace CydeLio.Classes
                     MySQLClass.Localcmd.Parameters.Add(new MySqlParameter(name, UnquoteId(id)));
                 }
             }
+            if (names.Count == 0)
+            {
+                return list;
+            }
             MySQLClass.Localcmd.CommandText = "SELECT * FROM words WHERE WordId IN(" + string.Join(",", names) + ") and LangId = 'ar' ORDER BY WordString;";
             MySqlDataReader mydr = MySQLClass.Localcmd.ExecuteReader();
             while (mydr.Read())
