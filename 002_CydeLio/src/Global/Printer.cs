@@ -10,6 +10,7 @@ using System.Drawing.Imaging;
 using MySql.Data.MySqlClient;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
+using System.Globalization;
 
 namespace CydeLio.Global
 {
@@ -61,8 +62,8 @@ namespace CydeLio.Global
         {
             deviceInfo1 = @"<DeviceInfo>
                 <OutputFormat>EMF</OutputFormat>
-                <PageWidth>" + (double.Parse(Printer1Width.Replace("mm", "")) / 25.4).ToString() + @"in</PageWidth>
-                <PageHeight>" + (double.Parse(Printer1Height.Replace("mm", "")) / 25.4).ToString() + @"in</PageHeight>
+                <PageWidth>" + (double.Parse(Printer1Width.Replace("mm", ""), CultureInfo.InvariantCulture) / 25.4).ToString(CultureInfo.InvariantCulture) + @"in</PageWidth>
+                <PageHeight>" + (double.Parse(Printer1Height.Replace("mm", ""), CultureInfo.InvariantCulture) / 25.4).ToString(CultureInfo.InvariantCulture) + @"in</PageHeight>
                 <MarginTop>0in</MarginTop>
                 <MarginLeft>0in</MarginLeft>
                 <MarginRight>0in</MarginRight>
@@ -70,8 +71,8 @@ namespace CydeLio.Global
                 </DeviceInfo>";
             deviceInfo2 = @"<DeviceInfo>
                 <OutputFormat>EMF</OutputFormat>
-                <PageWidth>" + (double.Parse(Printer2Width.Replace("mm", "")) / 25.4).ToString() + @"in</PageWidth>
-                <PageHeight>" + (double.Parse(Printer2Height.Replace("mm", "")) / 25.4).ToString() + @"in</PageHeight>
+                <PageWidth>" + (double.Parse(Printer2Width.Replace("mm", ""), CultureInfo.InvariantCulture) / 25.4).ToString(CultureInfo.InvariantCulture) + @"in</PageWidth>
+                <PageHeight>" + (double.Parse(Printer2Height.Replace("mm", ""), CultureInfo.InvariantCulture) / 25.4).ToString(CultureInfo.InvariantCulture) + @"in</PageHeight>
                 <MarginTop>0in</MarginTop>
                 <MarginLeft>0in</MarginLeft>
                 <MarginRight>0in</MarginRight>
