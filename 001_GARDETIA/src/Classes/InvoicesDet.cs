@@ -1851,6 +1851,11 @@ namespace GARDETIA.Classes
                     break;
             }
 
+            if (SellInvoiceID == 0 && Math.Round(currentSold, 3) > 0)
+            {
+                return "لا يوجد كميات من الصنف ( " + Functions.GetVal("ItemString", "items", "itemid", itemId) + " ) " + (-currentSold).ToString();
+            }
+
             return "";
         }
 

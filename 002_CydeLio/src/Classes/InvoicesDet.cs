@@ -1416,6 +1416,9 @@ namespace CydeLio.Classes
                 if (resAmount <= 0) break;
             }
 
+            if (SellInvoiceID == 0 && Math.Round(resAmount, 3) > 0)
+                return "لا يوجد كميات من الصنف ( " + Functions.GetVal("ItemString", "items", "itemid", itemId) + " ) " + (-resAmount).ToString();
+
             return "";
         }
         /// <summary>
@@ -1569,7 +1572,7 @@ namespace CydeLio.Classes
                     else if (ch == quote) quote = '\0';
                     else sb.Append(ch);
                 }
-                else if (ch == '\'' || ch == '"') { quote = ch; quoted = true; }
+                else if (ch == '\'' || ch == '"') { if (!quoted && string.IsNullOrWhiteSpace(sb.ToString())) sb.Clear(); quote = ch; quoted = true; }
                 else if (ch == ',') { values.Add(quoted ? sb.ToString() : sb.ToString().Trim()); sb.Clear(); quoted = false; }
                 else if (!quoted) sb.Append(ch);
             }
