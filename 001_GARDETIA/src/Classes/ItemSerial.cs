@@ -683,9 +683,8 @@ namespace GARDETIA.Classes
         }
 
         /// <summary>
-        /// True when the same item, serial and status already exists as a free row on some other
-        /// invoice and some other line. Both invoice and line must differ, so a row on the same
-        /// invoice but another line is not counted.
+        /// True when the same item, serial and status already exists as a free row outside the
+        /// given invoice line: on another invoice, or on another line of the same invoice.
         /// </summary>
         public static bool CheckIFExist(string ItemId, string SerialString, string status, string OrderId = "", string OrderdetId = "", MySqlCommand cmd = null)
         {
@@ -700,8 +699,8 @@ namespace GARDETIA.Classes
                                "its.itemid = '" + SqlText(ItemId) + "'" +
                                " AND its.serialstring = '" + SqlText(SerialString.Trim()) + "' " +
                                " AND its.status = '" + SqlText(status) + "' " +
-                               " AND its.invoiceid != '" + SqlText(OrderId) + "' " +
-                               " AND its.invoicedetid != '" + SqlText(OrderdetId) + "' " +
+                               " AND (its.invoiceid != '" + SqlText(OrderId) + "' " +
+                               " OR its.invoicedetid != '" + SqlText(OrderdetId) + "') " +
                                " AND usedinvoice = '0' AND usedinvoicedetid = '0'" +
                                ") AS res";
             bool exist = false;
@@ -1112,7 +1111,7 @@ namespace GARDETIA.Classes
                 where = " (its.status = 'Sell') AND IF(it.expdays =0,TRUE," +
                         "TIMESTAMPDIFF(DAY,NOW(),ADDDATE(i.invoicedate, it.expdays)) > 0) ";
             else if (index == 2)
-                where = " (its.status = 'Sell') AND IF(it.expdays =0,TRUE," +
+                where = " (its.status = 'Sell') AND IF(it.expdays =0,FALSE," +
                         "TIMESTAMPDIFF(DAY,NOW(),ADDDATE(i.invoicedate, it.expdays)) <= 0) ";
             else if (index == 3)
                 where = " (its.status = 'ReturnBuy') ";

@@ -771,8 +771,8 @@ namespace CydeLio.Classes
                     "WHERE its.itemid = @ItemId " +
                     "AND its.serialstring = @SerialString " +
                     "AND its.status = @Status " +
-                    "AND its.invoiceid != @OrderId " +
-                    "AND its.invoicedetid != @OrderdetId " +
+                    "AND (its.invoiceid != @OrderId " +
+                    "OR its.invoicedetid != @OrderdetId) " +
                     "AND usedinvoice = '0' AND usedinvoicedetid = '0') AS res";
             cmd.Parameters.Clear();
             AddParameter(cmd, "@ItemId", ItemId);
@@ -1274,7 +1274,7 @@ namespace CydeLio.Classes
             {
                 // Expired means zero or fewer days remain, so a serial whose expiry falls today
                 // counts as expired.
-                usedString = " (its.status = 'Sell') AND IF(it.expdays =0,TRUE,TIMESTAMPDIFF(DAY,NOW(),ADDDATE(i.invoicedate, it.expdays)) <= 0) ";
+                usedString = " (its.status = 'Sell') AND IF(it.expdays =0,FALSE,TIMESTAMPDIFF(DAY,NOW(),ADDDATE(i.invoicedate, it.expdays)) <= 0) ";
             }
             else if (index == 3)
             {
