@@ -4,6 +4,7 @@ using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Numerics;
 using System.Text;
@@ -167,7 +168,7 @@ namespace GARDETIA.Classes
                 double decCostAdded = 0;
                 if (CostAdded.Contains("-"))
                 {
-                    double.TryParse(CostAdded.Split('-')[1], out decCostAdded);
+                    double.TryParse(CostAdded.Split('-')[1], NumberStyles.Float, CultureInfo.InvariantCulture, out decCostAdded);
                 }
                 if (decCostAdded <= 0)
                 {
@@ -195,7 +196,7 @@ namespace GARDETIA.Classes
                     // The inner ROUND is to 2 places and is applied before the factor, and the
                     // outer ROUND is to 2 places after it. For example, an average of 10.004 with
                     // factor 1.15 gives 10.00 * 1.15 = 11.50.
-                    cmdtemp.CommandText = $@" UPDATE items AS i SET itemcost = ROUND({decCostAdded} * ROUND({Environment.NewLine}" +
+                    cmdtemp.CommandText = $@" UPDATE items AS i SET itemcost = ROUND({decCostAdded.ToString(CultureInfo.InvariantCulture)} * ROUND({Environment.NewLine}" +
                     $@" (SELECT ifnull(Sum(ifnull(idet.quantity,0) * ifnull({costString},0))/sum(ifnull(idet.quantity,0)),0) {Environment.NewLine}" +
                     $@" FROM invoicesdet AS idet LEFT JOIN invoices AS inv ON inv.invoiceid = idet.theinvoiceid  {Environment.NewLine}" +
                     $@" LEFT JOIN discounts AS disc ON disc.discountid = inv.discountid {Environment.NewLine}" +
@@ -210,7 +211,7 @@ namespace GARDETIA.Classes
                     // an explicit item list. Without one, nothing is updated. An item with no line
                     // on that invoice gets cost 0.
                     if (string.IsNullOrWhiteSpace(itemids)) { return; }
-                    cmdtemp.CommandText = $@" UPDATE items AS i SET itemcost = ROUND ( ({decCostAdded} *IFNULL(({Environment.NewLine}" +
+                    cmdtemp.CommandText = $@" UPDATE items AS i SET itemcost = ROUND ( ({decCostAdded.ToString(CultureInfo.InvariantCulture)} *IFNULL(({Environment.NewLine}" +
                         $@" SELECT ifnull(Sum(ifnull(idet.quantity,0) * ifnull({costString},0))/sum(ifnull(idet.quantity,0)),0) FROM invoicesdet as idet JOIN invoices AS inv ON inv.invoiceid = idet.theinvoiceid " +
                         $@" LEFT JOIN discounts AS disc ON disc.discountid = inv.discountid {Environment.NewLine}" +
                         $@" LEFT JOIN taxes AS tx ON tx.taxid = inv.taxid {Environment.NewLine}" +

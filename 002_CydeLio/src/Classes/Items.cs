@@ -1,6 +1,7 @@
 using CydeLio.Classes.Database;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
@@ -243,7 +244,7 @@ namespace CydeLio.Classes
 
                 if (opt.Contains("-"))
                 {
-                    double.TryParse(opt.Split('-')[1], out val);
+                    double.TryParse(opt.Split('-')[1], NumberStyles.Float, CultureInfo.InvariantCulture, out val);
                 }
 
                 // A missing, unparsable, zero or negative factor falls back to 1, so costs are
@@ -272,7 +273,7 @@ namespace CydeLio.Classes
                 // 'Buy' invoices, each rounded to 2 places. Example: 2 units at 10 and 3 at 15
                 // give (20+45)/5 = 13; with val 1.1 the cost becomes 14.3.
                 var query = " UPDATE items AS i SET itemcost = ROUND(" 
-                     +val.ToString()+" * ROUND("+Environment.NewLine
+                     +val.ToString(CultureInfo.InvariantCulture)+" * ROUND("+Environment.NewLine
                      + " (SELECT ifnull(Sum(ifnull(idet.quantity,0) * ifnull(" + discountNoTaxs + ",0))/sum(ifnull(idet.quantity,0)),0) "+Environment.NewLine+
                      " FROM invoicesdet AS idet LEFT JOIN invoices AS inv ON inv.invoiceid = idet.theinvoiceid  "+Environment.NewLine+
                      " LEFT JOIN discounts AS disc ON disc.discountid = inv.discountid "+Environment.NewLine+
@@ -297,7 +298,7 @@ namespace CydeLio.Classes
 
                     // Single-invoice mode: the cost is the quantity-weighted net price of the item's
                     // lines on invoice ?invid times the factor. An item with no matching line gets 0.
-                    var sql = " UPDATE items AS i SET itemcost = ROUND ( ("+val.ToString()+" *IFNULL(("+Environment.NewLine+
+                    var sql = " UPDATE items AS i SET itemcost = ROUND ( ("+val.ToString(CultureInfo.InvariantCulture)+" *IFNULL(("+Environment.NewLine+
                         " SELECT ifnull(Sum(ifnull(idet.quantity,0) * ifnull(" + discountNoTaxs + ",0))/sum(ifnull(idet.quantity,0)),0) " +
                         " FROM invoicesdet as idet JOIN invoices AS inv ON inv.invoiceid = idet.theinvoiceid  LEFT JOIN discounts AS disc ON disc.discountid = inv.discountid "+Environment.NewLine +
                         " LEFT JOIN taxes AS tx ON tx.taxid = inv.taxid "+Environment.NewLine +
