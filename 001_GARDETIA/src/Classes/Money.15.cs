@@ -490,15 +490,15 @@ namespace GARDETIA.Classes
                     ids += ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyId")) + ",";
                     oneMoney = "{\"MoneyId\":" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyId")) +
                              ",\"MoneyType\":\"" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyType")) +
-                             "\",\"MoneyString\":\"" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyString")) +
+                             "\",\"MoneyString\":\"" + JsonEsc(ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyString"))) +
                              "\",\"MoneyDate\":\"" + ExeRead.GetDateTime(ExeRead.GetOrdinal("MoneyDate")).ToString("yyyy-MM-dd HH:mm:ss") +
                              "\",\"MoneyInsertDate\":\"" + ExeRead.GetDateTime(ExeRead.GetOrdinal("MoneyInsertDate")).ToString("yyyy-MM-dd HH:mm:ss") +
                              "\",\"CurrId\":" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("CurrId")) +
                              ",\"CurrVal\":" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("CurrVal")) +
                              ",\"MoneyUserId\":" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyUserId")) +
                              ",\"TypeCNTR\":" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("TypeCNTR")) +
-                             ",\"MoneyNotes1\":\"" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyNotes1")) + "\"" +
-                             ",\"MoneyNotes2\":\"" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyNotes2")) + "\"" +
+                             ",\"MoneyNotes1\":\"" + JsonEsc(ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyNotes1"))) + "\"" +
+                             ",\"MoneyNotes2\":\"" + JsonEsc(ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyNotes2"))) + "\"" +
                              ",\"MonayHand\":\"" + key + progid + key + "\"" +
                              ",\"MoneyPrjId\":" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("MoneyPrjId")) +
                              ",\"FileId\":" + ExeRead.GetValue<string>(ExeRead.GetOrdinal("FileId")) +

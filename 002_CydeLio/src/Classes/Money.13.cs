@@ -294,14 +294,14 @@ namespace CydeLio.Classes
                 while (dataReader.Read())
                 {
                     ids += dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyId")) + ",";
-                    // Field values are concatenated without JSON escaping. MonayHand is replaced
+                    // Free-text field values are JSON-escaped. MonayHand is replaced
                     // by key+progid+key, which marks this program as the source.
                     jo = "{\"MoneyId\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyId")) + @",""MoneyType"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyType")) +
-                         @""",""MoneyString"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyString")) + @""",""MoneyDate"":""" + dataReader.GetDateTime(dataReader.GetOrdinal("MoneyDate")).ToString("yyyy-MM-dd HH:mm:ss") +
+                         @""",""MoneyString"":""" + JsonEsc(dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyString"))) + @""",""MoneyDate"":""" + dataReader.GetDateTime(dataReader.GetOrdinal("MoneyDate")).ToString("yyyy-MM-dd HH:mm:ss") +
                          @""",""MoneyInsertDate"":""" + dataReader.GetDateTime(dataReader.GetOrdinal("MoneyInsertDate")).ToString("yyyy-MM-dd HH:mm:ss") + @""",""CurrId"":" + dataReader.GetValue<string>(dataReader.GetOrdinal("CurrId")) +
                          ",\"CurrVal\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("CurrVal")) + ",\"MoneyUserId\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyUserId")) +
-                         ",\"TypeCNTR\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("TypeCNTR")) + @",""MoneyNotes1"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyNotes1")) +
-                         @""",""MoneyNotes2"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyNotes2")) + @""",""MonayHand"":""" + key + progid + key + @""",""MoneyPrjId"":" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyPrjId")) +
+                         ",\"TypeCNTR\":" + dataReader.GetValue<string>(dataReader.GetOrdinal("TypeCNTR")) + @",""MoneyNotes1"":""" + JsonEsc(dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyNotes1"))) +
+                         @""",""MoneyNotes2"":""" + JsonEsc(dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyNotes2"))) + @""",""MonayHand"":""" + key + progid + key + @""",""MoneyPrjId"":" + dataReader.GetValue<string>(dataReader.GetOrdinal("MoneyPrjId")) +
                          @",""FileId"":" + dataReader.GetValue<string>(dataReader.GetOrdinal("FileId")) + @",""isActive"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("isActive")) + @""",""theAccountId"":""" + dataReader.GetValue<string>(dataReader.GetOrdinal("theaccountid")) + @"""}";
                     // Add throws on a repeated MoneyId. The catch below shows the message and
                     // returns the rows added so far.
