@@ -41,7 +41,7 @@ namespace GARDETIA.Classes
                     " SELECT CONCAT(md.moneyid,'|',idet.theinvoiceid, '-', inv.invoicetype,'|', idet.detid) AS C1, (inv.invoicedate)AS C2, " + Environment.NewLine +
                     " inv.invoicetype AS C3 " + Environment.NewLine +
                     " , CONCAT(i.itemstring, ' - ', IF(inv.invoicetype = 'Sell',(if(inv.manualid = '$_CNT','تسليم','بيع')),(if(inv.manualid='$_CNT','ارجاع','شراء')) )) AS C4, idet.price AS C5, CONCAT(IF(idet.quantity - CAST(idet.quantity AS SIGNED) = 0,CAST(TRUNCATE(ABS(idet.quantity),0) AS SIGNED),TRUNCATE(ABS(idet.quantity),1)),'') AS C6, '' AS C7, '' AS C8, " + Environment.NewLine +
-                    " -1 * idet.price * idet.quantity AS C9, '' AS C10  FROM invoicesdet AS idet " + Environment.NewLine +
+                    " -1 * idet.price * idet.quantity / @CurrVal AS C9, '' AS C10  FROM invoicesdet AS idet " + Environment.NewLine +
                     " JOIN(SELECT * FROM items WHERE itemtype = 'a_store') AS i ON i.itemid = idet.theitemid  LEFT JOIN invoices " + Environment.NewLine +
                     " AS inv ON inv.invoiceid = idet.theinvoiceid " + Environment.NewLine +
                     " LEFT JOIN moneydet AS md ON md.theinvoiceid = idet.theinvoiceid " + Environment.NewLine +

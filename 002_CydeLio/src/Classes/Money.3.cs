@@ -40,7 +40,7 @@ namespace CydeLio.Classes
 			                " SELECT CONCAT(md.moneyid,'|',idet.theinvoiceid, '-', inv.invoicetype,'|', idet.detid) AS C1, (inv.invoicedate)AS C2, " +
 			                " inv.invoicetype AS C3 " +
 			                " , CONCAT(i.itemstring, ' - ', IF(inv.invoicetype = 'Sell',(if(inv.manualid = '$_CNT','تسليم','بيع')),(if(inv.manualid='$_CNT','ارجاع','شراء')) )) AS C4, idet.price AS C5, CONCAT(IF(idet.quantity - CAST(idet.quantity AS SIGNED) = 0,CAST(TRUNCATE(ABS(idet.quantity),0) AS SIGNED),TRUNCATE(ABS(idet.quantity),1)),'') AS C6, '' AS C7, '' AS C8, " +
-			                " -1 * idet.price * idet.quantity AS C9, '' AS C10  FROM invoicesdet AS idet " +
+			                " -1 * idet.price * idet.quantity / @currVal AS C9, '' AS C10  FROM invoicesdet AS idet " +
 			                " JOIN(SELECT * FROM items WHERE itemtype = 'a_store') AS i ON i.itemid = idet.theitemid  LEFT JOIN invoices " +
 			                " AS inv ON inv.invoiceid = idet.theinvoiceid " +
 			                " LEFT JOIN moneydet AS md ON md.theinvoiceid = idet.theinvoiceid " +
