@@ -64,6 +64,11 @@ namespace GARDETIA.Classes
             return value == null ? "" : MySqlHelper.EscapeString(value);
         }
 
+        private static String EscapeJson(String value)
+        {
+            return value == null ? "" : value.Replace("\\", "\\\\").Replace("\"", "\\\"");
+        }
+
         /// <summary>
         /// Turns a loose comma list into quoted, escaped SQL literals for IN(...). For example,
         /// "'a', b ,,\"c\"" becomes 'a','b','c'. Empty items are dropped, so null or blank input
@@ -861,7 +866,7 @@ namespace GARDETIA.Classes
         }
 
         /// <summary>
-        /// Returns false only when both sums read equal as integers. Returns true when they differ
+        /// Returns false only when both sums are equal to six decimals. Returns true when they differ
         /// and also on error.
         /// </summary>
         public bool CheckMoneyBalance(String AccountID)
@@ -873,7 +878,7 @@ namespace GARDETIA.Classes
                 if (reader.HasRows)
                 {
                     reader.Read();
-                    if ((reader.GetInt64(0) == reader.GetInt64(1)))
+                    if ((Math.Round(reader.GetDouble(0), 6) == Math.Round(reader.GetDouble(1), 6)))
                     {
                         reader.Close();
                         return false;
@@ -973,7 +978,7 @@ namespace GARDETIA.Classes
 
         /// <summary>
         /// Maps each MoneyId to its lines written as JSON-style objects, with lines of the same
-        /// voucher joined by commas. Values are inserted without quoting or escaping.
+        /// voucher joined by commas. Values other than MoneyDetString are inserted without escaping.
         /// </summary>
         public static Dictionary<String, String> GetMoneyDetList(string ids, MySqlCommand cmd = null)
         {
@@ -995,7 +1000,7 @@ namespace GARDETIA.Classes
                          "{" +
                          "\"MoneyId\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyId")) + "," +
                          "\"theAccountId\":\"" + reader.GetValue<String>(reader.GetOrdinal("theAccountId")) + "\"," +
-                         "\"MoneyDetString\":\"" + reader.GetValue<String>(reader.GetOrdinal("MoneyDetString")) + "\"," +
+                         "\"MoneyDetString\":\"" + EscapeJson(reader.GetValue<String>(reader.GetOrdinal("MoneyDetString"))) + "\"," +
                          "\"MoneyDetType\":\"" + reader.GetValue<String>(reader.GetOrdinal("MoneyDetType")) + "\"," +
                          "\"MoneyPos\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyPos")) + "," +
                          "\"MoneyNeg\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyNeg")) + "," +
@@ -1045,7 +1050,7 @@ namespace GARDETIA.Classes
                          "{" +
                          "\"MoneyId\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyId")) + "," +
                          "\"theAccountId\":\"" + reader.GetValue<String>(reader.GetOrdinal("theAccountId")) + "\"," +
-                         "\"MoneyDetString\":\"" + reader.GetValue<String>(reader.GetOrdinal("MoneyDetString")) + "\"," +
+                         "\"MoneyDetString\":\"" + EscapeJson(reader.GetValue<String>(reader.GetOrdinal("MoneyDetString"))) + "\"," +
                          "\"MoneyDetType\":\"" + reader.GetValue<String>(reader.GetOrdinal("MoneyDetType")) + "\"," +
                          "\"MoneyPos\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyPos")) + "," +
                          "\"MoneyNeg\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyNeg")) + "," +

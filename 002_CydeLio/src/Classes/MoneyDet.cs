@@ -62,6 +62,11 @@ namespace CydeLio.Classes
             return value == null ? null : MySqlHelper.EscapeString(value);
         }
 
+        private static string EscapeJson(string value)
+        {
+            return value == null ? null : value.Replace("\\", "\\\\").Replace("\"", "\\\"");
+        }
+
         public static string CalcMoney(string AccID, string date1, string date2)
         {
             MySqlDataReader result = null;
@@ -616,8 +621,8 @@ namespace CydeLio.Classes
                 if (MyReader2.HasRows)
                 {
                     MyReader2.Read();
-                    if (MyReader2.GetInt64(0) ==
-                        MyReader2.GetInt64(1))
+                    if (Math.Round(MyReader2.GetDouble(0), 6) ==
+                        Math.Round(MyReader2.GetDouble(1), 6))
                     {
                         MyReader2.Close();
                         return false;
@@ -734,7 +739,7 @@ namespace CydeLio.Classes
                 {
                     recAcc = "{\"MoneyId\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyId"))
                         + ",\"theAccountId\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("theAccountId"))
-                        + "\",\"MoneyDetString\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetString"))
+                        + "\",\"MoneyDetString\":\"" + EscapeJson(rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetString")))
                         + "\",\"MoneyDetType\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetType"))
                         + "\",\"MoneyPos\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyPos"))
                         + ",\"MoneyNeg\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyNeg"))
@@ -782,7 +787,7 @@ namespace CydeLio.Classes
 
                     str += "{\"MoneyId\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyId"))
                         + ",\"theAccountId\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("theAccountId"))
-                        + "\",\"MoneyDetString\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetString"))
+                        + "\",\"MoneyDetString\":\"" + EscapeJson(rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetString")))
                         + "\",\"MoneyDetType\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetType"))
                         + "\",\"MoneyPos\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyPos"))
                         + ",\"MoneyNeg\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyNeg"))
