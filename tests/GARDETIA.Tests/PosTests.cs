@@ -186,5 +186,74 @@ namespace Tests
             pos.txt_TaxValue.Text = "x%";
             Assert.False(GARDETIA.Jalmetro2024.Helper24.Helpers.TaxDiscClass.AddToInvoiceDet(pos, out _, out _));
         }
+
+        [Fact]
+        public void A_bought_serial_of_a_dated_item_keeps_the_date_typed_in_its_line()
+        {
+            DbFixture.Reload();
+            ShopData();
+            DbFixture.Sql(
+                "INSERT INTO itemstypes24 (ItemTypeId, ItemTypeString, IDate, Serial) VALUES ('phone', 'phone', 'Date', 'Serial');" +
+                "INSERT INTO items (ItemId, ItemString, ItemType) VALUES ('601', 'Phone X', 'phone');" +
+                "INSERT INTO itemsprices (PriceListId, ItemId, SellPrice, BuyPrice, itemunit, Equation) VALUES (1, '601', 300, 200, '', '');" +
+                "INSERT INTO accounts (AccountId, AccountString, ParentId, AccountType, DefPrc, IsActive) VALUES ('2201', 'Supplier Nour', '22', 1, '1', 'Y');");
+            using var main = new MainForm();
+            main.Show();
+            Pump(() => main.posForm != null && main.posForm._search != null && !main.posForm.PLoading.Visible);
+            var pos = main.posForm;
+            GARDETIA.Jalmetro2024.Global24.StyleAndDefault.SetFormType(pos, GARDETIA.Jalmetro2024.Global24.FormType.Invoice,
+                GARDETIA.Jalmetro2024.Global24.OpType.Buy, GARDETIA.Jalmetro2024.Global24.ProcessType.Add);
+            Enter(pos.txt_AccountString, "Nour");
+            Pump(() => pos.lbl_AccId.Text == "2201");
+            Enter(pos._search, "Phone");
+            var row = pos.ItemVScroll.MyControl[0];
+            Pump(() => row.txt_ItemString.lbl_ItemId.Text == "601" && row.Loaded);
+
+            // The line's serial as its serial dialog would hand it back (the dialog opens nothing here), and the
+            // end date typed in the line.
+            row.ItemSerialList = new System.Collections.Generic.List<ItemSerialNew> { new ItemSerialNew { ItemId = "601", SerialString = "SN-1001", Quantity = 1 } };
+            row.txt_Serial.Text = "SN-1001";
+            row.txt_Date.Value = new DateTime(2030, 6, 30);
+            Assert.True(Run(pos.PerformSave()));
+            Assert.False(pos.isError);
+            Assert.Equal("SN-1001 2030-06-30", DbFixture.Sql($"SELECT CONCAT(SerialString, ' ', EndDate) FROM itemserialnew WHERE InvId = {pos.invoice.InvoiceId};"));
+        }
+
+        [Fact]
+        public void A_bonus_line_in_a_currency_of_rate_2_is_stored_converted_and_shown_again_as_entered()
+        {
+            DbFixture.Reload();
+            ShopData();
+            DbFixture.Sql(
+                "INSERT INTO itemstypes24 (ItemTypeId, ItemTypeString, Bonus) VALUES ('bonus', 'bonus', 'Sell');" +
+                "INSERT INTO items (ItemId, ItemString, ItemType) VALUES ('502', 'Juice 1L', 'bonus');" +
+                "INSERT INTO itemsprices (PriceListId, ItemId, SellPrice, BuyPrice, itemunit, Equation) VALUES (1, '502', 10, 6, '', '');" +
+                "INSERT INTO currency (CurrId, CurrString, CurrVal) VALUES (2, 'Dollar', 2);" +
+                "UPDATE users SET DefCurrency = '2' WHERE UserId = 1;");
+            using var main = new MainForm();
+            main.Show();
+            Pump(() => main.posForm != null && main.posForm._search != null && !main.posForm.PLoading.Visible);
+            var pos = main.posForm;
+            Assert.Equal(2.0, pos.Crr.CurrVal);
+            Enter(pos._search, "Juice");
+            var row = pos.ItemVScroll.MyControl[0];
+            Pump(() => row.txt_ItemString.lbl_ItemId.Text == "502" && row.Loaded && pos.txt_TAmount.Text != "0.00");
+            Assert.Equal("10", row.txt_PriceVal.Text);
+
+            // 12 paid and 2 free: the 120 is spread over 14 pieces and converted at 2 when stored.
+            row.txt_Quantity.Text = "12";
+            row.txt_Bonus.Text = "2";
+            Pump(() => pos.txt_TAmount.Text == "120.00");
+            Enter(pos.txt_AccountString, "Sami");
+            Pump(() => pos.lbl_AccId.Text == "1201");
+            Assert.True(Run(pos.PerformSave()));
+            long id = pos.invoice.InvoiceId;
+            Assert.Equal("-14 2 17.14", DbFixture.Sql($"SELECT CONCAT(ROUND(Quantity), ' ', ROUND(Col2), ' ', ROUND(Price, 2)) FROM invoicesdet WHERE theInvoiceId = {id};"));
+
+            // Read back from the database as an opened invoice is, the line shows what was entered.
+            Run(GARDETIA.Jalmetro2024.Global24.LoadGetData.GetData(pos, id.ToString()));
+            Run(pos.ItemVScroll.ReLoadData(pos.order));
+            Assert.Equal("12 2 10.00", $"{row.txt_Quantity.Text} {row.txt_Bonus.Text} {double.Parse(row.txt_PriceVal.Text):0.00}");
+        }
     }
 }
