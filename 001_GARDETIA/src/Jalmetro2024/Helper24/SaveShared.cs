@@ -122,13 +122,9 @@ namespace GARDETIA.Jalmetro2024.Helper24
                 if (itemPrice.SellPrice != 0 && (form.opType == OpType.Sell || form.opType == OpType.Machine)) { return; }
             }
 
-            double newprice = Price;
             // Price is already at the unit level when an equivalent was loaded, e.g. 5 becomes 60
             // with Quantity 12.
-            if (UnitId > 0 && uniteq != null)
-            {
-                newprice = Price;
-            }
+            double newprice = Price;
 
             PriceLists pr = new PriceLists();
             pr.retreivePriceList(itemPrice.PriceListId);
