@@ -83,7 +83,7 @@ namespace GARDETIA.Classes {
             }
         }
 
-        private static string JsonEsc(string s) {
+        internal static string JsonEsc(string s) {
             if (s == null) return "";
             var sb = new System.Text.StringBuilder();
             foreach (char c in s) {

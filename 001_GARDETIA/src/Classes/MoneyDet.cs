@@ -64,11 +64,6 @@ namespace GARDETIA.Classes
             return value == null ? "" : MySqlHelper.EscapeString(value);
         }
 
-        private static String EscapeJson(String value)
-        {
-            return value == null ? "" : value.Replace("\\", "\\\\").Replace("\"", "\\\"");
-        }
-
         /// <summary>
         /// Turns a loose comma list into quoted, escaped SQL literals for IN(...). For example,
         /// "'a', b ,,\"c\"" becomes 'a','b','c'. Empty items are dropped, so null or blank input
@@ -1000,7 +995,7 @@ namespace GARDETIA.Classes
                          "{" +
                          "\"MoneyId\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyId")) + "," +
                          "\"theAccountId\":\"" + reader.GetValue<String>(reader.GetOrdinal("theAccountId")) + "\"," +
-                         "\"MoneyDetString\":\"" + EscapeJson(reader.GetValue<String>(reader.GetOrdinal("MoneyDetString"))) + "\"," +
+                         "\"MoneyDetString\":\"" + Money.JsonEsc(reader.GetValue<String>(reader.GetOrdinal("MoneyDetString"))) + "\"," +
                          "\"MoneyDetType\":\"" + reader.GetValue<String>(reader.GetOrdinal("MoneyDetType")) + "\"," +
                          "\"MoneyPos\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyPos")) + "," +
                          "\"MoneyNeg\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyNeg")) + "," +
@@ -1050,7 +1045,7 @@ namespace GARDETIA.Classes
                          "{" +
                          "\"MoneyId\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyId")) + "," +
                          "\"theAccountId\":\"" + reader.GetValue<String>(reader.GetOrdinal("theAccountId")) + "\"," +
-                         "\"MoneyDetString\":\"" + EscapeJson(reader.GetValue<String>(reader.GetOrdinal("MoneyDetString"))) + "\"," +
+                         "\"MoneyDetString\":\"" + Money.JsonEsc(reader.GetValue<String>(reader.GetOrdinal("MoneyDetString"))) + "\"," +
                          "\"MoneyDetType\":\"" + reader.GetValue<String>(reader.GetOrdinal("MoneyDetType")) + "\"," +
                          "\"MoneyPos\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyPos")) + "," +
                          "\"MoneyNeg\":" + reader.GetValue<String>(reader.GetOrdinal("MoneyNeg")) + "," +

@@ -404,7 +404,7 @@ namespace CydeLio.Classes
            
         }
 
-        private static string JsonEsc(string s)
+        internal static string JsonEsc(string s)
         {
             if (s == null) return "";
             var sb = new System.Text.StringBuilder();

@@ -62,11 +62,6 @@ namespace CydeLio.Classes
             return value == null ? null : MySqlHelper.EscapeString(value);
         }
 
-        private static string EscapeJson(string value)
-        {
-            return value == null ? null : value.Replace("\\", "\\\\").Replace("\"", "\\\"");
-        }
-
         public static string CalcMoney(string AccID, string date1, string date2)
         {
             MySqlDataReader result = null;
@@ -739,7 +734,7 @@ namespace CydeLio.Classes
                 {
                     recAcc = "{\"MoneyId\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyId"))
                         + ",\"theAccountId\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("theAccountId"))
-                        + "\",\"MoneyDetString\":\"" + EscapeJson(rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetString")))
+                        + "\",\"MoneyDetString\":\"" + Money.JsonEsc(rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetString")))
                         + "\",\"MoneyDetType\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetType"))
                         + "\",\"MoneyPos\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyPos"))
                         + ",\"MoneyNeg\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyNeg"))
@@ -787,7 +782,7 @@ namespace CydeLio.Classes
 
                     str += "{\"MoneyId\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyId"))
                         + ",\"theAccountId\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("theAccountId"))
-                        + "\",\"MoneyDetString\":\"" + EscapeJson(rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetString")))
+                        + "\",\"MoneyDetString\":\"" + Money.JsonEsc(rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetString")))
                         + "\",\"MoneyDetType\":\"" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyDetType"))
                         + "\",\"MoneyPos\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyPos"))
                         + ",\"MoneyNeg\":" + rowsAcc.GetValue<string>(rowsAcc.GetOrdinal("MoneyNeg"))
