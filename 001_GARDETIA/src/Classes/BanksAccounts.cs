@@ -146,10 +146,10 @@ public class BanksAccounts
             newBanksAccouts = new BanksAccounts();
             // BanksAccountsId and BankId are read with typed getters, so a NULL in either column
             // throws; string columns become null instead.
-            newBanksAccouts.BanksAccountsId = (long)rdr.GetInt64(rdr.GetOrdinal("BanksAccountsId"));
+            newBanksAccouts.BanksAccountsId = rdr.GetInt64(rdr.GetOrdinal("BanksAccountsId"));
             newBanksAccouts.BankCode = rdr["BankCode"] as string;
             newBanksAccouts.AccountId = rdr["AccountId"] as string;
-            newBanksAccouts.BankId = (int)rdr.GetInt32(rdr.GetOrdinal("BankId"));
+            newBanksAccouts.BankId = rdr.GetInt32(rdr.GetOrdinal("BankId"));
             newBanksAccouts.AccountOwnerNo = rdr["AccountOwnerNo"] as string;
             newBanksAccouts.ChId = rdr["ChId"] as string;
         }
@@ -171,10 +171,10 @@ public class BanksAccounts
         if (rdr.Read())
         {
             newBanksAccouts = new BanksAccounts();
-            newBanksAccouts.BanksAccountsId = (long)rdr.GetInt64(rdr.GetOrdinal("BanksAccountsId"));
+            newBanksAccouts.BanksAccountsId = rdr.GetInt64(rdr.GetOrdinal("BanksAccountsId"));
             newBanksAccouts.BankCode = rdr["BankCode"] as string;
             newBanksAccouts.AccountId = rdr["AccountId"] as string;
-            newBanksAccouts.BankId = (int)rdr.GetInt32(rdr.GetOrdinal("BankId"));
+            newBanksAccouts.BankId = rdr.GetInt32(rdr.GetOrdinal("BankId"));
             newBanksAccouts.AccountOwnerNo = rdr["AccountOwnerNo"] as string;
             newBanksAccouts.ChId = rdr["ChId"] as string;
         }
@@ -193,10 +193,10 @@ public class BanksAccounts
         {
             BanksAccounts newPos = new();
 
-            newPos.BanksAccountsId = (long)dataReader.GetInt64(dataReader.GetOrdinal("BanksAccountsId"));
+            newPos.BanksAccountsId = dataReader.GetInt64(dataReader.GetOrdinal("BanksAccountsId"));
             newPos.BankCode = dataReader["BankCode"] as string;
             newPos.AccountId = dataReader["AccountId"] as string;
-            newPos.BankId = (int)dataReader.GetInt32(dataReader.GetOrdinal("BankId"));
+            newPos.BankId = dataReader.GetInt32(dataReader.GetOrdinal("BankId"));
             newPos.AccountOwnerNo = dataReader["AccountOwnerNo"] as string;
             newPos.ChId = dataReader["ChId"] as string;
             retValue.Add(newPos);
