@@ -986,7 +986,7 @@ namespace GARDETIA.Classes
                     num += SecondParent.Left;
                     num2 += SecondParent.Top;
                     SecondParent = SecondParent.Parent;
-                    if (((object)SecondParent).GetType().ToString().EndsWith("MainForm"))
+                    if (SecondParent.GetType().ToString().EndsWith("MainForm"))
                     {
                         break;
                     }
