@@ -103,8 +103,7 @@ namespace GARDETIA.Classes.Weighter
 
             // This throws when the barcode is shorter than offset+width or when the index is above
             // 2; Decode does not catch it.
-            string raw = barcode.Substring(offset, SegmentWidths[index]);
-            return raw;
+            return barcode.Substring(offset, SegmentWidths[index]);
         }
 
         private double ParseSegment(string barcode, int index)
