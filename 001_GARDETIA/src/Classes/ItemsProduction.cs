@@ -103,9 +103,9 @@ namespace GARDETIA.Classes
                     var ifs = new ItemsProduction();
                     // Column order is theItemId, Quantity, RefItemId, matching the order the
                     // INSERT writes.
-                    ifs.theItemId = (string)reader1.GetValue<string>(0);
+                    ifs.theItemId = reader1.GetValue<string>(0);
                     ifs.Quantity = reader1.GetDouble(1);
-                    ifs.RefItemId = (string)reader1.GetValue<string>(2);
+                    ifs.RefItemId = reader1.GetValue<string>(2);
                     list.Add(ifs);
 
                 }
@@ -183,13 +183,13 @@ namespace GARDETIA.Classes
                     // price layers from being booked twice.
                     avgPrice.Clear();
  
-                    itemstype = (string)reader2.GetValue<string>(reader2.GetOrdinal("ItemType"));
+                    itemstype = reader2.GetValue<string>(reader2.GetOrdinal("ItemType"));
 
                     myCalcQuant = SQuant;
 
                     // The material's required quantity is its recipe quantity times the units
                     // sold, e.g. 0.25 per unit × 4 sold = 1.0 taken from stock.
-                    lErrMSg = InvoicesDet.GetItemProdCosts(avgPrice, itemstype, 0, SSize.ToString(), color, SellInvoiceId, (string)reader2.GetValue<string>(0), reader2.GetDouble(1) * myCalcQuant, StoreId, AccId);
+                    lErrMSg = InvoicesDet.GetItemProdCosts(avgPrice, itemstype, 0, SSize.ToString(), color, SellInvoiceId, reader2.GetValue<string>(0), reader2.GetDouble(1) * myCalcQuant, StoreId, AccId);
                     if (!string.IsNullOrWhiteSpace(lErrMSg))
                     {
                         // With breakme set, the first error stops the loop and becomes the only
@@ -210,7 +210,7 @@ namespace GARDETIA.Classes
                         foreach (Tuple<double, double> item in avgPrice)
                         {
                             InvoicesDet invDet = new InvoicesDet();
-                            invDet.theItemId = (string)reader2.GetValue<string>(0);
+                            invDet.theItemId = reader2.GetValue<string>(0);
                             // Consumption lines are always stored with a negative quantity,
                             // whatever sign the cost layer carries.
                             invDet.Quantity = Math.Abs(item.Item1) * -1;
@@ -286,9 +286,9 @@ namespace GARDETIA.Classes
             while (reader1.Read())
             {
                 var ifs = new ItemsProduction();
-                ifs.theItemId = (string)reader1.GetValue<string>(0);
+                ifs.theItemId = reader1.GetValue<string>(0);
                 ifs.Quantity = reader1.GetDouble(1);
-                ifs.RefItemId = (string)reader1.GetValue<string>(2);
+                ifs.RefItemId = reader1.GetValue<string>(2);
 
                 list.Add(ifs);
             }

@@ -107,7 +107,7 @@ namespace GARDETIA.Classes
                 reader1 = MySQLClass.cmd1.ExecuteReader();
                 if (reader1.Read())
                 {
-                     ret = (string)reader1.GetValue<string>(0);
+                     ret = reader1.GetValue<string>(0);
                 }
             }
             catch
@@ -141,8 +141,8 @@ namespace GARDETIA.Classes
             {
                 var ifs = new ItemsProp();
                 ifs.Id = reader1.GetInt64(0);
-                ifs.theItemId = (string)reader1.GetValue<string>(1);
-                ifs.prop = (string)reader1.GetValue<string>(2);
+                ifs.theItemId = reader1.GetValue<string>(1);
+                ifs.prop = reader1.GetValue<string>(2);
                 // The empty starting value means the first row never closes a group. Rows whose
                 // theItemId is itself empty are never split off and merge into the next group.
                 if (theparent != "" && theparent != ifs.theItemId)
@@ -171,8 +171,8 @@ namespace GARDETIA.Classes
             {
                 var ifs = new ItemsProp();
                 ifs.Id = reader1.GetInt64(0);
-                ifs.theItemId = (string)reader1.GetValue<string>(1);
-                ifs.prop = (string)reader1.GetValue<string>(2);                 
+                ifs.theItemId = reader1.GetValue<string>(1);
+                ifs.prop = reader1.GetValue<string>(2);                 
                 list.Add(ifs);
             }
             reader1.Close();

@@ -107,9 +107,9 @@ namespace GARDETIA.Classes
             {
                 var ifs = new ItemsPropValue();
                 ifs.Id = reader1.GetInt64(0);
-                ifs.theItemId = (string)reader1.GetValue<string>(1);
+                ifs.theItemId = reader1.GetValue<string>(1);
                 ifs.Prop = reader1.GetInt64(2);
-                ifs.Value = (string)reader1.GetValue<string>(3);
+                ifs.Value = reader1.GetValue<string>(3);
 
                 list.Add(ifs);
             }

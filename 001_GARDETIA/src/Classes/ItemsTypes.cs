@@ -34,7 +34,7 @@ namespace GARDETIA.Classes
             Tag2 = (char)DefaultTag;
             Tag1 = (char)DefaultTag;
             OrderNum = 1;
-            isActive = (char)'Y';
+            isActive = 'Y';
         }
         public bool insert()
         {

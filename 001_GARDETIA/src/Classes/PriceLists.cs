@@ -140,8 +140,8 @@ namespace GARDETIA.Classes
                 this.PriceListId = ID;
                 this.PriceListString = rdr["PriceListString"] as string;
                 this.PriceListDesc = rdr["PriceListDesc"] as string;
-                this.PriceListType = (char)rdr.GetChar(rdr.GetOrdinal("PriceListType"));
-                this.isActive = (char)rdr.GetChar(rdr.GetOrdinal("isActive"));
+                this.PriceListType = rdr.GetChar(rdr.GetOrdinal("PriceListType"));
+                this.isActive = rdr.GetChar(rdr.GetOrdinal("isActive"));
 
             }
             rdr.Close();
@@ -169,8 +169,8 @@ namespace GARDETIA.Classes
                     pg.PriceListId = rdr.GetInt64(0);
                     pg.PriceListString = rdr["PriceListString"] as string;
                     pg.PriceListDesc = rdr["PriceListDesc"] as string;
-                    pg.PriceListType = (char)rdr.GetChar(rdr.GetOrdinal("PriceListType"));
-                    pg.isActive      = (char)rdr.GetChar(rdr.GetOrdinal("isActive"));
+                    pg.PriceListType = rdr.GetChar(rdr.GetOrdinal("PriceListType"));
+                    pg.isActive      = rdr.GetChar(rdr.GetOrdinal("isActive"));
 
                 }
             }
@@ -204,7 +204,7 @@ namespace GARDETIA.Classes
                     pg.PriceListId = Reader.GetInt64(Reader.GetOrdinal("PriceListId"));
                     pg.PriceListString = Reader["PriceListString"] as string;
                     pg.PriceListDesc = Reader["PriceListDesc"] as string;
-                    pg.PriceListType = (char)Reader.GetChar(Reader.GetOrdinal("PriceListType"));
+                    pg.PriceListType = Reader.GetChar(Reader.GetOrdinal("PriceListType"));
                     PriceLists.Add(pg);
                 }
                 return PriceLists;
@@ -242,7 +242,7 @@ namespace GARDETIA.Classes
                 pg.PriceListId = rdr.GetInt64(rdr.GetOrdinal("PriceListId"));
                 pg.PriceListString = rdr["PriceListString"] as string;
                 pg.PriceListDesc = rdr["PriceListDesc"] as string;
-                pg.PriceListType = (char)rdr.GetChar(rdr.GetOrdinal("PriceListType"));
+                pg.PriceListType = rdr.GetChar(rdr.GetOrdinal("PriceListType"));
 
                 PriceLists.Add(pg);
             }

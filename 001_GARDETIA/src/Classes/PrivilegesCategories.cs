@@ -43,7 +43,7 @@ namespace GARDETIA.Classes
                 // statements.
                 Classes.Database.MySQLClass.cmd1.CommandText += "SELECT LAST_INSERT_ID();";
                 long lastId = Convert.ToInt64(Classes.Database.MySQLClass.cmd1.ExecuteScalar());
-                this.CategoryID = (Int64)lastId;
+                this.CategoryID = lastId;
 
 
 
@@ -117,7 +117,7 @@ namespace GARDETIA.Classes
             while (reader.Read())
             {
                 PrivilegesCategories p = new PrivilegesCategories();
-                p.CategoryID = (Int64)reader.GetInt64(reader.GetOrdinal("CategoryID"));
+                p.CategoryID = reader.GetInt64(reader.GetOrdinal("CategoryID"));
                 // Reads CategoryString by column name, so the result does not depend on column
                 // order.
                 p.CategoryString = reader.GetValue<string>(reader.GetOrdinal("CategoryString"));
@@ -138,7 +138,7 @@ namespace GARDETIA.Classes
             while (reader.Read())
             {
                 PrivilegesCategories p = new PrivilegesCategories();
-                p.CategoryID = (Int64)reader.GetInt64(reader.GetOrdinal("CategoryID"));
+                p.CategoryID = reader.GetInt64(reader.GetOrdinal("CategoryID"));
                 p.CategoryString = reader.GetValue<string>(reader.GetOrdinal("CategoryString"));
                 Plist.Add(p);
             }
@@ -225,8 +225,8 @@ namespace GARDETIA.Classes
                 if (reader.Read())
                 {
                     int i = 0;
-                    this.CategoryID = (Int64)reader.GetInt64(i++);
-                    this.CategoryString = (string)reader.GetValue<string>(i++);
+                    this.CategoryID = reader.GetInt64(i++);
+                    this.CategoryString = reader.GetValue<string>(i++);
 
                     return true;
                 }

@@ -39,7 +39,7 @@ namespace GARDETIA.Classes
 
                 Classes.Database.MySQLClass.cmd1.CommandText += "SELECT LAST_INSERT_ID();";
                 long lastId = Convert.ToInt64(Classes.Database.MySQLClass.cmd1.ExecuteScalar());
-                this.PrivilegesManagerId = (Int64)lastId;
+                this.PrivilegesManagerId = lastId;
 
                 return true;
 
@@ -125,9 +125,9 @@ namespace GARDETIA.Classes
             while (reader.Read())
             {
                 PrivilegesManager p = new PrivilegesManager();
-                p.PrivilegesCategoryID = (Int64)reader.GetInt64(
+                p.PrivilegesCategoryID = reader.GetInt64(
                     reader.GetOrdinal("PrivilegesCategoryID"));
-                p.PrivilegesManagerId = (Int64)reader.GetInt64(
+                p.PrivilegesManagerId = reader.GetInt64(
                     reader.GetOrdinal("PrivilegesManagerId"));
                 p.FormName = reader.GetValue<string>(
                     reader.GetOrdinal("FormName"));
@@ -158,10 +158,10 @@ namespace GARDETIA.Classes
                 if (reader.Read())
                 {
                     int i = 0;
-                    this.PrivilegesManagerId = (Int64)reader.GetInt64(i++);
-                    this.FormName = (string)reader.GetValue<string>(i++);
-                    this.PrivilegesCategoryID = (Int64)reader.GetInt64(i++);
-                    this.ComponentName = (string)reader.GetValue<string>(i++);                    
+                    this.PrivilegesManagerId = reader.GetInt64(i++);
+                    this.FormName = reader.GetValue<string>(i++);
+                    this.PrivilegesCategoryID = reader.GetInt64(i++);
+                    this.ComponentName = reader.GetValue<string>(i++);                    
                     return true;
                 }
                 return false;

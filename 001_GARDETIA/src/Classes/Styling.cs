@@ -333,7 +333,7 @@ namespace GARDETIA.Classes
                     sty1.Color = reader.GetInt32(reader.GetOrdinal("Color"));
                     sty1.Size = reader.GetChar(reader.GetOrdinal("Size"));
                     sty1.Page = reader.GetInt32(reader.GetOrdinal("Page"));
-                    sty1.Fun = (string)reader.GetValue<string>(reader.GetOrdinal("Fun"));
+                    sty1.Fun = reader.GetValue<string>(reader.GetOrdinal("Fun"));
                     sty1.StyleApp = reader.GetInt32(reader.GetOrdinal("StyleApp"));
                     // A stored row replaces the placeholder in its slot. An x above 7 or a y above
                     // 4 throws here, and the catch below returns the grid filled only up to that

@@ -1114,7 +1114,7 @@ namespace GARDETIA.Classes
                             cmd.CommandText = query;
                             await cmd.ExecuteNonQueryAsync();
                             PrgDialog.progressBar1.Value = (int)(((i + 1) * 1.0 / (list.Count * 1.0)) * 100);
-                            PrgDialog.lbl_Title.Text = (String)($"جار الاصلاح {PrgDialog.progressBar1.Value}%");
+                            PrgDialog.lbl_Title.Text = $"جار الاصلاح {PrgDialog.progressBar1.Value}%";
                             i++;
                         }
                         catch(Exception e)
