@@ -124,7 +124,7 @@ namespace GARDETIA.Classes
                 if (!dr[1].Equals("0") && !dr[1].Equals("Z"))
                 {
                     DateTime dtX;
-                    var AA = DateTime.TryParse(dr[1].ToString(), out dtX);
+                    DateTime.TryParse(dr[1].ToString(), out dtX);
 
                     // Dates are reformatted to day-only so the change test below groups rows by
                     // day.
