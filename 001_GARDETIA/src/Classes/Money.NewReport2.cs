@@ -317,7 +317,7 @@ namespace GARDETIA.Classes
                                     }
                                 }
                                 if (!string.IsNullOrWhiteSpace(NewInvoice))
-                                    dt.Rows.Add(NewInvoice, InvQnty.ToString("0.00"), InvPrice.ToString("0.00"), (XPrice).ToString("0.00") + "   ", temp, "1", string.IsNullOrWhiteSpace(frthItem) ? "" : "s", frthItem, "", "", "", "", "", "", InvId2);
+                                    dt.Rows.Add(NewInvoice, InvQnty.ToString("0.00"), InvPrice.ToString("0.00"), XPrice.ToString("0.00") + "   ", temp, "1", string.IsNullOrWhiteSpace(frthItem) ? "" : "s", frthItem, "", "", "", "", "", "", InvId2);
 
                                 invitemdet = true;
                             }
@@ -537,7 +537,7 @@ namespace GARDETIA.Classes
                                     }
                                 }
                                 if (!string.IsNullOrWhiteSpace(NewInvoice))
-                                    dt.Rows.Add(NewInvoice, InvQnty.ToString("0.00"), InvPrice.ToString("0.00"), (XPrice).ToString("0.00") + "   ", temp, "1", string.IsNullOrWhiteSpace(frthItem) ? "" : "s", frthItem, "", "", "", "", "", "", InvId2);
+                                    dt.Rows.Add(NewInvoice, InvQnty.ToString("0.00"), InvPrice.ToString("0.00"), XPrice.ToString("0.00") + "   ", temp, "1", string.IsNullOrWhiteSpace(frthItem) ? "" : "s", frthItem, "", "", "", "", "", "", InvId2);
 
                                 invitemdet = true;
                             }
