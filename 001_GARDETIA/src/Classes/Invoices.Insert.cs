@@ -301,12 +301,12 @@ public partial class Invoices : ICloneable
     public static double putConnectionOnTest(Dictionary<int, Tuple<double, double>> ItemPrice, List<CostsDet> costdets, Invoices invoice, long storeId, MySqlCommand cmd1, bool updateMoney = false)
     {
         double num = 0.0;
-        double xx = 0.0;
+        double rowCost = 0.0;
 
         int count = costdets.Count;
         for (int i = 0; i < count; i++)
         {
-            xx = 0.0;
+            rowCost = 0.0;
             CostsDet costsDet = costdets[i];
             if (costsDet.relatedInvoiceId != 0)
             {
@@ -330,7 +330,7 @@ public partial class Invoices : ICloneable
                         costsDet.relatedDetId = invoiceHasItem[j].DetId;
                         costsDet.relatedInvoiceId = invoiceHasItem[j].theInvoiceId;
                         num += (costsDet.Cost * costsDet.Quantity);
-                        xx += (costsDet.Cost * costsDet.Quantity);
+                        rowCost += (costsDet.Cost * costsDet.Quantity);
                         num2 = costsDet.Cost * costsDet.Quantity;
                         invoiceHasItem[j].update(cmd1);
                         isConnectedBefore = true;
@@ -349,7 +349,7 @@ public partial class Invoices : ICloneable
                         costdets.Add(costsDet2);
                         invoiceHasItem[j].Used = invoiceHasItem[j].Quantity;
                         num += (costsDet2.Cost * costsDet2.Quantity);
-                        xx += (costsDet.Cost * costsDet.Quantity);
+                        rowCost += (costsDet.Cost * costsDet.Quantity);
                         num2 = costsDet2.Cost * costsDet2.Quantity;
                         invoiceHasItem[j].update(cmd1);
                     }
@@ -381,7 +381,7 @@ public partial class Invoices : ICloneable
             {
                 // The store id must already be a key in ItemPrice. A missing key throws, and the
                 // catch shows a message box instead.
-                ItemPrice[invoice.InvoiceDetailList[i].StoreId] = new Tuple<double, double>(ItemPrice[invoice.InvoiceDetailList[i].StoreId].Item1 + xx, ItemPrice[invoice.InvoiceDetailList[i].StoreId].Item2);
+                ItemPrice[invoice.InvoiceDetailList[i].StoreId] = new Tuple<double, double>(ItemPrice[invoice.InvoiceDetailList[i].StoreId].Item1 + rowCost, ItemPrice[invoice.InvoiceDetailList[i].StoreId].Item2);
             }
             catch
             {

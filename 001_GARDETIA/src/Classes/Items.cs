@@ -317,7 +317,7 @@ namespace GARDETIA.Classes
         }
         public static List<Tuple<string, string, double>> QuantitySizeColor(string ItemId, string StoreId = "", string type = "")
         {
-            List<Tuple<string, string, double>> xx = new();//Color - Size - Qtn
+            List<Tuple<string, string, double>> colorSizeQuantities = new();//Color - Size - Qtn
 
             // Only colour and size groups with positive net stock are returned.
             MySQLClass.cmd1.CommandText = $" SELECT color,size,ROUND(IFNULL(SUM(quantity),0),2) AS Qnt FROM invoicesdet  WHERE " +
@@ -332,16 +332,16 @@ namespace GARDETIA.Classes
                     // The stored colour holds a HelperVars.SEP separator, and the part after the
                     // first separator is kept. A colour without the separator throws, which ends
                     // the read early, and the groups read so far are returned.
-                    xx.Add(new(dr.GetValue<string>(0).Split(HelperVars.SEP)[1], dr.GetValue<string>(1), dr.GetDouble(2)));
+                    colorSizeQuantities.Add(new(dr.GetValue<string>(0).Split(HelperVars.SEP)[1], dr.GetValue<string>(1), dr.GetDouble(2)));
                 }
             }
             catch { }
             finally { if (dr != null) { dr.Close(); } }
-            return xx;
+            return colorSizeQuantities;
         }
         public static DataTable ItemCostSTN(string ItemId)
         {
-            DataTable xx = new DataTable();
+            DataTable dt = new DataTable();
             MySQLClass.cmd1.CommandText = $@"SELECT i.itemstring as 'اسم الصنف',Round(itmCost.cost,3) as 'التكلفة' " +
                 $@" FROM items AS i LEFT JOIN " +
                 $@" (SELECT theitemid, SUM(IFNULL(price, 0)*ABS(IFNULL(Quantity, 0))) / SUM(ABS(IFNULL(Quantity, 0))) AS cost " +
@@ -351,15 +351,15 @@ namespace GARDETIA.Classes
             try
             {
                 MySqlDataAdapter da = new MySqlDataAdapter(MySQLClass.cmd1);
-                da.Fill(xx);
+                da.Fill(dt);
             }
             catch { }
-            return xx;
+            return dt;
 
         }
         public static DataTable ItemCostFIFO(string InvId, string DetID)
         {
-            DataTable xx = new DataTable();
+            DataTable dt = new DataTable();
             MySQLClass.cmd1.CommandText =
                  $@"SELECT idet.theinvoiceid,i.itemstring AS 'اسم الصنف',acc.accountstring AS 'اسم الحساب',Round(idet.price,3) AS 'التكلفة' " +
                 $@" FROM invoicesdet as idet  LEFT JOIN invoices as inv on inv.invoiceid = idet.theinvoiceid " +
@@ -369,10 +369,10 @@ namespace GARDETIA.Classes
                 $@" detid = (SELECT relateddetid FROM costsdet WHERE theinvoiceid = '{EscapeSqlValue(InvId)}' AND detid = '{EscapeSqlValue(DetID)}')"; try
             {
                 MySqlDataAdapter da = new MySqlDataAdapter(MySQLClass.cmd1);
-                da.Fill(xx);
+                da.Fill(dt);
             }
             catch { }
-            return xx;
+            return dt;
 
         }
         public static DataTable ItemQuantityOrderInvoice(string ItemId)
