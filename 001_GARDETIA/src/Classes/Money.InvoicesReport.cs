@@ -495,10 +495,10 @@ namespace GARDETIA.Classes
                                 if (itemat.Equals("a_withUnit"))
                                 {
                                     //تكلفة المنتجات التي لها وحدة
-                                    string abc = cmd.GetValue<string>(40);
+                                    string unitFactor = cmd.GetValue<string>(40);
                                     // A factor of "1" means the quantity and value are stored per
                                     // col2, so both are divided by it. A col2 of 0 gives infinity.
-                                    if (abc.Equals("1"))
+                                    if (unitFactor.Equals("1"))
                                     {
                                         Equ = Equ / col2;
                                         Weznsales = Weznsales / col2;
@@ -947,8 +947,8 @@ namespace GARDETIA.Classes
                             if (itemat.Equals("a_withUnit"))
                             {
                                 //تكلفة المنتجات التي لها وحدة
-                                string abc = cmd.GetValue<string>(40);
-                                if (abc.Equals("1"))
+                                string unitFactor = cmd.GetValue<string>(40);
+                                if (unitFactor.Equals("1"))
                                 {
                                     Equ = Equ / col2;
                                     Weznsales = Weznsales / col2;

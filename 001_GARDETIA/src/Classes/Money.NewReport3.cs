@@ -369,7 +369,7 @@ namespace GARDETIA.Classes
                                 // The line total is taken before any unit-equivalent scaling
                                 // changes the price or the quantity. For vegetable-market lines,
                                 // column 18 replaces it.
-                                double ttotttmp = (InvOut * InvIn);
+                                double lineTotal = (InvOut * InvIn);
                                 if (IEU)
                                 {
                                     double.TryParse(r.GetValue<string>(43), out InvOut);
@@ -396,7 +396,7 @@ namespace GARDETIA.Classes
                                 spec = addThingsToNote(langid, resname, ord, r.GetValue<string>(41));
                                 if (r.GetValue<string>(16).Contains("a_VegetableMarket"))
                                 {
-                                    ttotttmp = double.Parse(r.GetValue<string>(18));
+                                    lineTotal = double.Parse(r.GetValue<string>(18));
                                 }
                                 else if (resname.StartsWith("a_SerialNumber"))
                                 {
@@ -443,7 +443,7 @@ namespace GARDETIA.Classes
                                         break;
                                     }
                                 }
-                                if (!string.IsNullOrWhiteSpace(tmpRs1)) { dt.Rows.Add(new object[] { tmpRs1, InvOut.ToString("0.00"), InvIn.ToString("0.00"), ttotttmp.ToString("0.00") + "   ", spec, "1", string.IsNullOrWhiteSpace(SetOfSize) ? "" : "s", SetOfSize, "", "", "", "", "", "", MoneyId2 }); }
+                                if (!string.IsNullOrWhiteSpace(tmpRs1)) { dt.Rows.Add(new object[] { tmpRs1, InvOut.ToString("0.00"), InvIn.ToString("0.00"), lineTotal.ToString("0.00") + "   ", spec, "1", string.IsNullOrWhiteSpace(SetOfSize) ? "" : "s", SetOfSize, "", "", "", "", "", "", MoneyId2 }); }
                                 // The invoice's remaining line rows are handled by the
                                 // continuation path above.
                                 inandcontinue = true;
@@ -518,9 +518,9 @@ namespace GARDETIA.Classes
                                 // amount, not the running balance.
                                 foreach (var saa in InvAll[r.GetValue<string>(53)])
                                 {
-                                    var zzz = saa.Split('|');
-                                    sums[0] += double.Parse(zzz[1]);
-                                    dt.Rows.Add(new object[] { to++ + ". فواتير صيانة", zzz[0], double.Parse(zzz[1]).ToString("0.00"), "0.00", TotalFormat(double.Parse(zzz[1]), "0.0"), "2", "", "", "", "", "", "", "", "", MoneyId2 });
+                                    var parts = saa.Split('|');
+                                    sums[0] += double.Parse(parts[1]);
+                                    dt.Rows.Add(new object[] { to++ + ". فواتير صيانة", parts[0], double.Parse(parts[1]).ToString("0.00"), "0.00", TotalFormat(double.Parse(parts[1]), "0.0"), "2", "", "", "", "", "", "", "", "", MoneyId2 });
                                 }
                             }
                         }

@@ -637,8 +637,8 @@ namespace GARDETIA.Classes
             string itemname = "";
             double price = 0.0;
             double qty = 0;
-            long iii = 0;
-            long lastiii = 0;
+            long orderId = 0;
+            long lastOrderId = 0;
             string company;
             string manual;
             string total1;
@@ -648,7 +648,7 @@ namespace GARDETIA.Classes
             string users;
             while (reader.Read())
             {
-                iii = reader.GetInt64(0);
+                orderId = reader.GetInt64(0);
                 company = reader.GetValue<string>(4);
                 manual = reader.GetValue<string>(3);
                 total1 = reader.GetValue<string>(2);
@@ -660,9 +660,9 @@ namespace GARDETIA.Classes
                 price = reader.GetDouble(7);
                 qty = reader.GetDouble(8);
 
-                if (iii != lastiii)
+                if (orderId != lastOrderId)
                 {
-                    if (lastiii != 0)
+                    if (lastOrderId != 0)
                     {
                         dt.Rows.Add(new System.Object[] { "",
                                                             "",
@@ -671,7 +671,7 @@ namespace GARDETIA.Classes
                                                             "",
                                                             "2"});
                     }
-                    lastiii = iii;
+                    lastOrderId = orderId;
                     dt.Rows.Add(new System.Object[] {company,
                                                         manual,
                                                         total1,
