@@ -23,7 +23,7 @@ public partial class Invoices : ICloneable
   /// Fills dt with one row per account and returns the column totals. dt's columns are: 0 row
   /// number, 1 account name, 2 to 10 item quantities, 11 other sales, 12 invoice total, 13 to 16
   /// cash for currencies 1 to 4, and 17 cheques. In ress, slots 0 to n-1 hold item quantities and
-  /// slots 9 to 15 hold the totals of dt columns 11 to 17. Writing ress[15] needs fdg.Count + 7
+  /// slots 9 to 15 hold the totals of dt columns 11 to 17. Writing ress[15] needs itemIdList.Count + 7
   /// &gt; 15, that is, at least 9 item ids.
   /// </summary>
   public static double[] Month_Acc_Report1(DataTable dt, string from, string to, string ItemIds, ref string accIdString)
@@ -68,8 +68,8 @@ public partial class Invoices : ICloneable
 
     // The order of ItemIds fixes the item columns. The id at index k goes to dt column k + 2 and
     // to ress[k].
-    var fdg = Enumerable.ToList(ItemIds.Split(','));
-    double[] ress = new double[fdg.Count + 7];
+    var itemIdList = Enumerable.ToList(ItemIds.Split(','));
+    double[] ress = new double[itemIdList.Count + 7];
     string AccountIdString = "";
     string invoe = "";
     int AccountId = 0;
@@ -137,17 +137,17 @@ public partial class Invoices : ICloneable
     // Each query reuses the shared cmd3 one after another. Each helper closes its reader before
     // the next CommandText is set, because an open reader would block the connection.
     var res_query1 = TaltalorQueries(s1.Replace("XXACC", accIdString));
-    var ressfg0 = TaltalorQueries(aged.Replace("XXACC", accIdString));
+    var invoiceTotals = TaltalorQueries(aged.Replace("XXACC", accIdString));
     // The "XXX" placeholder becomes the currency id 1 to 4, giving one dictionary per cash column.
-    var ressfg1 = TaltalorQueries(cashIn.Replace("XXX", "1").Replace("XXACC", accIdString));
-    var ressfg10 = TaltalorQueries(cashIn.Replace("XXX", "2").Replace("XXACC", accIdString));
-    var ressfg11 = TaltalorQueries(cashIn.Replace("XXX", "3").Replace("XXACC", accIdString));
-    var ressfg12 = TaltalorQueries(cashIn.Replace("XXX", "4").Replace("XXACC", accIdString));
-    var ressfg13 = TaltalorQueries(checksIn.Replace("XXACC", accIdString));
+    var cashCurr1 = TaltalorQueries(cashIn.Replace("XXX", "1").Replace("XXACC", accIdString));
+    var cashCurr2 = TaltalorQueries(cashIn.Replace("XXX", "2").Replace("XXACC", accIdString));
+    var cashCurr3 = TaltalorQueries(cashIn.Replace("XXX", "3").Replace("XXACC", accIdString));
+    var cashCurr4 = TaltalorQueries(cashIn.Replace("XXX", "4").Replace("XXACC", accIdString));
+    var checksTotals = TaltalorQueries(checksIn.Replace("XXACC", accIdString));
     // The result of this query is not kept.
     TaltalorQueries(s2.Replace("XXACC", accIdString).Replace("XXINV", invoe));
-    var dd3 = TaltalorQueries1(currOther.Replace("XXINV", invoe));
-    var do3 = TaltalorQueries1(currMain.Replace("XXINV", invoe));
+    var otherCurrPayments = TaltalorQueries1(currOther.Replace("XXINV", invoe));
+    var mainCurrPayments = TaltalorQueries1(currMain.Replace("XXINV", invoe));
     for (int i = 0; i < TempTable.Rows.Count; i++)
     {
       tempD = 0;
@@ -163,25 +163,25 @@ public partial class Invoices : ICloneable
                     AccountIdString,
                     "", "", "", "", "", "", "", "", "",
                     res_query1.ContainsKey(TempTable.Rows[i][3].ToString()) ? res_query1[TempTable.Rows[i][3].ToString()].ToString() : "",
-                    ressfg0.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg0[TempTable.Rows[i][3].ToString()].ToString() : "",
-                    ressfg1.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg1[TempTable.Rows[i][3].ToString()] : 0,
-                    ressfg10.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg10[TempTable.Rows[i][3].ToString()].ToString() : "0.0",
-                    ressfg11.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg11[TempTable.Rows[i][3].ToString()].ToString() : "0.0",
-                    ressfg12.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg12[TempTable.Rows[i][3].ToString()].ToString() : "0.0",
-                    ressfg13.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg13[TempTable.Rows[i][3].ToString()].ToString() : "0");
+                    invoiceTotals.ContainsKey(TempTable.Rows[i][3].ToString()) ? invoiceTotals[TempTable.Rows[i][3].ToString()].ToString() : "",
+                    cashCurr1.ContainsKey(TempTable.Rows[i][3].ToString()) ? cashCurr1[TempTable.Rows[i][3].ToString()] : 0,
+                    cashCurr2.ContainsKey(TempTable.Rows[i][3].ToString()) ? cashCurr2[TempTable.Rows[i][3].ToString()].ToString() : "0.0",
+                    cashCurr3.ContainsKey(TempTable.Rows[i][3].ToString()) ? cashCurr3[TempTable.Rows[i][3].ToString()].ToString() : "0.0",
+                    cashCurr4.ContainsKey(TempTable.Rows[i][3].ToString()) ? cashCurr4[TempTable.Rows[i][3].ToString()].ToString() : "0.0",
+                    checksTotals.ContainsKey(TempTable.Rows[i][3].ToString()) ? checksTotals[TempTable.Rows[i][3].ToString()].ToString() : "0");
         ress[9] += res_query1.ContainsKey(TempTable.Rows[i][3].ToString()) ? res_query1[TempTable.Rows[i][3].ToString()] : 0;
-        ress[10] += ressfg0.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg0[TempTable.Rows[i][3].ToString()] : 0;
-        ress[11] += ressfg1.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg1[TempTable.Rows[i][3].ToString()] : 0;
-        ress[12] += ressfg10.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg10[TempTable.Rows[i][3].ToString()] : 0;
-        ress[13] += ressfg11.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg11[TempTable.Rows[i][3].ToString()] : 0;
-        ress[14] += ressfg12.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg12[TempTable.Rows[i][3].ToString()] : 0;
-        ress[15] += ressfg13.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg13[TempTable.Rows[i][3].ToString()] : 0;
+        ress[10] += invoiceTotals.ContainsKey(TempTable.Rows[i][3].ToString()) ? invoiceTotals[TempTable.Rows[i][3].ToString()] : 0;
+        ress[11] += cashCurr1.ContainsKey(TempTable.Rows[i][3].ToString()) ? cashCurr1[TempTable.Rows[i][3].ToString()] : 0;
+        ress[12] += cashCurr2.ContainsKey(TempTable.Rows[i][3].ToString()) ? cashCurr2[TempTable.Rows[i][3].ToString()] : 0;
+        ress[13] += cashCurr3.ContainsKey(TempTable.Rows[i][3].ToString()) ? cashCurr3[TempTable.Rows[i][3].ToString()] : 0;
+        ress[14] += cashCurr4.ContainsKey(TempTable.Rows[i][3].ToString()) ? cashCurr4[TempTable.Rows[i][3].ToString()] : 0;
+        ress[15] += checksTotals.ContainsKey(TempTable.Rows[i][3].ToString()) ? checksTotals[TempTable.Rows[i][3].ToString()] : 0;
         // The cash query excludes accounts that serve as some user's DefDiscountOutBox. For those
         // accounts, the invoice total is counted in the currency-1 cash column instead.
         if (users.Find(it => it.DefDiscountOutBox == TempTable.Rows[i][3].ToString()) != null)
         {
-          dt.Rows[AccountId - 1][13] = Convert.ToDouble(dt.Rows[AccountId - 1][13]) + (ressfg0.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg0[TempTable.Rows[i][3].ToString()] : 0);
-          ress[11] += ressfg0.ContainsKey(TempTable.Rows[i][3].ToString()) ? ressfg0[TempTable.Rows[i][3].ToString()] : 0;
+          dt.Rows[AccountId - 1][13] = Convert.ToDouble(dt.Rows[AccountId - 1][13]) + (invoiceTotals.ContainsKey(TempTable.Rows[i][3].ToString()) ? invoiceTotals[TempTable.Rows[i][3].ToString()] : 0);
+          ress[11] += invoiceTotals.ContainsKey(TempTable.Rows[i][3].ToString()) ? invoiceTotals[TempTable.Rows[i][3].ToString()] : 0;
         }
       }
       // tempInv holds the last invoice whose currency split was applied, so that split is applied
@@ -189,19 +189,19 @@ public partial class Invoices : ICloneable
       // one invoice are adjacent, given the ORDER BY on invoiceid13.
       if (tempInv != Convert.ToInt64(TempTable.Rows[i][4].ToString()))
       {
-        // dd3 values look like "currid|amount". A missing entry defaults to "0|0", and any value
+        // otherCurrPayments values look like "currid|amount". A missing entry defaults to "0|0", and any value
         // starting with "0" means the invoice has no payment in another currency, so nothing is
         // moved.
-        if (!(dd3.ContainsKey(TempTable.Rows[i][4].ToString()) ? dd3[TempTable.Rows[i][4].ToString()].ToString() : "0").StartsWith("0"))
+        if (!(otherCurrPayments.ContainsKey(TempTable.Rows[i][4].ToString()) ? otherCurrPayments[TempTable.Rows[i][4].ToString()].ToString() : "0").StartsWith("0"))
         {
           tempInv = Convert.ToInt64(TempTable.Rows[i][4].ToString());
-          var f1 = (do3.ContainsKey(TempTable.Rows[i][4].ToString()) ? do3[TempTable.Rows[i][4].ToString()].ToString() : "0|0").Split('|');
+          var f1 = (mainCurrPayments.ContainsKey(TempTable.Rows[i][4].ToString()) ? mainCurrPayments[TempTable.Rows[i][4].ToString()].ToString() : "0|0").Split('|');
           // The main-currency part of the invoice's payment is taken out of column 13 (currency 1)
           // and its total, then added back under its own currency below.
           dt.Rows[AccountId - 1][13] = Convert.ToDouble(dt.Rows[AccountId - 1][13]) - Convert.ToDouble(f1[1]);
           ress[11] -= Convert.ToDouble(f1[1]);
 
-          f1 = (dd3.ContainsKey(TempTable.Rows[i][4].ToString()) ? dd3[TempTable.Rows[i][4].ToString()].ToString() : "0|0").Split('|');
+          f1 = (otherCurrPayments.ContainsKey(TempTable.Rows[i][4].ToString()) ? otherCurrPayments[TempTable.Rows[i][4].ToString()].ToString() : "0|0").Split('|');
           // The currency id picks the column. For example, currid 3 goes to dt column 13 + 3 - 1 =
           // 15 and to ress[13].
           ress[11 + Convert.ToInt32(f1[0]) - 1] += Convert.ToDouble(f1[1]);
@@ -209,7 +209,7 @@ public partial class Invoices : ICloneable
         }
       }
       // Items not in ItemIds give -1 and are not counted in any column.
-      clmnId = fdg.IndexOf(TempTable.Rows[i][2].ToString());
+      clmnId = itemIdList.IndexOf(TempTable.Rows[i][2].ToString());
       if (clmnId >= 0)
       {
         // TryParse turns an empty cell into 0 before the quantity is added.
