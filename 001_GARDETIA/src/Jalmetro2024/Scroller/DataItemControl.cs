@@ -21,7 +21,7 @@ namespace GARDETIA.Jalmetro2024.Scroller
 		{
 			// All rows share control names, so the item-id label name taken from the first visible
 			// control is the key for that column in every stored row.
-			string i_col = ((Label)form.ItemVScroll.MyControl[0].txt_ItemString.lbl_ItemId).Name;
+			string i_col = form.ItemVScroll.MyControl[0].txt_ItemString.lbl_ItemId.Name;
 			foreach (Dictionary<string, object> d in form.ItemVScroll.listCtrls)
 			{
 				// Rows with an empty item id are blank rows. They are left without serials.

@@ -106,7 +106,7 @@ namespace GARDETIA.Jalmetro2024.Controls.SubItemFolder
 				var InvoiceId = subItem.itemControl.form.formType == FormType.Invoice && subItem.itemControl.form.ProcessType == ProcessType.Edit
 						  ? subItem.itemControl.form.invoice.InvoiceId.ToString() : "0";
 				var ItemId = subItem.lbl_ItemId.Text;
-				double.TryParse(((Control)subItem.txt_Quantity).Text, out var quantity);
+				double.TryParse(subItem.txt_Quantity.Text, out var quantity);
 				// A quantity that is empty, unparsable or zero counts as no demand. This returns
 				// true before any database query is made.
 				if (quantity == 0)

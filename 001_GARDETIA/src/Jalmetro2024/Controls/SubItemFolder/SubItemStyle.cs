@@ -19,19 +19,19 @@ namespace GARDETIA.Jalmetro2024.Controls.SubItemFolder
         }
         public void InitColorANumber(long idx)
         {
-            ((Control)this.SubItemControl.LNumber).Text = idx.ToString();
+            this.SubItemControl.LNumber.Text = idx.ToString();
 
             // Odd rows get background 9 with number color 0, and even rows the opposite, which
             // gives alternating stripes. ColorSubItem reapplies this when a row has no shortage.
             if (idx % 2 != 0)
             {
                 ControlsStyle.PanelBackground(SubItemControl.PP, 9, 4);
-                ((Control)this.SubItemControl.LNumber).BackColor = ControlsStyle.getColor(0, 0);
+                this.SubItemControl.LNumber.BackColor = ControlsStyle.getColor(0, 0);
             }
             else
             {
                 ControlsStyle.PanelBackground(SubItemControl.PP, 0, 4);
-                ((Control)this.SubItemControl.LNumber).BackColor = ControlsStyle.getColor(9, 0);
+                this.SubItemControl.LNumber.BackColor = ControlsStyle.getColor(9, 0);
             }
         }
         #region  Style
