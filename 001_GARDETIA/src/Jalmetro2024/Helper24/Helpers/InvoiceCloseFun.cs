@@ -50,7 +50,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
                 foreach (var det in form.invoice.InvoiceDetailList)
                 {
                     var BuyCostLink = new CostLinking();
-                    BuyCostLink.InvId = (long)form.invoice.InvoiceId;
+                    BuyCostLink.InvId = form.invoice.InvoiceId;
                     BuyCostLink.DetId = det.DetId;
                     BuyCostLink.InvType = form.opType.ToString();
                     BuyCostLink.Cost = det.Price;
@@ -177,7 +177,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
         private async Task<double> LinkSellInvoicesDetails(InvoicesDet det, string SerialString = "")
         {
             var SellCostLink = new CostLinking();
-            SellCostLink.InvId = (long)form.invoice.InvoiceId;
+            SellCostLink.InvId = form.invoice.InvoiceId;
             SellCostLink.DetId = det.DetId;
             SellCostLink.InvType = form.opType.ToString();
             SellCostLink.Price = det.Price;
@@ -299,7 +299,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
         private async Task<double> LinkReturnSellInvoicesDetails(InvoicesDet det, string SerialString = "")
         {
             var RSellCostLink = new CostLinking();
-            RSellCostLink.InvId = (long)form.invoice.InvoiceId;
+            RSellCostLink.InvId = form.invoice.InvoiceId;
             RSellCostLink.DetId = det.DetId;
             RSellCostLink.InvType = form.opType.ToString();
             RSellCostLink.Price = det.Price;
@@ -411,7 +411,7 @@ namespace GARDETIA.Jalmetro2024.Helper24.Helpers
         private async Task<double> LinkReturnBuyInvoicesDetails(InvoicesDet det, string SerialString = "")
         {
             var RBuyCostLink = new CostLinking();
-            RBuyCostLink.InvId = (long)form.invoice.InvoiceId;
+            RBuyCostLink.InvId = form.invoice.InvoiceId;
             RBuyCostLink.DetId = det.DetId;
             RBuyCostLink.InvType = form.opType.ToString();
             RBuyCostLink.Price = det.Price;
