@@ -346,8 +346,7 @@ namespace GARDETIA.Jalmetro2024.Global
                 return null;
             }
 
-            Classes.ItemUnitEquivalent UnitItem = (Classes.ItemUnitEquivalent)itemControl.cmb_Unit.SelectedItem;
-            return UnitItem;
+            return (Classes.ItemUnitEquivalent)itemControl.cmb_Unit.SelectedItem;
            
         }
 
