@@ -63,16 +63,16 @@ namespace GARDETIA.Home
         /// </summary>
         private async void getServiceInfo(int good)
         {
-            if (good == 2 || good == 3)
+            if (good == PrintingService.NotInstalled || good == PrintingService.Stopped)
                 btn_InstallPrintingService.Enabled = true;
             else
                 btn_InstallPrintingService.Enabled = false;
-            if (good == 1 || good == 3)
+            if (good == PrintingService.Running || good == PrintingService.Stopped)
                 btn_UninstallPrintingService.Enabled = true;
             else
                 btn_UninstallPrintingService.Enabled = false;
 
-            if (good == 1)
+            if (good == PrintingService.Running)
             {
                 img_Status.Image = Properties.Resources.TickNew;
                 SafeInvoke(txt_Status, delegate
