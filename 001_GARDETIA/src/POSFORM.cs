@@ -518,7 +518,7 @@ namespace GARDETIA
                 return false;
             }
             // The project is required only for invoices.
-            if ((int)formType == (int)FormType.Invoice & string.IsNullOrWhiteSpace(lbl_Project.Text))
+            if (formType == FormType.Invoice & string.IsNullOrWhiteSpace(lbl_Project.Text))
             {
                 Global24.Messages.ShowError(this, "أدخل المشروع");
                 isError = true;
@@ -526,7 +526,7 @@ namespace GARDETIA
                 return false;
             }
 
-            if ((int)formType == (int)FormType.Invoice | Global24.StaticVars.ShowStoresBox)
+            if (formType == FormType.Invoice | Global24.StaticVars.ShowStoresBox)
             {
                 // The store is checked again here so it is still required when invoice closing is
                 // disabled.
@@ -606,7 +606,7 @@ namespace GARDETIA
                 {
                     // In Add mode, an order that already has an id has been saved once. Saving it
                     // again is refused, and the screen must be reopened.
-                    if ((int)this.ProcessType == (int)Global24.ProcessType.Add && order != null)
+                    if (this.ProcessType == Global24.ProcessType.Add && order != null)
                     {
                         if (order.OrderId != 0)
                         {

@@ -148,7 +148,7 @@ namespace GARDETIA.Jalmetro2024.Controls
                     // return-sell counted as buy, and the generic file is the fallback. Any read
                     // failure leaves the unit unselected.
                     string filepath = "UserFiles\\TempFiles\\" + itemControl.txt_ItemString.lbl_ItemId.Text +
-                        ((int)itemControl.form.opType == (int)OpType.Buy || itemControl.form.opType == OpType.ReturnSell ? "Buy" : "Sell")
+                        (itemControl.form.opType == OpType.Buy || itemControl.form.opType == OpType.ReturnSell ? "Buy" : "Sell")
                         + "DefEquivalent.txt";
                     if (!File.Exists(filepath))
                         filepath = "UserFiles\\TempFiles\\" + itemControl.txt_ItemString.lbl_ItemId.Text + "DefEquivalent.txt";
@@ -345,12 +345,12 @@ namespace GARDETIA.Jalmetro2024.Controls
             {
                 // The document id comes from the invoice on invoice forms and from the order
                 // otherwise.
-                long InvId = (int)itemControl.form.formType == (int)FormType.Invoice ? itemControl.form.invoice.InvoiceId : itemControl.form.order.OrderId;
+                long InvId = itemControl.form.formType == FormType.Invoice ? itemControl.form.invoice.InvoiceId : itemControl.form.order.OrderId;
                 var sndX = new List<ItemSerialNew>();
                 var orsndX = new List<OrderItemSerial>();
                 if (itemControl.form.Ctx.ItemIdType[itemControl.item.ItemId].IDate == Enums.IDate.Date)
                 {
-                    if ((int)itemControl.form.formType == (int)FormType.Invoice)
+                    if (itemControl.form.formType == FormType.Invoice)
                         sndX = ItemSerialNew.GetItemserialAsListStringDate(InvId, itemControl.OrderDet.DetId.ToString(), itemControl.txt_ItemString.lbl_ItemId.Text, itemControl.form.DB24.cmd24);
                     else
                         orsndX = OrderItemSerial.GetItemserialAsListStringDate(InvId, itemControl.OrderDet.DetId.ToString(), itemControl.txt_ItemString.lbl_ItemId.Text, itemControl.form.DB24.cmd24);
@@ -361,7 +361,7 @@ namespace GARDETIA.Jalmetro2024.Controls
                 }
                 else
                 {
-                    if ((int)itemControl.form.formType == (int)FormType.Invoice)
+                    if (itemControl.form.formType == FormType.Invoice)
                         sndX = ItemSerialNew.GetListSerialInvDetItemId(InvId, itemControl.OrderDet.DetId.ToString(), itemControl.txt_ItemString.lbl_ItemId.Text, itemControl.form.DB24.cmd24);
                     else
                         orsndX = OrderItemSerial.GetListSerialInvDetItemId(InvId, itemControl.OrderDet.DetId.ToString(), itemControl.txt_ItemString.lbl_ItemId.Text, itemControl.form.DB24.cmd24);
@@ -373,7 +373,7 @@ namespace GARDETIA.Jalmetro2024.Controls
                     itemControl.OrderRemovedItemSerialList = new List<OrderItemSerial>();
                     itemControl.txt_Serial.Text = (orsndX)?.FirstOrDefault()?.SerialString;
                 }
-                else if ((int)itemControl.form.formType == (int)FormType.Invoice && sndX != null && sndX.Count > 0)
+                else if (itemControl.form.formType == FormType.Invoice && sndX != null && sndX.Count > 0)
                 {
                     itemControl.ItemSerialList = sndX;
                     itemControl.RemovedItemSerialList = new List<ItemSerialNew>();
@@ -415,7 +415,7 @@ namespace GARDETIA.Jalmetro2024.Controls
             // Buy and return-sell take a free date from SPCol7. Other operations choose from the
             // stock dates that are available, with the current invoice passed so that its own
             // quantities are taken into account.
-            if ((int)itemControl.form.opType == (int)OpType.Buy || itemControl.form.opType == OpType.ReturnSell)
+            if (itemControl.form.opType == OpType.Buy || itemControl.form.opType == OpType.ReturnSell)
             {
                 if (!initialize && itemControl.OrderDet.SPCol7 != "")
                     itemControl.txt_Date.Value = DateTime.Parse(itemControl.OrderDet.SPCol7);
