@@ -23,16 +23,16 @@ namespace CydeLio.Classes
             string DFrom, string DTo, DataTable dt, int PosOrNeg,
             string PlaceId, string PrjId, string lateAcc, int SortType, String groupid = "")
         {
-            // hh is the number format pattern. Decimal-Places "3" gives "0.000", while "0" or "1"
+            // The number format follows Decimal-Places: "3" gives "0.000", while "0" or "1"
             // keeps "0.0". int.Parse throws if the option is not an integer.
-            string hh = "0.0";
-            string zx = SystemOptions.GetVal("Decimal-Places");
-            if (int.Parse(zx) > 1)
+            string numberFormat = "0.0";
+            string decimalPlaces = SystemOptions.GetVal("Decimal-Places");
+            if (int.Parse(decimalPlaces) > 1)
             {
-                hh = "0.";
-                for (int qw = 0; qw < int.Parse(zx); qw++)
+                numberFormat = "0.";
+                for (int digit = 0; digit < int.Parse(decimalPlaces); digit++)
                 {
-                    hh += "0";
+                    numberFormat += "0";
                 }
             }
             bool With = false;
@@ -160,7 +160,7 @@ namespace CydeLio.Classes
                     {
                         Sums[0] += rm;
                         dt.Rows.Add(accs, tels, strx,
-                                string.Format("{0:n" + zx + "}",
+                                string.Format("{0:n" + decimalPlaces + "}",
                                 (mes1 - mes2)), "", reader.GetValue<String>(7));
                     }
                     else
@@ -168,7 +168,7 @@ namespace CydeLio.Classes
                         // Sums[1] collects negative values. For example, -40 and -60 give -100,
                         // which is turned into 100 before returning.
                         Sums[1] += rm;
-                        dt.Rows.Add(accs, tels, strx, "", string.Format("{0:n" + zx + "}",
+                        dt.Rows.Add(accs, tels, strx, "", string.Format("{0:n" + decimalPlaces + "}",
                         (mes2 - mes1)), reader.GetValue<String>(7));
                     }
                 lasta = reader.GetValue<String>(5);
@@ -190,14 +190,14 @@ namespace CydeLio.Classes
                     DataTable dt, int PosOrNeg,
                     string PlaceId, string PrjId, string lateAcc, int SortType, String groupid = "")
         {
-            string hh = "0.0";
-            string zx = SystemOptions.GetVal("Decimal-Places");
-            if (int.Parse(zx) > 1)
+            string numberFormat = "0.0";
+            string decimalPlaces = SystemOptions.GetVal("Decimal-Places");
+            if (int.Parse(decimalPlaces) > 1)
             {
-                hh = "0.";
-                for (int qw = 0; qw < int.Parse(zx); qw++)
+                numberFormat = "0.";
+                for (int digit = 0; digit < int.Parse(decimalPlaces); digit++)
                 {
-                    hh += "0";
+                    numberFormat += "0";
                 }
             }
             bool AddNums = SystemOptions.GetVal(
@@ -302,13 +302,13 @@ namespace CydeLio.Classes
                 {
                     Sums[0] += rm;
                     dt.Rows.Add(accs, tels, strx,
-                            string.Format("{0:n" + zx + "}",
+                            string.Format("{0:n" + decimalPlaces + "}",
                             (mes1 - mes2)), "", reader.GetValue<String>(7));
                 }
                 else
                 {
                     Sums[1] += rm;
-                    dt.Rows.Add(accs, tels, strx, "", string.Format("{0:n" + zx + "}",
+                    dt.Rows.Add(accs, tels, strx, "", string.Format("{0:n" + decimalPlaces + "}",
                     (mes2 - mes1)), reader.GetValue<String>(7));
                 }
                 lasta = reader.GetValue<String>(5);
@@ -324,14 +324,14 @@ namespace CydeLio.Classes
                     var checksValue = Check.getSumChecksAcc((string)dt.Rows[r][5].ToString(), false, "", "");
                     double checksDbl = 0;
                     // A value that does not parse leaves checksDbl at 0, so the cell shows 0 in
-                    // the hh format.
+                    // numberFormat.
                     Double.TryParse(checksValue.ToString(), out checksDbl);
-                    dt.Rows[r][8] = checksDbl.ToString(hh);
+                    dt.Rows[r][8] = checksDbl.ToString(numberFormat);
                     // checksDbl is reset so a failed parse of the returned-cheque sum cannot reuse
                     // the previous number.
                     checksDbl = 0;
                     Double.TryParse(Check.SumMyReturnChecks((string)dt.Rows[r][5].ToString()), out checksDbl);
-                    dt.Rows[r][9] = checksDbl.ToString(hh);
+                    dt.Rows[r][9] = checksDbl.ToString(numberFormat);
                 }
             }
             if (Sums[0] < 0)
@@ -348,14 +348,14 @@ namespace CydeLio.Classes
                                                 string DFrom, string DTo, DataTable dt, int PosOrNeg,
                                                 string PlaceId, string PrjId, string lateAcc, int SortType, String groupid = "")
         {
-            string hh = "0.0";
-            string zx = SystemOptions.GetVal("Decimal-Places");
-            if (int.Parse(zx) > 1)
+            string numberFormat = "0.0";
+            string decimalPlaces = SystemOptions.GetVal("Decimal-Places");
+            if (int.Parse(decimalPlaces) > 1)
             {
-                hh = "0.";
-                for (int qw = 0; qw < int.Parse(zx); qw++)
+                numberFormat = "0.";
+                for (int digit = 0; digit < int.Parse(decimalPlaces); digit++)
                 {
-                    hh += "0";
+                    numberFormat += "0";
                 }
             }
             bool AddNums = SystemOptions.GetVal(
@@ -463,13 +463,13 @@ namespace CydeLio.Classes
                 {
                     Sums[0] += rm;
                     dt.Rows.Add(accs, tels, strx,
-                            string.Format("{0:n" + zx + "}",
+                            string.Format("{0:n" + decimalPlaces + "}",
                             (mes1 - mes2)), "", reader.GetValue<String>(7));
                 }
                 else
                 {
                     Sums[1] += rm;
-                    dt.Rows.Add(accs, tels, strx, "", string.Format("{0:n" + zx + "}",
+                    dt.Rows.Add(accs, tels, strx, "", string.Format("{0:n" + decimalPlaces + "}",
                      (mes2 - mes1)), reader.GetValue<String>(7));
                 }
                 lasta = reader.GetValue<String>(5);
