@@ -117,8 +117,8 @@ namespace CydeLio.Classes
                 Records.Read();
                 // Read() is not checked; when no row exists GetValue throws, and the catch leaves
                 // slots 0 and 1 null.
-                string ahh = Records.GetValue<string>(0);
-                var temp = ahh.Split('-');
+                string relatedIds = Records.GetValue<string>(0);
+                var temp = relatedIds.Split('-');
 
                 list[0] = temp[0];
                 list[1] = temp[1];
