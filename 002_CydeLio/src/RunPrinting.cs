@@ -338,8 +338,8 @@ namespace CydeLio
             var totlaPrc = "0";
             // With best-price off, total is "invoice total|0|0.0"; with it on, the total is
             // rounded up to the next 0.5, e.g. 12.3 becomes 12.5.
-            var sss = (isBestPrice ? invTblFooter : invoice.totValue).ToString("0.0") + "|" + (isBestPrice ? Math.Round(totalPurchase - invTblFooter, 1).ToString() : disc) + "|" + (isBestPrice ? totalPurchase : double.Parse(totlaPrc)).ToString("0.0");
-            paramsRD.Add(new ReportParameter("total", sss));
+            var totalText = (isBestPrice ? invTblFooter : invoice.totValue).ToString("0.0") + "|" + (isBestPrice ? Math.Round(totalPurchase - invTblFooter, 1).ToString() : disc) + "|" + (isBestPrice ? totalPurchase : double.Parse(totlaPrc)).ToString("0.0");
+            paramsRD.Add(new ReportParameter("total", totalText));
             paramsRD.Add(new ReportParameter("P_FontName", "AlMamoun"));
             var fsStr = SystemOptions.GetVal("Report-FontSize");
             if (string.IsNullOrWhiteSpace(fsStr))
@@ -393,11 +393,11 @@ namespace CydeLio
                     string extension;
                     string[] streamids;
                     Warning[] warnings;
-                    byte[] ss = lr.Render("PDF", null, out mimeType, out encoding, out extension, out streamids, out warnings);
+                    byte[] pdfBytes = lr.Render("PDF", null, out mimeType, out encoding, out extension, out streamids, out warnings);
                     string filename = string.Join("_", new string[] { "Casher" });
                     filename =  path + "\\\\" + filename + ".pdf";
                     FileStream stream = new FileStream(filename, FileMode.Create);
-                    stream.Write(ss, 0, ss.Length);
+                    stream.Write(pdfBytes, 0, pdfBytes.Length);
                     stream.Close();
                 }
                 catch { }
