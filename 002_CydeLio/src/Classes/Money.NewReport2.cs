@@ -356,13 +356,13 @@ namespace CydeLio.Classes
                                 first = true;
                                 // A blank kind-"2" row separates each printed group.
                                 dt.Rows.Add(new object[] { "", "", "", "", "", "2" });
-                                kv.Value.ForEach((string[] sttt) =>
+                                kv.Value.ForEach((string[] entry) =>
                                 {
                                     // Entry fields are [text, date, in, out, id]. Slots 2 and 3
                                     // must parse as doubles, or double.Parse throws.
-                                    SumInOut[0] += double.Parse(sttt[2]);
-                                    SumInOut[1] += double.Parse(sttt[3]);
-                                    dt.Rows.Add(new object[] { sttt[0], sttt[1], sttt[2], sttt[3], TotalFormat(SumInOut[0] - SumInOut[1], "0.00"), "2", "", "", "", "", "", "", "", "", sttt[4] });
+                                    SumInOut[0] += double.Parse(entry[2]);
+                                    SumInOut[1] += double.Parse(entry[3]);
+                                    dt.Rows.Add(new object[] { entry[0], entry[1], entry[2], entry[3], TotalFormat(SumInOut[0] - SumInOut[1], "0.00"), "2", "", "", "", "", "", "", "", "", entry[4] });
                                     first = false;
                                 });
                                 kv.Value.Clear();
@@ -598,11 +598,11 @@ namespace CydeLio.Classes
                     if (l.Count > 0)
                     {
                         dt.Rows.Add(new object[] { "", "", "", "", "", "2" });
-                        l.ForEach((string[] sttt) =>
+                        l.ForEach((string[] entry) =>
                         {
-                            SumInOut[0] += double.Parse(sttt[2]);
-                            SumInOut[1] += double.Parse(sttt[3]);
-                            dt.Rows.Add(new object[] { sttt[0], sttt[1], sttt[2], sttt[3], TotalFormat(SumInOut[0] - SumInOut[1], "0.00"), "2", "", "", "", "", "", "", "", "", sttt[4] });
+                            SumInOut[0] += double.Parse(entry[2]);
+                            SumInOut[1] += double.Parse(entry[3]);
+                            dt.Rows.Add(new object[] { entry[0], entry[1], entry[2], entry[3], TotalFormat(SumInOut[0] - SumInOut[1], "0.00"), "2", "", "", "", "", "", "", "", "", entry[4] });
                         });
                     }
                 }
