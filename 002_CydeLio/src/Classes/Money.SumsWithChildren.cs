@@ -321,7 +321,7 @@ namespace CydeLio.Classes
             {
                 for (int r = 0; r < dt.Rows.Count; r++)
                 {
-                    var checksValue = Check.getSumChecksAcc((string)dt.Rows[r][5].ToString(), false, "", "");
+                    var checksValue = Check.getSumChecksAcc(dt.Rows[r][5].ToString(), false, "", "");
                     double checksDbl = 0;
                     // A value that does not parse leaves checksDbl at 0, so the cell shows 0 in
                     // numberFormat.
@@ -330,7 +330,7 @@ namespace CydeLio.Classes
                     // checksDbl is reset so a failed parse of the returned-cheque sum cannot reuse
                     // the previous number.
                     checksDbl = 0;
-                    Double.TryParse(Check.SumMyReturnChecks((string)dt.Rows[r][5].ToString()), out checksDbl);
+                    Double.TryParse(Check.SumMyReturnChecks(dt.Rows[r][5].ToString()), out checksDbl);
                     dt.Rows[r][9] = checksDbl.ToString(numberFormat);
                 }
             }

@@ -1123,7 +1123,7 @@ namespace CydeLio.Classes
 
                 if (reader.Read())
                 {
-                    int res = (Int32)reader.GetInt32(0);
+                    int res = reader.GetInt32(0);
                     reader.Close();
                     return res;
                 }
@@ -1154,7 +1154,7 @@ namespace CydeLio.Classes
 
                 if (reader.Read())
                 {
-                    int res = (Int32)reader.GetInt32(0);
+                    int res = reader.GetInt32(0);
                     reader.Close();
                     return res;
                 }
@@ -1185,7 +1185,7 @@ namespace CydeLio.Classes
 
                 if (reader.Read())
                 {
-                    int res = (Int32)reader.GetInt32(0);
+                    int res = reader.GetInt32(0);
                     reader.Close();
                     return res;
                 }

@@ -334,7 +334,7 @@ namespace CydeLio.Classes
                     x.AUserPassword = Reader["AUserPassword"] as string;
                     try
                     {
-                        x.LastDate = (DateTime)Reader.GetDateTime("LastDate");
+                        x.LastDate = Reader.GetDateTime("LastDate");
                     }
                     catch { }
 
