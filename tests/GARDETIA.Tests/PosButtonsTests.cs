@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 3 and 4: the POS buttons (POSButtons table → PosButtonsUi) and the backup of an
+    /// The POS buttons (POSButtons table → PosButtonsUi) and the backup of an
     /// unsaved sale that the next start offers again.
     /// </summary>
     [Collection("db")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Job 2, selling at the POS (POSFORM as a new sell invoice), and the tax and discount rules
+    /// Selling at the POS (POSFORM as a new sell invoice), and the tax and discount rules
     /// its save rests on.
     /// </summary>
     [Collection("db")]

@@ -13,8 +13,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The shell's jobs: start and navigate (1), the Invoices page (5), the Printing queue page (6)
-    /// and the Settings page's printing service (7).
+    /// The shell: start and navigate, the Invoices page, the Printing queue page and the Settings
+    /// page's printing service.
     /// </summary>
     [Collection("db")]
     public class ShellTests
