@@ -1,5 +1,5 @@
 -- Schema of the local database CalsaNex2015 (and its server copy): the tables and columns the
--- programs' jobs read and write, plus the rows they need to start (options, user 1, privileges,
+-- programs read and write, plus the rows they need to start (options, user 1, privileges,
 -- words). Loaded by `bash scripts/db.sh load`. Table names are lower case
 -- (lower_case_table_names=1).
 
