@@ -250,7 +250,7 @@ namespace GARDETIA.Classes
                     reader.Close();
                     foreach (Places place in Places.AllPlaces(false))
                     {
-                        output.Add(new Tuple<Places, int>(place, (int)Privileges.Priv_NoActionRequired));
+                        output.Add(new Tuple<Places, int>(place, Privileges.Priv_NoActionRequired));
                     }
                 }
                 else

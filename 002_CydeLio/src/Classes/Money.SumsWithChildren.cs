@@ -7,7 +7,6 @@ using CydeLio.Global;
 using static CydeLio.Global.HelperVars;
 using MySql.Data.MySqlClient;
 using System.Windows.Forms;
-using double2 = System.Double;
 
 namespace CydeLio.Classes
 {
