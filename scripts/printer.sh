@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
-# CUPS with cups-pdf and a queue named Printer1; printed pages land as PDF files in
-# /var/spool/cups-pdf/ANONYMOUS (or the user's PDF folder).
+# CUPS with cups-pdf and a queue named Printer1; printed pages land as PDF files in the
+# printing user's ~/PDF.
 set -e
 pgrep -x cupsd >/dev/null || { (service cups start || cupsd) >/dev/null 2>&1 || cupsd; sleep 2; }
 for i in $(seq 20); do lpstat -r >/dev/null 2>&1 && break; sleep 1; done
