@@ -7,7 +7,6 @@ namespace GARDETIA.Classes
     using System.Collections.Generic;
     using System.Data;
     using System.Globalization;
-    using System.Text;
 
     /// <summary> Class representing the cashdelivery table in the database </summary>
     public class CashDelivery
@@ -39,25 +38,12 @@ namespace GARDETIA.Classes
             printdate = DateTime.Now;
         }
 
-        private static string JsonEscape(string value)
-        {
-            if (value == null) return "";
-            StringBuilder sb = new StringBuilder();
-            foreach (char c in value)
-            {
-                if (c == '"' || c == '\\') sb.Append('\\').Append(c);
-                else if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
-                else sb.Append(c);
-            }
-            return sb.ToString();
-        }
-
         private static string JsonQuantity(string value)
         {
             decimal number;
             if (decimal.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                 return number.ToString(CultureInfo.InvariantCulture);
-            return "\"" + JsonEscape(value) + "\"";
+            return "\"" + Money.JsonEsc(value) + "\"";
         }
         
         /// <summary> inserts the current CashDelivery object state into the cashdelivery table /// </summary> ///
@@ -239,7 +225,7 @@ namespace GARDETIA.Classes
                 while (dr.Read())
                 {
                                               // 0                1                       2                   3                       4                   5                       6
-                    item = "{\"id\":" + dr.GetValue<string>(0) + ",\"itemaccid\":\"" + JsonEscape(dr.GetValue<string>(1)) + "\",\"userid\":\"" + JsonEscape(dr.GetValue<string>(2)) + "\",\"itemunit\":\"" + JsonEscape(dr.GetValue<string>(3)) + "\",\"progquantity\":" + JsonQuantity(dr.GetValue<string>(4)) + ",\"userquantity\":" + JsonQuantity(dr.GetValue<string>(5)) + ",\"printdate\":\"" +JsonEscape(dr.GetDateTime(6).ToString(HelperVars.DateTimeFormat))+"\",\"note\":\"@"+JsonEscape(progid)+"@\"}";
+                    item = "{\"id\":" + dr.GetValue<string>(0) + ",\"itemaccid\":\"" + Money.JsonEsc(dr.GetValue<string>(1)) + "\",\"userid\":\"" + Money.JsonEsc(dr.GetValue<string>(2)) + "\",\"itemunit\":\"" + Money.JsonEsc(dr.GetValue<string>(3)) + "\",\"progquantity\":" + JsonQuantity(dr.GetValue<string>(4)) + ",\"userquantity\":" + JsonQuantity(dr.GetValue<string>(5)) + ",\"printdate\":\"" +Money.JsonEsc(dr.GetDateTime(6).ToString(HelperVars.DateTimeFormat))+"\",\"note\":\"@"+Money.JsonEsc(progid)+"@\"}";
                     // Keys are row ids. A repeated key would throw in Add, and the empty catch
                     // would then return only the entries read so far.
                     CashItems.Add(dr.GetValue<string>(0), item);
@@ -279,7 +265,7 @@ namespace GARDETIA.Classes
                     // example, rows 5 and 7 give "5,7".
                     cashid += dr.GetValue<string>(0) + ",";
                     //                0                1                       2                   3                       4                   5                       6                           7
-                    cashjson += "{\"id\":" + dr.GetValue<string>(0) + ",\"itemaccid\":\"" + JsonEscape(dr.GetValue<string>(1)) + "\",\"userid\":\"" + JsonEscape(dr.GetValue<string>(2)) + "\",\"itemunit\":\"" + JsonEscape(dr.GetValue<string>(3)) + "\",\"progquantity\":" + JsonQuantity(dr.GetValue<string>(4)) + ",\"userquantity\":" + JsonQuantity(dr.GetValue<string>(5)) + ",\"printdate\":\"" + JsonEscape(dr.GetDateTime(6).ToString(HelperVars.DateTimeFormat)) + "\",\"note\":\"$" + JsonEscape(progid) + "$\"},";
+                    cashjson += "{\"id\":" + dr.GetValue<string>(0) + ",\"itemaccid\":\"" + Money.JsonEsc(dr.GetValue<string>(1)) + "\",\"userid\":\"" + Money.JsonEsc(dr.GetValue<string>(2)) + "\",\"itemunit\":\"" + Money.JsonEsc(dr.GetValue<string>(3)) + "\",\"progquantity\":" + JsonQuantity(dr.GetValue<string>(4)) + ",\"userquantity\":" + JsonQuantity(dr.GetValue<string>(5)) + ",\"printdate\":\"" + Money.JsonEsc(dr.GetDateTime(6).ToString(HelperVars.DateTimeFormat)) + "\",\"note\":\"$" + Money.JsonEsc(progid) + "$\"},";
                 }
             }
             catch

@@ -700,11 +700,6 @@ namespace GARDETIA.Classes
             finally { if (Reader != null) Reader.Close(); }
             return ret;
         }
-        private static string JsonEscape(string s)
-        {
-            if (s == null) return "";
-            return s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t");
-        }
         public static string GetItemUnitEquivalentJSON()
         {
             // The LEFT JOIN gives one row per matching price row, so a unit with several price
@@ -724,10 +719,10 @@ namespace GARDETIA.Classes
                 while (dataReader.Read())
                 {
                     result += "{\"Id\":\"" + dataReader.GetValue<string>(0) + "\"," +
-                            "\"ItemUnit\":\"" + JsonEscape(dataReader.GetValue<string>(1)) + "\"," +
+                            "\"ItemUnit\":\"" + Money.JsonEsc(dataReader.GetValue<string>(1)) + "\"," +
                             "\"Quantity\":\"" + dataReader.GetValue<string>(2) + "\"," +
-                            "\"Barcode\":\"" + JsonEscape(dataReader.GetValue<string>(3)) + "\"," +
-                            "\"theItemId\":\"" + JsonEscape(dataReader.GetValue<string>(4)) + "\"," +
+                            "\"Barcode\":\"" + Money.JsonEsc(dataReader.GetValue<string>(3)) + "\"," +
+                            "\"theItemId\":\"" + Money.JsonEsc(dataReader.GetValue<string>(4)) + "\"," +
                             "\"SellPrice\":\"" + dataReader.GetValue<string>(5) + "\"," +
                             "\"BuyPrice\":\"" + dataReader.GetValue<string>(6) + "\"," +
                             "\"PriceListId\":\"" + dataReader.GetValue<string>(7) + "\"" +

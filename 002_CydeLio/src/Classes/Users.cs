@@ -959,9 +959,9 @@ namespace CydeLio.Classes
                 {
                     lastrow = "{" +
                         "\"UserId\":" + Reader.GetValue<string>(0) + "," +
-                        "\"UserString\":\"" + JsonEscape(Reader.GetValue<string>(1)) + "\"," +
-                        "\"UserPassword\":\"" + JsonEscape(Reader.GetValue<string>(2)) + "\"," +
-                        "\"AUserPassword\":\"" + JsonEscape(Reader.GetValue<string>(3)) + "\"," +
+                        "\"UserString\":\"" + Money.JsonEsc(Reader.GetValue<string>(1)) + "\"," +
+                        "\"UserPassword\":\"" + Money.JsonEsc(Reader.GetValue<string>(2)) + "\"," +
+                        "\"AUserPassword\":\"" + Money.JsonEsc(Reader.GetValue<string>(3)) + "\"," +
                         "\"LastDate\":\"" + Reader.GetDateTime(4).ToString("yyyy-MM-dd HH:mm:ss") + "\"," +
                         "\"LastPlace\":\"" + key + key + key + "\"," +
                         "\"UserPriv\":\"" + Reader.GetValue<string>(6) + "\"," +
@@ -991,13 +991,6 @@ namespace CydeLio.Classes
             }
             catch (Exception) { } finally { if (Reader != null)Reader.Close(); }
             return dic;
-        }
-
-        private static string JsonEscape(string s)
-        {
-            if (s == null)
-                return s;
-            return s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t");
         }
         public static void Repair()
         {
