@@ -94,14 +94,7 @@ public class Bank
         }
         catch (MySqlException)
         {
-            try
-            {
-                MySQLClass.cmd1.CommandText = "ROLLBACK;";
-                MySQLClass.cmd1.ExecuteNonQuery();
-            }
-            catch (MySqlException)
-            {
-            }
+            MySQLClass.RollbackQuietly(MySQLClass.cmd1);
         }
 
         return false;

@@ -58,7 +58,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                RollbackTransaction();
+                MySQLClass.RollbackQuietly(MySQLClass.cmd1);
             }
 
 
@@ -95,7 +95,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                RollbackTransaction();
+                MySQLClass.RollbackQuietly(MySQLClass.cmd1);
             }
 
 
@@ -126,18 +126,6 @@ namespace GARDETIA.Classes
             {
             }
             return false;
-        }
-        private static void RollbackTransaction()
-        {
-            try
-            {
-                MySQLClass.cmd1.CommandText = " ROLLBACK;";
-                MySQLClass.cmd1.Parameters.Clear();
-                MySQLClass.cmd1.ExecuteNonQuery();
-            }
-            catch (MySqlException)
-            {
-            }
         }
         public static bool DeleteAll()
         {

@@ -55,14 +55,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                try
-                {
-                    MySQLClass.cmd1.CommandText = " ROLLBACK;";
-                    MySQLClass.cmd1.ExecuteNonQuery();
-                }
-                catch (MySqlException)
-                {
-                }
+                MySQLClass.RollbackQuietly(MySQLClass.cmd1);
             }
 
 
@@ -101,14 +94,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                try
-                {
-                    MySQLClass.cmd1.CommandText = " ROLLBACK;";
-                    MySQLClass.cmd1.ExecuteNonQuery();
-                }
-                catch (MySqlException)
-                {
-                }
+                MySQLClass.RollbackQuietly(MySQLClass.cmd1);
             }
 
 

@@ -82,13 +82,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                try
-                {
-                    MySQLClass.cmd1.Parameters.Clear();
-                    MySQLClass.cmd1.CommandText = "ROLLBACK;";
-                    MySQLClass.cmd1.ExecuteNonQuery();
-                }
-                catch (MySqlException) { }
+                MySQLClass.RollbackQuietly(MySQLClass.cmd1);
             }
             return false;
         }

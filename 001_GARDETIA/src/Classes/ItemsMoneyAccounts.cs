@@ -42,18 +42,6 @@ namespace GARDETIA.Classes
             return value == null ? "" : MySql.Data.MySqlClient.MySqlHelper.EscapeString(value);
         }
 
-        private static void RollbackQuietly()
-        {
-            try
-            {
-                MySQLClass.cmd1.CommandText = "ROLLBACK;";
-                MySQLClass.cmd1.ExecuteNonQuery();
-            }
-            catch (MySql.Data.MySqlClient.MySqlException)
-            {
-            }
-        }
-
         /// <summary>
         /// Returns true and sets Id to the new key when it succeeds; only a MySqlException is
         /// caught and turned into false.
@@ -83,7 +71,7 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException)
             {
-                RollbackQuietly();
+                MySQLClass.RollbackQuietly(MySQLClass.cmd1);
             }
             return false;
         }
@@ -111,7 +99,7 @@ namespace GARDETIA.Classes
             }
             catch (MySql.Data.MySqlClient.MySqlException)
             {
-                RollbackQuietly();
+                MySQLClass.RollbackQuietly(MySQLClass.cmd1);
             }
             return false;
         }

@@ -370,11 +370,7 @@ public class Stores
             return true;
         }catch(MySqlException)
         {
-            try
-            {
-                MySQLClass.cmd1.CommandText = "ROLLBACK;";
-                MySQLClass.cmd1.ExecuteNonQuery();
-            }catch(MySqlException){}
+            MySQLClass.RollbackQuietly(MySQLClass.cmd1);
         }
         return false;
     }
@@ -406,11 +402,7 @@ public class Stores
             return true;
         }catch(MySqlException)
         {
-            try
-            {
-                MySQLClass.cmd1.CommandText = "ROLLBACK;";
-                MySQLClass.cmd1.ExecuteNonQuery();
-            }catch(MySqlException){}
+            MySQLClass.RollbackQuietly(MySQLClass.cmd1);
         }
         return false;
     }

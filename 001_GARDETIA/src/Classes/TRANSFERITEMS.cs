@@ -99,14 +99,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException ex)
             {
-                try
-                {
-                    MySQLClass.cmd1.CommandText = "ROLLBACK;";
-                    MySQLClass.cmd1.ExecuteNonQuery();
-                }
-                catch (MySqlException)
-                {
-                }
+                MySQLClass.RollbackQuietly(MySQLClass.cmd1);
             }
             return false;
         }
@@ -134,14 +127,7 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException ex)
             {
-                try
-                {
-                    MySQLClass.cmd1.CommandText = "ROLLBACK;";
-                    MySQLClass.cmd1.ExecuteNonQuery();
-                }
-                catch (MySqlException)
-                {
-                }
+                MySQLClass.RollbackQuietly(MySQLClass.cmd1);
             }
             return false;
         }

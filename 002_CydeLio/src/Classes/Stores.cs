@@ -358,12 +358,7 @@ namespace CydeLio.Classes
             }
             catch (MySqlException)
             {
-                try
-                {
-                    MySQLClass.Localcmd.CommandText = "ROLLBACK;";
-                    MySQLClass.Localcmd.ExecuteNonQuery();
-                }
-                catch (MySqlException) { }
+                MySQLClass.RollbackQuietly(MySQLClass.Localcmd);
             }
             return false;
         }
@@ -397,12 +392,7 @@ namespace CydeLio.Classes
             }
             catch (MySqlException)
             {
-                try
-                {
-                    MySQLClass.Localcmd.CommandText = "ROLLBACK;";
-                    MySQLClass.Localcmd.ExecuteNonQuery();
-                }
-                catch (MySqlException) { }
+                MySQLClass.RollbackQuietly(MySQLClass.Localcmd);
             }
             return false;
         }

@@ -152,6 +152,21 @@ namespace CydeLio.Classes.Database
             }
             return null;
         }
+
+        /// <summary>
+        /// Sends ROLLBACK on cmd after a failed transaction. A database error from the rollback
+        /// itself is ignored, so the caller goes on to report its own failure.
+        /// </summary>
+        public static void RollbackQuietly(MySqlCommand cmd)
+        {
+            try
+            {
+                cmd.Parameters.Clear();
+                cmd.CommandText = "ROLLBACK;";
+                cmd.ExecuteNonQuery();
+            }
+            catch (MySqlException) { }
+        }
     }
 
 
