@@ -11,16 +11,18 @@ namespace GARDETIA.Classes
     {
         /// <summary>
         /// Keeps only comma-separated entries that parse as a long after trimming spaces and single
-        /// quotes, so "12, '7',x" becomes "12,7". Blank or whitespace input is returned unchanged.
+        /// quotes, so "12, '7',x" becomes "12,7". When none is left, as for blank input, it returns
+        /// NULL, so "IN (NULL)" matches no row.
         /// </summary>
         private static string SafeIdList(string ids)
         {
             if (string.IsNullOrWhiteSpace(ids))
-                return ids;
+                return "NULL";
 
-            return string.Join(",", ids.Split(',')
+            var list = string.Join(",", ids.Split(',')
                 .Select(s => s.Trim().Trim('\''))
                 .Where(s => long.TryParse(s, out _)));
+            return list == "" ? "NULL" : list;
         }
 
         public static DataTable allReadyInvoice(string type, string dfrom, string dto, string AccID = "", string ProjectId = "",string ItemId = "",string UserId= "")
@@ -85,7 +87,6 @@ namespace GARDETIA.Classes
         /// </summary>
         public static DataTable ReadyInvoiceForPrint(string type, string dfrom, string dto, string invSIds, bool SameDaybtw)
         {
-            var idList = SafeIdList(invSIds);
             // C5 is the account's specialid, used as a percentage. C8 is Sum × C5 / 100 and C9 is
             // Sum − C8. For example, Sum 1000 and specialid 5 give C8 = 50.00 and C9 = 950.00.
             MySQLClass.cmd1.CommandText = "SELECT invdata.invoiceid AS 'C1'," +//ID
@@ -120,7 +121,7 @@ namespace GARDETIA.Classes
             " LEFT JOIN invoicesdet AS invdet ON invdet.theinvoiceid = invcost.theinvoiceid" +
             " WHERE relatedinvoiceid IN(SELECT DISTINCT theinvoiceid FROM invoicesdet WHERE STATUS = 'G')" +
             " GROUP BY relatedinvoiceid" +
-            " ) AS invcost ON invdata.invoiceid = invcost.theinvoiceid where invdata.invoiceid in ("+ (string.IsNullOrWhiteSpace(idList) ? "NULL" : idList) +");";
+            " ) AS invcost ON invdata.invoiceid = invcost.theinvoiceid where invdata.invoiceid in ("+ SafeIdList(invSIds) +");";
 
             MySQLClass.cmd1.Parameters.Clear();
             MySQLClass.cmd1.Parameters.AddWithValue("@type", type);
@@ -416,13 +417,12 @@ namespace GARDETIA.Classes
             // per unit equivalent, labelled "[unit,qty]" unless the factor is 1. isAdvanced is
             // interpolated into the SQL as True or False.
             bool isAdvanced = SystemOptions.GetVal("Items-Unit-Equivalent") == "Y";
-            var idList = SafeIdList(Ids);
             MySQLClass.cmd1.CommandText = $" SELECT it.barcode,CONCAT( '' ,it.ItemString),SUM(ABS(IF({isAdvanced} ,idet.spcol9,idet.Quantity))) " + Environment.NewLine +
             (isAdvanced ? " ,IF(itq.quantity = 1 ,itq.`itemunit`,CONCAT('[',itq.`itemunit`,',',itq.quantity,']')) " : " , ' ' ") + Environment.NewLine +
             " FROM invoices AS i JOIN accounts AS ac ON i.theAccountId = ac.AccountId  " + Environment.NewLine +
             " JOIN invoicesdet AS idet ON idet.theInvoiceId = i.InvoiceId  JOIN items AS it ON idet.theItemId = it.ItemId  " + Environment.NewLine +
             (isAdvanced ? " LEFT JOIN itemunitequivalent AS itq ON itq.`id` = idet.`SPCol8` " : " ") + Environment.NewLine +
-            $" WHERE i.ManualId != '***'  AND i.invoiceid IN ({(string.IsNullOrWhiteSpace(idList) ? "NULL" : idList)})  AND DATE(i.InvoiceDate) >= DATE(@DateFrom)   " + Environment.NewLine +
+            $" WHERE i.ManualId != '***'  AND i.invoiceid IN ({SafeIdList(Ids)})  AND DATE(i.InvoiceDate) >= DATE(@DateFrom)   " + Environment.NewLine +
             " AND DATE(i.InvoiceDate) <= DATE(@DateTo)  AND i.invoicetype = 'Sell'  AND IFNULL(it.ItemType,'') != 'b_al'  " + Environment.NewLine +
             " GROUP BY it.ItemId " + (isAdvanced ? " ,itq.`id`  " : " ") + Environment.NewLine +
             " ORDER BY it.prop1 DESC,i.invoiceid,idet.detid; ";
