@@ -487,7 +487,7 @@ CREATE TABLE IF NOT EXISTS posbuttons (
   Hotkey VARCHAR(30) NOT NULL DEFAULT 'None',
   ItemId VARCHAR(30) NOT NULL DEFAULT '',
   IsActive TINYINT(1) NOT NULL DEFAULT 1
-) ENGINE=MyISAM DEFAULT CHARSET=utf8mb4;
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Item categories (ItemsTypes; ItemsListPanel joins items to it).
 CREATE TABLE IF NOT EXISTS itemstypes (

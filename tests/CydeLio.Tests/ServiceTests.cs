@@ -111,6 +111,46 @@ namespace Tests
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task InvoiceLinesAccountStatementAndBankReportKeepTheirRows()
+        {
+            DbFixture.Reload();
+            DbFixture.Sql("REPLACE INTO systemoptions (OptionId, OptionDesc, OptionVal) VALUES ('Shoes-Accumlate-Report', '', 'Y');" +
+                "INSERT INTO items (ItemId, ItemString) VALUES ('11','Apple juice');" +
+                "INSERT INTO accounts (AccountId, AccountString, ParentId) VALUES ('1201','Customer Sami','12');");
+            Assert.True(Functions.ReadConfigFiles());
+            Assert.True(await MySQLClass.ReconnectIfClosed());
+            UserParameter.CurrentUser = new Users();
+            var inv = new Invoices { InvoiceDate = new DateTime(2026, 3, 14), GetDate = new DateTime(2026, 3, 14), invoiceType = "Sell", theAccountId = "1201", totValue = 10 };
+            foreach (string sub in new[] { "P1", "P2" })
+            {
+                var line = new InvoicesDet { theItemId = "11", Quantity = -1, Price = 5, StoreId = 1 };
+                line.idetProfList.Add(new InvoicesDetProfiles { SubItemId = sub, Quantity = 1 });
+                inv.InvoiceDetailList.Add(line);
+            }
+            Assert.True(inv.insert(MySQLClass.Localcmd));
+            var money = new Money { MoneyType = "Invoice_S", MoneyString = "Sale", MoneyDate = inv.InvoiceDate };
+            money.MoneyDetailList.Add(new MoneyDet { theAccountId = "1201", MoneyPos = 10, invoiceId = inv.InvoiceId, MoneyDetType = "1" });
+            Assert.True(money.Insert(MySQLClass.Localcmd));
+
+            // Updating the first line leaves the second line's profile in place.
+            var back = await Invoices.retreiveInvoice(inv.InvoiceId, MySQLClass.Localcmd);
+            back.InvoiceDetailList[0].update(MySQLClass.Localcmd);
+            Assert.Equal("P1 P2", DbFixture.Sql("SELECT GROUP_CONCAT(SubItemId ORDER BY theDetId SEPARATOR ' ') FROM invoicesdetprofiles;"));
+
+            // The statement, searched by the voucher text, merges the two equal sell lines on the debit side.
+            var dt = new System.Data.DataTable();
+            for (int c = 0; c < 15; c++) dt.Columns.Add();
+            Money.AddInvoicesToSimpleReport("1201", "2026-03-01", "2026-03-31", 0, 0, dt, "1", "1", "", false, "Sale");
+            var row = dt.Rows.Cast<System.Data.DataRow>().Single(r => r[0].ToString().StartsWith("Apple juice"));
+            Assert.Equal(new object[] { "2", "10.00", "-" }, new[] { row[2], row[4], row[5] });
+
+            // The bank report counts the positive payment as incoming.
+            dt = new System.Data.DataTable();
+            for (int c = 0; c < 10; c++) dt.Columns.Add();
+            Assert.Equal(new[] { 10.0, 0, 10 }, new Money().BankReport("12", dt, "2026-03-01", "2026-03-31"));
+        }
+
+        [Fact]
         public async System.Threading.Tasks.Task QueueHoldsUnprintedOrUnsentInvoicesOldestFirst()
         {
             DbFixture.Sql("DELETE FROM invoicestatus; INSERT INTO invoicestatus (InvoiceId, PrintStatus, InvStatus) VALUES " +

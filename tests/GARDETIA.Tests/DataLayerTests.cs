@@ -72,6 +72,83 @@ namespace Tests
         }
 
         [Fact]
+        public async Task Invoice_lines_keep_their_profiles_details_and_sizes()
+        {
+            DbFixture.Reload();
+            await Connect();
+            var inv = new Invoices { invoiceType = "Sell", theAccountId = "1201", totValue = 10 };
+            foreach (string size in new[] { "4", "40" })
+            {
+                var line = new InvoicesDet { theItemId = "601", Quantity = -1, Price = 5, StoreId = 1, Size = size };
+                line.idetProfList.Add(new InvoicesDetProfiles { SubItemId = "P" + size, Quantity = 1 });
+                inv.InvoiceDetailList.Add(line);
+            }
+            Assert.True(inv.insert(MySQLClass.cmd1));
+
+            // Updating the first line leaves the second line's profile in place.
+            var back = Invoices.retreiveInvoice(inv.InvoiceId, MySQLClass.cmd1);
+            back.InvoiceDetailList[0].Price = 6;
+            back.InvoiceDetailList[0].update(MySQLClass.cmd1);
+            Assert.Equal("P4 P40", DbFixture.Sql("SELECT GROUP_CONCAT(SubItemId ORDER BY theDetId SEPARATOR ' ') FROM invoicesdetprofiles;"));
+
+            // The TTS list reads the lines of its invoices from invoicesdet.
+            var listed = Assert.Single(Invoices.liAllInvoicesTTS("Sell"));
+            Assert.Equal(new[] { "4", "40" }, listed.InvoiceDetailList.Select(d => d.Size));
+
+            // Size 4 counts only its own line, not size 40.
+            Assert.Equal(-1, new Items { ItemId = "601" }.getShoesCountWithout(0, 0, "", "4"));
+        }
+
+        [Fact]
+        public async Task Account_statement_searches_and_merges_equal_lines_on_their_side()
+        {
+            DbFixture.Reload();
+            await Connect();
+            DbFixture.Sql("REPLACE INTO systemoptions (OptionId, OptionDesc, OptionVal) VALUES ('Shoes-Accumlate-Report', '', 'Y');" +
+                "INSERT INTO items (ItemId, ItemString, ItemType, ItemParent) VALUES ('501', 'Green Tea 100g', 'a_store', '');");
+            var inv = new Invoices { InvoiceDate = new DateTime(2026, 3, 14), invoiceType = "Sell", theAccountId = "1201", totValue = 10 };
+            inv.InvoiceDetailList.Add(new InvoicesDet { theItemId = "501", Quantity = -1, Price = 5, StoreId = 1 });
+            inv.InvoiceDetailList.Add(new InvoicesDet { theItemId = "501", Quantity = -1, Price = 5, StoreId = 1 });
+            Assert.True(inv.insert(MySQLClass.cmd1));
+            var money = new Money { MoneyType = "Invoice_S", MoneyString = "Sale", MoneyDate = inv.InvoiceDate };
+            money.MoneyDetailList.Add(new MoneyDet { theAccountId = "1201", MoneyPos = 10, invoiceId = inv.InvoiceId, MoneyDetType = "1" });
+            Assert.True(money.Insert(MySQLClass.cmd1));
+
+            var dt = new DataTable();
+            for (int c = 0; c < 15; c++) dt.Columns.Add();
+            Money.AddInvoicesToSimpleReport("1201", "2026-03-01", "2026-03-31", 0, 0, dt, "1", "1", "", false, "Sale");
+            var row = dt.Rows.Cast<DataRow>().Single(r => r[0].ToString().StartsWith("Green Tea"));
+            Assert.Equal(new object[] { "2", "10.00", "-" }, new[] { row[2], row[4], row[5] });
+        }
+
+        [Fact]
+        public async Task Bank_report_counts_positive_payments_as_incoming()
+        {
+            DbFixture.Reload();
+            await Connect();
+            DbFixture.Sql("INSERT INTO accounts (AccountId, AccountString, ParentId, AccountType, DefPrc, IsActive) VALUES ('1201', 'Customer Sami', '12', 1, '1', 'Y');");
+            SaveInvoice("paid");
+            var dt = new DataTable();
+            for (int c = 0; c < 10; c++) dt.Columns.Add();
+            double[] totals = new Money().BankReport("12", dt, "2000-01-01", "2100-01-01");
+            Assert.Equal(new[] { 19.5, 0, 19.5 }, totals);
+            Assert.Equal("19.5", dt.Rows[0][3]);
+        }
+
+        [Fact]
+        public async Task A_failed_button_layout_save_leaves_the_stored_buttons_as_they_were()
+        {
+            DbFixture.Reload();
+            await Connect();
+            DbFixture.Sql("INSERT INTO posbuttons (`Text`, `Row`, `Col`, Action) VALUES ('Tea', 0, 0, 'SAVE'), ('Cola', 0, 1, 'OPEN');");
+            var buttons = POSButtons.LoadButtons(MySQLClass.cmd1);
+            buttons[0].Text = "Green tea";
+            buttons.Add(new POSButtons { Text = new string('x', 301), Row = 1 });
+            Assert.False(POSButtons.SaveAll(buttons, MySQLClass.cmd1));
+            Assert.Equal("Tea Cola", DbFixture.Sql("SELECT GROUP_CONCAT(`Text` ORDER BY Id SEPARATOR ' ') FROM posbuttons WHERE IsActive = 1;"));
+        }
+
+        [Fact]
         public async Task SystemOptions_returns_the_stored_option()
         {
             await Connect();

@@ -1642,7 +1642,7 @@ namespace GARDETIA.Classes
                 {
                     bool flag = false;
                     string[] array = L3.Items[L.SelectedIndex].ToString().Split(HelperVars.SEP);
-                    int num = ((array.Length != 0) ? 0 : array.Length);
+                    int num = ((array.Length != 0) ? array.Length : 0);
                     for (int i = 0; i < num; i++)
                     {
                         if (array[i].Equals(text))
@@ -2161,7 +2161,7 @@ namespace GARDETIA.Classes
                         {
                             bool flag2 = false;
                             string[] array2 = L3.Items[L.SelectedIndex].ToString().Split(HelperVars.SEP);
-                            int num2 = ((array2.Length != 0) ? 0 : array2.Length);
+                            int num2 = ((array2.Length != 0) ? array2.Length : 0);
                             for (int i = 0; i < num2; i++)
                             {
                                 if (array2[i].Equals(text3))

@@ -32,7 +32,7 @@ namespace GARDETIA.Classes
             Email = "";
             Mobile = "";
         }
-        public void insert()
+        public bool insert()
         {
             try
             {
@@ -46,12 +46,12 @@ namespace GARDETIA.Classes
                 DoctorId = Convert.ToInt64(MySQLClass.cmd1.ExecuteScalar());
                 // Logged only after success, with both statements included.
                 if (Vars.SaveQueries) Functions.SaveLogQueries(MySQLClass.cmd1.CommandText);
-
+                return true;
             }
             catch (MySqlException e)
             {
             }
-
+            return false;
         }
         /// <summary>
         /// Matches on DoctorId. An id with no row still returns true, since the number of affected

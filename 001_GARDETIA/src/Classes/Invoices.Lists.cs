@@ -383,8 +383,7 @@ namespace GARDETIA.Classes
             foreach (Invoices i in ret)
             {
 
-                // Detail lines come from invoicesdet2 even though the headers come from invoices.
-                i.InvoiceDetailList = i.retreiveInvoiceDetList(MySQLClass.cmd1, "invoicesdet2");
+                i.InvoiceDetailList = i.retreiveInvoiceDetList(MySQLClass.cmd1, "InvoicesDet");
             }
             return ret;
         }

@@ -1067,7 +1067,9 @@ namespace GARDETIA.Classes
 
                 cmd1.ExecuteNonQuery();
 
-                InvoicesDetProfiles.DeleteByInvoiceId(theInvoiceId.ToString(), cmd1);
+                // Only this line's profiles are replaced; the other lines of the invoice keep theirs.
+                cmd1.CommandText = "DELETE FROM invoicesdetprofiles WHERE theInvoiceId = ?theInvoiceId AND theDetId = ?DetId;";
+                cmd1.ExecuteNonQuery();
 
                 foreach (InvoicesDetProfiles prof in idetProfList)
                 {

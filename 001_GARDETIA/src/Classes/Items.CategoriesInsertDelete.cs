@@ -418,7 +418,6 @@ namespace GARDETIA.Classes
             {
 
             }
-            MySQLClass.cmd1.ExecuteNonQuery();
 
             return false;
         }

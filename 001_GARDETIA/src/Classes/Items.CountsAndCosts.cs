@@ -58,8 +58,7 @@ namespace GARDETIA.Classes
             return q;
         }
         /// <summary>
-        /// LIKE with '%' on both sides matches substrings, so an empty color or size matches every
-        /// row, and "4" also matches "40".
+        /// An empty color or size matches every row; otherwise only the same color or size counts.
         /// </summary>
         public double getShoesCountWithout(long InvoiceId, int storeId = 0, string color = "", string size = "")
         {
@@ -70,8 +69,8 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.Parameters.AddWithValue("@size", size ?? "");
             MySQLClass.cmd1.CommandText = " SELECT SUM(Quantity) FROM invoicesdet " +
                               " WHERE theItemId= @itemId AND theInvoiceId <> " + InvoiceId + " " +
-                              " AND color LIKE CONCAT('%', @color, '%') " +
-                              " AND size LIKE CONCAT('%', @size, '%') " +
+                              " AND (@color = '' OR color = @color) " +
+                              " AND (@size = '' OR size = @size) " +
                               (storeId == 0 ? " " : " AND StoreId = " + storeId) + " ; ";
             MySqlDataReader r = MySQLClass.cmd1.ExecuteReader();
             if (r.Read())
@@ -95,8 +94,8 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.Parameters.AddWithValue("@size", size ?? "");
             MySQLClass.cmd1.CommandText = " SELECT SUM(Quantity) FROM invoicesdet " +
                               " WHERE theItemId= @itemId AND theInvoiceId <> " + InvoiceId + " " +
-                              " AND color LIKE CONCAT('%', @color, '%') " +
-                              " AND size LIKE CONCAT('%', @size, '%') " +
+                              " AND (@color = '' OR color = @color) " +
+                              " AND (@size = '' OR size = @size) " +
                               (storeId == 0 ? " " : " AND StoreId = " + storeId) + " ; ";
             MySqlDataReader r = MySQLClass.cmd1.ExecuteReader();
             if (r.Read())

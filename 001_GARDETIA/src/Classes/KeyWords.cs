@@ -38,9 +38,6 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                // On a database error the same command text is run again, and its outcome is not
-                // reported; the method still returns false if that second run throws nothing.
-                MySQLClass.cmd1.ExecuteNonQuery();
             }
 
             return false;
@@ -62,7 +59,6 @@ namespace GARDETIA.Classes
             }
             catch (MySqlException)
             {
-                MySQLClass.cmd1.ExecuteNonQuery();
             }
 
 

@@ -63,11 +63,11 @@ namespace GARDETIA.Classes
 
                 totalSum += moneySum;
 
-                // Positive amounts go to the outgoing column and negative ones to the incoming
-                // column, so a payment of -250 adds 250 to totalIn and lowers the balance by 250.
+                // Positive amounts go to the incoming column and negative ones to the outgoing
+                // column, so a payment of -250 adds 250 to totalOut and lowers the balance by 250.
                 if (moneySum >= 0)
                 {
-                    totalOut += Math.Abs(moneySum);
+                    totalIn += Math.Abs(moneySum);
                     dt.Rows.Add(new object[] {
                             r[1].ToString() ,
                             "#",
@@ -82,7 +82,7 @@ namespace GARDETIA.Classes
                         });
                 }
                 else {
-                    totalIn += Math.Abs(moneySum);
+                    totalOut += Math.Abs(moneySum);
                     dt.Rows.Add(new object[] {
                             r[1].ToString() ,
                             "#",

@@ -61,7 +61,6 @@ namespace GARDETIA.Classes
                          (AccountID.Equals(Stores.StoresAccount(Global.UserParameter.CurrentUser.DefStore)) ? @" AND if(IFNULL(moneydettype,'') = 'C' , d.moneypos = 0,true) " : @" ") + 
                          @" AND m.moneytype != 'Invoice_ST' " + Environment.NewLine +
                          (string.IsNullOrWhiteSpace(PrjId) ? "" : @" AND m.moneyprjid = @PrjId ")  + Environment.NewLine +
-                         (string.IsNullOrWhiteSpace(SrchStr) ? "" : @" HAVING Rs1 LIKE CONCAT('%', @SrchStr, '%') ") + Environment.NewLine +
                          @" AND IF(moneydettype = 'dofaaAcc' AND NOT ISNULL(id.detid),id.detid =1,TRUE) " + Environment.NewLine +
                          @" AND IF(moneydettype = 'dofaaBox' AND NOT ISNULL(id.detid),id.detid =1,TRUE) " + Environment.NewLine +
                          @" AND IF(moneydettype = 'C' AND NOT ISNULL(id.detid),id.detid =1,TRUE)  " +
@@ -69,6 +68,7 @@ namespace GARDETIA.Classes
                          @" AND IF(moneydettype LIKE '2%' AND NOT ISNULL(id.detid),IF(m.moneytype LIKE 'Invoice_B%' || m.moneytype LIKE 'Invoice_RS%',d.detid = 2,d.detid = 4),TRUE) " +
                          @" AND IF((m.moneytype = 'MoneyIn' OR m.moneytype = 'MoneyOut') AND d.theinvoiceid != 0,id.detid = 1,TRUE) " + Environment.NewLine +
                          @" GROUP BY m.moneyid,d.theaccountid,id.theitemid,id.detid,c.checkid,IF(m.moneytype = 'ByHand' OR m.moneytype LIKE 'Money%' OR d.moneydettype LIKE 'dofaa%',d.detid,TRUE) " + Environment.NewLine +
+                         (string.IsNullOrWhiteSpace(SrchStr) ? "" : @" HAVING Rs1 LIKE CONCAT('%', @SrchStr, '%') ") + Environment.NewLine +
                          @" ORDER BY " + (SpecOrderBy ? @" m.moneytype ASC," : @" ") + " CAST( m.MoneyDate AS DATETIME) ASC,m.MoneyId ASC,MoneyDetType ASC"+(pyShoeType?",id.detid":",id.detid") + ";" + Environment.NewLine;
 
          
@@ -301,8 +301,8 @@ namespace GARDETIA.Classes
                                                     dt.Rows[dt.Rows.Count - 1][2] = temp + quantity;
 
                                                     temp = 0;
-                                                    double.TryParse(dt.Rows[dt.Rows.Count - 1][5].ToString(), out temp);
-                                                    dt.Rows[dt.Rows.Count - 1][5] = (rsd5 + temp).ToString("0.00");
+                                                    double.TryParse(dt.Rows[dt.Rows.Count - 1][4].ToString(), out temp);
+                                                    dt.Rows[dt.Rows.Count - 1][4] = (rsd5 + temp).ToString("0.00");
                                                     dt.Rows[dt.Rows.Count - 1][6] = TotalFormat(myreturn[0] - myreturn[1], "0.0");
                                                     accumulated = true;
                                                 }
@@ -324,8 +324,8 @@ namespace GARDETIA.Classes
                                                     double.TryParse(dt.Rows[dt.Rows.Count - 1][2].ToString(), out temp);
                                                     dt.Rows[dt.Rows.Count - 1][2] = temp + quantity;
                                                     temp = 0;
-                                                    double.TryParse(dt.Rows[dt.Rows.Count - 1][4].ToString(), out temp);
-                                                    dt.Rows[dt.Rows.Count - 1][4] = (rsd5 + temp).ToString("0.00");
+                                                    double.TryParse(dt.Rows[dt.Rows.Count - 1][5].ToString(), out temp);
+                                                    dt.Rows[dt.Rows.Count - 1][5] = (rsd5 + temp).ToString("0.00");
                                                     dt.Rows[dt.Rows.Count - 1][6] = TotalFormat(myreturn[0] - myreturn[1], "0.0");
                                                     accumulated = true;
                                                 }

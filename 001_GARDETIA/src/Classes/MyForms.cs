@@ -86,13 +86,13 @@ namespace GARDETIA.Classes
             try
             {
                 MySQLClass.cmd1.Parameters.Clear();
-                // No WHERE clause, so this statement writes the same two values into every row of
-                // myforms.
                 MySQLClass.cmd1.CommandText = " UPDATE myforms SET " +
                     " FormString = @FormString, " +
-                    " Formtext = @Formtext;";
+                    " Formtext = @Formtext" +
+                    " WHERE id = @id;";
                 MySQLClass.cmd1.Parameters.AddWithValue("@FormString", FormString ?? "");
                 MySQLClass.cmd1.Parameters.AddWithValue("@Formtext", Formtext ?? "");
+                MySQLClass.cmd1.Parameters.AddWithValue("@id", id);
 
                 MySQLClass.cmd1.ExecuteNonQuery();
                 return true;

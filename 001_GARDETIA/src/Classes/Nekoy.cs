@@ -328,6 +328,7 @@ namespace GARDETIA.Classes
                     }{(!string.IsNullOrWhiteSpace(compid) ? " AND CompanyId = @compid " : " ")}
                     {(!string.IsNullOrWhiteSpace(compid) ? " AND CompanyId = @compid " : " ")}
                     {(!string.IsNullOrWhiteSpace(compid) ? " AND CompanyId = @compid " : " ")}
+                    {(!string.IsNullOrWhiteSpace(IsActive) ? " AND nekoy.IsActive = @IsActive " : " ")}
                     AND ISNULL(m.fileid)
 
                     ORDER BY ID DESC
@@ -336,6 +337,7 @@ namespace GARDETIA.Classes
             MySQLClass.cmd1.Parameters.AddWithValue("@to", to ?? "");
             MySQLClass.cmd1.Parameters.AddWithValue("@Accid", Accid ?? "");
             MySQLClass.cmd1.Parameters.AddWithValue("@compid", compid ?? "");
+            MySQLClass.cmd1.Parameters.AddWithValue("@IsActive", IsActive ?? "");
             MySqlDataAdapter comm = new MySqlDataAdapter(MySQLClass.cmd1);
             DataSet ds = new DataSet();
             comm.Fill(ds);

@@ -133,9 +133,8 @@ namespace GARDETIA.Classes
             {
                 cmd1.Parameters.Clear();
                 var sb = new System.Text.StringBuilder();
-                // POSButtons is created with ENGINE=MyISAM, which does not support transactions.
-                // START TRANSACTION, COMMIT and ROLLBACK therefore do not undo statements that
-                // have already run in this batch.
+                // POSButtons is created with ENGINE=InnoDB, so a ROLLBACK after a failed statement
+                // undoes the statements that have already run in this batch.
                 sb.Append("START TRANSACTION;");
                 sb.Append("UPDATE POSButtons SET IsActive=0;");
 
@@ -242,6 +241,6 @@ namespace GARDETIA.Classes
                             "  Action   VARCHAR(50)  NOT NULL DEFAULT 'NONE', " +
                             "  Hotkey   VARCHAR(30)  NOT NULL DEFAULT 'None', " +
                             "  ItemId   VARCHAR(30)  NOT NULL DEFAULT '', " +
-                            "  IsActive TINYINT(1)   NOT NULL DEFAULT 1) ENGINE=MyISAM DEFAULT CHARSET=utf8;";
+                            "  IsActive TINYINT(1)   NOT NULL DEFAULT 1) ENGINE=InnoDB DEFAULT CHARSET=utf8;";
     }
 }

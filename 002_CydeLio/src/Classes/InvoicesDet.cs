@@ -1044,9 +1044,9 @@ namespace CydeLio.Classes
 
                 cmd1.ExecuteNonQuery();
 
-                // Removes the profiles of every line of this invoice, then re-adds only this
-                // line's list.
-                Classes.InvoicesDetProfiles.DeleteByInvoiceId(theInvoiceId.ToString(), cmd1);
+                // Removes the profiles of this line only, then re-adds its list.
+                cmd1.CommandText = "DELETE FROM InvoicesDetProfiles WHERE theInvoiceId = ?theInvoiceId AND theDetId = ?DetId;";
+                cmd1.ExecuteNonQuery();
 
                 foreach(var dt in idetProfList)
                 {

@@ -47,13 +47,13 @@ namespace CydeLio.Classes
                 double.TryParse(row[2].ToString(), out TotalVal);
                 totalSum += TotalVal;
                 // For cash rows, a non-negative value goes to the first amount column and adds to
-                // outSum, and a negative value goes to the second column and adds to inSum.
-                // Cheques below do the opposite: "In" adds its value to totalSum and "Out"
-                // subtracts it. If either sign rule changes, the running balance in column 5 stops
-                // being consistent across the two blocks.
+                // inSum, and a negative value goes to the second column and adds to outSum, as
+                // cheques below do: "In" adds its value to totalSum and "Out" subtracts it. If
+                // either sign rule changes, the running balance in column 5 stops being
+                // consistent across the two blocks.
                 if (TotalVal >= 0)
                 {
-                    outSum += Math.Abs(TotalVal);
+                    inSum += Math.Abs(TotalVal);
                     dt.Rows.Add(new object[]{  row[1].ToString(),
                                                "#",
                                                "#",
@@ -70,7 +70,7 @@ namespace CydeLio.Classes
                 }
                 else
                 {
-                    inSum += Math.Abs(TotalVal);
+                    outSum += Math.Abs(TotalVal);
 
                     dt.Rows.Add(new object[]{  row[1].ToString(),
                                                "#",

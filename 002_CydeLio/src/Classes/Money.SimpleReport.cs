@@ -38,9 +38,8 @@ namespace CydeLio.Classes
 
             // The reader below reads columns by ordinal, so adding, removing or reordering a
             // select expression shifts every later index. Amounts are divided by the entry's own
-            // rate when its currency equals @CurrId, and by @CurrVal otherwise. The extra
-            // conditions appended after the optional HAVING clause join the HAVING when a search
-            // string is given, and the WHERE otherwise. The ORDER BY keeps all rows of one money
+            // rate when its currency equals @CurrId, and by @CurrVal otherwise. The optional HAVING
+            // clause follows the GROUP BY. The ORDER BY keeps all rows of one money
             // entry together, which the per-invoice state in the loop depends on.
             MySQLClass.Localcmd.CommandText = @" SELECT IF(d.MoneyDetString = '',IF(m.MoneyString LIKE 'سند قبض' || m.MoneyString LIKE 'سند صرف'," + (!_AR ? "m.MoneyString" : "CONCAT(m.MoneyString,' الرقم ',m.TYPECNTR,' ')") + @",m.MoneyString), " + Environment.NewLine +
              @" CONCAT(IF(m.MoneyString LIKE 'سند قبض' || m.MoneyString LIKE 'سند صرف'," + (!_AR ? "m.MoneyString" : "CONCAT(m.MoneyString,' الرقم ',m.TYPECNTR,' ')") + ",m.MoneyString),' - ',d.MoneyDetString)) AS Rs1, " + Environment.NewLine +
@@ -68,12 +67,12 @@ namespace CydeLio.Classes
              (AccountID.Equals(Stores.StoresAccount(UserParameter.CurrentUser.DefStore)) ? @" AND if(IFNULL(moneydettype,'') = 'C' , d.moneypos = 0,true) " : " ") +
              @" AND m.moneytype != 'Invoice_ST' " + Environment.NewLine +
              (string.IsNullOrWhiteSpace(PrjId) ? "" : @" AND m.moneyprjid = @PrjId ") + Environment.NewLine +
-             (string.IsNullOrWhiteSpace(SrchStr) ? "" : @" HAVING Rs1 LIKE CONCAT('%', @SrchStr, '%') ") + Environment.NewLine +
              @" AND IF(moneydettype = 'dofaaAcc' AND NOT ISNULL(id.detid),id.detid =1,TRUE) " + Environment.NewLine +
              @" AND IF(moneydettype = 'dofaaBox' AND NOT ISNULL(id.detid),id.detid =1,TRUE) " + Environment.NewLine +
              @" AND IF(moneydettype = 'C' AND NOT ISNULL(id.detid),id.detid =1,TRUE)  " + (Vars.Invoice_Zero ? "" : " AND (d.moneydettype = 'dofaaAcc' OR IFNULL(i.totvalue,'-1') != 0) ") + Environment.NewLine +
              @" AND IF(moneydettype LIKE '2%' AND NOT ISNULL(id.detid),IF(m.moneytype LIKE 'Invoice_B%' || m.moneytype LIKE 'Invoice_RS%',d.detid = 2,d.detid = 4),TRUE)  AND IF((m.moneytype = 'MoneyIn' OR m.moneytype = 'MoneyOut') AND d.theinvoiceid != 0,id.detid = 1,TRUE) " + Environment.NewLine +
              @" GROUP BY m.moneyid,d.theaccountid,id.theitemid,id.detid,c.checkid,IF(m.moneytype = 'ByHand' OR m.moneytype LIKE 'Money%' OR d.moneydettype LIKE 'dofaa%',d.detid,TRUE) " + Environment.NewLine +
+             (string.IsNullOrWhiteSpace(SrchStr) ? "" : @" HAVING Rs1 LIKE CONCAT('%', @SrchStr, '%') ") + Environment.NewLine +
 
              @" ORDER BY " + (SpecOrderBy ? " m.moneytype ASC," : " ") + @" CAST( m.MoneyDate AS DATETIME) ASC,m.MoneyId ASC,MoneyDetType ASC" + (IsSH ? @",id.detid" : ",id.detid") + @";" + Environment.NewLine;
             // Localcmd is shared, so parameters left over from an earlier command are cleared
@@ -305,14 +304,14 @@ namespace CydeLio.Classes
                                             if (dicountCheck && currentReturnedInvoice == currentInvoiceId && dicountrow0.Trim().Equals(itemName)
                                                 && dicountrow1.Trim().Equals(currencyValue.ToString()))
                                             {
-                                                // TryParse leaves 0 when the cell holds "-" or other
+                                                // TryParse leaves 0 when the cell holds
                                                 // non-numeric text, so the sum then starts from
                                                 // zero.
                                                 double.TryParse(dt.Rows[dt.Rows.Count - 1][2].ToString(), out var d0);
                                                 dt.Rows[dt.Rows.Count - 1][2] = d0 + quantity;
 
-                                                double.TryParse(dt.Rows[dt.Rows.Count - 1][5].ToString(), out var d1);
-                                                dt.Rows[dt.Rows.Count - 1][5] = (ItemPrice1 + d1).ToString("0.00");
+                                                double.TryParse(dt.Rows[dt.Rows.Count - 1][4].ToString(), out var d1);
+                                                dt.Rows[dt.Rows.Count - 1][4] = (ItemPrice1 + d1).ToString("0.00");
 
                                                 dt.Rows[dt.Rows.Count - 1][6] = TotalFormat(Bal[0] - Bal[1], "0.0");
                                             }
@@ -335,8 +334,8 @@ namespace CydeLio.Classes
                                                 double.TryParse(dt.Rows[dt.Rows.Count - 1][2].ToString(), out var d0);
                                                 dt.Rows[dt.Rows.Count - 1][2] = d0 + quantity;
 
-                                                double.TryParse(dt.Rows[dt.Rows.Count - 1][4].ToString(), out var d1);
-                                                dt.Rows[dt.Rows.Count - 1][4] = (ItemPrice1 + d1).ToString("0.00");
+                                                double.TryParse(dt.Rows[dt.Rows.Count - 1][5].ToString(), out var d1);
+                                                dt.Rows[dt.Rows.Count - 1][5] = (ItemPrice1 + d1).ToString("0.00");
 
                                                 dt.Rows[dt.Rows.Count - 1][6] = TotalFormat(Bal[0] - Bal[1], "0.0");
                                             }

@@ -389,10 +389,10 @@ namespace CydeLio.Classes
                 cmd1.Parameters.Add(new MySqlParameter("?theUserId", MySqlDbType.Int32)).Value = theUserId;
                 cmd1.ExecuteNonQuery();
 
-                // All profiles of the whole order are deleted here, not just those of this line,
-                // and only this line's profiles are inserted again. Updating one line of a
-                // multi-line order therefore drops the profiles of its other lines.
-                OrdersDetProfiles.DeleteByOrderId(theOrderId.ToString(), cmd1);
+                // Only this line's profiles are deleted and inserted again; the other lines of the
+                // order keep theirs.
+                cmd1.CommandText = "DELETE FROM OrdersDetProfiles WHERE theOrderId = ?theOrderId AND theDetId = ?DetId;";
+                cmd1.ExecuteNonQuery();
                 foreach (var proprow in odetProfList)
                 {
 

@@ -149,11 +149,11 @@ namespace GARDETIA.Jalmetro2024.Global24
             }
             else
             {
-                // Despite its name this flag covers Sell and ReturnSell, so cost and income
-                // accounts show here only on other operation types.
+                // Despite its name this flag covers Sell and ReturnSell, the only operation types
+                // whose cost and income accounts show, as in the FIFO24 layout.
                 bool RSell_Buy = form.opType == OpType.Sell || form.opType == OpType.ReturnSell;
-                form.P_CostAcc.Visible = !RSell_Buy && InvoiceForm;
-                form.P_IncommingAcc.Visible = !RSell_Buy && InvoiceForm;
+                form.P_CostAcc.Visible = RSell_Buy && InvoiceForm;
+                form.P_IncommingAcc.Visible = RSell_Buy && InvoiceForm;
 
                 form.P_Store.Visible = InvoiceForm || StaticVars.ShowStoresBox;
                 form.P_StoreAcc.Visible = InvoiceForm;
