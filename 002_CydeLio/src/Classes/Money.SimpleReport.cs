@@ -39,8 +39,8 @@ namespace CydeLio.Classes
             // The reader below reads columns by ordinal, so adding, removing or reordering a
             // select expression shifts every later index. Amounts are divided by the entry's own
             // rate when its currency equals @CurrId, and by @CurrVal otherwise. The optional HAVING
-            // clause follows the GROUP BY. The ORDER BY keeps all rows of one money
-            // entry together, which the per-invoice state in the loop depends on.
+            // clause follows the GROUP BY. The ORDER BY keeps all rows of one money entry
+            // together, which the per-invoice state in the loop depends on.
             MySQLClass.Localcmd.CommandText = @" SELECT IF(d.MoneyDetString = '',IF(m.MoneyString LIKE 'سند قبض' || m.MoneyString LIKE 'سند صرف'," + (!_AR ? "m.MoneyString" : "CONCAT(m.MoneyString,' الرقم ',m.TYPECNTR,' ')") + @",m.MoneyString), " + Environment.NewLine +
              @" CONCAT(IF(m.MoneyString LIKE 'سند قبض' || m.MoneyString LIKE 'سند صرف'," + (!_AR ? "m.MoneyString" : "CONCAT(m.MoneyString,' الرقم ',m.TYPECNTR,' ')") + ",m.MoneyString),' - ',d.MoneyDetString)) AS Rs1, " + Environment.NewLine +
              @" m.MoneyNotes2,m.MoneyDate ,IF(m.Currid=@CurrId,d.MoneyPos/m.currval,d.MoneyPos/@CurrVal)
@@ -305,8 +305,7 @@ namespace CydeLio.Classes
                                                 && dicountrow1.Trim().Equals(currencyValue.ToString()))
                                             {
                                                 // TryParse leaves 0 when the cell holds
-                                                // non-numeric text, so the sum then starts from
-                                                // zero.
+                                                // non-numeric text, so the sum then starts from zero.
                                                 double.TryParse(dt.Rows[dt.Rows.Count - 1][2].ToString(), out var d0);
                                                 dt.Rows[dt.Rows.Count - 1][2] = d0 + quantity;
 
