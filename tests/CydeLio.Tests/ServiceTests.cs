@@ -148,6 +148,47 @@ namespace Tests
             dt = new System.Data.DataTable();
             for (int c = 0; c < 10; c++) dt.Columns.Add();
             Assert.Equal(new[] { 10.0, 0, 10 }, new Money().BankReport("12", dt, "2026-03-01", "2026-03-31"));
+
+            // Discounts of a voucher at rate 2 are shown in the report's currency: 10% of 45, and 4 / 2.
+            foreach (string discount in new[] { "10%", "4" })
+            {
+                var disc = new Invoices { InvoiceDate = inv.InvoiceDate, GetDate = inv.InvoiceDate, invoiceType = "Sell", theAccountId = "1202", totValue = 90, DiscountId = 1, DiscountValue = discount };
+                disc.InvoiceDetailList.Add(new InvoicesDet { theItemId = "11", Quantity = -1, Price = 90, StoreId = 1 });
+                Assert.True(disc.insert(MySQLClass.Localcmd));
+                var m2 = new Money { MoneyType = "Invoice_S", MoneyString = "Sale", MoneyDate = inv.InvoiceDate, CurrVal = 2 };
+                m2.MoneyDetailList.Add(new MoneyDet { theAccountId = "1202", MoneyPos = 90, invoiceId = disc.InvoiceId, MoneyDetType = "1" });
+                Assert.True(m2.Insert(MySQLClass.Localcmd));
+            }
+            dt = new System.Data.DataTable();
+            for (int c = 0; c < 15; c++) dt.Columns.Add();
+            Money.AddInvoicesToSimpleReport("1202", "2026-03-01", "2026-03-31", 0, 0, dt, "1", "1", "", false, "Sale");
+            Assert.Equal(new object[] { "5.00", "2.00" }, dt.Rows.Cast<System.Data.DataRow>().Where(r => r[0].ToString().EndsWith(" - خصم")).Select(r => r[5]));
+
+            // A deleted voucher read back and saved again stays deleted.
+            Assert.True(money.delete());
+            Assert.True(Money.retreiveMoney(money.MoneyId, MySQLClass.Localcmd).Update(MySQLClass.Localcmd));
+            Assert.Equal("N", DbFixture.Sql($"SELECT isActive FROM money WHERE MoneyId = {money.MoneyId};"));
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task CommissionStatementClosesWithTheBalanceAtTheEndOfItsRange()
+        {
+            DbFixture.Reload();
+            DbFixture.Sql("CREATE TABLE banks (BankId INT, BankString VARCHAR(100));");
+            Assert.True(Functions.ReadConfigFiles());
+            Assert.True(await MySQLClass.ReconnectIfClosed());
+            foreach (var (day, amount) in new[] { (new DateTime(2026, 2, 1), 100.0), (new DateTime(2026, 3, 10), 30.0), (new DateTime(2026, 4, 10), 7.0) })
+            {
+                var money = new Money { MoneyType = "MoneyIn", MoneyString = "Receipt", MoneyDate = day };
+                money.MoneyDetailList.Add(new MoneyDet { theAccountId = "1201", MoneyPos = amount, MoneyDetType = "Cash" });
+                Assert.True(money.Insert(MySQLClass.Localcmd));
+            }
+            var dt = new System.Data.DataTable();
+            for (int c = 0; c < 10; c++) dt.Columns.Add();
+            var dt1 = new System.Data.DataTable();
+            for (int c = 0; c < 3; c++) dt1.Columns.Add();
+            Money.GetCommisssionDetails("1201", "2026-03-01", "2026-03-31", dt, dt1, "1", "1", "");
+            Assert.EndsWith(" 130.0", dt.Rows[dt.Rows.Count - 1][9].ToString());
         }
 
         [Fact]

@@ -69,6 +69,11 @@ namespace Tests
             Assert.Equal(new[] { "1201", "4101" }, money.MoneyDetailList.Select(d => d.theAccountId));
             Assert.Equal(new[] { 19.5, 0 }, money.MoneyDetailList.Select(d => d.MoneyPos));
             Assert.Equal(new[] { 0, 19.5 }, money.MoneyDetailList.Select(d => d.MoneyNeg));
+
+            // A deleted voucher read back and saved again stays deleted.
+            Assert.True(money.delete());
+            Assert.True(Money.retreiveMoney(money.MoneyId, MySQLClass.cmd1).Update(MySQLClass.cmd1));
+            Assert.Equal("N", DbFixture.Sql($"SELECT isActive FROM money WHERE MoneyId = {money.MoneyId};"));
         }
 
         [Fact]
@@ -119,6 +124,49 @@ namespace Tests
             Money.AddInvoicesToSimpleReport("1201", "2026-03-01", "2026-03-31", 0, 0, dt, "1", "1", "", false, "Sale");
             var row = dt.Rows.Cast<DataRow>().Single(r => r[0].ToString().StartsWith("Green Tea"));
             Assert.Equal(new object[] { "2", "10.00", "-" }, new[] { row[2], row[4], row[5] });
+
+            // Discounts of a voucher at rate 2 are shown in the report's currency: 10% of 45, and 4 / 2.
+            foreach (string discount in new[] { "10%", "4" })
+            {
+                var disc = new Invoices { InvoiceDate = inv.InvoiceDate, invoiceType = "Sell", theAccountId = "1202", totValue = 90, DiscountId = 1, DiscountValue = discount };
+                disc.InvoiceDetailList.Add(new InvoicesDet { theItemId = "501", Quantity = -1, Price = 90, StoreId = 1 });
+                Assert.True(disc.insert(MySQLClass.cmd1));
+                var m2 = new Money { MoneyType = "Invoice_S", MoneyString = "Sale", MoneyDate = inv.InvoiceDate, CurrVal = 2 };
+                m2.MoneyDetailList.Add(new MoneyDet { theAccountId = "1202", MoneyPos = 90, invoiceId = disc.InvoiceId, MoneyDetType = "1" });
+                Assert.True(m2.Insert(MySQLClass.cmd1));
+            }
+            dt.Clear();
+            Money.AddInvoicesToSimpleReport("1202", "2026-03-01", "2026-03-31", 0, 0, dt, "1", "1", "", false, "Sale");
+            Assert.Equal(new object[] { "5.00", "2.00" }, dt.Rows.Cast<DataRow>().Where(r => r[0].ToString().EndsWith(" - خصم")).Select(r => r[5]));
+        }
+
+        [Fact]
+        public async Task Item_search_with_quantities_starts_at_the_first_match()
+        {
+            DbFixture.Reload();
+            await Connect();
+            DbFixture.Sql("INSERT INTO items (ItemId, ItemString, ItemType, IsActive) VALUES ('0501', 'Green Tea', 'a_store', 'Y'), ('0502', 'Black Tea', 'a_store', 'Y');");
+            Assert.Equal(2, Items.itemsSearcher("Tea", includeQuantity: true, DontSearchSerial: true).Rows.Count);
+        }
+
+        [Fact]
+        public async Task Commission_statement_closes_with_the_balance_at_the_end_of_its_range()
+        {
+            DbFixture.Reload();
+            await Connect();
+            DbFixture.Sql("CREATE TABLE banks (BankId INT, BankString VARCHAR(100));");
+            foreach (var (day, amount) in new[] { (new DateTime(2026, 2, 1), 100.0), (new DateTime(2026, 3, 10), 30.0), (new DateTime(2026, 4, 10), 7.0) })
+            {
+                var money = new Money { MoneyType = "MoneyIn", MoneyString = "Receipt", MoneyDate = day };
+                money.MoneyDetailList.Add(new MoneyDet { theAccountId = "1201", MoneyPos = amount, MoneyDetType = "Cash" });
+                Assert.True(money.Insert(MySQLClass.cmd1));
+            }
+            var dt = new DataTable();
+            for (int c = 0; c < 10; c++) dt.Columns.Add();
+            var dt1 = new DataTable();
+            for (int c = 0; c < 3; c++) dt1.Columns.Add();
+            Money.GetCommisssionDetails("1201", "2026-03-01", "2026-03-31", dt, dt1, "1", "1", "");
+            Assert.EndsWith(" 130.0", dt.Rows[dt.Rows.Count - 1][9].ToString());
         }
 
         [Fact]

@@ -120,6 +120,12 @@ namespace Tests
             Assert.Equal(1, Count("invoicestatus"));
             Assert.Equal("14", DbFixture.Sql($"SELECT ROUND(totValue) FROM invoices WHERE InvoiceId = {id};"));
 
+            // A quantity that is not a number stops the save, also where zero quantities are allowed.
+            GARDETIA.Jalmetro2024.Global24.StaticVars.AllowZeroQuantity = "Y";
+            pos.ItemVScroll.MyControl[0].txt_Quantity.Text = "x";
+            Run(pos.PerformSave());
+            Assert.Equal("-2", DbFixture.Sql($"SELECT ROUND(Quantity) FROM invoicesdet WHERE theInvoiceId = {id};"));
+
             // Deleting the line empties the total.
             Run(pos.ItemVScroll.ClearControl(0));
             Pump(() => pos.txt_TAmount.Text == "0.00");

@@ -200,7 +200,9 @@ namespace GARDETIA.Classes
             }
             if (disposing)
             {
-                T.Top += 1000;
+                // Only a combo searcher moved its text box up by 1000 in CreateCombo.
+                if (usingCombo)
+                    T.Top += 1000;
                 if (EnableTimer)
                 {
                     timerSearch.Enabled = false;
@@ -1324,7 +1326,7 @@ namespace GARDETIA.Classes
                 {
                     string text7 = FunctionsClass.StringChange(T.Text.Trim());
                     string text8 = FunctionsClass.StringChange(FunctionsClass.changeLang(T.Text.Trim()));
-                    text = "Select " + (DISTINCT ? "DISTINCT " : " ") + ((Vars.Shoes_Muti_Barcode || otherSearchOptions.Contains("VegetableMarket")) ? " DISTINCT " : "") + firstField + ", " + secondField + ", IFNULL(" + thirdField + ",'') FROM " + TableName.ToLower() + "\r\n where (" + secondField.Replace("DISTINCT", "") + " = '" + text7 + "'\r\n OR " + thirdField + " LIKE '%" + ((Enable_Gold && text7.Length > 3) ? text7.Substring(0, 4) : text7) + "%' \r\n" + (Vars.Change_Lang ? (" OR " + thirdField + " LIKE '%" + text8 + "%' ") : "") + "\r\n OR ( " + (Vars.Change_Lang ? " ( " : "") + " '" + text7 + "' LIKE CONCAT(" + thirdField + ",'%' ) " + (Vars.Change_Lang ? (" OR '" + text8 + "' LIKE CONCAT(" + thirdField + ",'%') )") : "") + " AND " + (Enable_Spec_Shoes_Barcode ? (thirdField + " != '' ") : (" IFNULL(" + thirdField + ",'') LIKE '*%' ")) + " ) \r\n OR " + text + " or " + text.Replace("ItemString", TableName.ToLower().Contains("subitem") ? "ItemString" : "prop6") + ((Vars.Shoes_Muti_Barcode && TableName.Contains("itemshoesnew")) ? (" OR (CONCAT(itemshoesnew.Barcode,itemshoesnew.Size,itemshoesnew.Color) = '" + text7 + "') ") : "") + ")" + ((SystemOptions.GetVal("Enable-Item-Supplier-Accounts") == "Y" && !string.IsNullOrWhiteSpace(AccString)) ? otherSearchOptions.Replace("xxx", AccString) : otherSearchOptions) + "\r\n" + ((text7.StartsWith("010") && text7.Length == 18) ? (" OR '" + text7.Substring(0, 7) + "' =" + thirdField + " ") : "") + "\r\n" + ((text7.StartsWith("$") && text7.Length == 13) ? (" OR '" + text7.Substring(0, 7) + "' =" + thirdField + " ") : "") + "\r\n limit " + num + "\r\n";
+                    text = "Select " + (DISTINCT ? "DISTINCT " : " ") + ((Vars.Shoes_Muti_Barcode || otherSearchOptions.Contains("VegetableMarket")) ? " DISTINCT " : "") + firstField + ", " + secondField + ", IFNULL(" + thirdField + ",'') FROM " + TableName.ToLower() + "\r\n where (" + secondField.Replace("DISTINCT", "") + " = '" + text7 + "'\r\n OR " + thirdField + " LIKE '%" + ((Enable_Gold && text7.Length > 3) ? text7.Substring(0, 4) : text7) + "%' \r\n" + (Vars.Change_Lang ? (" OR " + thirdField + " LIKE '%" + text8 + "%' ") : "") + "\r\n OR ( " + (Vars.Change_Lang ? " ( " : "") + " '" + text7 + "' LIKE CONCAT(" + thirdField + ",'%' ) " + (Vars.Change_Lang ? (" OR '" + text8 + "' LIKE CONCAT(" + thirdField + ",'%') )") : "") + " AND " + (Enable_Spec_Shoes_Barcode ? (thirdField + " != '' ") : (" IFNULL(" + thirdField + ",'') LIKE '*%' ")) + " ) \r\n OR " + text + " or " + text.Replace("ItemString", TableName.ToLower().Contains("subitem") ? "ItemString" : "prop6") + ((Vars.Shoes_Muti_Barcode && TableName.Contains("itemshoesnew")) ? (" OR (CONCAT(itemshoesnew.Barcode,itemshoesnew.Size,itemshoesnew.Color) = '" + text7 + "') ") : "") + "\r\n" + ((text7.StartsWith("010") && text7.Length == 18) ? (" OR '" + text7.Substring(0, 7) + "' =" + thirdField + " ") : "") + "\r\n" + ((text7.StartsWith("$") && text7.Length == 13) ? (" OR '" + text7.Substring(0, 7) + "' =" + thirdField + " ") : "") + ")" + ((SystemOptions.GetVal("Enable-Item-Supplier-Accounts") == "Y" && !string.IsNullOrWhiteSpace(AccString)) ? otherSearchOptions.Replace("xxx", AccString) : otherSearchOptions) + "\r\n limit " + num + "\r\n";
                 }
                 else if (!long.TryParse(T.Text, out var _))
                 {

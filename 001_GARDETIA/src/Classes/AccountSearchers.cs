@@ -72,7 +72,7 @@ namespace GARDETIA.Classes
             }
             return dump;
         }
-        public void insert()
+        public bool insert()
         {
             try
             {
@@ -83,10 +83,12 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?SearcherId", MySqlDbType.VarString)).Value = SearcherId;
                 MySQLClass.cmd1.Parameters.Add(new MySqlParameter("?SearcherType", MySqlDbType.VarString)).Value = SearcherType;
                 MySQLClass.cmd1.ExecuteNonQuery();
+                return true;
             }
             catch (Exception e)
             {
             }
+            return false;
         }
 
 

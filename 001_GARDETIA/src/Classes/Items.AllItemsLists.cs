@@ -358,7 +358,7 @@ namespace GARDETIA.Classes
                 }
             }
             catch
-            { }
+            { throw; }
             finally
             {
                 if (Reader != null)

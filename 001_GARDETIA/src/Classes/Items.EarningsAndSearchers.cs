@@ -186,7 +186,7 @@ public partial class Items : ICloneable
     /// parameters are cleared.
     /// </summary>
     public static DataTable itemsSearcher(string str, long numberOfRow = 50, bool includeQuantity = false,
-        bool DontSearchSerial = false, bool IsActive = false, int numrow = 50, MySqlCommand cmd1 = null)
+        bool DontSearchSerial = false, bool IsActive = false, int numrow = 0, MySqlCommand cmd1 = null)
     {
         if (cmd1 == null)
         {
@@ -292,8 +292,8 @@ public partial class Items : ICloneable
         // holds the matching active items and "itwithp" adds the parent's name as the category.
         if (includeQuantity)
         {
-            // The LIMIT is offset numrow with count numrow + 49, so numrow = 50 returns up to 99
-            // rows starting at the 51st. numrow = -1 removes the limit. ItemsRoot is inserted as
+            // The LIMIT is offset numrow with a page of 50 rows, so the default numrow = 0
+            // returns the first 50. numrow = -1 removes the limit. ItemsRoot is inserted as
             // text into a LIKE prefix, so the items searched are only those whose id starts with
             // the current user's root. Items of type c_cont and id '0' are always excluded. With
             // an empty search string, unit equivalents come from a GROUP BY theitemid subquery,
@@ -311,7 +311,7 @@ public partial class Items : ICloneable
                                "%' AND i.itemtype != 'c_cont' AND i.IsActive = 'Y' " +
                                (!string.IsNullOrWhiteSpace(queryitemid) ? " AND (" + queryitemid + querystring + queryitemprop6 +
                                                                           queryitembarcode + queryitemserial + ")  " : "")+
-                               (numrow != -1 ? " LIMIT " + numrow + "," + (numrow + 49):" ")+ ";"+Environment.NewLine+
+                               (numrow != -1 ? " LIMIT " + numrow + ",50":" ")+ ";"+Environment.NewLine+
                                " "+Environment.NewLine+
                                " CREATE TEMPORARY TABLE itwithp"+Environment.NewLine+
                                " SELECT it.itemid,it.barcode,it.itemstring AS itstr ,itparent.itemstring AS itpstr"+Environment.NewLine+
@@ -366,7 +366,7 @@ public partial class Items : ICloneable
     /// can restrict the summed quantities to one store and keep only items with a positive total.
     /// </summary>
     public static DataTable itemsSearcherWithoutUnit(string str, long limits = 50, bool includeQuantity = false,
-        bool DontSearchSerial = false, bool IsActive = false, int numrow = 50,long storeid=0,bool QuantityExist=false)
+        bool DontSearchSerial = false, bool IsActive = false, int numrow = 0,long storeid=0,bool QuantityExist=false)
     {
         string queryitemid = "", querystring = "", queryitemprop6 = "", queryitembarcode = "", queryitemserial = "";
         bool UseEquiv = SystemOptions.GetVal("Items-Unit-Equivalent").Equals("Y")?true:false;
@@ -455,7 +455,7 @@ public partial class Items : ICloneable
                                           "%' AND i.IsActive = 'Y' " +
                                           (!string.IsNullOrWhiteSpace(queryitemid) ? " AND (" + queryitemid + querystring + queryitemprop6 +
                                                                                      queryitembarcode + queryitemserial + ")  " : "")+
-                                          (numrow != -1 ? " LIMIT " + numrow + "," + (numrow + 49):" ")+ ";"+Environment.NewLine+
+                                          (numrow != -1 ? " LIMIT " + numrow + ",50":" ")+ ";"+Environment.NewLine+
                                           " "+Environment.NewLine+
                                           " SELECT DISTINCT it.itemid AS '" + Functions.getLangStr("ItemId", "") +
                                           "'" +
@@ -508,7 +508,7 @@ public partial class Items : ICloneable
     /// MySQLClass.cmd3 and can also limit results to items whose ItemParent starts with ItemParent.
     /// </summary>
     public static async Task<List<Items>> itemsSearcherWithoutUnitAsync(string str, long limits = 50, bool includeQuantity = false,
-        bool DontSearchSerial = false, bool IsActive = false, int numrow = 50,long storeid=0,bool QuantityExist=false,string ItemParent="")
+        bool DontSearchSerial = false, bool IsActive = false, int numrow = 0,long storeid=0,bool QuantityExist=false,string ItemParent="")
     {
         string queryitemid = "", querystring = "", queryitemprop6 = "", queryitembarcode = "", queryitemserial = "";
         bool UseEquiv = SystemOptions.GetVal("Items-Unit-Equivalent").Equals("Y")?true:false;
@@ -604,7 +604,7 @@ public partial class Items : ICloneable
                                           "%' AND i.IsActive = 'Y' " +
                                           (!string.IsNullOrWhiteSpace(queryitemid) ? " AND (" + queryitemid + querystring + queryitemprop6 +
                                                                                      queryitembarcode + queryitemserial + ")  " : "")+
-                                          (numrow != -1 ? " LIMIT " + numrow + "," + (numrow + 49):" ")+ ";"+Environment.NewLine+
+                                          (numrow != -1 ? " LIMIT " + numrow + ",50":" ")+ ";"+Environment.NewLine+
                                           " "+Environment.NewLine+
                                           " SELECT DISTINCT it.itemid AS '" + Functions.getLangStr("ItemId", "") +
                                           "'" +

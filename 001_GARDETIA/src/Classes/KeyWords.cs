@@ -148,10 +148,9 @@ namespace GARDETIA.Classes
                 sql_where1 += " (" + sql_where2 + ") ";
             }
 
-            // With no non-empty term the WHERE clause is left empty and the query is malformed, so
-            // Fill throws.
+            // With no non-empty term there is no WHERE clause, and the first words are returned.
             MySQLClass.cmd1.CommandText = " SELECT DISTINCT Word  FROM keywords "
-                                         + " WHERE " + sql_where1
+                                         + (sql_where1 != "" ? " WHERE " + sql_where1 : "")
                                          + " ORDER BY Word DESC LIMIT 10;";
             DataTable dt = new DataTable();
             MySqlDataAdapter adaprt = new MySqlDataAdapter(MySQLClass.cmd1);

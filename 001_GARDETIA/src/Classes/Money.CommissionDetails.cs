@@ -140,7 +140,10 @@ namespace GARDETIA.Classes
 
                 double v = 0;
                 double.TryParse(dr[8].ToString(), out v);
-                total = total + v;
+                // The closing row's C9 sums the movements after the range, which are not part of
+                // the balance at its end.
+                if (!dr[1].Equals("Z"))
+                    total = total + v;
                 // Negatives carry a trailing minus, so -12.5 gives "12.50-". The running total
                 // uses one decimal.
                 dr[8] = (v < 0) ? Math.Abs(v).ToString("0.00")+"-" : v.ToString("0.00");

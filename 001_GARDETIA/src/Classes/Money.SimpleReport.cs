@@ -47,7 +47,7 @@ namespace GARDETIA.Classes
                          @" IFNULL(i.invoicetype,''),IFNULL(d.MoneyDetType,'0'),  " + ( SystemOptions.GetVal("Invoice-Note-Account-Money").Equals("Y") ? " IFNULL(i.InvoiceNote,'') " : "''" ) + " ,IFNULL(it.ItemType,''),IFNULL(id.col1,''),IFNULL(id.col2,''),IFNULL(id.col4,'0'), " + Environment.NewLine +
                          @" IFNULL(id.theitemid,''),IFNULL(id.detid,''), " + Environment.NewLine +
                          @" IFNULL(id.Price/(1+(SELECT moneypos FROM moneydet WHERE moneydettype = 'C' AND theinvoiceid = invoiceid AND moneypos != 0 LIMIT 1)/totvalue),0) AS 'InvCostIdx22', " + Environment.NewLine +
-                         @" IFNULL(id.col5,'0') 'idx23',IFNULL(Discountid,0) AS 'idx24',IFNULL(Discountvalue,0) AS 'idx25',IFNULL(totvalue,0) as 'idx26',m.moneyid as 'idx27',m.MoneyType as 'idx28',ifnull(c.Returned,'') as 'idx29', " + Environment.NewLine +
+                         @" IFNULL(id.col5,'0') 'idx23',IFNULL(Discountid,0) AS 'idx24',IFNULL(IF(LOCATE('%',Discountvalue),Discountvalue,IF(m.Currid=@CurrId,Discountvalue/m.currval,Discountvalue/@CurrVal)),0) AS 'idx25',IFNULL(totvalue,0) as 'idx26',m.moneyid as 'idx27',m.MoneyType as 'idx28',ifnull(c.Returned,'') as 'idx29', " + Environment.NewLine +
                          @" IFNULL(m.monayhand,'') 'idx30',IFNULL(it.barcode,'') 'idx31',IFNULL(m.MoneyNotes1,'') 'idx32',IFNULL(id.col6,'') 'idx33' " + Environment.NewLine +
                          @" FROM moneydet AS d LEFT JOIN checksdet AS c ON d.Checks = c.MoneyId " + Environment.NewLine +
                          @" JOIN money AS m ON d.MoneyId = m.MoneyId " + Environment.NewLine +
@@ -407,8 +407,9 @@ namespace GARDETIA.Classes
 
 
                     tempinvoiceid = dr.GetInt64(11);
-                    // Column 26 is the invoice total, used as the base for a percentage discount.
-                    rsd5 = dr.GetDouble(26);
+                    // Column 12 is the invoice total in the report's currency, used as the base
+                    // for a percentage discount.
+                    rsd5 = dr.GetDouble(12);
 
 
                     string moneyString = "";

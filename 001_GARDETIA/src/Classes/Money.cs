@@ -483,7 +483,7 @@ namespace GARDETIA.Classes
                 int j = 0;
                 // Columns are read by position, so this order must match the table's column order.
                 // In log tables the second column is logid, which is why one column is skipped
-                // when logid > 0. isActive is not read, so the result keeps the default 'Y'.
+                // when logid > 0.
                 mon.MoneyId = reader.GetInt64(j++);
                 if (logid > 0) j++;
                 mon.MoneyType = reader.GetValue<string>(j++);
@@ -499,6 +499,7 @@ namespace GARDETIA.Classes
                 mon.MoneyHand = reader.GetValue<string>(j++);
                 mon.MoneyPrjId = reader.GetInt64(j++);
                 mon.FileId = reader.GetInt64(j++);
+                mon.isActive = reader.GetChar(j++);
                 // The reader is closed before the detail queries run, because the same command and
                 // connection are reused for them.
                 reader.Close();
@@ -547,6 +548,7 @@ namespace GARDETIA.Classes
                 mon.MoneyHand = reader.GetValue<string>(i++);
                 mon.MoneyPrjId = reader.GetInt64(i++);
                 mon.FileId = reader.GetInt64(i++);
+                mon.isActive = reader.GetChar(i++);
                 reader.Close();
 
                 mon.MoneyDetailList = mon.retreiveMoneyDetList(cmd1, Table1, logid);

@@ -54,10 +54,9 @@ namespace GARDETIA.Classes
             return false;
         }
         /// <summary>
-        /// Same as insert but asynchronous; failures are swallowed and id is left unchanged, so
-        /// callers cannot tell success from failure.
+        /// Same as insert but asynchronous; a failure returns false and leaves id unchanged.
         /// </summary>
-        public async Task InsertAsync()
+        public async Task<bool> InsertAsync()
         {
             try
             {
@@ -70,14 +69,14 @@ namespace GARDETIA.Classes
                 MySQLClass.cmd1.Parameters.AddWithValue("@FormString", FormString ?? "");
                 MySQLClass.cmd1.Parameters.AddWithValue("@Formtext", Formtext ?? "");
                 id = Convert.ToInt32( await MySQLClass.cmd1.ExecuteScalarAsync());
-
+                return true;
 
             }
             catch (MySqlException ex)
             {
 
             }
-            
+            return false;
         }
 
 

@@ -206,7 +206,7 @@ namespace GARDETIA.Classes
                 Quantity = oprof.Quantity,
                 Price = oprof.Price,
                 Height = oprof.Height,
-                theOrderId = oprof.Id,
+                theOrderId = oprof.theInvoiceId,
                 theItemId = oprof.theItemId,
                 theDetId = oprof.theDetId
             };

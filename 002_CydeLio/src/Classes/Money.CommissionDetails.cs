@@ -18,7 +18,7 @@ namespace CydeLio.Classes
         public static void GetCommisssionDetails(string Account ,string from ,string to , System.Data.DataTable dt,System.Data.DataTable dt1,string CurrVal ,string Currid,string prjid ) {
             var bankId = SystemOptions.GetVal("Commission-Special-Bank");
             // The first branch sums all movements before @from as the opening balance. The last
-            // branch sums movements after @to, and that sum is added on top of the running total.
+            // branch sums movements after @to, which is shown but kept out of the running total.
             // Each invoice and receipt branch yields one row per invoice, detail line or money
             // record, and the text codes in C1 keep those rows distinct under UNION.
             Classes.Database.MySQLClass.Localcmd.CommandText = @"SELECT '0' AS C1,'0' AS C2,'' AS C3,'' AS C4,'' AS C5,'' AS C6,'' AS C7,'' AS C8, " +
@@ -131,7 +131,10 @@ namespace CydeLio.Classes
                 // C9 arrives as text from CONCAT. Text that fails to parse counts as zero and
                 // leaves the balance unchanged.
                 double.TryParse(dr[8].ToString(),out val);
-                totalBalance += val;
+                // The closing row's C9 sums the movements after the range, which are not part of
+                // the balance at its end.
+                if (!dr[1].Equals("Z"))
+                    totalBalance += val;
                 // Negatives are shown with a trailing minus: for example, -12.5 becomes "12.50-".
                 // The amount uses two decimals and the balance uses one.
                 dr[8] = val < 0 ? System.Math.Abs(val).ToString("0.00") + "-" : val.ToString("0.00");

@@ -53,7 +53,7 @@ namespace CydeLio.Classes
                 ,IFNULL(id.Quantity,0) ,IFNULL(d.theInvoiceId,0),IF(m.Currid=@CurrId,IFNULL(i.totvalue,0)/m.currval,IFNULL(i.totvalue,0)/@CurrVal)," + Environment.NewLine + 
              " IFNULL(i.invoicetype,''),IFNULL(d.MoneyDetType,'0'),  " + (SystemOptions.GetVal("Invoice-Note-Account-Money").Equals("Y") ? " IFNULL(i.InvoiceNote,'') " : "''") + @" ,IFNULL(it.ItemType,''),IFNULL(id.col1,''),IFNULL(id.col2,''),IFNULL(id.col4,'0'), " + Environment.NewLine + 
              @" IFNULL(id.theitemid,''),IFNULL(id.detid,''), " + Environment.NewLine + @" IFNULL(id.Price/(1+(SELECT moneypos FROM moneydet WHERE moneydettype = 'C' AND theinvoiceid = invoiceid AND moneypos != 0 LIMIT 1)/totvalue),0) AS 'InvCostIdx22', " + Environment.NewLine +
-             @" IFNULL(id.col5,'0') 'idx23',IFNULL(Discountid,0) AS 'idx24',IFNULL(Discountvalue,0) AS 'idx25',IFNULL(totvalue,0) as 'idx26',m.moneyid as 'idx27',m.MoneyType as 'idx28',ifnull(c.Returned,'') as 'idx29', " + Environment.NewLine +
+             @" IFNULL(id.col5,'0') 'idx23',IFNULL(Discountid,0) AS 'idx24',IFNULL(IF(LOCATE('%',Discountvalue),Discountvalue,IF(m.Currid=@CurrId,Discountvalue/m.currval,Discountvalue/@CurrVal)),0) AS 'idx25',IFNULL(totvalue,0) as 'idx26',m.moneyid as 'idx27',m.MoneyType as 'idx28',ifnull(c.Returned,'') as 'idx29', " + Environment.NewLine +
              @" IFNULL(m.monayhand,'') 'idx30',IFNULL(it.barcode,'') 'idx31',IFNULL(m.MoneyNotes1,'') 'idx32',IFNULL(id.col6,'') 'idx33' " + Environment.NewLine +
              @" FROM moneydet AS d LEFT JOIN checksdet AS c ON d.Checks = c.MoneyId " + Environment.NewLine +
              @" JOIN money AS m ON d.MoneyId = m.MoneyId " + Environment.NewLine +
@@ -425,9 +425,9 @@ namespace CydeLio.Classes
 
                     currentInvoiceId = reader.GetInt64(11);
 
-                    // Column 26 is the invoice total and is used as the base for percentage
-                    // discounts.
-                    var CdiscountValue = reader.GetDouble(26);
+                    // Column 12 is the invoice total in the report's currency and is used as the
+                    // base for percentage discounts.
+                    var CdiscountValue = reader.GetDouble(12);
                     // An invoice id on a money type not starting with "Invoice" means a receipt or
                     // payment linked to an invoice. It is treated as a plain entry, and a cash
                     // detail first gets a short blank spacer row.

@@ -510,9 +510,8 @@ namespace CydeLio.Classes
                 Money.MoneyNotes2 = myData.GetValue<string>(i++);
                 Money.MoneyHand = myData.GetValue<string>(i++);
                 Money.MoneyPrjId = myData.GetInt64(i++);
-                // isActive is not read from the row, so a loaded voucher always carries the
-                // constructor default 'Y'.
                 Money.FileId = myData.GetInt64(i++);
+                Money.isActive = myData.GetChar(i++);
                 // The reader must be closed before the detail and cheque queries, because they
                 // reuse the same command and connection.
                 myData.Close();
@@ -557,6 +556,7 @@ namespace CydeLio.Classes
                 Money.MoneyHand = myData.GetValue<string>(i++);
                 Money.MoneyPrjId = myData.GetInt64(i++);
                 Money.FileId = myData.GetInt64(i++);
+                Money.isActive = myData.GetChar(i++);
                 myData.Close();
 
                 Money.MoneyDetailList = Money.retreiveMoneyDetList(cmd1, Table1, logid);

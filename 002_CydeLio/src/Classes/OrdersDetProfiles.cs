@@ -108,18 +108,21 @@ namespace CydeLio.Classes
             return false;
         }
         /// <summary>
-        /// Matches on id alone. Any exception, not just a MySqlException, gives false.
+        /// Matches the whole key, since Id recurs across orders. Any exception, not just a
+        /// MySqlException, gives false.
         /// </summary>
-        public static bool delete(string id, bool Archive = false , MySqlCommand cmd1 = null)
+        public static bool delete(string id, string theOrderId, string theDetId, bool Archive = false , MySqlCommand cmd1 = null)
         {
             try
             {
                 string tablename = (Archive ? "Archived" : "") + "OrdersDetProfiles";
                 cmd1 = cmd1 ?? MySQLClass.Localcmd;
 
-                cmd1.CommandText = " DELETE FROM " + tablename + "  WHERE id = @id;";
+                cmd1.CommandText = " DELETE FROM " + tablename + "  WHERE id = @id AND theOrderId = @theOrderId AND theDetId = @theDetId;";
                 cmd1.Parameters.Clear();
                 cmd1.Parameters.AddWithValue("@id", id ?? "");
+                cmd1.Parameters.AddWithValue("@theOrderId", theOrderId ?? "");
+                cmd1.Parameters.AddWithValue("@theDetId", theDetId ?? "");
                 cmd1.ExecuteNonQuery();
 
                 return true;
@@ -147,15 +150,17 @@ namespace CydeLio.Classes
             return false;
         }
         /// <summary>
-        /// Returns null when no row matches. Columns are read by position, so they must keep the
-        /// order in StrQuery.
+        /// Returns null when no row matches. The whole key is matched, since Id recurs across
+        /// orders. Columns are read by position, so they must keep the order in StrQuery.
         /// </summary>
-        public static OrdersDetProfiles retreiveOrdersDetProfiles(string Id)
+        public static OrdersDetProfiles retreiveOrdersDetProfiles(string Id, string theOrderId, string theDetId)
         {
             OrdersDetProfiles item = null;
-            Database.MySQLClass.Localcmd.CommandText = "SELECT * FROM OrdersDetProfiles WHERE id = @id;";
+            Database.MySQLClass.Localcmd.CommandText = "SELECT * FROM OrdersDetProfiles WHERE id = @id AND theOrderId = @theOrderId AND theDetId = @theDetId;";
             Database.MySQLClass.Localcmd.Parameters.Clear();
             Database.MySQLClass.Localcmd.Parameters.AddWithValue("@id", Id ?? "");
+            Database.MySQLClass.Localcmd.Parameters.AddWithValue("@theOrderId", theOrderId ?? "");
+            Database.MySQLClass.Localcmd.Parameters.AddWithValue("@theDetId", theDetId ?? "");
             var reader = Database.MySQLClass.Localcmd.ExecuteReader();
             if (reader.Read())
             {
@@ -336,7 +341,7 @@ namespace CydeLio.Classes
                 Quantity = oprof.Quantity,
                 Price = oprof.Price,
                 Height = oprof.Height,
-                theOrderId = oprof.Id,
+                theOrderId = oprof.theInvoiceId,
                 theItemId = oprof.theItemId,
                 theDetId = oprof.theDetId
             };

@@ -355,9 +355,9 @@ namespace GARDETIA.Jalmetro2024.Controls
                     else
                         orsndX = OrderItemSerial.GetItemserialAsListStringDate(InvId, itemControl.OrderDet.DetId.ToString(), itemControl.txt_ItemString.lbl_ItemId.Text, itemControl.form.DB24.cmd24);
 
-                    // sndX is filled only on invoice forms, so order forms always get the current
-                    // date here.
-                    itemControl.txt_Date.Value = sndX.Count > 0 ? sndX[0].EndDate : DateTime.Now;
+                    // sndX is filled on invoice forms and orsndX on order forms. Without a saved
+                    // serial the current date is shown.
+                    itemControl.txt_Date.Value = sndX.Count > 0 ? sndX[0].EndDate : orsndX.Count > 0 ? orsndX[0].EndDate : DateTime.Now;
                 }
                 else
                 {

@@ -41,13 +41,12 @@ namespace GARDETIA.Jalmetro2024.Scroller
                             continue;
                         }
                         // "0" is prefixed so that an empty field parses as 0. A negative or
-                        // malformed entry throws, and the empty catch leaves the line with what
-                        // was set so far.
+                        // malformed entry throws, and the catch flags the form so the save stops.
                         odet.Quantity = sign * double.Parse("0" + dic[scroller.MyControl[0].txt_Quantity.Name].ToString());
                         odet.Price = double.Parse("0" + dic[scroller.MyControl[0].txt_PriceVal.Name].ToString());
                         odet.Status = dic["Status"].ToString();
                     }
-                    catch { }
+                    catch { scroller.form.isError = true; }
 
                     if (dic.ContainsKey("alm"))
                     {
