@@ -947,7 +947,7 @@ namespace GARDETIA.Classes
             {
                 try
                 {
-                    this.cmd.CommandText = "select " + firstField + ", " + secondField + ", " + thirdField + " from " + TableName.ToLower() + " limit 1";
+                    this.cmd.CommandText = "select " + firstField + ", " + secondField + ", " + thirdField + " from " + TableName.ToLower() + " where TRUE " + otherSearchOptions + " limit 1";
                     MySqlDataReader mySqlDataReader = this.cmd.ExecuteReader();
                     while (mySqlDataReader.Read())
                     {
@@ -1101,7 +1101,7 @@ namespace GARDETIA.Classes
             {
                 try
                 {
-                    this.cmd.CommandText = "select " + firstField + ", " + secondField + ", " + thirdField + " from " + TableName.ToLower() + " limit 1";
+                    this.cmd.CommandText = "select " + firstField + ", " + secondField + ", " + thirdField + " from " + TableName.ToLower() + " where TRUE " + otherSearchOptions + " limit 1";
                     MySqlDataReader mySqlDataReader = this.cmd.ExecuteReader();
                     while (mySqlDataReader.Read())
                     {

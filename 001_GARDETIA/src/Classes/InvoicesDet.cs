@@ -1360,11 +1360,8 @@ namespace GARDETIA.Classes
 
                 return new Tuple<List<InvoicesDet>, string>(ListInvDet, ids);
             }
-            catch
-            {
-            }
+            catch { throw; }
             finally { if (Reader != null) Reader.Close(); }
-            return null;
         }
         public static string[] AndroidInvoicesDet(string StoreId, string ProfId, MySqlCommand cmd1)
         {
